@@ -271,7 +271,7 @@ namespace Com._welnoza.ClientSetup
             sw.Close();
 
             Process p = new Process();
-            p.StartInfo.FileName = "osql.exe ";
+            p.StartInfo.FileName = "osql.exe";
             if (connectType == SqlConnectType.Windows)
                 p.StartInfo.Arguments = string.Format("-E -d master -S {0} -i \"{1}\"", QuoteArgument(dataSource), batPath);
             else
@@ -291,7 +291,7 @@ namespace Com._welnoza.ClientSetup
             }
 
             string batPath2 = Path.Combine(wwwDir, @"Database\SqlScripts\InitialStructure.sql");
-            p.StartInfo.FileName = "osql.exe ";
+            p.StartInfo.FileName = "osql.exe";
             if (connectType == SqlConnectType.Windows)
                 p.StartInfo.Arguments = string.Format("-E -d db9pm2c -S {0} -i \"{1}\"", QuoteArgument(dataSource), batPath2);
             else
@@ -316,7 +316,7 @@ namespace Com._welnoza.ClientSetup
         {
             string batPath = Path.Combine(wwwDir, @"Database\SqlScripts\InitialSettingData.sql");
             Process p = new Process();
-            p.StartInfo.FileName = "osql.exe ";
+            p.StartInfo.FileName = "osql.exe";
             p.StartInfo.Arguments = string.Format("-U {0} -P {1} -d db9pm2c -S {2} -i \"{3}\"", QuoteArgument(dataAccount), QuoteArgument(dataPassword), QuoteArgument(dataSource), batPath);
             p.StartInfo.UseShellExecute = false;
             p.Start();
@@ -372,7 +372,7 @@ namespace Com._welnoza.ClientSetup
                 if (File.Exists(batPath))
                 {
                     Process p = new Process();
-                    p.StartInfo.FileName = "osql.exe ";
+                    p.StartInfo.FileName = "osql.exe";
                     p.StartInfo.Arguments = string.Format("-U {0} -P {1} -d db9pm2c -S {2} -i \"{3}\"", QuoteArgument(dataAccount), QuoteArgument(dataPassword), QuoteArgument(dataSource), batPath);
                     p.StartInfo.UseShellExecute = false;
                     p.Start();
@@ -453,7 +453,7 @@ namespace Com._welnoza.ClientSetup
                     if (File.Exists(batPath))
                     {
                         Process p = new Process();
-                        p.StartInfo.FileName = "osql.exe ";
+                        p.StartInfo.FileName = "osql.exe";
                         p.StartInfo.Arguments = string.Format("-U {0} -P {1} -d db9pm2c -S {2} -i \"{3}\"", QuoteArgument(dataAccount), QuoteArgument(dataPassword), QuoteArgument(dataSource), batPath);
                         p.StartInfo.UseShellExecute = false;
                         p.Start();
