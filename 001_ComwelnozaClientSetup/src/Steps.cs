@@ -393,7 +393,7 @@ namespace Com._welnoza.ClientSetup
 
         public void StepUpgradeWeb(BackgroundWorker worker, string wwwDir, string upgradeWwwPackageDir, string latestWebVersion)
         {
-            if (!File.Exists(Path.Combine(wwwDir, "web.config")))
+            if (!File.Exists(Path.Combine(wwwDir, "Web.config")))
             {
                 worker.ReportProgress(1, string.Format("错误：WWW目录不存在"));
                 return;
@@ -406,7 +406,7 @@ namespace Com._welnoza.ClientSetup
             try
             {
                 CopyDirectInfo(worker, upgradeWwwPackageDir, wwwDir);
-                SaveWebConfigItem(Path.Combine(wwwDir, "web.config"),"ApplicationVersion", latestWebVersion);
+                SaveWebConfigItem(Path.Combine(wwwDir, "Web.config"),"ApplicationVersion", latestWebVersion);
             }
             catch (Exception err)
             {
