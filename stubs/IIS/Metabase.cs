@@ -23,7 +23,11 @@ namespace System.DirectoryServices
             return doc;
         }
 
-        internal static void Save(XmlDocument doc) => doc.Save(FilePath);
+        internal static void Save(XmlDocument doc)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(FilePath)));
+            doc.Save(FilePath);
+        }
 
         // path: "IIS://host/W3SVC/1/root" -> key element; null when missing and cls == null
         internal static XmlElement Find(XmlDocument doc, string path, string cls = null)
