@@ -104,7 +104,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             }
             catch (Exception ex)
             {
-                result.Data = new MsgResult<int, string>(98, "登录出错：" + ex.Message);
+                result.Data = new ResultMsg<int, string>(98, "登录出错：" + ex.Message);
                 return result;
             }
             if (user == null)
@@ -116,7 +116,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             {
                 if (!user.IsActive)
                 {
-                    result.Data = new MsgResult<int, string>(97, "用户已经被冻结,请联系管理人员");
+                    result.Data = new ResultMsg<int, string>(97, "用户已经被冻结,请联系管理人员");
                     return result;
                 }
                 if (MD5Utility.MD5Encrypt(Password) != user.Password)
@@ -164,11 +164,11 @@ namespace Com._welnoza.ClientWeb.Controllers
                     user.AutoLoginLastDate = null;
                 }
                 Context.SaveChanges();
-                result.Data = new MsgResult<int>(0);
+                result.Data = new ResultMsg<int>(0);
             }
             else
             {
-                result.Data = new MsgResult<int>(1);
+                result.Data = new ResultMsg<int>(1);
             }
 
             return result;

@@ -4,13 +4,9 @@ using System.Data.Entity;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
-using Com._welnoza.ClientWeb.Helper;
 using Com._welnoza.ClientWeb.Database;
-using Com._welnoza.ClientWeb.Helper.BLL;
-using Com._welnoza.ClientWeb.Helper.Extension;
-using Com._welnoza.ClientWeb.Helper.Parameter;
 using Com._welnoza.ClientWeb.Models;
-using System.Web.Http;
+using Com._welnoza.ClientWeb.Helper;
 using System.Web.Configuration;
 using System.Runtime.CompilerServices;
 namespace Com._welnoza.ClientWeb.Controllers

@@ -15,6 +15,10 @@ namespace Com._welnoza.ClientWeb.Controllers
 {
     public partial class BaseController : Controller
     {
+        private db9pm2cEntities dHyevg30QN;
+
+        private string cuhe7SygD4;
+
         public db9pm2cEntities Context
         {
             get

@@ -1,11 +1,11 @@
 using Com._welnoza.ClientWeb.Common;
-using Com._welnoza.ClientWeb.Controllers.FilterHandles;
 using Com._welnoza.ClientWeb.Database;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
+using Com._welnoza.ClientWeb.Controllers.FilterHandles;
 
 namespace Com._welnoza.ClientWeb.Controllers
 {
@@ -17,8 +17,8 @@ namespace Com._welnoza.ClientWeb.Controllers
             // runs in memory rather than inside the query; no ordering is applied.
             var allMaterials = Context.Material.Where(m => m.IsActive).ToList().Select(m => new SimpleItemList
             {
-                ItemValue = m.MaterialNo.ToString(),
-                ItemText = m.MaterialName
+                ItemValue = m.Id.ToString(),
+                ItemText = m.Name
             }).ToList();
             allMaterials.Insert(0, new SimpleItemList
             {
@@ -199,12 +199,12 @@ namespace Com._welnoza.ClientWeb.Controllers
                blankText = "请选择计调员";
            }
 
-           // Unlike the material and customer lists, this projection, including UserNo.ToString(),
+           // Unlike the material and customer lists, this projection, including UserId.ToString(),
            // is translated by Entity Framework as part of the query.
            var allUsers = Context.User.Where(u => u.IsActive == true).Select(u => new SimpleItemList
            {
-               ItemValue = u.UserNo.ToString(),
-               ItemText = u.UserFullName
+               ItemValue = u.UserId.ToString(),
+               ItemText = u.UserName
            }).ToList();
 
            allUsers.Insert(0, new SimpleItemList

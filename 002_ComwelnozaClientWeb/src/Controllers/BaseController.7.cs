@@ -1,4 +1,3 @@
-using Com._welnoza.ClientWeb.Config;
 using Com._welnoza.ClientWeb.Common;
 using Com._welnoza.ClientWeb.Database;
 using System.Collections.Generic;

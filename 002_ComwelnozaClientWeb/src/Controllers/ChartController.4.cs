@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 using System.Data.Entity.SqlServer;
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Model;
-using Com._welnoza.ClientWeb.Tools;
 using Com._welnoza.ClientWeb.Utilities;
 using Com._welnoza.ClientWeb.Models;
 

@@ -13,7 +13,7 @@ using System.Linq.Expressions;
 namespace Com._welnoza.ClientWeb.Controllers
 {
     [Authorization]
-    public class ChartController : BaseController
+    public partial class ChartController : BaseController
     {
         [Authorization]
         [Permission(PermissionNo = "P0605")]

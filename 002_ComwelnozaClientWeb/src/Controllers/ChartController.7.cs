@@ -12,7 +12,6 @@ using NPOI.HSSF.UserModel;
 using System.IO;
 using NPOI.HSSF.Util;
 using NPOI.SS.UserModel;
-using Com._welnoza.ClientWeb.Extend;
 
 
 namespace Com._welnoza.ClientWeb.Controllers

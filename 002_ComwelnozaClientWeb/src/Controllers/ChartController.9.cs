@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Web;
-using System.Web.Http;
 using System.Web.Mvc;
 using System.Collections.Generic;
 using System.Data.Entity;

@@ -1,7 +1,6 @@
 using Com._welnoza.ClientWeb.Common;
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Models;
-using Com._welnoza.ClientWeb.ServiceInteraction;
 using Com._welnoza.ClientWeb.Utilities;
 using System;
 using System.Linq;
@@ -14,7 +13,7 @@ namespace Com._welnoza.ClientWeb.Controllers
     /// 客户图表统计
     /// </summary>
     [Authorization]
-    public class ChartController: BaseController
+    public partial class ChartController: BaseController
     {
         /// <summary>
         /// 成品订单统计

@@ -1,12 +1,7 @@
 using Com._welnoza.ClientWeb.Database;
-using Com._welnoza.ClientWeb.Extensions;
-using Com._welnoza.ClientWeb.Messages;
 using Com._welnoza.ClientWeb.Model;
 using Com._welnoza.ClientWeb.Models;
-using Com._welnoza.ClientWeb.Models.ClientSide;
-using Com._welnoza.ClientWeb.ModelValidate;
 using Com._welnoza.ClientWeb.Utilities;
-using Com._welnoza.ClientWeb.Utilities.ContentResponse;
 using NPOI.HSSF.UserModel;
 using NPOI.HSSF.Util;
 using NPOI.SS.UserModel;

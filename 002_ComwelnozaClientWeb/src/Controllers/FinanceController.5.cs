@@ -1,7 +1,6 @@
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Models;
 using Com._welnoza.ClientWeb.Utilities;
-using Com._welnoza.ClientWeb.Utilities.Excel;
 using NPOI.SS.UserModel;
 using System;
 using System.Linq;

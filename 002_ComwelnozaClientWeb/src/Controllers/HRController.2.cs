@@ -12,7 +12,6 @@ using Com._welnoza.ClientWeb.Common;
 using Com._welnoza.ClientWeb.Database;
 using System.Linq.Expressions;
 using MvcPager;
-using Com._welnoza.ClientWeb.ServiceLibrary;
 using System.Xml.Linq;
 using System.Net;
 

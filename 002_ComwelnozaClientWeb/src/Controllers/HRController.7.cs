@@ -7,7 +7,6 @@ using System.Web.Mvc;
 using Com._welnoza.ClientWeb.Common;
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Models;
-using Com._welnoza.ClientWeb.Services;
 using Com._welnoza.ClientWeb.Utilities;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;

@@ -11,7 +11,7 @@ using System.Web.Mvc;
 namespace Com._welnoza.ClientWeb.Controllers
 {
     [Authorization]
-    public class HRController : BaseController
+    public partial class HRController : BaseController
     {
         #region 部门管理
         /// <summary>

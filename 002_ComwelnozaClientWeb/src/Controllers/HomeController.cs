@@ -13,6 +13,16 @@ namespace Com._welnoza.ClientWeb.Controllers
 {
     public class HomeController : BaseController
     {
+        /// <summary>The signed-in user's row, or an empty user when nobody is signed in.</summary>
+        private User UserModel
+        {
+            get
+            {
+                Models.LoginUser loginUser = GetLoginUser();
+                return (loginUser == null ? null : Context.User.FirstOrDefault(u => u.UserId == loginUser.UserId)) ?? new User();
+            }
+        }
+
         public ActionResult About()
         {
             return View();

@@ -1,5 +1,4 @@
 using Com._welnoza.ClientWeb.Common;
-using Com._welnoza.ClientWeb.Controllers.Common;
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Model;
 using Com._welnoza.ClientWeb.Models;

@@ -10,7 +10,7 @@ using System.Web.Mvc;
 namespace Com._welnoza.ClientWeb.Controllers
 {
     [Authorization]
-    public class MySpaceController : BaseController
+    public partial class MySpaceController : BaseController
     {
         // GET: /MySpace/
         #region 我的工作台首页加载

@@ -3,12 +3,10 @@ using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 using Com._welnoza.ClientWeb.Database;
-using Com._welnoza.ClientWeb.Enums;
 using Com._welnoza.ClientWeb.Models;
 using Com._welnoza.ClientWeb.Utilities;
 using NPOI.HSSF.UserModel;
 using System.Data.Entity.SqlServer;
-using Com._welnoza.ClientWeb.Services;
 
 
 namespace Com._welnoza.ClientWeb.Controllers

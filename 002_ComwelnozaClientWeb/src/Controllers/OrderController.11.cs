@@ -6,9 +6,7 @@ using System.Web.Mvc;
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Models;
 using Com._welnoza.ClientWeb.Utilities;
-using Com._welnoza.ClientWeb.Extensions;
 using NPOI.SS.UserModel;
-using Com._welnoza.ClientWeb.Logics;
 
 namespace Com._welnoza.ClientWeb.Controllers
 {

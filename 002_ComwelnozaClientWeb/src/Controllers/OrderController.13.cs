@@ -1,9 +1,7 @@
 namespace Com._welnoza.ClientWeb.Controllers
 {
     using Com._welnoza.ClientWeb.Database;
-    using Com._welnoza.ClientWeb.Resources;
     using Com._welnoza.ClientWeb.Utilities;
-    using Helpers;
     using System;
     using System.Linq;
     using System.Runtime.CompilerServices;

@@ -1,7 +1,6 @@
 using Com._welnoza.ClientWeb.Common;
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Utilities;
-using Com._welnoza.ClientWeb.Utilities.ExtensionMethods;
 using System;
 using System.Collections.Generic;
 using System.Data;

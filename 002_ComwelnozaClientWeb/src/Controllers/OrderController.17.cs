@@ -1,4 +1,3 @@
-using Com._welnoza.ClientWeb.Repository;
 using Com._welnoza.ClientWeb.Database;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,13 +7,12 @@ using System.Web.Script.Serialization;
 using Com._welnoza.ClientWeb.Models;
 using Com._welnoza.ClientWeb.Utilities;
 using System.Data.Entity;
-using Com._welnoza.ClientWeb.Helper;
 using Com._welnoza.ClientWeb.Common;
 
 namespace Com._welnoza.ClientWeb.Controllers
 {
     [Authorization]
-    public class OrderController : BaseController
+    public partial class OrderController : BaseController
     {
         // 可选择产品显示价格
         [Permission(PermissionNo = "P0000")]

@@ -11,7 +11,6 @@ using MvcPager;
 using System.Linq.Expressions;
 using Com._welnoza.ClientWeb.Models;
 using NPOI.HSSF.UserModel;
-using Com._welnoza.Utility;
 
 namespace Com._welnoza.ClientWeb.Controllers
 {

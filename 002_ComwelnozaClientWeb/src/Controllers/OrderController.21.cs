@@ -14,7 +14,6 @@ using System.Data.Entity;
 using System.Web.Script.Serialization;
 using System.Xml.Serialization;
 using Com._welnoza.ClientWeb.Utilities;
-using Com._welnoza.ClientWeb.Models.Models;
 
 namespace Com._welnoza.ClientWeb.Controllers
 {

@@ -6,7 +6,6 @@ using System.Web.Mvc;
 using Com._welnoza.ClientWeb.Models;
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Utilities;
-using Com._welnoza.ClientWeb.Utilities.JqGrid;
 using System.Data.Common;
 using System.Data.SqlClient;
 using System.Web.Script.Serialization;

@@ -12,7 +12,6 @@ using System.ComponentModel;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.Util;
 using NPOI.SS.UserModel;
-using Com._welnoza.ClientWeb.Resources;
 
 namespace Com._welnoza.ClientWeb.Controllers
 {

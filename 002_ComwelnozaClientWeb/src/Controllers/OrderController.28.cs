@@ -5,7 +5,6 @@ using System.Web.Mvc;
 using Com._welnoza.ClientWeb.Models;
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Utilities;
-using Com._welnoza.ClientWeb.Repository;
 using Com._welnoza.ClientWeb.Common;
 using System.Data.Entity.Infrastructure;
 using System.Data.Entity.Core;

@@ -8,11 +8,9 @@ using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 using System.Linq.Expressions;
-using System.Web.Http;
 using System.Net.Http;
 using NPOI.SS.UserModel;
 using Com._welnoza.ClientWeb.Model;
-using Com._welnoza.ClientWeb.Utilities.Operation;
 
 namespace Com._welnoza.ClientWeb.Controllers
 {

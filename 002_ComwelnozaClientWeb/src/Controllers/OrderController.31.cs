@@ -1,6 +1,5 @@
 using Com._welnoza.ClientWeb.Common;
 using Com._welnoza.ClientWeb.Database;
-using Com._welnoza.ClientWeb.Database.SearchEntity;
 using Com._welnoza.ClientWeb.Model;
 using Com._welnoza.ClientWeb.Models;
 using System;
@@ -12,7 +11,6 @@ using System.Web.Mvc;
 using System.Web.UI;
 using Com._welnoza.ClientWeb.Utilities;
 using NPOI.SS.UserModel;
-using Com._welnoza.ClientWeb.Models.SearchModel;
 using System.Transactions;
 using System.Web.Script.Serialization;
 using System.Data.Entity.Validation;

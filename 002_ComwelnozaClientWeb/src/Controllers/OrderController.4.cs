@@ -4,7 +4,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Web;
 using System.Web.Mvc;
-using System.Web.Optimization;
 using System.Web.Script.Serialization;
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Models;

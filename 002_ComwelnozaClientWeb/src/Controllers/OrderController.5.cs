@@ -7,15 +7,12 @@ using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.Mvc.Async;
-using Com._welnoza.ClientWeb.Resources.Schedule;
 using System.Transactions;
 using System.Web.Script.Serialization;
 using System.Data.Entity;
 using MvcPager;
 using Js = System.Web.Script.Serialization.JavaScriptSerializer;
 using System.Runtime.CompilerServices;
-using Com._welnoza.ClientWeb.Models.Plugin;
-using Operator = Com._welnoza.ClientWeb.Models.MessageOperator;
 
 namespace Com._welnoza.ClientWeb.Controllers
 {

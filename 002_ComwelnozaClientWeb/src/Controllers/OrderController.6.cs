@@ -11,7 +11,6 @@ using Com._welnoza.ClientWeb.Utilities;
 using Com._welnoza.ClientWeb.Models;
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Common;
-using Com._welnoza.ClientWeb.Exceptions;
 using System.Web.Script.Serialization;
 
 namespace Com._welnoza.ClientWeb.Controllers

@@ -9,8 +9,6 @@ using Com._welnoza.ClientWeb.Common;
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Models;
 using Com._welnoza.ClientWeb.Utilities;
-using Com._welnoza.ClientWeb.Extension;
-using Com._welnoza.ClientWeb.Resources;
 using System;
 using System.Collections.Generic;
 using System.Web.Mvc;

@@ -6,10 +6,8 @@ using System.Web.Mvc;
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Utilities;
 using Com._welnoza.ClientWeb.Models;
-using Com._welnoza.ClientWeb.Models.OrderModels;
 using System.Data.Entity.Core.Objects;
 using Com._welnoza.ClientWeb;
-using Com._welnoza.ClientWeb.App_Code;
 
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;

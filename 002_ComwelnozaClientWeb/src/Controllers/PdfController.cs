@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Web;
 using System.Web.Mvc;
 using Com._welnoza.ClientWeb.Utilities;
-using Com._welnoza.ClientWeb.ViewModels;
 using System.IO;
 
 namespace Com._welnoza.ClientWeb.Controllers

@@ -12,14 +12,11 @@ using System.Data.Entity;
 using System.Data.SqlClient;
 using System.Data.Entity.SqlServer;
 using System.ComponentModel;
-using Com._welnoza.ClientWeb.ComWinAPI;
-using Com._welnoza.ClientWeb.ComQrCode;
 using System.Web;
 using System.Data;
 using System.Transactions;
 using System.Data.Common;
 using System.Net.Mail;
-using Com._welnoza.ClientWeb.Parameter;
 using System.Management;
 
 namespace Com._welnoza.ClientWeb.Controllers

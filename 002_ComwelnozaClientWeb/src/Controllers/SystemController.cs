@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
-using System.Web.Http;
 using System.Web.Routing;
 
 namespace Com._welnoza.ClientWeb.Controllers

@@ -15,7 +15,7 @@ using System.Web.Mvc;
 namespace Com._welnoza.ClientWeb.Controllers
 {
     [Authorization]
-    public class WarehouseController : BaseController
+    public partial class WarehouseController : BaseController
     {
         /// <summary>
         /// 客户专享价列表

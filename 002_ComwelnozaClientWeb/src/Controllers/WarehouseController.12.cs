@@ -1,19 +1,16 @@
 using System;
 using Com._welnoza.ClientWeb.Utilities;
 using System.Linq;
-using System.Linq.Dynamic;
 using System.Web;
 using System.Web.Mvc;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Models;
-using Newtonsoft.Json;
 using NPOI.HSSF.UserModel;
 using System.IO;
 using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
-using Com._welnoza.ClientWeb.ErrorHandler;
 using System.Data.Entity;
 
 namespace Com._welnoza.ClientWeb.Controllers

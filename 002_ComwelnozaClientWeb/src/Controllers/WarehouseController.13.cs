@@ -1,6 +1,5 @@
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Models;
-using Com._welnoza.ClientWeb.Models.Setting;
 using Com._welnoza.ClientWeb.Utilities;
 using NPOI.HSSF.Util;
 using NPOI.HSSF.UserModel;

@@ -8,13 +8,12 @@ using System.Web.Mvc;
 using Com._welnoza.ClientWeb.Common;
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Models;
-using Com._welnoza.ClientWeb.Service;
 using Com._welnoza.ClientWeb.Utilities;
 
 namespace Com._welnoza.ClientWeb.Controllers
 {
     [Authorization]
-    public class WarehouseController : BaseController
+    public partial class WarehouseController : BaseController
     {
         /// <summary>
         /// 入库单列表

@@ -6,13 +6,11 @@ using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 using Com._welnoza.ClientWeb.Common;
-using Com._welnoza.ClientWeb.BLL;
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Utilities;
 using Com._welnoza.ClientWeb.Models;
 using System.Data;
 using System.Data.Entity.Core.Objects;
-using Com._welnoza.ClientWeb.Utilities.DynamicReflection;
 
 namespace Com._welnoza.ClientWeb.Controllers
 {

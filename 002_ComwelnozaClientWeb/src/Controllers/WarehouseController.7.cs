@@ -4,10 +4,8 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Web;
 using System.Web.Mvc;
-using Com._welnoza.ClientWeb.Clow;
 using Com._welnoza.ClientWeb.Common;
 using Com._welnoza.ClientWeb.Database;
-using Com._welnoza.ClientWeb.Models.Authority;
 using Com._welnoza.ClientWeb.Utilities;
 using Com._welnoza.ClientWeb.Models;
 using System.Web.Script.Serialization;
@@ -19,7 +17,7 @@ namespace Com._welnoza.ClientWeb.Controllers
     /// 出入库控制器类
     /// </summary>
 	[Authorization]
-    public class WarehouseController : BaseController
+    public partial class WarehouseController : BaseController
     {
 		#region 出库
 

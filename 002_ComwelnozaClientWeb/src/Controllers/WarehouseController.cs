@@ -10,7 +10,6 @@ using System.Data.Entity;
 using System.Runtime.CompilerServices;
 using Com._welnoza.ClientWeb.Utilities;
 using Com._welnoza.ClientWeb.Models;
-using Com._welnoza.ClientWeb.Common.Total;
 
 namespace Com._welnoza.ClientWeb.Controllers
 {
@@ -18,7 +17,7 @@ namespace Com._welnoza.ClientWeb.Controllers
     /// 仓库管理控制器.
     /// </summary>
     [Authorization]
-    public class WarehouseController : BaseController
+    public partial class WarehouseController : BaseController
     {
         #region Action:Category-物料类别管理
         /// <summary>

@@ -1,4 +1,3 @@
-using Com._welnoza.Database;
 using System;
 using System.Collections.Generic;
 using System.Web;

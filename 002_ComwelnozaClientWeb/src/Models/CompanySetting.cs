@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Com._welnoza.ClientDao;
 namespace Com._welnoza.ClientWeb.Models
 {
     /// <summary>

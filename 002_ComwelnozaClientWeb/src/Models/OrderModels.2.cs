@@ -1,8 +1,5 @@
 using Com._welnoza.ClientWeb.Common;
 using Com._welnoza.ClientWeb.Database;
-using Com._welnoza.ClientWeb.Enums;
-using Com._welnoza.ClientWeb.Enums.WorkFlow;
-using Com._welnoza.ClientWeb.Helpers;
 using Com._welnoza.ClientWeb.Model;
 using System;
 using System.Data.SqlClient;

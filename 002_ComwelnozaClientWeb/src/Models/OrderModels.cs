@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
+using Com._welnoza.ClientWeb.Model;
 
 namespace Com._welnoza.ClientWeb.Models
 {

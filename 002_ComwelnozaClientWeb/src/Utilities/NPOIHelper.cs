@@ -38,13 +38,13 @@ namespace Com._welnoza.ClientWeb.Utilities
                         {
                             switch (sheet.GetRow(i).GetCell(j).CellType)
                             {
-                                case NPOI.SS.UserModel.CellType.NUMERIC:
+                                case NPOI.SS.UserModel.CellType.Numeric:
                                     items.Add(sheet.GetRow(i).GetCell(j).NumericCellValue);
                                     break;
-                                case NPOI.SS.UserModel.CellType.STRING:
+                                case NPOI.SS.UserModel.CellType.String:
                                     items.Add(sheet.GetRow(i).GetCell(j).StringCellValue);
                                     break;
-                                case NPOI.SS.UserModel.CellType.BOOLEAN:
+                                case NPOI.SS.UserModel.CellType.Boolean:
                                     items.Add(sheet.GetRow(i).GetCell(j).BooleanCellValue);
                                     break;
                                 default:

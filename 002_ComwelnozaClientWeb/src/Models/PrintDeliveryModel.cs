@@ -1,0 +1,6 @@
+namespace Com._welnoza.ClientWeb.Models
+{
+    public class PrintDeliveryModel
+    {
+    }
+}
