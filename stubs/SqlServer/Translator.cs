@@ -348,12 +348,15 @@ class Translator
             bool call = Next(ts, i + 1, x => x.O("(")), afterDot = i > 0 && ts[i - 1].O(".");
             if (t.K == T.Word && (!Keywords.Contains(t.S) || afterDot))
             {
-                string m = call ? (cat.Funcs.TryGetValue(t.S, out var f) ? f.name : null) : Lookup(t.S, aliases);
+                bool table = i > 0 && (ts[i - 1].W("into") || ts[i - 1].O(".") && i > 1 && ts[i - 2].K != T.Op); // INSERT INTO t (...)
+                string m = call && !table ? (cat.Funcs.TryGetValue(t.S, out var f) ? f.name : null) : Lookup(t.S, aliases);
+                if (m == null && call && table) m = cat.Funcs.TryGetValue(t.S, out var f2) ? f2.name : null;
                 if (m != null) { t.K = T.QId; t.S = m; }
             }
             else if (t.K == T.QId && !cat.Exact.Contains(t.S) && !aliases.ContainsKey(t.S))
             {
-                string m = call ? (cat.Funcs.TryGetValue(t.S, out var f) ? f.name : null) : Lookup(t.S, aliases);
+                bool table = i > 0 && ts[i - 1].W("into");
+                string m = call && !table ? (cat.Funcs.TryGetValue(t.S, out var f) ? f.name : null) : Lookup(t.S, aliases);
                 if (m != null) t.S = m;
             }
         }

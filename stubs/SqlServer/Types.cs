@@ -113,7 +113,7 @@ class ColType
     // The TDS type a PostgreSQL result column goes out as.
     public static ColType ForPg(string pgType, string colName, Catalog cat, List<object[]> rows, int idx)
     {
-        switch (pgType)
+        switch (System.Text.RegularExpressions.Regex.Replace(pgType, @"\(.*?\)", ""))
         {
             case "integer": return new ColType(TK.Int, 4);
             case "smallint": return new ColType(TK.Int, 2);
