@@ -17,7 +17,7 @@ INSERT INTO dbo."CompanyConfiguration" ("SettingName", "SettingValue") VALUES
   ('WidthUnit', '米'), ('UnitYardMeter', '米'), ('ShowCustomerCategory', 'False'), ('PrintDeliveryBottomText', ''), ('PrintCommonFontSize', '12'), ('PrintCommonMargin', '10,10,10,10'),
   ('PrintCommonFontName', 'Arial'), ('ShowSimpleFactoryItem', 'False'), ('ShowRightFactoryItem', 'False'), ('EnableWorkFlow', 'True'), ('ShowOrderTotalAmount', 'True'),
   ('ShowOrderDueDay', 'True'), ('ShowCustomer_Flag', 'True'), ('PerformanceCalculationType', '1'), ('PerformanceCalculationRatio', '0'), ('ProduceProcessType', 'WorkFlow'), ('WorkFlowProcess', '1');
-INSERT INTO dbo."RoleGroup" ("RoleGroupNo", "RoleGroupName") VALUES ('P00', '基本权限'), ('P01', '客户订单'), ('P02', '外协订单'), ('P03', '客户外协'), ('P04', '财务收支'), ('P05', '人力资源'), ('P06', '统计报表'), ('P07', '系统配置'), ('P08', '库存管理');
+INSERT INTO dbo."RoleGroup" ("RoleGroupNo", "RoleGroupName") VALUES ('P00', '基本权限'), ('P01', '客户订单'), ('P02', '外协订单'), ('P03', '客户外协'), ('P04', '财务收支'), ('P05', '人力资源'), ('P06', '统计报表'), ('P07', '系统配置'), ('P08', '库存管理'), ('P09', '其它');
 INSERT INTO dbo."Permission" ("PermissionNo", "RoleGroupNo", "PermissionName", "IsDefault") VALUES
   ('P0000', 'P00', '仅记录日志', 1), ('P0101', 'P01', '订单查询', 1), ('P0102', 'P01', '订单创建', 0), ('P0103', 'P01', '订单编辑', 0), ('P0104', 'P01', '订单删除', 0), ('P0105', 'P01', '订单支付', 0),
   ('P0106', 'P01', '订单流转', 0), ('P0107', 'P01', '价格查询', 0), ('P0109', 'P01', '订单回收站', 0), ('P0110', 'P01', '订单金额显示', 0), ('P0111', 'P01', '附件上传', 0), ('P0112', 'P01', '附件删除', 0),
@@ -32,7 +32,7 @@ INSERT INTO dbo."Permission" ("PermissionNo", "RoleGroupNo", "PermissionName", "
   ('P0603', 'P06', '客户趋势', 0), ('P0604', 'P06', '逐月业绩', 0), ('P0605', 'P06', '员工绩效', 0), ('P0606', 'P06', '订单成本分析', 0), ('P0702', 'P07', '参数设置', 0), ('P0703', 'P07', '软件授权', 0),
   ('P0704', 'P07', '模板配置', 0), ('P0705', 'P07', '流程配置', 0), ('P0706', 'P07', '支付方式', 0), ('P0707', 'P07', '客户订单状态', 0), ('P0708', 'P07', '计价单位', 0), ('P0709', 'P07', '数据库备份', 0),
   ('P0801', 'P08', '材料管理', 0), ('P0802', 'P08', '进货管理', 0), ('P0803', 'P08', '出库管理', 0), ('P0804', 'P08', '进货单审核', 0), ('P0805', 'P08', '出库单审核', 0), ('P0806', 'P08', '供应商管理', 0),
-  ('P0807', 'P08', '库存查询', 0);
+  ('P0807', 'P08', '库存查询', 0), ('P0902', 'P09', '显示客户联系人', 0);
 INSERT INTO dbo."OrderStatus" ("StatusNo", "StatusName", "IsSystemReversed", "Icon", "IsBegin", "IsEnd") VALUES
   (1, 'Bestellung erstellt', true, '', true, false), (2, '生产中', true, '', false, false), (10, '已下单', true, '', false, false), (99, 'Bestellung abgeschlossen', true, '', false, true);
 INSERT INTO dbo."PaymentType" ("TypeName", "IsSystemReversed") VALUES ('现金', 0), ('银行转账', 0), ('微信支付', 0), ('支付宝', 0), ('预存款', 1);
