@@ -153,8 +153,6 @@ ALTER TABLE dbo."FactoryMaterial" ADD FOREIGN KEY ("FactoryNo") REFERENCES dbo."
 ALTER TABLE dbo."FactoryMaterial" ADD FOREIGN KEY ("MaterialId") REFERENCES dbo."Material" ON DELETE CASCADE DEFERRABLE INITIALLY DEFERRED;
 CREATE FUNCTION dbo.split_list(s text, sep text DEFAULT ',') RETURNS SETOF text LANGUAGE sql IMMUTABLE AS $$
   SELECT DISTINCT btrim(x) FROM unnest(string_to_array($1, coalesce(nullif($2, ''), ','))) x WHERE btrim(x) <> '' $$;
-CREATE FUNCTION dbo.sys_helpfile() RETURNS TABLE ("Name" text, "FileName" text, "Size" double precision) LANGUAGE sql STABLE AS $$
-  SELECT current_database()::text, current_database() || '.mdf', pg_database_size(current_database()) / 1048576.0::double precision $$;
 -- QueryCustomerPrices: every active customer x active order material (filtered by customer and/or material) with the customer's own price
 CREATE FUNCTION dbo."QueryCustomerPrices"(customer_no text, material_id integer)
 RETURNS TABLE ("CustomerNo" integer, "CustomerName" text, "MaterialId" integer, "MaterialName" text, "SailPrice" numeric, "UnitName" text)
