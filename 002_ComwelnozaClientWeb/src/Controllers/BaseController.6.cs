@@ -37,7 +37,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             MSG_SystemReserved = "保留系统提交数据：";
             MSG_Order_Amount_Error = "费用不能为空";
             MSG_Software_UnAuthorized = string.Format("您正在使用的软件是未授权版本，请在“系统设置>个人偏好“使用您的唯一识别码 （SN）申请授权，否则某些功能将无法使用!");
-            CheckSnUrl = @"http://203.0.113.10:8888/api/sn/verify";
+            CheckSnUrl = System.Configuration.ConfigurationManager.AppSettings["CheckSn_Url"].ToString();
         }
 
         public void DetermineOderAgingDate(OrderAgingType aging, out DateTime? beginDate, out DateTime endDate)
@@ -177,7 +177,8 @@ namespace Com._welnoza.ClientWeb.Controllers
             // Returns false whenever the file's hash differs from the fixed value, so any edit to
             // that page fails this check.
             string curMD5 = MD5Utility.ComputeMD5(filePath);
-            if (curMD5 != md5)
+            // ComputeMD5 writes lowercase hex and the constant is uppercase, so compare without case.
+            if (!string.Equals(curMD5, md5, StringComparison.OrdinalIgnoreCase))
             {
                 return false;
             }

@@ -1,0 +1,1 @@
+<%@ Application Inherits="Com._welnoza.ClientWeb.MvcApplication" Language="C#" %>
