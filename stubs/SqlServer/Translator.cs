@@ -281,6 +281,11 @@ class Translator
                 && Next(ts, i + 2, x => x.K == T.Word) && Next(ts, i + 3, x => x.O(",")))
                 ts[i + 2] = new Tok(T.Str, ts[i + 2].S.ToLowerInvariant());
             else if (t.W("isnull") && Next(ts, i + 1, x => x.O("("))) ts[i] = Raw("COALESCE");
+            else if (t.W("serverproperty") && Next(ts, i + 2, x => x.K == T.Str) && Next(ts, i + 3, x => x.O(")")))
+            {
+                string v = ts[i + 2].S.ToLowerInvariant() switch { "engineedition" => "3", "productversion" => "'11.0.2100.60'", "edition" => "'Standard Edition'", _ => "NULL" };
+                ts.RemoveRange(i, 4); ts.Insert(i, Raw(v));
+            }
             else if (t.W("scope_identity") && Next(ts, i + 2, x => x.O(")"))) { ts.RemoveRange(i, 3); ts.Insert(i, Raw("lastval()")); }
             else if (t.K == T.SysVar && t.S.Equals("@@identity", StringComparison.OrdinalIgnoreCase)) ts[i] = Raw("lastval()");
             else if (t.K == T.SysVar && t.S.Equals("@@version", StringComparison.OrdinalIgnoreCase)) ts[i] = Raw("version()");
@@ -305,7 +310,8 @@ class Translator
             else if ((t.O("=") || t.O("<>") || t.O("!=")) && i > 0 && i + 1 < ts.Count)
             {
                 if (IsBoolCol(ts[i - 1]) && ts[i + 1].K == T.Num && ts[i + 1].S is "0" or "1") ts[i + 1] = Raw(ts[i + 1].S == "1" ? "true" : "false");
-                else if (IsBoolCol(ts[i + 1]) && !Next(ts, i + 2, x => x.O(".")) && ts[i - 1].K == T.Num && ts[i - 1].S is "0" or "1") ts[i - 1] = Raw(ts[i - 1].S == "1" ? "true" : "false");
+                else if (IsBoolCol(ts[Next(ts, i + 2, x => x.O(".")) && i + 3 < ts.Count ? i + 3 : i + 1]) && ts[i - 1].K == T.Num && ts[i - 1].S is "0" or "1")
+                    ts[i - 1] = Raw(ts[i - 1].S == "1" ? "true" : "false");
             }
         }
         Top(ts);
