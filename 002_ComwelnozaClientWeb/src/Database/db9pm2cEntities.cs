@@ -2,6 +2,7 @@ namespace Com._welnoza.ClientWeb.Database
 {
     using System;
     using System.Data.Entity;
+    using System.Linq;
     using System.Data.Entity.ModelConfiguration.Conventions;
 
     /// <summary>
@@ -24,6 +25,9 @@ namespace Com._welnoza.ClientWeb.Database
         {
             modelBuilder.HasDefaultSchema("dbo");
             modelBuilder.Conventions.Remove<PluralizingTableNameConvention>();
+            // Page models derive from the entities (OrderInfo : Order, ...); they are no tables.
+            var entityTypes = GetType().GetProperties().Where(p => p.PropertyType.IsGenericType && p.PropertyType.GetGenericTypeDefinition() == typeof(DbSet<>)).Select(p => p.PropertyType.GetGenericArguments()[0]).ToList();
+            modelBuilder.Ignore(GetType().Assembly.GetTypes().Where(t => !entityTypes.Contains(t) && entityTypes.Any(e => e.IsAssignableFrom(t))));
             OnModelKeys(modelBuilder);
         }
 
@@ -117,6 +121,16 @@ namespace Com._welnoza.ClientWeb.Database
             modelBuilder.Entity<Order>().HasKey(e => e.OrderNo);
             modelBuilder.Entity<Factory>().HasKey(e => e.FactoryNo);
             modelBuilder.Entity<Quotation>().ToTable("Quotations");
+
+            // Foreign keys whose names the conventions don't find.
+            modelBuilder.Entity<Customer>().HasOptional(e => e.CustomerCategory).WithMany(e => e.Customer).HasForeignKey(e => e.CategoryId);
+            modelBuilder.Entity<Material>().HasRequired(e => e.MaterialCategory).WithMany(e => e.Material).HasForeignKey(e => e.CategoryId);
+            modelBuilder.Entity<Material>().HasOptional(e => e.Material2).WithMany(e => e.Material1).HasForeignKey(e => e.StockMaterialId);
+            modelBuilder.Entity<FactoryOrder>().HasRequired(e => e.User).WithMany(e => e.FactoryOrder).HasForeignKey(e => e.TrackUser);
+            modelBuilder.Entity<FactoryOrder>().HasOptional(e => e.FactoryTemplate).WithMany(e => e.FactoryOrder).HasForeignKey(e => e.TemplateId);
+            modelBuilder.Entity<Order>().HasRequired(e => e.User).WithMany(e => e.Order).HasForeignKey(e => e.CreatorId);
+            modelBuilder.Entity<Order>().HasRequired(e => e.OrderStatus).WithMany(e => e.Order).HasForeignKey(e => e.OrderStatusNo);
+            modelBuilder.Entity<Quotation>().HasRequired(e => e.User).WithMany(e => e.Quotation).HasForeignKey(e => e.CreatorId);
         }
     }
 }
