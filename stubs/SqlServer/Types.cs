@@ -78,7 +78,7 @@ class ColType
             case TK.Guid: w.U8(16); w.Bytes((v is Guid g ? g : Guid.Parse(v.ToString())).ToByteArray()); break;
             case TK.DateTime2: { var t = Date(v); w.U8(8); WriteTime(w, t.TimeOfDay.Ticks); WriteDays(w, t); break; }
             case TK.Date: w.U8(3); WriteDays(w, Date(v)); break;
-            case TK.Time: w.U8(5); WriteTime(w, v is TimeSpan ts ? ts.Ticks : Date(v).TimeOfDay.Ticks); break;
+            case TK.Time: w.U8(5); WriteTime(w, v is TimeSpan ts ? ts.Ticks : v is TimeOnly to ? to.Ticks : Date(v).TimeOfDay.Ticks); break;
             case TK.DateTime:
                 {
                     var t = Date(v);
