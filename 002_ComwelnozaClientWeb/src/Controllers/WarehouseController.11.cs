@@ -4,6 +4,7 @@ using Com._welnoza.ClientWeb.Utilities;
 using NPOI.HSSF.UserModel;
 using NPOI.HSSF.Util;
 using NPOI.SS.UserModel;
+using MvcPager;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;
@@ -105,7 +106,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 
             List<Supplier> data = null;
 
-            var query = Context.Supplier.Where(x => x.IsActive == true && !x.IsSystemReserved).OrderBy(x => x.CreateTime);
+            IQueryable<Supplier> query = Context.Supplier.Where(x => x.IsActive == true && !x.IsSystemReserved).OrderBy(x => x.CreateTime);
             if (!string.IsNullOrEmpty(sKeywords))
             {
                 sKeywords = sKeywords.Trim();

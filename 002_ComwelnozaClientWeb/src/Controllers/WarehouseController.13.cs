@@ -4,6 +4,7 @@ using Com._welnoza.ClientWeb.Utilities;
 using NPOI.HSSF.Util;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
+using MvcPager;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -337,10 +338,10 @@ namespace Com._welnoza.ClientWeb.Controllers
                         material.Name = Convert.ToString(item[1]);
                         material.Description = Convert.ToString(item[2]);
                         material.Specification = Convert.ToString(item[3]);
-                        material.IsActivate = true;
+                        material.IsActive = true;
                         material.ModelNumber = Convert.ToString(item[4]);
                         material.PriceUnitId = punit.Id;
-                        material.Comment = Convert.ToString(item[9]);
+                        material.Memo = Convert.ToString(item[9]);
                         //物料属性固定传"原材料",
                         material.Nature = "原材料";
 

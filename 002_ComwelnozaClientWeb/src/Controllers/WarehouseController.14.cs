@@ -226,14 +226,14 @@ namespace Com._welnoza.ClientWeb.Controllers
 			// a row; code 0 means the add succeeded.
 			if (Context.Technic.FirstOrDefault(a => a.Name == technic.Name) != null)
 			{
-				result.Data = new Return<int, string>(1, "技术要求已存在");
+				result.Data = new ResultMsg<int, string>(1, "技术要求已存在");
 				return result;
 			}
 			try
 			{
 				Context.Technic.Add(technic);
 				Context.SaveChanges();
-				result.Data = new Return<int>(0);
+				result.Data = new ResultMsg<int>(0);
 			}
 			catch (Exception ex)
 			{

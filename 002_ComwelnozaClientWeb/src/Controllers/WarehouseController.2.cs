@@ -148,7 +148,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 jr.Data = new
                 {
                     result = 1,
-                    msg = string.Format("该物料已采购单:{0}引用,若要删除此物料,你需要解除采购单中此物料的引用", string.Join(",", MaterialObj.StockInDetail.Select(t => t.StockIn.StockInSN).Take(3).ToList()))
+                    msg = string.Format("该物料已采购单:{0}引用,若要删除此物料,你需要解除采购单中此物料的引用", string.Join(",", MaterialObj.StockInDetail.Select(t => t.StockIn.SN).Take(3).ToList()))
                 };
             }
             else if (MaterialObj.StockOutDetail.Count > 0)
@@ -156,7 +156,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 jr.Data = new
                 {
                     result = 1,
-                    msg = string.Format("该物料已出库单:{0}引用,若要删除此物料,你需要解除出库单中此物料的引用", string.Join(",", MaterialObj.StockOutDetail.Select(t => t.StockOut.StockOutSN).Take(3).ToList()))
+                    msg = string.Format("该物料已出库单:{0}引用,若要删除此物料,你需要解除出库单中此物料的引用", string.Join(",", MaterialObj.StockOutDetail.Select(t => t.StockOut.SN).Take(3).ToList()))
                 };
             }
             else if (MaterialObj.OrderDetail.Count > 0)
@@ -164,7 +164,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 jr.Data = new
                 {
                     result = 1,
-                    msg = string.Format("该物料已订单:{0}引用,若要删除此物料,你需要解除订单中此物料的引用", string.Join(",", MaterialObj.OrderDetail.Select(t => t.CODE).Take(3).ToList()))
+                    msg = string.Format("该物料已订单:{0}引用,若要删除此物料,你需要解除订单中此物料的引用", string.Join(",", MaterialObj.OrderDetail.Select(t => t.OrderNo).Take(3).ToList()))
                 };
             }
             else if (MaterialObj.FactoryOrderDetail.Count > 0)
@@ -172,7 +172,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 jr.Data = new
                 {
                     result = 1,
-                    msg = string.Format("该物料已子订单:{0}引用,若要删除此物料,你需要解除子订单中此物料的引用", string.Join(",", MaterialObj.FactoryOrderDetail.Select(t => t.FactoryOrderDetailSN).Take(3).ToList()))
+                    msg = string.Format("该物料已子订单:{0}引用,若要删除此物料,你需要解除子订单中此物料的引用", string.Join(",", MaterialObj.FactoryOrderDetail.Select(t => t.FactoryOrderNo).Take(3).ToList()))
                 };
             }
             else if (MaterialObj.QuotationDetail.Count > 0)
@@ -180,7 +180,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 jr.Data = new
                 {
                     result = 1,
-                    msg = string.Format("该物料已被报价单:{0}引用,若要删除此物料,你需要解除报价单中此物料的引用", string.Join(",", MaterialObj.QuotationDetail.Select(t => t.Quotation.SN).Take(3).ToList()))
+                    msg = string.Format("该物料已被报价单:{0}引用,若要删除此物料,你需要解除报价单中此物料的引用", string.Join(",", MaterialObj.QuotationDetail.Select(t => t.Quotation.QuotationName).Take(3).ToList()))
                 };
             }
             else

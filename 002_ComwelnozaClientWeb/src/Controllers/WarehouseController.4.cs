@@ -9,6 +9,7 @@ using Com._welnoza.ClientWeb.Common;
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Models;
 using Com._welnoza.ClientWeb.Utilities;
+using MvcPager;
 
 namespace Com._welnoza.ClientWeb.Controllers
 {

@@ -42,7 +42,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                     Response.Redirect("/Warehouse/StockInDetail?Id=" + Id.Value);
                     return null;
                 }
-                var inDetailSerializable = result.StockInDetail.Select(p => new { p.Id, p.MaterialId, p.Number, p.Price, p.Amount, p.Memo, p.Material.Name, p.Material.Unit }).ToList();
+                var inDetailSerializable = result.StockInDetail.Select(p => new { p.Id, p.MaterialId, p.Number, p.Price, p.Amount, p.Memo, p.Material.Name, Unit = p.Material.PriceUnit.Name }).ToList();
                 var seri = new JavaScriptSerializer();
                 result.StockInDetailString = seri.Serialize(inDetailSerializable);
             }
@@ -51,7 +51,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             result.DdlSupplier = BindSupplier();
             result.DdlPaymentType = BidnStockInPaymentTypeDdl("");
             result.DdlCategry = BindMaterialCategory();
-            result.DdlPriceUnit = BindPriceUnitDdl();
+            result.DdlPriceUnit = BindPriceUnitDdl("");
             result.DdlMaterial = Context.Material.Select(p => new SimpleItemList() { ItemValue = p.Id.ToString(), ItemText = p.Name }).ToList();
             result.DdlMaterial.Insert(0, new SimpleItemList() { ItemText = "", ItemValue = "" });
             return View(result);
@@ -101,7 +101,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                     pay.Creator = GetLoginUser().UserName;
                     pay.CreateTime = DateTime.Now;
                     pay.Memo = basicInfo.PrePaidMemo;
-                    pay.PaymentType = (int)basicInfo.PrePaidPaymentType;
+                    pay.PaymentType = basicInfo.PrePaidPaymentType;
                     basic.StockInPayment.Add(pay);
                 }
                 baseBll.SetStockInPaymentStatus(basic);

@@ -32,7 +32,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             var order = Context.StockIn.FirstOrDefault(o => o.Id == Id);
             if (order == null)
             {
-                json.Data = new { ErrorCode = (int)ErrorType.ErrorNoEntity, ErrorMessage = MSG_NoEntityFound };
+                json.Data = new { ErrorCode = (int)ExceptionType.NoEntityFound, ErrorMessage = MSG_NoEntityFound };
                 return json;
             }
             //订单信息
@@ -75,24 +75,12 @@ namespace Com._welnoza.ClientWeb.Controllers
             //订单项信息
             model.Details = order.StockInDetail.Select(d => new StockInDetailModel()
             {
-                Id = d.Id,
-                COL1 = d.COL1,
-                COL2 = d.COL2,
-                COL3 = d.COL3,
-                COL4 = d.COL4,
-                COL5 = d.COL5,
-                COL6 = d.COL6,
-                COL7 = d.COL7,
-                COL8 = d.COL8,
-                COL9 = d.COL9,
-                COL10 = d.COL10,
-                Quantity = d.Quantity,
+                MaterialName = d.Material.Name,
+                UnitName = d.Material.PriceUnit.Name,
+                Number = d.Number,
                 Price = d.Price,
                 Amount = d.Amount,
-                MarketPrice = d.MarketPrice,
-                MarketAmount = d.MarketAmount,
-                Discount = d.Discount,
-                RealDiscount = d.RealDiscount
+                Memo = d.Memo
             }).ToList();
 
             json.Data = new { ErrorCode = 0, Info = model };
@@ -112,7 +100,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             var paymentDetail = string.Empty;
             if (model == null)
             {
-                json.Data = new { ErrorCode = (int)ErrorType.ErrorNoEntity, ErrorMessage = MSG_NoEntityFound };
+                json.Data = new { ErrorCode = (int)ExceptionType.NoEntityFound, ErrorMessage = MSG_NoEntityFound };
                 return json;
             }
             var payments = model.StockInPayment;
@@ -187,7 +175,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             var model = Context.StockIn.FirstOrDefault(o => o.Id == Id);
             if (model == null)
             {
-                json.Data = new { ErrorCode = (int)ErrorType.ErrorNoEntity, ErrorMessage = MSG_NoEntityFound };
+                json.Data = new { ErrorCode = (int)ExceptionType.NoEntityFound, ErrorMessage = MSG_NoEntityFound };
                 return json;
             }
             var toBePaid = model.Amount - (model.Paid.HasValue ? model.Paid.Value : 0);
@@ -233,10 +221,10 @@ namespace Com._welnoza.ClientWeb.Controllers
             var stockIn = Context.StockIn.FirstOrDefault(o => o.Id == Id);
             if (stockIn == null)
             {
-                json.Data = new { ErrorCode = (int)ErrorType.ErrorNoEntity, ErrorMessage = MSG_NoEntityFound };
+                json.Data = new { ErrorCode = (int)ExceptionType.NoEntityFound, ErrorMessage = MSG_NoEntityFound };
                 return json;
             }
-            if (stockIn.Status == (int)StockInStatus.Achieved)
+            if (stockIn.Status == (int)StockInStatus.已审核)
             {
                 json.Data = new { ErrorCode = 1, ErrorMessage = "已完成的入库单无法删除" };
                 return json;

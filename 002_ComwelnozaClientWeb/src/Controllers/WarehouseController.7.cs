@@ -9,6 +9,7 @@ using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Utilities;
 using Com._welnoza.ClientWeb.Models;
 using System.Web.Script.Serialization;
+using MvcPager;
 
 
 namespace Com._welnoza.ClientWeb.Controllers
@@ -119,7 +120,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 		public ActionResult StockOutEdit(int? Id, string GoBackURL)
 		{
 			StockOutModel model = new StockOutModel();
-			model.Id = Id;
+			model.Id = Id ?? 0;
 			model.StockOutTime = DateTime.Now;
 			if (!string.IsNullOrEmpty(GoBackURL))
 			{
@@ -128,7 +129,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 				JsUrl urlObj = new JavaScriptSerializer().Deserialize(GoBackURL, typeof(JsUrl)) as JsUrl;
 				model.BackURL = GetUrl(urlObj);
 			}
-			if (model.Id != null)
+			if (Id != null)
 			{
 				// If the Id matches no order, data is null and reading data.Status throws.
 				StockOut data = Context.StockOut.Where((StockOut m) => m.Id == model.Id).FirstOrDefault();
@@ -142,7 +143,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 				// Only these fields of each detail line are serialized, so the edit page receives
 				// the detail lines as a JSON string.
 				var details = (from m in model.StockOutDetail
-							   select new { m.Id, m.MaterialId, m.Number, m.Memo, m.SN }).ToList();
+							   select new { m.Id, m.MaterialId, m.Number, m.Memo, m.StockOut.SN }).ToList();
 				JavaScriptSerializer js = new JavaScriptSerializer();
 				model.StockOutDetailString = js.Serialize(details);
 			}

@@ -242,11 +242,9 @@ namespace Com._welnoza.ClientWeb.Controllers
 
             info.Details = order.StockOutDetail.Select(item => new StockOutDetailModel
             {
-                StockOutId = item.StockOutId,
-                DetailId = item.Id,
-                MaterialId = item.MaterialId,
-                MaterialUnit = item.Material.MaterialUnitKey,
-                StockCount = item.Number,
+                MaterialName = item.Material.Name,
+                UnitName = item.Material.PriceUnit.Name,
+                Number = item.Number,
                 Memo = item.Memo
             }).ToList();
 

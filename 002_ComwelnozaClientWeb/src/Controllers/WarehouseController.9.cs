@@ -19,6 +19,7 @@ using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using NPOI.SS.Util;
 using NPOI.POIFS.FileSystem;
+using MvcPager;
 
 namespace Com._welnoza.ClientWeb.Controllers
 {
@@ -83,9 +84,9 @@ namespace Com._welnoza.ClientWeb.Controllers
             }
             var suppliers = Context.Supplier.ToList();
 
-            statementList.List = GetSupplierStatements(sStatus, sBeginDate, sEndDate, sSupplierId, sPaymentStatus, sType);
-            statementList.TotalAmount = statementList.List.Sum(f => f.TotalAmount);
-            statementList.TotalPaid = statementList.List.Sum(f => f.AlreadyPaid);
+            statementList.List = GetSupplierStatementList(sStatus, sBeginDate, sEndDate, sSupplierId, sPaymentStatus, sType);
+            statementList.TotalAmount = statementList.List.Sum(f => f.Amount);
+            statementList.TotalPaid = statementList.List.Sum(f => f.Paid ?? 0);
             // Unpaid is derived from the two sums; for example, amount 1000 with 600 paid gives
             // 400.
             statementList.TotalUnpaid = statementList.TotalAmount - statementList.TotalPaid;

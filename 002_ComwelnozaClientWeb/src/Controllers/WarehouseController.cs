@@ -10,6 +10,7 @@ using System.Data.Entity;
 using System.Runtime.CompilerServices;
 using Com._welnoza.ClientWeb.Utilities;
 using Com._welnoza.ClientWeb.Models;
+using MvcPager;
 
 namespace Com._welnoza.ClientWeb.Controllers
 {

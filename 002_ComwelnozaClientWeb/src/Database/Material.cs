@@ -53,6 +53,11 @@ namespace Com._welnoza.ClientWeb.Database
         public bool IsActive { get; set; }
         public string Memo { get; set; }
         public decimal FactoryPrice { get; set; }
+        public string Code { get; set; }
+        public string Description { get; set; }
+        public string Specification { get; set; }
+        public string ModelNumber { get; set; }
+        public string Nature { get; set; }
 
         public virtual ICollection<CustomerMaterial> CustomerMaterial { get; set; }
         public virtual ICollection<FactoryMaterial> FactoryMaterial { get; set; }

@@ -19,6 +19,7 @@ namespace Com._welnoza.ClientWeb.Database
         public bool IsActive { get; set; }
         public string Creator { get; set; }
         public System.DateTime CreateTime { get; set; }
+        public string CategoryNumber { get; set; }
 
         public virtual ICollection<Material> Material { get; set; }
     }

@@ -14,5 +14,13 @@ namespace Com._welnoza.ClientWeb.Database
         public string MaterialName { get; set; }
         public Nullable<decimal> SailPrice { get; set; }
         public string UnitName { get; set; }
+        /// <summary>
+        /// Whether the customer's own price is above the material's sale price (SailPrice of Material).
+        /// </summary>
+        public bool IsOverPrice { get; set; }
+        /// <summary>
+        /// The customer's own price minus the material's sale price; null without an own price.
+        /// </summary>
+        public Nullable<decimal> OverPriceValue { get; set; }
     }
 }

@@ -14,5 +14,13 @@ namespace Com._welnoza.ClientWeb.Database
         public string MaterialName { get; set; }
         public Nullable<decimal> SailPrice { get; set; }
         public string UnitName { get; set; }
+        /// <summary>
+        /// Sort position of the row when one material's factories are listed (factory order).
+        /// </summary>
+        public int MaterialSort { get; set; }
+        /// <summary>
+        /// Sort position of the row when one factory's materials are listed (material order).
+        /// </summary>
+        public int FactorySort { get; set; }
     }
 }
