@@ -1,6 +1,7 @@
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Models;
 using Com._welnoza.ClientWeb.Utilities;
+using MvcPager;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using System;

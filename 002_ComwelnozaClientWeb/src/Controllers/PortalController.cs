@@ -256,7 +256,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             var order = Context.Order.FirstOrDefault(m => m.OrderNo == OrderNo && m.CustomerNo == customerNo);
             if (order == null)
             {
-                jsonData.Data = new ResultMsg(1, MSG_NoEntityFound);
+                jsonData.Data = new ResultMsg<int, string>(1, MSG_NoEntityFound);
                 return jsonData;
             }
             result.OrderNo = order.OrderNo;
@@ -291,7 +291,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             result.DeliveryType = order.DeliveryType;
             result.IsInvoiced = order.IsInvoiced;
            
-            if (order.PaymentStatus == ((int)FunctionPaymentStatus.UNPAID).ToString() || order.PaymentStatus == ((int)FunctionPaymentStatus.PARTIALPAID).ToString())
+            if (order.PaymentStatus == ((int)OrderPaymentStatus.未支付).ToString() || order.PaymentStatus == ((int)OrderPaymentStatus.部分支付).ToString())
             {
                 result.Css = "notpaid summary_ry mb40";
             }
@@ -378,20 +378,20 @@ namespace Com._welnoza.ClientWeb.Controllers
             var customer = Context.Customer.FirstOrDefault(m => m.CustomerNo == customerNo);
             if (customer == null)
             {
-                jsonData.Data = new ResultMsg(1, MSG_NoEntityFound);
+                jsonData.Data = new ResultMsg<int, string>(1, MSG_NoEntityFound);
             }
             else
             {
                 // 檢查輸入的密碼是否正確
                 if (customer.Password != MD5Utility.MD5Encrypt(OldPassword))
                 {
-                    jsonData.Data = new ResultMsg(1, "請確認目前的使用密碼是否正確.");
+                    jsonData.Data = new ResultMsg<int, string>(1, "請確認目前的使用密碼是否正確.");
                     return jsonData;
                 }
                 // 更新密碼
                 customer.Password = MD5Utility.MD5Encrypt(newPassword1);
                 Context.SaveChanges();
-                jsonData.Data = new ResultBase(0);
+                jsonData.Data = new ResultMsg<int>(0);
             }
             return jsonData;
         }
@@ -416,7 +416,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             string fileExtension = fileToUpload == null ? "" : (Path.GetExtension(fileToUpload.FileName)).Replace(".","").ToLower();
             if (fileToUpload == null)
             {
-                jsonData.Data = new ResultMsg(1, "您未選擇檔案，請重新選擇.");
+                jsonData.Data = new ResultMsg<int, string>(1, "您未選擇檔案，請重新選擇.");
                 // 回傳資料到 View。
                 return Json(jsonData, "text/html");
             }
@@ -431,18 +431,18 @@ namespace Com._welnoza.ClientWeb.Controllers
                 }
                 catch
                 {
-                    jsonData.Data = new ResultBase(1);
+                    jsonData.Data = new ResultMsg<int>(1);
                 }
                 
             }
             sucessFileName = Path.GetFileName(fileToUpload.FileName);
             if (fileToUpload.ContentLength > (1024 * 1024 * myAttachment.SizeLimitation))
             {
-                jsonData.Data = new ResultMsg(1, "您選擇的檔案大小超過限制，請重新選擇檔案");
+                jsonData.Data = new ResultMsg<int, string>(1, "您選擇的檔案大小超過限制，請重新選擇檔案");
             }
             else if (fileExtension ==excludeExtension[0] || fileExtension==excludeExtension[1] || fileExtension == excludeExtension[2] )
             {
-                jsonData.Data = new ResultMsg(1, "此類型的檔案不允許上傳。");
+                jsonData.Data = new ResultMsg<int, string>(1, "此類型的檔案不允許上傳。");
             }
             else
             {
@@ -497,7 +497,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             var order = Context.Order.FirstOrDefault(m => m.OrderNo == OrderNo && m.CustomerNo == CustomerNo);
             if (order == null)
             {
-                jsonData.Data = new ResultMsg(1, MSG_NoEntityFound);
+                jsonData.Data = new ResultMsg<int, string>(1, MSG_NoEntityFound);
                 return jsonData;
             }
 
@@ -551,7 +551,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             var order = Context.Order.FirstOrDefault(m => m.OrderNo == OrderNo && m.CustomerNo == customerNo && !m.Approved);
             if (order == null)
             {
-                jsonData.Data = new ResultMsg(1, MSG_NoEntityFound);
+                jsonData.Data = new ResultMsg<int, string>(1, MSG_NoEntityFound);
                 return jsonData;
             }
             //取得附件
@@ -559,7 +559,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             if (orderAttachment == null)
             {
                 //此種情況可能是使用者端修改東西
-                jsonData.Data = new ResultBase(1);
+                jsonData.Data = new ResultMsg<int>(1);
             }
             else
             {
@@ -658,7 +658,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             try
             {
                 Context.SaveChanges();
-                jsonData.Data = new ResultBase(0);
+                jsonData.Data = new ResultMsg<int>(0);
             }
             catch(Exception e)
             {
@@ -674,7 +674,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             int customerNo = GetPortLoginUser().CustomerNo;
             
             var customer = Context.Customer.FirstOrDefault(m=>m.CustomerNo == customerNo);
-            Com._welnoza.ClientWeb.Models.OrderModel om = new OrderModel();
+            Com._welnoza.ClientWeb.Models.OrderModel om = new Com._welnoza.ClientWeb.Models.OrderModel();
             
             om.DdlContact = Context.Contact.Where(m => m.CustomerNo == customerNo && m.IsActive).Select(m => new SimpleItemList
             {
@@ -775,7 +775,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 Context.OrderLog.Add(log);
                 Context.Order.Add(order);
                 Context.SaveChanges();
-                jsonData.Data = new ResultBase(0);
+                jsonData.Data = new ResultMsg<int>(0);
             }
             catch(Exception e)
             {
@@ -876,13 +876,13 @@ namespace Com._welnoza.ClientWeb.Controllers
             //如訂單不存在則不予修改
             if (order == null)
             {
-                jsonData.Data = new ResultMsg(1,MSG_NoEntityFound);
+                jsonData.Data = new ResultMsg<int, string>(1,MSG_NoEntityFound);
                 return jsonData;
             }
             //如果有工單編號禁止更新
             if (order.WorkFlowNo != null)
             {
-                jsonData.Data = new ResultMsg(1, "此單於工作流內不允許修改了");
+                jsonData.Data = new ResultMsg<int, string>(1, "此單於工作流內不允許修改了");
                 return jsonData;
             }
             //修改項目限制
@@ -964,7 +964,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             try
             {
                 Context.SaveChanges();
-                jsonData.Data = new ResultBase(0);
+                jsonData.Data = new ResultMsg<int>(0);
             }
             catch (Exception e)
             {
@@ -1008,7 +1008,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             //訂單存在
             if (string.IsNullOrEmpty(OrderNo))
             {
-                jsonData.Data = new ResultMsg(1, MSG_NoEntityFound);
+                jsonData.Data = new ResultMsg<int, string>(1, MSG_NoEntityFound);
             }
             else
             {
@@ -1054,12 +1054,12 @@ namespace Com._welnoza.ClientWeb.Controllers
             //如訂單不存在則不予修改
             if (order == null)
             {
-                jsonData.Data = new ResultMsg(1,MSG_NoEntityFound);
+                jsonData.Data = new ResultMsg<int, string>(1,MSG_NoEntityFound);
                 return jsonData;
             }
             else if (order.Approved)
             {
-                jsonData.Data = new ResultMsg(1, "此單已經過客戶確認，不允許修改了");
+                jsonData.Data = new ResultMsg<int, string>(1, "此單已經過客戶確認，不允許修改了");
                 return jsonData;
             }
             else
@@ -1070,7 +1070,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 order.Memo = orderItem.Memo;
             }
             Context.SaveChanges();
-            jsonData.Data = new ResultBase(0);
+            jsonData.Data = new ResultMsg<int>(0);
             return jsonData;
         }
     }

@@ -20,6 +20,11 @@ namespace Com._welnoza.ClientWeb.Model
         public string OrderName { get; set; }
 
         /// <summary>
+        /// 分类
+        /// </summary>
+        public string Category { get; set; }
+
+        /// <summary>
         /// 分类名称
         /// </summary>
         public string CategoryName { get; set; }
