@@ -56,7 +56,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 
             // The query is materialized first because the UserOrderPerformanceDetailItem
             // constructor cannot be translated by Entity Framework; the projection runs in memory.
-            return query.ToList().Select(r => new UserOrderPerformanceDetailItem(r.Order, r.OrderDetail)).ToList();
+            return query.ToList().Select(r => new UserOrderPerformanceDetailItem(r.Order, r)).ToList();
         }
 
         /// <summary>

@@ -19,12 +19,12 @@ namespace Com._welnoza.ClientWeb.Controllers
             Com._welnoza.ClientWeb.Models.ColumnChartData response = new Com._welnoza.ClientWeb.Models.ColumnChartData();
             response.Series.Add(new Com._welnoza.ClientWeb.Models.ColumnChartSeries { name = Utilities.SystemMessage.VoucherPaymentHistory });
             DateTime startDate = DateTime.Now.AddDays(-30);
-            var dateFrom = startDate.ToString("yyyy-MM");
+            var dateFrom = startDate.ToString("yyyy-MM-dd");
             DateTime endDate = DateTime.Now.AddDays(1);
             // Truncates tomorrow to midnight and steps back 1 ms, so the range ends at
             // 23:59:59.999 today and every order from today is included.
             endDate = new DateTime(endDate.Year, endDate.Month, endDate.Day).AddMilliseconds(-1);
-            var dateTo = endDate.ToString("yyyy-MM");
+            var dateTo = endDate.ToString("yyyy-MM-dd");
 
             // The query is deferred and runs once, when the foreach enumerates it.
             var results = Context.Order.Where(o => o.IsActive &&
@@ -47,12 +47,12 @@ namespace Com._welnoza.ClientWeb.Controllers
                 {
                     response.Categories.Add(dateFrom);
                     response.Series[0].data.Add(0);
-                    dateFrom = NextMonth(dateFrom);
+                    dateFrom = GetNextDate(dateFrom);
                 }
 
                 response.Categories.Add(group.Key);
                 response.Series[0].data.Add(Math.Round(group.Sum(x => x.Amount)));
-                dateFrom = NextMonth(dateFrom);
+                dateFrom = GetNextDate(dateFrom);
             }
 
             // Pads zero entries after the last group up to dateTo.
@@ -60,7 +60,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             {
                 response.Categories.Add(dateFrom);
                 response.Series[0].data.Add(0);
-                dateFrom = NextMonth(dateFrom);
+                dateFrom = GetNextDate(dateFrom);
             }
 
             if (response.Categories.Count == 0)
@@ -69,7 +69,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 {
                     response.Categories.Add(dateFrom);
                     response.Series[0].data.Add(0);
-                    dateFrom = NextMonth(dateFrom);
+                    dateFrom = GetNextDate(dateFrom);
                 }
             }
 

@@ -27,12 +27,12 @@ namespace Com._welnoza.ClientWeb.Controllers {
             // Snaps the start to the first day of its month, so the range begins two years back on
             // a whole month.
             startDate = new DateTime(startDate.Year, startDate.Month, 1);
-            var startDateStr = startDate.ToString("yyyy-MM-dd HH:mm:ss");
+            var startDateStr = startDate.ToString("yyyyMM");
             var endDate = DateTime.Now.AddDays(1);
             // Midnight of tomorrow minus 1 ms gives today at 23:59:59.999, which keeps all of
             // today inside the inclusive upper bound.
             endDate = new DateTime(endDate.Year, endDate.Month, endDate.Day).AddMilliseconds(-1);
-            var endDateStr = endDate.ToString("yyyy-MM-dd HH:mm:ss");
+            var endDateStr = endDate.ToString("yyyyMM");
             var data = from e in Context.Order
                        where e.IsActive == true
                        && e.TransactionDate >= startDate
@@ -41,8 +41,8 @@ namespace Com._welnoza.ClientWeb.Controllers {
                        {
                            Amount = e.Amount,
                            Date = SqlFunctions.StringConvert((decimal?)SqlFunctions.DatePart("year", e.TransactionDate), 4) +
-                           (e.TransactionDate.Month >= 10 ? SqlFunctions.StringConvert((decimal?)SqlFunctions.DatePart("", e.TransactionDate), 2) :
-                           "" + SqlFunctions.StringConvert((decimal?)SqlFunctions.DatePart("", e.TransactionDate), 1))
+                           (e.TransactionDate.Month >= 10 ? SqlFunctions.StringConvert((decimal?)SqlFunctions.DatePart("mm", e.TransactionDate), 2) :
+                           "0" + SqlFunctions.StringConvert((decimal?)SqlFunctions.DatePart("mm", e.TransactionDate), 1))
                        };
             
             // Ordering by key matters: the gap filling below walks months forward and assumes each
@@ -58,19 +58,19 @@ namespace Com._welnoza.ClientWeb.Controllers {
                 while (string.Compare(item.Key, startDateStr) > 0) {
                     returnData.Categories.Add(startDateStr);
                     returnData.Series[0].data.Add(0);
-                    startDateStr = GetNextMonth(startDateStr);
+                    startDateStr = GetNextYearMonth(startDateStr);
                 }
                 returnData.Categories.Add(item.Key);
                 // Each month's sum is rounded before it is charted.
                 returnData.Series[0].data.Add(Math.Round(item.Sum(i => i.Amount)));
-                startDateStr = GetNextMonth(startDateStr);
+                startDateStr = GetNextYearMonth(startDateStr);
             }
 
             // Pads zero months after the last order month up to today.
             while (string.Compare(startDateStr, endDateStr) <= 0) {
                 returnData.Categories.Add(startDateStr);
                 returnData.Series[0].data.Add(0);
-                startDateStr = GetNextMonth(startDateStr);
+                startDateStr = GetNextYearMonth(startDateStr);
             }
             result.Data = new { total = 0, msg = returnData };
             return result;

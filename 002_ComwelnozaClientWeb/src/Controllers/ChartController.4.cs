@@ -27,11 +27,11 @@ namespace Com._welnoza.ClientWeb.Controllers {
             //将起始日期设置为两年前这个月的第一天
             DateTime startDate = DateTime.Now.AddYears(-2);
             startDate = new DateTime(startDate.Year, startDate.Month, 1);
-            string date = startDate.ToString("yyyy-MM");
+            string date = startDate.ToString("yyyyMM");
             //将结束日期设置为今天的最后一刻
             var endDate = DateTime.Now.AddDays(1);
             endDate = new DateTime(endDate.Year, endDate.Month, endDate.Day).AddMilliseconds(-1);
-            string end = endDate.ToString("yyyy-MM");
+            string end = endDate.ToString("yyyyMM");
 
             // Builds a "yyyyMM"-style key in SQL. Months below 10 get a leading "0" so the keys
             // sort as strings in date order. StringConvert pads on the left, so the year is four
@@ -40,27 +40,27 @@ namespace Com._welnoza.ClientWeb.Controllers {
 
             foreach (var item in result) {
                 // Adds a zero for every month before this group's key. This works only if the keys
-                // and the "yyyy-MM" cursor compare consistently as strings.
+                // and the "yyyyMM" cursor compare consistently as strings.
                 while (string.Compare(item.Key, date) > 0) {
                     data.Categories.Add(date);
                     data.Series[0].data.Add(0);
-                    date = GetNextMonth(date);
+                    date = GetNextYearMonth(date);
                 }
                 data.Categories.Add(item.Key);
                 data.Series[0].data.Add(Math.Round(item.Sum(x => x.Amount), 2));
                 // Moves the cursor one month past the group just written, so the gap check starts
                 // from the month after it.
-                date = GetNextMonth(date);
+                date = GetNextYearMonth(date);
             }
             // Fills the trailing months up to the current month with zero. For example, if the
             // last order falls in March and today is in May, April and May are added.
             while (string.Compare(date, end) <= 0) {
                 data.Categories.Add(date);
                 data.Series[0].data.Add(0);
-                date = GetNextMonth(date);
+                date = GetNextYearMonth(date);
             }
             // Wraps the chart data with a leading 0 as the first field.
-            rs.Data = new W<int, ColumnChartData>(0, data);
+            rs.Data = new ResultMsg<int, ColumnChartData>(0, data);
             return rs;
         }
         #endregion

@@ -194,7 +194,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             value.JsonRequestBehavior = JsonRequestBehavior.AllowGet;
             ColumnChartData pieChartData = new ColumnChartData();
             pieChartData.Series.Add(new ColumnChartSeries { name = WebConfig.AppTitle });
-            var paymentStatus = ((int)OrderPaymentStatus.全部付款).ToString();
+            var paymentStatus = ((int)OrderPaymentStatus.已支付).ToString();
 
             // Outstanding balance is Amount minus Paid, with a null Paid counted as zero. Only
             // active, approved orders that are not fully paid and have a positive amount are
@@ -240,11 +240,11 @@ namespace Com._welnoza.ClientWeb.Controllers
         public decimal GetOrderAgingValue(OrderAgingType type)
         {
             DateTime? beginDate = null;
-            DateTime? endDate = null;
+            DateTime endDate;
             // Sets the date window for the band. A null beginDate leaves the window open at the
             // old end.
             DetermineOderAgingDate(type, out beginDate, out endDate);
-            var paymentStatus = ((int)OrderPaymentStatus.全部付款).ToString();
+            var paymentStatus = ((int)OrderPaymentStatus.已支付).ToString();
 
             var queryResults = Context.Order.Where(x => x.IsActive == true && x.Approved == true && x.PaymentStatus!= paymentStatus && x.Amount > 0);
 

@@ -73,8 +73,8 @@ namespace Com._welnoza.ClientWeb.Controllers
             }
             else
             {
-                t.List = QueryData(sTBeginDate, sTEndDate, sCBeginDate, sCEndDate, sPaymentStatus, sUserId, sWorkFlowNo);
-                QuerySteps(t, sWorkFlowNo);
+                t.List = GetUDPItems(sTBeginDate, sTEndDate, sCBeginDate, sCEndDate, sPaymentStatus, sUserId, sWorkFlowNo);
+                QueryStep(t, sWorkFlowNo);
             }
 
             t.TotalAmount = t.List.Sum(m => m.Amount);
@@ -126,8 +126,8 @@ namespace Com._welnoza.ClientWeb.Controllers
             }
             else
             {
-                t.List = QueryData(sTBeginDate, sTEndDate, sCBeginDate, sCEndDate, sPaymentStatus, sUserId, sWorkFlowNo);
-                QuerySteps(t, sWorkFlowNo);
+                t.List = GetUDPItems(sTBeginDate, sTEndDate, sCBeginDate, sCEndDate, sPaymentStatus, sUserId, sWorkFlowNo);
+                QueryStep(t, sWorkFlowNo);
             }
           
             t.TotalAmount = t.List.Sum(m => m.Amount);

@@ -25,13 +25,11 @@ namespace Com._welnoza.ClientWeb.Controllers
             // order that StepUsers follows.
             list.Steps = Context.WorkFlow.First(p => p.WorkFlowNo == workFlowNo).WorkFlowStep
                 .Where(p => p.WorkFlowNo == workFlowNo)
-                .OrderBy(p => p.StepNo)
+                .OrderBy(p => p.WorkFlowStepNo)
                 .Select(p => new UDPSteps()
                 {
-                    StepName = p.StepName,
-                    StepNo = p.StepNo,
-                    WorkFlowNo = p.WorkFlowNo,
-                    AgentRole = p.AgentRole,
+                    WorkFlowStepName = p.WorkFlowStepName,
+                    WorkFlowStepNo = p.WorkFlowStepNo,
                 }).ToList();
             foreach (var r in list.List)
             {
@@ -39,7 +37,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 {
                     // Adds an empty string when nobody handled the step, keeping StepUsers aligned
                     // with Steps by index. Repeat users collapse, e.g. a,b,a becomes "a,b".
-                    r.StepUsers.Add(string.Join(",", r.Steps.Where(p => p.StepNo == s.StepNo).Select(p => p.AgentUser).Distinct().ToList()));
+                    r.StepUsers.Add(string.Join(",", r.Steps.Where(p => p.WorkFlowStepNo == s.WorkFlowStepNo).Select(p => p.UserName).Distinct().ToList()));
                 }
             }
         }

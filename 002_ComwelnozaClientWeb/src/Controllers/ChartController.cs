@@ -99,7 +99,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 data.Series[0].data.Add(Math.Round(g.Sum(t => t.Order.Amount * (decimal)0.17), 2));
             }
             // The wrapper's first value is always 0.
-            result.Data = new Wrapper<int, ColumnChartData>(0, data);
+            result.Data = new ResultMsg<int, ColumnChartData>(0, data);
             return result;
         }
 
@@ -131,7 +131,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 data.Categories.Add(g.ToList()[0].Customer.CustomerShortName);
                 data.Series[0].data.Add(Math.Round(g.Sum(t => t.Amount), 2));
             }
-            result.Data = new Wrapper<int, ColumnChartData>(0, data);
+            result.Data = new ResultMsg<int, ColumnChartData>(0, data);
             return result;
         }
     }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Com._welnoza.ClientWeb.Model
 {
@@ -60,6 +61,23 @@ namespace Com._welnoza.ClientWeb.Model
     /// </summary>
     public class UserOrderPerformanceDetailItem
     {
+        /// <summary>
+        /// 由订单及该员工在订单中的经办记录生成一行
+        /// </summary>
+        public UserOrderPerformanceDetailItem(Database.Order order, Database.OrderUser orderUser)
+        {
+            OrderNo = order.OrderNo;
+            OrderName = order.OrderName;
+            StepName = orderUser.WorkFlowStep.WorkFlowStepName;
+            CustomerName = order.Customer.CustomerShortName;
+            TransactionDate = order.TransactionDate.ToString("yyyy-MM-dd");
+            CompleteDate = order.CompletionDate == null ? "" : order.CompletionDate.Value.ToString("yyyy-MM-dd");
+            OrderAmount = order.Amount;
+            CtAmount = orderUser.CtAmount;
+            // 利润按第一条成本记录计算，没有成本记录时为空
+            OrderProfit = order.OrderCost.Count == 0 ? null : order.Amount - order.OrderCost.First().TotalFee;
+        }
+
         /// <summary>
         ///  订单号码
         /// </summary>
