@@ -224,7 +224,7 @@ class Session : IDisposable
                 else if (st.Kind == "proc") w.Done(doneTok, more, st.CurCmd, 0);
                 else w.Done(doneTok, more | TdsWriter.DONE_COUNT, st.CurCmd, Math.Max(0, res.Affected));
             }
-            catch (Exception e) { return Fail(w, doneTok, Translator.Render(parts[n], new List<string>()), st?.Sql, e); }
+            catch (Exception e) { return Fail(w, doneTok, sql, st?.Sql, e); }
         }
         return true;
     }

@@ -151,6 +151,7 @@ class Translator
             var a = parts[k]; var b = parts[k + 1];
             if (!(a[0].W("insert") || a[0].W("update")) || !b[0].W("select") || !b.Any(t => t.K == T.SysVar && t.S.Equals("@@rowcount", StringComparison.OrdinalIgnoreCase))) continue;
             int from = b.FindIndex(t => t.W("from"));
+            if (from < 0) continue;
             var list = b.GetRange(1, from - 1).Where((t, i) => !(i + 2 < from && b[i + 2].O(".")) && !t.O(".")).ToList();
             a.Add(new Tok(T.Raw, "RETURNING")); a.AddRange(list);
             parts.RemoveAt(k + 1);
