@@ -33,4 +33,17 @@ namespace Com._welnoza.ClientWeb.Models
 
         public TData2 Data2 { get; set; }
     }
+
+    /// <summary>
+    /// A result with three payloads (e.g. a price, its price unit and the material's technics).
+    /// </summary>
+    public class ResultMsg<TCode, TData, TData2, TData3> : ResultMsg<TCode, TData, TData2>
+    {
+        public ResultMsg(TCode code, TData data, TData2 data2, TData3 data3) : base(code, data, data2)
+        {
+            Data3 = data3;
+        }
+
+        public TData3 Data3 { get; set; }
+    }
 }
