@@ -46,8 +46,8 @@ namespace Com._welnoza.ClientWeb.Database
         public string InstallMemo { get; set; }
         public string Memo { get; set; }
         public int OrderStatusNo { get; set; }
-        public int WorkFlowNo { get; set; }
-        public int WorkFlowStepNo { get; set; }
+        public Nullable<int> WorkFlowNo { get; set; }
+        public Nullable<int> WorkFlowStepNo { get; set; }
         public Nullable<int> TemplateNo { get; set; }
         public string OrderTemplate { get; set; }
         public int EditModel { get; set; }
