@@ -42,9 +42,9 @@ class Backend : IDisposable
     {
         using var cmd = new NpgsqlCommand(sql, conn);
         foreach (var a in args)
-            cmd.Parameters.Add(typed || a.Value == null
+            cmd.Parameters.Add(typed
                 ? new NpgsqlParameter { NpgsqlDbType = a.PgType, Value = a.Value ?? DBNull.Value }
-                : new NpgsqlParameter { NpgsqlDbType = NpgsqlDbType.Unknown, Value = ColType.Text(a.Value) });
+                : new NpgsqlParameter { NpgsqlDbType = NpgsqlDbType.Unknown, Value = a.Value == null ? DBNull.Value : ColType.Text(a.Value) });
         var res = new Result();
         using (var r = cmd.ExecuteReader())
         {
