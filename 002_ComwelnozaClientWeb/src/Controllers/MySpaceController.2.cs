@@ -23,7 +23,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 DdlCustomer = BindCustomerDdl(),
                 DdlStatus = GetOrderStatusDdl(),
                 DdlWorkFlow = BindWorkFlowDdl(),
-                InProcessingOrders = GetInprocessingOrder(sStatus, sCustomerNo, sWorkFlow)
+                InProcessingOrders = SearchMyWorkList(sStatus, sCustomerNo, sWorkFlow)
             };
 
             ViewBag.MaximumAttachmentSize = Math.Round(AttachmentConfigurate.SizeLimitation, 2).ToString() + "Mb";
@@ -39,7 +39,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 DdlCustomer = BindCustomerDdl(),
                 DdlStatus = GetOrderStatusDdl(),
                 DdlWorkFlow = BindWorkFlowDdl(),
-                InvolvedgOrders = GetInvolvedOrder(sStatus, sCustomerNo, sWorkFlow)
+                InvolvedgOrders = GetOrderByUserId(sStatus, sCustomerNo, sWorkFlow)
             };
 
             ViewBag.MaximumAttachmentSize = Math.Round(AttachmentConfigurate.SizeLimitation, 2).ToString() + "Mb";
@@ -81,7 +81,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 info.DeliveryAddress = order.DeliveryAddress;
                 info.DeliveryType = order.DeliveryType;
 
-                if (order.PaymentStatus == ((int)(PaymentStatus.PaidApply)).ToString() || order.PaymentStatus == ((int)(PaymentStatus.HavePaid)).ToString())
+                if (order.PaymentStatus == ((int)(PaymentStatus.PaidPartial)).ToString() || order.PaymentStatus == ((int)(PaymentStatus.PaidFullAmount)).ToString())
                 {
                     info.Css = "disabled";
                 }
@@ -129,12 +129,10 @@ namespace Com._welnoza.ClientWeb.Controllers
 
                 details = order.OrderDetail.Select( d => new OrderDetails() 
                 {
-                    CategoryName = d.OrderCategory.CategoryName,
-                    ProductName = d.ProductName,
-                    Quantity = d.Quantity,
-                    OrderMemo = d.OrderMemo,
-                    InCasePack = d.InCasePack,
-                    WarehouseName = d.Warehouse.WarehouseName == "" ? "-" : d.Warehouse.WarehouseName
+                    CategoryName = d.CategoryName,
+                    OrderName = d.OrderName,
+                    Number = d.Number,
+                    Memo = d.Memo
                 }).ToList();
                 info.OrderDetails = details;
 

@@ -11,6 +11,7 @@ namespace Com._welnoza.ClientWeb.Controllers
     using Microsoft.CSharp.RuntimeBinder;
     using Utilities;
     using Models;
+    using Model;
     using System.Linq.Expressions;
     using System.Data.Entity.SqlServer;
 

@@ -1,5 +1,6 @@
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Models;
+using Com._welnoza.ClientWeb.Model;
 using Com._welnoza.ClientWeb.Utilities;
 using System;
 using System.Collections.Generic;
@@ -25,7 +26,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             // The user must be assigned to the order but have no assignment at its current
             // workflow step, and that step must exist in the order's flow, so orders waiting on
             // this user's own step are left out.
-            var result = Context.Order.Where(a => a.IsActive == true &&
+            IQueryable<OrderInfo> result = Context.Order.Where(a => a.IsActive == true &&
                     a.Approved == true &&
                     a.CompletionDate == null &&
                     a.OrderFlow.FirstOrDefault(b => b.WorkFlowStepNo == a.WorkFlowStepNo) != null &&

@@ -1,6 +1,7 @@
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Models;
 using Com._welnoza.ClientWeb.Utilities;
+using Com._welnoza.ClientWeb.Common;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -104,7 +105,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 list.Add(tdc);
             }
 
-            jsonResult.Data = new JsonResonses<int, List<ToDoCalendar>>(0, list);
+            jsonResult.Data = new ResultMsg<int, List<ToDoCalendar>>(0, list);
             return jsonResult;
         }
 
@@ -118,7 +119,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             toDo.UserId = GetLoginUser().UserId;
             Context.ToDo.Add(toDo);
             Context.SaveChanges();
-            jsonResult.Data = new JsonResonses<int>(0);
+            jsonResult.Data = new ResultMsg<int>(0);
 
             return jsonResult;
         }
@@ -133,7 +134,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             var e = Context.ToDo.FirstOrDefault(a => a.Id == toDo.Id && a.UserId == userId);
             if (e == null)
             {
-                jsonResult.Data = new JsonResonses<int, string>(1, MSG_NoEntityFound);
+                jsonResult.Data = new ResultMsg<int, string>(1, MSG_NoEntityFound);
             }
             else
             {
@@ -142,7 +143,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 e.ExecuteDate = toDo.ExecuteDate;
                 e.Status = toDo.Status;
                 Context.SaveChanges();
-                jsonResult.Data = new JsonResonses<int>(0);
+                jsonResult.Data = new ResultMsg<int>(0);
             }
 
             return jsonResult;
@@ -157,13 +158,13 @@ namespace Com._welnoza.ClientWeb.Controllers
             var e = Context.ToDo.FirstOrDefault(a => a.Id == Id && a.UserId == userId);
             if (e == null)
             {
-                jsonResult.Data = new JsonResonses<int, string>(1, MSG_NoEntityFound);
+                jsonResult.Data = new ResultMsg<int, string>(1, MSG_NoEntityFound);
             }
             else
             {
                 Context.ToDo.Remove(e);
                 Context.SaveChanges();
-                jsonResult.Data = new JsonResonses<int>(0);
+                jsonResult.Data = new ResultMsg<int>(0);
             }
 
             return jsonResult;
@@ -177,14 +178,14 @@ namespace Com._welnoza.ClientWeb.Controllers
             var toDo = Context.ToDo.FirstOrDefault(a => a.Id == Id && a.UserId == userId);
             if (toDo == null)
             {
-                jsonResult.Data = new JsonResonses<int, string>(1, MSG_NoEntityFound);
+                jsonResult.Data = new ResultMsg<int, string>(1, MSG_NoEntityFound);
             }
             else
             {
                 // Status 2 is the value the calendar counts as completed.
                 toDo.Status = 2;
                 Context.SaveChanges();
-                jsonResult.Data = new JsonResonses<int>(0);
+                jsonResult.Data = new ResultMsg<int>(0);
             }
 
             return jsonResult;

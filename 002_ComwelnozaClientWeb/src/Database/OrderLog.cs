@@ -28,6 +28,8 @@ namespace Com._welnoza.ClientWeb.Database
         /// </summary>
         public bool IsPublic { get; set; }
 
+        public bool IsDeleted { get; set; }
+
         public virtual Order Order { get; set; }
     }
 }
