@@ -1,7 +1,6 @@
 using Com._welnoza.ClientWeb.Models.enums;
 using Com._welnoza.ClientWeb.ViewModel.SecurityManage.Permission;
 using Com._welnoza.ClientWeb.ViewModel.SupplierManage.Quotation;
-using Com._welnoza.CommonHelper.Command;
 using System;
 using System.Web;
 using System.Web.Mvc;

@@ -1,6 +1,5 @@
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.ViewModel.WorkShopManage.Material;
-using Com._welnoza.ClientWeb.ViewModel.WorkShopManage.WorkShop;
 using Com._welnoza.CommonHelper.ExtensionMethod;
 using TalviNia.DbEntity;
 using System;
