@@ -39,7 +39,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 config = Context.Configuration.FirstOrDefault(p => p.SettingName == Constant.SettingName_OrderTemplate);
             else
             {
-                config = Context.Configuration.FirstOrDefault(p => p.SettingName == ConstantGV.SettingName_FactoryTemplate);
+                config = Context.Configuration.FirstOrDefault(p => p.SettingName == Constant.SettingName_FactoryTemplate);
             }
 
             // OpResult 1 means no setting row was found and nothing was changed; OpResult 0 means

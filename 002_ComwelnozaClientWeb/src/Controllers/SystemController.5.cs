@@ -101,7 +101,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             WorkFlow workFlow = Context.WorkFlow.FirstOrDefault(q => q.WorkFlowNo == WorkFlowNo);
             if (workFlow == null)
             {
-                result.Data = new ApiResult(1, MSG_NoEntityFound);
+                result.Data = new ResultMsg<int, string>(1, MSG_NoEntityFound);
             }
             else
             {
@@ -121,7 +121,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                     WorkFlowStep item = Context.WorkFlowStep.FirstOrDefault(q => q.WorkFlowStepNo == WorkFlowStepNo);
                     if (item == null)
                     {
-                        result.Data = new ApiResult(1, "此流程步驟不存在");
+                        result.Data = new ResultMsg<int, string>(1, "此流程步驟不存在");
                         return result;
                     }
                     else
@@ -168,7 +168,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                     }
                 }
 
-                result.Data = new ApiResult<WorkFlowStepModel>(0, step);
+                result.Data = new ResultMsg<int, WorkFlowStepModel>(0, step);
             }
             return result;
         }
@@ -181,7 +181,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             WorkFlow workFlow = Context.WorkFlow.FirstOrDefault(q => q.WorkFlowNo == WorkFlowNo);
             if (workFlow == null)
             {
-                result.Data = new ApiResult(1, MSG_NoEntityFound);
+                result.Data = new ResultMsg<int, string>(1, MSG_NoEntityFound);
             }
             else
             {
@@ -189,7 +189,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 // row is removed in between.
                 WorkFlowDetailModel workFlowDetail = GetWorkFlowDetailMode(WorkFlowNo);
                 workFlowDetail.WorkFlowName = workFlow.WorkFlowName;
-                result.Data = new ApiResult<WorkFlowDetailModel>(0, workFlowDetail);
+                result.Data = new ResultMsg<int, WorkFlowDetailModel>(0, workFlowDetail);
             }
 
             return result;
@@ -215,14 +215,14 @@ namespace Com._welnoza.ClientWeb.Controllers
             JsonResult result = new JsonResult();
             if (paymentType.TypeName == "百度众测")
             { 
-                result.Data = new ApiResult(1, "支付类型不合法");
+                result.Data = new ResultMsg<int, string>(1, "支付类型不合法");
                 return result;
             }
             try
             {
                 Context.PaymentType.Add(paymentType);
                 Context.SaveChanges();
-                result.Data = new ApiResult(0);
+                result.Data = new ResultMsg<int>(0);
             }
             catch (Exception ex)
             {
@@ -242,13 +242,13 @@ namespace Com._welnoza.ClientWeb.Controllers
             PaymentType item = Context.PaymentType.FirstOrDefault(q=>q.PaymentTypeNo == paymentType.PaymentTypeNo);
             if (item == null)
             {
-                result.Data = new ApiResult(1, MSG_NoEntityFound);
+                result.Data = new ResultMsg<int, string>(1, MSG_NoEntityFound);
             }
             else
             { 
                 item.TypeName= paymentType.TypeName;
                 Context.SaveChanges();
-                result.Data = new ApiResult(0);
+                result.Data = new ResultMsg<int>(0);
             }
 
             return result;

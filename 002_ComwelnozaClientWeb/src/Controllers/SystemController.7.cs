@@ -32,11 +32,11 @@ namespace Com._welnoza.ClientWeb.Controllers
             var pu = Context.PriceUnit.FirstOrDefault(r => r.Id == Id);
             if (pu == null)
             {
-                result.Data = new { State = (int)ProccessResult.Failed, Message = MSG_NoEntityFound };
+                result.Data = new { State = (int)Enumer.ServiceStatusFlag.Error, Message = MSG_NoEntityFound };
             }
             else
             {
-                result.Data = new { State = (int)ProccessResult.Success, ObjRow = new { pu.Id, pu.Name, pu.PriceType } };
+                result.Data = new { State = (int)Enumer.ServiceStatusFlag.Success, ObjRow = new { pu.Id, pu.Name, pu.PriceType } };
             }
 
             return result;
@@ -150,7 +150,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             // licence cannot be replaced through this call.
             if (string.IsNullOrEmpty(isAuthMachineSn) == false && string.IsNullOrEmpty(isAuthLicenseSn) == false && licenseHelper.CheckLicense(isAuthMachineSn, isAuthLicenseSn, decryptKey))
             {
-                jsonResult.Data = new { State = (int)ProccessResult.Failed, Message = "本機已授權！" };
+                jsonResult.Data = new { State = (int)Enumer.ServiceStatusFlag.Error, Message = "本機已授權！" };
                 return jsonResult;
             }
 
@@ -159,7 +159,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             // Licence() to accept the code later. A null argument throws here.
             if (licenseHelper.CheckLicense(machineSn.Trim(), licenseKey.Trim(), decryptKey) == false) //授權碼校驗是否正確
             {
-                jsonResult.Data = new { State = (int)ProccessResult.Failed, Message = "授權碼配對失敗！" };
+                jsonResult.Data = new { State = (int)Enumer.ServiceStatusFlag.Error, Message = "授權碼配對失敗！" };
                 return jsonResult;
             }
 
@@ -167,7 +167,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             licenseSNConfiguration.SettingValue = licenseKey;//授權碼
             Context.SaveChanges();
 
-            jsonResult.Data = new { State = (int)ProccessResult.Success };
+            jsonResult.Data = new { State = (int)Enumer.ServiceStatusFlag.Success };
             return jsonResult;
         }
 
@@ -186,7 +186,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             machineSNConfiguration.SettingValue = licenseHelper.getMNum();
             Context.SaveChanges();
 
-            jsonResult.Data = new { State = (int)ProccessResult.Success, MachineSn = machineSNConfiguration.SettingValue };
+            jsonResult.Data = new { State = (int)Enumer.ServiceStatusFlag.Success, MachineSn = machineSNConfiguration.SettingValue };
             return jsonResult;
         }
 
@@ -202,7 +202,7 @@ namespace Com._welnoza.ClientWeb.Controllers
         {
             var result = new JsonResult();
             bool backupResult = DbBackupDatabase();
-            result.Data = new { State = backupResult ? (int)ProccessResult.Success : (int)ProccessResult.Failed };
+            result.Data = new { State = backupResult ? (int)Enumer.ServiceStatusFlag.Success : (int)Enumer.ServiceStatusFlag.Error };
             return result;
         }
 
@@ -229,7 +229,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 catch { }
             }
 
-            result.Data = new { State = deleteResult ? (int)ProccessResult.Success : (int)ProccessResult.Failed };
+            result.Data = new { State = deleteResult ? (int)Enumer.ServiceStatusFlag.Success : (int)Enumer.ServiceStatusFlag.Error };
             return result;
         }
 
@@ -326,7 +326,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             // WITH INIT overwrites any existing backup set in the target file instead of appending
             // to it. The path goes in as a parameter so the name is never spliced into the SQL
             // text.
-            string sqlStr = "USE [master]; BACKUP DATABASE [PosDb] TO DISK=@backupPath WITH INIT;";
+            string sqlStr = "USE [master]; BACKUP DATABASE [db9pm2c] TO DISK=@backupPath WITH INIT;";
             try
             {
                 ((System.Data.Entity.DbContext)Context).Configuration.EnsureTransactionsForFunctionsAndCommands = false;

@@ -56,11 +56,11 @@ namespace Com._welnoza.ClientWeb.Controllers
                 {
                     // Sorting and Take(10) run in the database; the ToList before the projection
                     // makes the mapping to OrderTemplateHistory run in memory on at most ten rows.
-                    historyList = Context.OrderTemplate.OrderByDescending(x => x.CreateDate).Take(10).ToList().Select(x => new Model.OrderTemplateHistory { No = x.TemplateNo, Name = x.TemplateName, CreateDate = x.CreateDate }).ToList();
+                    historyList = Context.OrderTemplate.OrderByDescending(x => x.CreateDate).Take(10).ToList().Select(x => new Model.OrderTemplateHistory { No = x.TemplateNo.ToString(), Creator = x.Creator, CreateDate = x.CreateDate.ToString("yyyy-MM-dd HH:mm") }).ToList();
                 }
                 else
                 {
-                    historyList = Context.FactoryTemplate.OrderByDescending(x => x.CreateDate).Take(10).ToList().Select(x => new Model.OrderTemplateHistory { No = x.FactoryNo, Name = x.FactoryName, CreateDate = x.CreateDate }).ToList();
+                    historyList = Context.FactoryTemplate.OrderByDescending(x => x.CreateDate).Take(10).ToList().Select(x => new Model.OrderTemplateHistory { No = x.Id.ToString(), Creator = x.Creator, CreateDate = x.CreateDate.ToString("yyyy-MM-dd HH:mm") }).ToList();
                 }
                 if (type == 1)
                 {
@@ -113,21 +113,19 @@ namespace Com._welnoza.ClientWeb.Controllers
                         return result;
                     }
                     var unitList = Context.PriceUnit.Select(x => new Common.SimpleItemList { ItemValue = x.Id.ToString(), ItemText = x.Name }).ToList();
-                    var historyList = Context.OrderTemplate.OrderByDescending(x => x.CreateDate).Take(10).ToList().Select(x => new Model.OrderTemplateHistory { No = x.TemplateNo, Name = x.TemplateName, CreateDate = x.CreateDate }).ToList();
+                    var historyList = Context.OrderTemplate.OrderByDescending(x => x.CreateDate).Take(10).ToList().Select(x => new Model.OrderTemplateHistory { No = x.TemplateNo.ToString(), Creator = x.Creator, CreateDate = x.CreateDate.ToString("yyyy-MM-dd HH:mm") }).ToList();
                     result.Data = new { result = 0, detail = pageSerializer.Deserialize(entity.Template, typeof(List<object>)), unitList = unitList, historyList = historyList, categories = categories };
                 }
                 else
                 {
-                    // Factory templates are looked up by Id here, while the history list exposes
-                    // FactoryNo as No, so a No taken from that list matches only where the two
-                    // values agree.
+                    // Factory templates are looked up by Id, the No the history list exposes.
                     var entity = Context.FactoryTemplate.FirstOrDefault(x => x.Id == no);
                     if (entity == null)
                     {
                         result.Data = new { result = 1, msg = MSG_NoEntityFound };
                         return result;
                     }
-                    var historyList = Context.FactoryTemplate.OrderByDescending(x => x.CreateDate).Take(10).ToList().Select(x => new Model.OrderTemplateHistory { No = x.FactoryNo, Name = x.FactoryName, CreateDate = x.CreateDate }).ToList();
+                    var historyList = Context.FactoryTemplate.OrderByDescending(x => x.CreateDate).Take(10).ToList().Select(x => new Model.OrderTemplateHistory { No = x.Id.ToString(), Creator = x.Creator, CreateDate = x.CreateDate.ToString("yyyy-MM-dd HH:mm") }).ToList();
                     result.Data = new { result = 0, detail = pageSerializer.Deserialize(entity.Template, typeof(List<object>)), historyList = historyList, categories = categories };
                 }
             }
