@@ -16,6 +16,8 @@ class Backend : IDisposable
     NpgsqlConnection conn;
     public string Database; // as the client names it
     public Catalog Cat;
+    volatile NpgsqlCommand current;
+    public void Cancel() { try { current?.Cancel(); } catch (Exception) { } }
     public Backend(Config c, string user, string password) { cfg = c; this.user = user; this.password = password; }
 
     public static string PgName(string db) => string.IsNullOrEmpty(db) || db.Equals("master", StringComparison.OrdinalIgnoreCase) ? "postgres" : db;
@@ -40,7 +42,13 @@ class Backend : IDisposable
 
     public Result Run(string sql, List<RpcParam> args, bool typed)
     {
+        try { return RunCore(sql, args, typed); } finally { current = null; }
+    }
+
+    Result RunCore(string sql, List<RpcParam> args, bool typed)
+    {
         using var cmd = new NpgsqlCommand(sql, conn);
+        current = cmd;
         foreach (var a in args)
             cmd.Parameters.Add(typed
                 ? new NpgsqlParameter { NpgsqlDbType = a.PgType, Value = a.Value ?? DBNull.Value }

@@ -52,7 +52,7 @@ static class Program
             new Thread(() =>
             {
                 var c = new Connection(client, cfg);
-                try { c.Run(); }
+                try { c.Serve(); }
                 catch (Exception e) when (e is IOException or SocketException) { }
                 catch (Exception e) { cfg.Log($"connection error: {e}"); }
                 finally { c.Session.Dispose(); client.Dispose(); }

@@ -10,6 +10,7 @@ class Session : IDisposable
 
     public Session(Connection c, Config cfg) { conn = c; this.cfg = cfg; }
     public void Dispose() => be?.Dispose();
+    public void Cancel() => be?.Cancel();
 
     public void Handle(Channel ch, byte type, byte status, byte[] data)
     {
@@ -245,14 +246,14 @@ class Session : IDisposable
                 if (sp) be.Exec("RELEASE SAVEPOINT tds_stmt");
                 return res;
             }
-            catch (PostgresException e) when (attempt == 0 && e.SqlState is "42P01" or "42703" or "42883" or "42804" or "42725")
+            catch (Exception e)
             {
                 if (sp) be.Exec("ROLLBACK TO SAVEPOINT tds_stmt");
-                if (e.SqlState is "42P01" or "42703") { be.Reload(); var kind = st.Kind; st = new Translator(be.Cat).Translate(src); if (kind == "helpfile") throw; }
+                if (attempt > 0 || e is not PostgresException pe || pe.SqlState is not ("42P01" or "42703" or "42883" or "42804" or "42725")) throw;
+                if (pe.SqlState is "42P01" or "42703") { be.Reload(); var kind = st.Kind; st = new Translator(be.Cat).Translate(src); if (kind == "helpfile") throw; }
                 else st.Retyped = true;
                 args = st.Params.Select(p => args.FirstOrDefault(a => a.Name.Equals(p, StringComparison.OrdinalIgnoreCase)) ?? new RpcParam { Name = p }).ToList();
             }
-            catch (PostgresException) { if (sp) be.Exec("ROLLBACK TO SAVEPOINT tds_stmt"); throw; }
         }
     }
 

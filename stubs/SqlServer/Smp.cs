@@ -15,7 +15,7 @@ class Channel
         msg.Write(p, 8, p.Length - 8);
         if ((p[1] & 1) == 0) return; // not end of message yet
         var data = msg.ToArray(); msg = new MemoryStream(); started = false;
-        Conn.Session.Handle(this, p[0], msgStatus, data);
+        Conn.Dispatch(this, p[0], msgStatus, data);
     }
 
     public void Send(byte[] data, byte type = 4)
@@ -41,7 +41,23 @@ class Connection
     readonly Dictionary<int, Channel> smp = new();
     public int PacketSize = 4096;
     public readonly Session Session;
+    readonly System.Collections.Concurrent.BlockingCollection<Action> work = new();
     public Connection(TcpClient c, Config cfg) { net = c.GetStream(); Session = new Session(this, cfg); }
+
+    // Requests run one at a time on a worker, so an attention can cancel the running statement
+    public void Dispatch(Channel ch, byte type, byte status, byte[] data)
+    {
+        if (type == 6) Session.Cancel();
+        work.Add(() => Session.Handle(ch, type, status, data));
+    }
+
+    public void Serve()
+    {
+        var worker = new Thread(() => { foreach (var a in work.GetConsumingEnumerable()) try { a(); } catch (IOException) { } });
+        worker.Start();
+        try { Run(); }
+        finally { work.CompleteAdding(); worker.Join(); }
+    }
 
     bool ReadExact(byte[] b, int off, int n)
     {
