@@ -146,7 +146,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             if (!ss.HasValue) { ss = true; }
             #endregion
 
-            var model = GetFinanceReport(sb, se, sf.Value, so.Value, ss.Value);
+            var model = GetReport(sb, se, sf.Value, so.Value, ss.Value);
             #region 传参
             model.sb = sb;
             model.se = se;

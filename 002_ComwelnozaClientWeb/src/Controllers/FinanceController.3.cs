@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Com._welnoza.ClientWeb.Common;
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Model;
 using Com._welnoza.ClientWeb.Utilities;

@@ -1,7 +1,11 @@
+using Com._welnoza.ClientWeb.Common;
 using Com._welnoza.ClientWeb.Database;
+using Com._welnoza.ClientWeb.Messages;
 using Com._welnoza.ClientWeb.Model;
 using Com._welnoza.ClientWeb.Models;
+using Com._welnoza.ClientWeb.Models.ClientSide;
 using Com._welnoza.ClientWeb.Utilities;
+using Com._welnoza.ClientWeb.Utilities.ContentResponse;
 using NPOI.HSSF.UserModel;
 using NPOI.HSSF.Util;
 using NPOI.SS.UserModel;
@@ -28,7 +32,7 @@ namespace Com._welnoza.ClientWeb.Controllers
         [Permission(PermissionNo = PermissionTable.FINANCE_REPORT_P0403)]
         public ActionResult GetFinanceReport(string sb, string se, bool sd, bool sf, bool so, bool ss)
         {
-            FinanceReport info = FinanceStatistics(sb, se, sf, so, ss);
+            FinanceReport info = GetReport(sb, se, sf, so, ss);
             string htmlPath = System.IO.File.ReadAllText(Path.Combine(TEMPLATE_PATH, PdfHtmlTemplate.FinanceReport));
 
             // The range strings come straight from the request and are HTML-encoded before going
@@ -116,11 +120,11 @@ namespace Com._welnoza.ClientWeb.Controllers
                 // Only the date range filters the ledger here; every other filter is passed as
                 // null. The list is then sorted by Id so the entries come out in the order they
                 // were saved.
-                List<CompanyAccountInfo> list = AccountList(null, null, sb, se, null, null).ToList();
-                list = list.OrderBy(x => x.Id).ToList();
+                List<CompanyAccountInfo> list = GetCompanyAccount(null, null, sb, se, null, null).ToList();
+                list = list.OrderBy(x => x.CompanyAccountNo).ToList();
                 foreach (CompanyAccountInfo x in list)
                 {
-                    items.Append(string.Format(PdfHtmlTemplate.AccountBookTR, HttpUtility.HtmlEncode(x.AccountTitleName), x.TransactionDate.ToString(DateFormat.yyyyMMdd), x.Createtime.ToString(DateFormat.yyyyMMdd), x.AccountTitleType == AccountType.In ? string.Format(PdfHtmlTemplate.NumberTD, x.Amount) : "", x.AccountTitleType == AccountType.Out ? string.Format(PdfHtmlTemplate.NumberTD, x.Amount) : "", HttpUtility.HtmlEncode(x.Memo)));
+                    items.Append(string.Format(PdfHtmlTemplate.AccountBookTR, HttpUtility.HtmlEncode(x.AccountTitleName), x.TransactionDate.ToString(DateFormat.yyyyMMdd), x.Createtime.ToString(DateFormat.yyyyMMdd), x.AccountTitleType == AccountTitleType.In.ToString() ? string.Format(PdfHtmlTemplate.NumberTD, x.Amount) : "", x.AccountTitleType == AccountTitleType.Out.ToString() ? string.Format(PdfHtmlTemplate.NumberTD, x.Amount) : "", HttpUtility.HtmlEncode(x.Memo)));
                 }
                 htmlPath = htmlPath.Replace(PdfHtmlTemplate.AccountBookTables, items.ToString());
             }
@@ -158,7 +162,7 @@ namespace Com._welnoza.ClientWeb.Controllers
         [Permission(PermissionNo = PermissionTable.ACCOUNT_PAYABLE_P0402)]
         public ActionResult GetInAndOutExcel(string km, string kl, string sb, string se, string sk, string sUserName)
         {
-            List<CompanyAccountInfo> accountTitles = AccountList(km, kl, sb, se, sk, sUserName).ToList();
+            List<CompanyAccountInfo> accountTitles = GetCompanyAccount(km, kl, sb, se, sk, sUserName).ToList();
 
             
             HSSFWorkbook excel = new HSSFWorkbook();
@@ -200,7 +204,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 dataRow.CreateCell(count++).SetCellValue(item.Createtime.ToString(DateFormat.yyyyMMdd));
                 // Any type other than In goes to the spending column, while the PDF ledger only
                 // fills a column for In or Out and leaves both empty for any other type.
-                if (item.AccountTitleType == AccountType.In)
+                if (item.AccountTitleType == AccountTitleType.In.ToString())
                 {
                     // Amounts are rounded to 2 places before the cast to double, and the total
                     // formula rounds again, so the sum shows cents even if the doubles are
@@ -292,7 +296,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             result.RouterDirectory.Add(PageParam.CtStatus, sCtStatus);
             result.RouterDirectory.Add(PageParam.WorkFlow, sWorkFlow);
             result.RouterDirectory.Add(PageParam.Key, sKey);
-            IQueryable<OrderInfo> query = PerformanceQuery(sStatus, sCtStatus, sBeginDate, sEndDate, sCustomerNo, sPaymentStatus, sWorkFlow, sCompletionBDate, sCompletionEDate, sKey);
+            IQueryable<OrderInfo> query = GetFinanceOrder(sStatus, sCtStatus, sBeginDate, sEndDate, sCustomerNo, sPaymentStatus, sWorkFlow, sCompletionBDate, sCompletionEDate, sKey);
             // The count runs before paging so the pager sees the full filtered total. The sum runs
             // only when there are rows, because Sum on an empty set of a non-nullable value
             // throws.

@@ -43,7 +43,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             // record.
             result.OrderProfit = order.OrderCost.Count() == 0 ? null : order.Amount - order.OrderCost.FirstOrDefault().TotalFee;
             result.TransactionDate = order.TransactionDate.ToString("yyyy-MM-dd");
-            result.AvailableUsers = Context.User.Where(x => x.IsActive).ToList().Select(x => new SimpleItemList() { ItemText = x.UserName, ItemValue = x.Id }).ToList();
+            result.AvailableUsers = Context.User.Where(x => x.IsActive).ToList().Select(x => new SimpleItemList() { ItemText = x.UserName, ItemValue = x.UserId.ToString() }).ToList();
 
             // The step values are taken from the first user record of each step, so all users in a
             // step are expected to hold the same step base and ratio.
@@ -196,7 +196,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             }
             //绩效计算
 
-            result.AvailableUsers = Context.User.Where(x => x.IsActive).ToList().Select(x => new SimpleItemList() { ItemText = x.UserName, ItemValue = x.Id }).ToList();
+            result.AvailableUsers = Context.User.Where(x => x.IsActive).ToList().Select(x => new SimpleItemList() { ItemText = x.UserName, ItemValue = x.UserId.ToString() }).ToList();
 
             foreach (var steps in order.OrderUser.GroupBy(x => x.WorkFlowStepNo))
             {

@@ -26,7 +26,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 			{
 				if (current.OrderUserId > 0 && !current.IsDeleted)
 				{
-					Com._welnoza.ClientWeb.Database.OrderUser orderUser = System.Linq.Enumerable.FirstOrDefault<Com._welnoza.ClientWeb.Database.OrderUser>(list, (Com._welnoza.ClientWeb.Database.OrderUser x) => x.OrderUserId == current.OrderUserId);
+					Com._welnoza.ClientWeb.Database.OrderUser orderUser = System.Linq.Enumerable.FirstOrDefault<Com._welnoza.ClientWeb.Database.OrderUser>(list, (Com._welnoza.ClientWeb.Database.OrderUser x) => x.Id == current.OrderUserId);
 					if (orderUser != null)
 					{
 						orderUser.CtAmount = current.CtAmount;
@@ -60,7 +60,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 					{
 						if (current.IsDeleted)
 						{
-							Com._welnoza.ClientWeb.Database.OrderUser orderUser2 = System.Linq.Enumerable.FirstOrDefault<Com._welnoza.ClientWeb.Database.OrderUser>(list, (Com._welnoza.ClientWeb.Database.OrderUser x) => x.OrderUserId == current.OrderUserId);
+							Com._welnoza.ClientWeb.Database.OrderUser orderUser2 = System.Linq.Enumerable.FirstOrDefault<Com._welnoza.ClientWeb.Database.OrderUser>(list, (Com._welnoza.ClientWeb.Database.OrderUser x) => x.Id == current.OrderUserId);
 							if (orderUser2 != null)
 							{
 								base.Context.OrderUser.Remove(orderUser2);
@@ -71,7 +71,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 			}
 			order.CtStatus = new System.Nullable<bool>(true);
 			base.Context.SaveChanges();
-			jsonResult.Data = new Com._welnoza.ClientWeb.AjaxResult<int>(0);
+			jsonResult.Data = new Com._welnoza.ClientWeb.Models.ResultMsg<int>(0);
 			return jsonResult;
 		}
 	}

@@ -1,11 +1,14 @@
+using Com._welnoza.ClientWeb.Controllers.FilterHandles;
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Models;
+using Com._welnoza.ClientWeb.Models.ClientSide;
 using Com._welnoza.ClientWeb.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
+using MvcPager;
 
 namespace Com._welnoza.ClientWeb.Controllers
 {
@@ -141,7 +144,7 @@ namespace Com._welnoza.ClientWeb.Controllers
         private String GetInType(String accountTitle)
         {
             // Any type value other than the "in" constant is shown as the "out" label.
-            if (accountTitle == Miscellaneous.AccountTitleTypeIn)
+            if (accountTitle == DataFilters._AccountItemType1)
             {
                 return Lang.AccountTitleTypeIn;
             }
@@ -156,7 +159,7 @@ namespace Com._welnoza.ClientWeb.Controllers
         /// <returns></returns>
         private String GetIsActive(Boolean isActive)
         {
-            if (!isActive)
+            if (isActive)
             {
                 return Lang.AccountTitleIsActive;
             }
@@ -270,12 +273,12 @@ namespace Com._welnoza.ClientWeb.Controllers
 
             // The same filtered query is used for both totals, the count and the page, so all of
             // them agree.
-            var list = GetList(km, kl, sb, se, sk, sUserName);
+            var list = GetCompanyAccount(km, kl, sb, se, sk, sUserName);
             // Amount is cast to Double? so Sum over no matching rows gives null instead of
             // throwing when the query runs in the database.
-            companyAccountList.TotalIn = list.Where(item => item.AccountTitleType == Miscellaneous.AccountTitleTypeIn)
+            companyAccountList.TotalIn = list.Where(item => item.AccountTitleType == DataFilters._AccountItemType1)
                 .Sum(item => (Double?)item.Amount);
-            companyAccountList.TotalOut = list.Where(item => item.AccountTitleType == Miscellaneous.AccountTitleTypeOut)
+            companyAccountList.TotalOut = list.Where(item => item.AccountTitleType == DataFilters._AccountItemType2)
                 .Sum(item => (Double?)item.Amount);
 
             // An empty filter result shows zero totals rather than null.
