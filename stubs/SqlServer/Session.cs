@@ -37,8 +37,7 @@ class Session : IDisposable
         catch (Exception e)
         {
             cfg.Log($"request failed: {e}");
-            w = new TdsWriter();
-            w.Message(true, 50000, 16, e.Message, Server);
+            w.Message(true, Number(e), 16, Text(e), Server);
             w.Done(0xFD, TdsWriter.DONE_ERROR, 0, 0);
         }
         ch.Send(w.ToArray());
@@ -137,8 +136,9 @@ class Session : IDisposable
     void End(TdsWriter w, bool commit)
     {
         if (txId == 0) throw new PostgresLikeException(commit ? 3902 : 3903, "The " + (commit ? "COMMIT" : "ROLLBACK") + " TRANSACTION request has no corresponding BEGIN TRANSACTION.");
-        try { be.Exec(commit ? "COMMIT" : "ROLLBACK"); }
-        finally { w.EnvChangeBin(commit ? (byte)9 : (byte)10, Array.Empty<byte>(), Desc(txId)); txId = 0; }
+        long id = txId; txId = 0;
+        try { be.Exec(commit ? "COMMIT" : "ROLLBACK"); w.EnvChangeBin(commit ? (byte)9 : (byte)10, Array.Empty<byte>(), Desc(id)); }
+        catch { w.EnvChangeBin(10, Array.Empty<byte>(), Desc(id)); throw; } // a failed COMMIT (deferred constraint) rolls back
     }
 
     void Rpc(TdsWriter w, byte[] d)
@@ -259,23 +259,26 @@ class Session : IDisposable
 
     bool Fail(TdsWriter w, byte doneTok, string original, string translated, Exception e)
     {
-        int number = 50000;
-        string msg = e.Message;
-        if (e is PostgresException pe)
-        {
-            msg = pe.MessageText + (pe.Detail != null ? " " + pe.Detail : "");
-            number = pe.SqlState switch
-            {
-                "42P01" => 208, "42703" => 207, "42883" => 195, "42601" => 102, "23505" => 2627, "23503" => 547,
-                "23502" => 515, "22012" => 8134, "40001" or "40P01" => 1205, "22001" => 8152, _ => 50000
-            };
-        }
-        else if (e is PostgresLikeException le) number = le.Number;
-        cfg.Log($"FAILED: {msg}\n  T-SQL: {original}\n  PgSQL: {translated}");
-        w.Message(true, number, 16, msg, Server);
+        cfg.Log($"FAILED: {Text(e)}\n  T-SQL: {original}\n  PgSQL: {translated}");
+        w.Message(true, Number(e), 16, Text(e), Server);
         w.Done(doneTok, TdsWriter.DONE_ERROR | (doneTok == 0xFF ? TdsWriter.DONE_MORE : 0), 0, 0);
         return false;
     }
+
+    static string Text(Exception e) => e is PostgresException pe ? pe.MessageText + (pe.Detail != null ? " " + pe.Detail : "") : e.Message;
+
+    // SQL Server's error number for a PostgreSQL error, where the code may look at it
+    static int Number(Exception e) => e switch
+    {
+        PostgresLikeException le => le.Number,
+        PostgresException pe => pe.SqlState switch
+        {
+            "42P01" => 208, "42703" => 207, "42883" => 195, "42601" => 102, "23505" => 2627, "23503" => 547,
+            "23502" => 515, "22012" => 8134, "40001" or "40P01" => 1205, "22001" => 8152, "57014" => 3617, _ => 50000
+        },
+        OperationCanceledException => 3617,
+        _ => 50000
+    };
 }
 
 class PostgresLikeException : Exception
