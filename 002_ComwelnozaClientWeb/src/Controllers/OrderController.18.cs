@@ -6,6 +6,7 @@ using Com._welnoza.ClientWeb.Common;
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Utilities;
 using System.Collections.Generic;
+using MvcPager;
 
 namespace Com._welnoza.ClientWeb.Controllers
 {
@@ -82,7 +83,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 materialSelectQuery = materialSelectQuery.Where(x => x.IsActive == true);
             }
             // Groups are keyed on both category id and category name. They are materialized here,
-            // so the sort by MaterialNameCn and the projection below run in memory.
+            // so the sort by name and the projection below run in memory.
             var groupedMaterial = materialSelectQuery.GroupBy(x => new
             {
                 CategoryId = x.CategoryId,
@@ -93,18 +94,16 @@ namespace Com._welnoza.ClientWeb.Controllers
                 var d = new GroupedMaterial();
                 d.Id = item.Key.CategoryId;
                 d.Name = item.Key.Name;
-                // Null prices are sent as 0, so the client always receives numbers.
-                d.List = item.ToList().OrderBy(x => x.MaterialNameCn).Select(x => new GroupedMaterialDetail
+                d.List = item.ToList().OrderBy(x => x.Name).Select(x => new GroupedMaterialDetail
                 {
-                    Value = x.Id,
-                    Text = x.MaterialNameCn,
-                    Spec = x.MaterialSpec,
-                    UnitId = x.UnitId,
-                    UnitText = x.Unit.UnitCn,
-                    BasicPrice = x.BasicPrice ?? 0,
-                    LimitPriceA = x.LimitPriceA ?? 0,
-                    LimitPriceB = x.LimitPriceB ?? 0,
-                    LimitPriceC = x.LimitPriceC ?? 0
+                    Id = x.Id,
+                    Name = x.Name,
+                    PriceUnitId = x.PriceUnitId,
+                    UnitName = x.PriceUnit.Name,
+                    PriceType = x.PriceUnit.PriceType,
+                    CostPrice = x.CostPrice,
+                    SailPrice = x.SailPrice,
+                    FactoryPrice = x.FactoryPrice
                 }).ToList();
                 groupedMaterialList.Add(d);
             }
@@ -128,7 +127,7 @@ namespace Com._welnoza.ClientWeb.Controllers
         {
             var model = new QueryPriceModel();
             model.OrderTemplate = GetOrderTemplate().Template;
-            model.Orders = SearchOrderForQueryPrice(sCustomerNo, sCategory);
+            model.Orders = GetOrderDetails(sCustomerNo, sCategory);
             model.DdlCustomer = BindCustomerDdl();
             model.DdlFactory = BindFactoryDdl(false, true);
             return View(model);
@@ -139,7 +138,7 @@ namespace Com._welnoza.ClientWeb.Controllers
         {
             var model = new OrderList();
             var pagerConfig = GetPagerConfig(page);
-            model.Query = SearchOrderForRecycle();
+            model.Query = GetOrders();
             // The total is counted on the full query before paging, so the pager knows the total
             // number of records, not just those on the current page.
             pagerConfig.TotalRecord = model.Query.Count();
@@ -160,7 +159,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             // The template is deserialized and then serialized again. This keeps only the members
             // of OrderTemplateSimpleModel in the JSON given to the view.
             var templateContent = serializer.Deserialize(template.Template, typeof(List<OrderTemplateSimpleModel>)) as List<OrderTemplateSimpleModel>;
-            SetDate(model);
+            InitViewModel(model);
             model.OrderNo = AUTO_NUMBER;
             model.OrderTemplate = serializer.Serialize(templateContent);
             model.TemplateNo = template.TemplateNo;
@@ -199,7 +198,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                         CopyOrderDetail(detail, item);
                         detailsList.Add(detail);
                     }
-                    model.MarketAmount = model.OrderDetail.Sum(d => d.MarketPrice * d.Quantity ?? 0);
+                    model.MarketAmount = model.OrderDetail.Sum(d => d.Price * d.Number);
                     model.Amount = model.MarketAmount;
                     model.OrderDetailString = serializer.Serialize(detailsList);
                 }
@@ -208,6 +207,60 @@ namespace Com._welnoza.ClientWeb.Controllers
             model.HideFactory = !GetLoginUser().PermissionList.Contains("50bda2a1-d564-440f-91d8-a7b3592a8814");
             // The quick-create form reuses the Edit view.
             return View("Edit", model);
+        }
+
+        /// <summary>
+        /// 计价单位下拉（不含空白项），Addition1 为计价方式
+        /// </summary>
+        private List<SimpleItemList> BindPriceUnitDdlWithoutBlank()
+        {
+            return Context.PriceUnit.OrderBy(m => m.Name).ToList().Select(m => new SimpleItemList
+            {
+                ItemValue = m.Id.ToString(),
+                ItemText = m.Name,
+                Addition1 = m.PriceType.ToString()
+            }).ToList();
+        }
+
+        /// <summary>
+        /// 回收站的查询下拉：客户、订单状态
+        /// </summary>
+        private void SetSelectListForRecycle(OrderList model)
+        {
+            model.DdlCustomer = BindCustomerDdl();
+            model.DdlStatus = BindOrderStatusDdl();
+        }
+
+        /// <summary>
+        /// 回收站的用户下拉
+        /// </summary>
+        private void SetRecycleUsers(OrderList model)
+        {
+            model.DdlUser = BindUserDdl();
+        }
+
+        /// <summary>
+        /// 复制订单明细的内容（不含主键、订单编号与导航属性），用于以旧订单为底新建订单
+        /// </summary>
+        private void CopyOrderDetail(OrderDetail target, OrderDetail source)
+        {
+            target.Detail = source.Detail;
+            target.DetailText = source.DetailText;
+            target.Category = source.Category;
+            target.CategoryName = source.CategoryName;
+            target.ReportCategory = source.ReportCategory;
+            target.Number = source.Number;
+            target.Price = source.Price;
+            target.Amount = source.Amount;
+            target.Memo = source.Memo;
+            target.OrderName = source.OrderName;
+            target.PriceUnitId = source.PriceUnitId;
+            target.MaterialId = source.MaterialId;
+            target.MaterialCostPrice = source.MaterialCostPrice;
+            target.MaterialName = source.MaterialName;
+            target.StockNumber = source.StockNumber;
+            target.Technic = source.Technic;
+            target.TechnicText = source.TechnicText;
         }
     }
 }

@@ -5,6 +5,7 @@ using System.Web;
 using System.Web.Mvc;
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Utilities;
+using Com._welnoza.ClientWeb.Common;
 using System.Runtime.CompilerServices;
 
 namespace Com._welnoza.ClientWeb.Controllers
@@ -51,7 +52,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 
                 Order order = new Order();
                 order.RecordChannel = 1; //0.网上下单  1.大师兄软件  2.网站电话商机(暂无)
-                order.EditModel = (int)EditModel.Simple;
+                order.EditModel = (int)OrderEditType.极速开单;
                 order.CreatedTime = DateTime.Now;
                 order.OrderTemplate = "";
                 order.TransactionDate = orderItem.TransactionDate;
@@ -106,7 +107,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 order.WidthUnit = orderItem.WidthUnit;
 				// Runs after the basic fields are filled, so it sees the assigned order number,
 				// template and width unit.
-				SimpleInitOrder(orderItem, order);
+				SetOrderTaxInfo(orderItem, order);
 
                 if (orderItem.PrePaid != null)
                 {
@@ -207,7 +208,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                         {
                             // The cost is the material's cost price plus the technic cost. A
                             // material id missing from the table throws here.
-                            orderDetail.MaterialCostPrice = mtList.FirstOrDefault(c => c.MaterialId == item.MaterialId.Value).CostPrice + GetTechnicPriceFromTechnicObject(orderDetail.MaterialId, orderDetail.Technic); //记录材料成本,包含工艺成本
+                            orderDetail.MaterialCostPrice = mtList.FirstOrDefault(c => c.Id == item.MaterialId.Value).CostPrice + GetTechnicPriceFromTechnicObject(orderDetail.MaterialId, orderDetail.Technic); //记录材料成本,包含工艺成本
                         }
                       
                         order.OrderDetail.Add(orderDetail);
@@ -309,7 +310,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                     {
                         FactoryOrderNo = factoryOrderNo,
                         OrderName = string.Join("<br/>", factoryOs.Select(f => f.OrderName).ToList()),
-                        PaymentStatus = ((int)PaymentStatus.WaitPayment).ToString(),
+                        PaymentStatus = ((int)OrderPaymentStatus.未支付).ToString(),
                         FactoryNo = fGrp.Key,
                         MarketAmount = factoryOs.Sum(s => s.MarketAmount),
                         Amount = factoryOs.Sum(s => s.Amount),
@@ -324,7 +325,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                         CreateTime = order.CreatedTime,
                         IsInvoiced = false,
                         EditModel = 2,
-                        TemplateType = (int)OrderTemplateType.Common,
+                        TemplateType = (int)FactoryTemplateType.客户订单模板,
                         WidthUnit = order.WidthUnit
                     };
 
@@ -399,5 +400,29 @@ namespace Com._welnoza.ClientWeb.Controllers
             }
             return result;
         }       
+
+        /// <summary>
+        /// 外协订单编号前缀
+        /// </summary>
+        private const string FactoryOrderNoBiginPrefix = "G";
+
+        /// <summary>
+        /// 新外协订单号：G 加交易日期 yyyyMMdd 加三位流水号（当日已有最大流水号加1），如 G20260105003
+        /// </summary>
+        private string GetNewFactoryOrderNo(DateTime transactionDate)
+        {
+            string prefix = FactoryOrderNoBiginPrefix + transactionDate.ToString("yyyyMMdd");
+            var factoryOrderNos = Context.FactoryOrder.Where(m => m.FactoryOrderNo.StartsWith(prefix)).Select(m => m.FactoryOrderNo).ToList();
+            int max = 0;
+            foreach (var factoryOrderNo in factoryOrderNos)
+            {
+                int sn;
+                if (int.TryParse(factoryOrderNo.Substring(prefix.Length), out sn) && sn > max)
+                {
+                    max = sn;
+                }
+            }
+            return prefix + (max + 1).ToString().PadLeft(3, '0');
+        }
     }
 }

@@ -56,7 +56,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 
                 // The log is built from the stored Amount before it is overwritten, so it compares
                 // the old value with the new RealAmount; it must run before the assignment below.
-                OrderLog orderLog = CreateOrderLogForSimpleUpdate(order.OrderNo, model.Amount, order.RealAmount);
+                OrderLog orderLog = LogOrder(order.OrderNo, model.Amount, order.RealAmount);
                 if (orderLog != null)
                 {
                     orderLog.IsPublic = false;
@@ -84,7 +84,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 baseBll.SetOrderPaymentStatus(model);
                 model.ExpectDeliveryDate = order.ExpectDeliveryDate;
                 model.IsInvoiced = order.IsInvoiced;
-                SetOrderExtendInfo(order, model);
+                SetOrderTaxInfo(order, model);
 
 
                 #region 增加或更新OrderDetail
@@ -189,7 +189,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 }
 
                 //订单明细全部保存的时候补上
-                model.OrderName = string.Join(",", model.OrderDetail.Where(m=>m.IsSubject==true).Select(m => m.OrderName).ToList());
+                model.OrderName = string.Join(",", model.OrderDetail.Where(m => !string.IsNullOrEmpty(m.OrderName)).Select(m => m.OrderName).ToList());
 
                 #region 订单工作流
 
@@ -252,9 +252,9 @@ namespace Com._welnoza.ClientWeb.Controllers
                     Context.SaveChanges();
                     //无消息广播权限
                     if (GetLoginUser().PermissionList.Contains("P0101"))
-                        result.Data = new Models.MessageModel<int>(0);
+                        result.Data = new Models.ResultMsg<int>(0);
                     else
-                        result.Data = new Models.MessageModel<int>(9);
+                        result.Data = new Models.ResultMsg<int>(9);
                 }
                 catch (Exception ex)
                 {
@@ -281,9 +281,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             // An unknown MaterialId leaves material null and the next line throws.
             Material material = Context.Material.FirstOrDefault(m => m.Id == MaterialId);           
 
-            // Finishing prices are stored as a percentage of the material price, e.g. 10 on a
-            // price of 200 gives 20.
-            List<Models.technic> technicList = material.MaterialTechnic.Select(m => new Models.technic(m.Id,m.Technic + "【" + m.TechnicUnit + "】",m.TechnicPrice * material.Price / 100, m.TechnicCost)).ToList();
+            List<Models.technic> technicList = material.MaterialTechnic.Select(m => new Models.technic(m.Id, m.Technic.Name, m.SailPrice, m.CostPrice)).ToList();
 
             if (CustomerNo.HasValue)
             {
@@ -294,16 +292,16 @@ namespace Com._welnoza.ClientWeb.Controllers
                     // so the page keeps its own default.
                     if (customerMaterial.SailPrice.HasValue)
                     {
-                        result.Data = new Models.MessageModel<decimal, int, List<Models.technic>>(0, customerMaterial.SailPrice.Value, material.PriceUnit.Id, technicList);
+                        result.Data = new Models.ResultMsg<int, decimal, int, List<Models.technic>>(0, customerMaterial.SailPrice.Value, material.PriceUnit.Id, technicList);
                         return result;
                     }
                 }
 
-                result.Data = new Models.MessageModel<decimal, int, List<Models.technic>>(0, 0, material.PriceUnit.Id, technicList);
+                result.Data = new Models.ResultMsg<int, decimal, int, List<Models.technic>>(0, 0, material.PriceUnit.Id, technicList);
             }
             else
             {
-                result.Data = new Models.MessageModel<decimal, int, List<Models.technic>>(0, 0, material.PriceUnit.Id, technicList);
+                result.Data = new Models.ResultMsg<int, decimal, int, List<Models.technic>>(0, 0, material.PriceUnit.Id, technicList);
             }
             return result;
         }

@@ -71,7 +71,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             viewModel.RouterDirectory.Add("endDate", sEndDate);
             viewModel.RouterDirectory.Add("key", sKey);
 
-            var list = Query(sCustomerName, sBeginDate, sEndDate, sKey);
+            var list = GetQuotations(sCustomerName, sBeginDate, sEndDate, sKey);
 
             // Count runs as a separate query before the page is fetched, so the total and the page
             // can differ if rows change in between.
@@ -100,7 +100,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             OrderTemplateModel orderTemplate = GetOrderTemplate();
 
             // 初始化下拉表值
-            InitialDdl(viewModel);
+            InitViewModel(viewModel);
             // 设置模板
             viewModel.OrderTemplateString = orderTemplate.Template;
             viewModel.TemplateNo = orderTemplate.TemplateNo;
@@ -155,7 +155,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             }
 
             viewModel.BindFromOrderEntity(dbOrder);
-            InitialDdl(viewModel);
+            InitViewModel(viewModel);
             // Passing the quotation Id lets the customer dropdown include this quotation's
             // customer.
             CheckAndFillCustomerDdl(null, Id, viewModel.DdlCustomer);
@@ -244,7 +244,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 // EditModel 1 is set on every quotation created here.
                 order.EditModel = 1;
 
-                InitialOrderAddress(orderItem, order);
+                SetQuotationTaxInfo(orderItem, order);
 
                 var Materials = Context.Material.ToList();
                 foreach (var d in orderDetailsList)

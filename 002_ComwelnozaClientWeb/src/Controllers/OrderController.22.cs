@@ -6,6 +6,7 @@ using System.Web.Mvc;
 using Com._welnoza.ClientWeb.Models;
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Utilities;
+using Com._welnoza.ClientWeb.Common;
 using System.Data.Common;
 using System.Data.SqlClient;
 using System.Web.Script.Serialization;
@@ -44,7 +45,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             // The log is built from the stored amount and the new amount before the header is
             // overwritten on line 75; moving it after that would compare the new amount with
             // itself.
-            QuotationLog log = CreateQuotationLogItem(order.Id, quotation.Amount, order.RealAmount);
+            QuotationLog log = LogQuotation(order.Id, quotation.Amount, order.RealAmount);
             if (log != null)
             {
                 Context.QuotationLog.Add(log);
@@ -86,7 +87,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             quotation.FeeOther = order.FeeOther == null ? null : (decimal?)Math.Round(order.FeeOther.Value, 2); ;
             quotation.QuotationDate = order.QuotationDate;
             quotation.Memo = order.Memo;
-            UpdateBasicInfoExtra(order, quotation);
+            SetQuotationTaxInfo(order, quotation);
             #endregion 更改旧头数据
 
             #region 更改旧细数据并追加新细数据
@@ -122,7 +123,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                     };
                     if (detailItem.MaterialId != null)
                     {
-                        var unprocessedMat = materials.FirstOrDefault(m => m.MaterialId == d.MaterialId);
+                        var unprocessedMat = materials.FirstOrDefault(m => m.Id == d.MaterialId);
                         decimal techPrice = GetTechnicPriceFromTechnicObject(detailItem.MaterialId, detailItem.Technic);
                         // Material cost is the material's CostPrice plus the technic surcharge;
                         // for example, a CostPrice of 3.50 plus a technic price of 1.20 gives
@@ -143,7 +144,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                         if (d.MaterialId != null && (dbRecord.MaterialId != d.MaterialId || dbRecord.Technic != d.Technic))
                         {
                             // 如果productList发生了改变，那么resetMaterialCost
-                            var unprocessedMat = materials.FirstOrDefault(m => m.MaterialId == d.MaterialId);
+                            var unprocessedMat = materials.FirstOrDefault(m => m.Id == d.MaterialId);
                             decimal techPrice = GetTechnicPriceFromTechnicObject(d.MaterialId, d.Technic);
                             dbRecord.MaterialCostPrice = unprocessedMat.CostPrice + techPrice; // v1.8.9 版本开始读取纸张单价表CostPrice
                         }
@@ -251,7 +252,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 ContactNo = orignialQ.ContactNo,
                 Contact = orignialQ.Contact,
                 
-                PaymentStatus = ((int)PaymentStatus.未支付).ToString(), // 新建订单改动4处，尽量保证字段值与业务说明的准确度高
+                PaymentStatus = ((int)OrderPaymentStatus.未支付).ToString(), // 新建订单改动4处，尽量保证字段值与业务说明的准确度高
                 Amount = orignialQ.Amount,
                 Creator = orignialQ.Creator,
                 CreatedTime = now,
@@ -260,7 +261,6 @@ namespace Com._welnoza.ClientWeb.Controllers
                 OrderTemplate = "", // 旧数据库里是空表，所以这里暂时空下来。
                 Memo = orignialQ.Memo,
                 OrderStatusNo = Context.OrderStatus.FirstOrDefault(os => os.IsBegin == true).StatusNo,
-                IsSubOrder = false,
                 QueryCode = GetOrderQueryNo(),
                 Approved = true, // v1.8.0 全部变成无须审核
                 IsDelivery = true, // v1.8.0 全部变成无须审核
@@ -271,7 +271,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 FeeDelivery = orignialQ.FeeDelivery,
                 FeeDesign = orignialQ.FeeDesign,
                 FeeOther = orignialQ.FeeOther,
-                RecordChannel = (int)RecordChannel.订单,
+                RecordChannel = (int)OrderRecordChannel.PC网页,
                 CreatorId = orignialQ.CreatorId,
                 IsInvoiced = false,
                 EditModel = orignialQ.EditModel, // v1.6.8

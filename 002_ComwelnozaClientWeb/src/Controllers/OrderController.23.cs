@@ -48,33 +48,26 @@ namespace Com._welnoza.ClientWeb.Controllers
                     plo.History += "<br/>";
                 }
 
-                // Lines are sorted by their Number so they display in quotation order. ItemAmount
-                // is rounded half away from zero, so 2.5 becomes 3 and -2.5 becomes -3.
+                // Lines are sorted by their Number so they display in quotation order.
                 List<QuotationDetails> qds = order.QuotationDetail.Select(s => new QuotationDetails { 
                     QuotationId = s.QuotationId,
                     Id = s.Id,
                     Number = s.Number,
-                    ProductId = s.ProductId,
-                    ProductName = s.ProductName,
-                    NumberId = s.NumberId,
-                    NumberName = s.NumberName,
-                    Model = s.Model,
-                    FromPlace = s.FromPlace,
-                    Depth = s.Depth,
-                    Height = s.Height,
-                    Width = s.Width,
-                    Color = s.Color,
-                    Count = s.Count,
-                    DeliveryMaterial = s.DeliveryMaterial,
-                    DeliveryUnit = s.DeliveryUnit,
-                    DeliveryMemo = s.DeliveryMemo,
-                    DeliveryCategory = s.DeliveryCategory,
-                    Point = s.Point,
-                    ItemAmount = (int)Math.Round(s.ItemAmount, 0, MidpointRounding.AwayFromZero),
-                    MarketPrice = s.MarketPrice,
-                    TotalMarketPrice = s.TotalMarketPrice,
-                    DesiredPrice = s.DesiredPrice,
-                    Discount = s.Discount
+                    QuotationName = s.QuotationName,
+                    Detail = s.Detail,
+                    DetailText = s.DetailText,
+                    Category = s.Category,
+                    CategoryName = s.CategoryName,
+                    ReportCategory = s.ReportCategory,
+                    MaterialId = s.MaterialId,
+                    MaterialName = s.MaterialName,
+                    PriceUnitId = s.PriceUnitId,
+                    UnitName = s.PriceUnit == null ? "" : s.PriceUnit.Name,
+                    Price = s.Price,
+                    Amount = s.Amount,
+                    Memo = s.Memo,
+                    Technic = s.Technic,
+                    TechnicText = s.TechnicText
                 }).OrderBy(o => o.Number).ToList();
                 plo.QuotationDetails = qds;
                 jr.Data = new { code = 0, data = plo };
@@ -116,11 +109,11 @@ namespace Com._welnoza.ClientWeb.Controllers
             pqm.ColumnCount = 5 + (pqm.Settings.PrintDeliveryMaterial ? 1 : 0) + (pqm.Settings.PrintDeliveryUnit ? 1 : 0) + (pqm.Settings.PrintDeliveryMemo ? 1 : 0) + (pqm.Settings.PrintDeliveryCategory ? 1 : 0);
             pqm.ColumnSpan1 = 3;
             var odgs = pqm.Orders.GroupBy(s => s.QuotationId);
-            pqm.TotalDiscount = odgs.Sum(s => s.Key == 118 && s.First().Discount.HasValue ? s.First().Discount.Value - 0.55m : s.Sum(sm => sm.Discount.HasValue ? sm.Discount.Value : 0));
-            // Lines with no market price or desired price count as zero, so partly priced
-            // quotations still produce a total.
-            pqm.TotalMarketAmount = odgs.Sum(s => s.Sum(sm => sm.TotalMarketPrice.HasValue ? sm.TotalMarketPrice.Value : 0));
-            pqm.TotalAmount = odgs.Sum(s => s.Sum(sm => sm.DesiredPrice.HasValue ? sm.DesiredPrice.Value : 0));
+            // Discount and market amount are stored on the quotation header, so each selected
+            // quotation adds them once; the amount is the sum of its lines.
+            pqm.TotalDiscount = odgs.Sum(s => s.Key == 118 && s.First().Quotation.Discount.HasValue ? s.First().Quotation.Discount.Value - 0.55m : (s.First().Quotation.Discount ?? 0));
+            pqm.TotalMarketAmount = odgs.Sum(s => s.First().Quotation.MarketAmount);
+            pqm.TotalAmount = odgs.Sum(s => s.Sum(sm => sm.Amount));
             // Fees are stored on the quotation header, not on its lines, so each selected
             // quotation adds its fees once through its first line rather than once per line.
             pqm.FeeDelivery = odgs.Sum(s => s.First().Quotation.FeeDelivery);

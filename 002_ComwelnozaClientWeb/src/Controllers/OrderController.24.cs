@@ -14,6 +14,7 @@ using NPOI.SS.Util;
 
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Models;
+using MvcPager;
 using Com._welnoza.ClientWeb.Utilities;
 using System.Runtime.CompilerServices;
 using System.Data.Entity;
@@ -143,13 +144,13 @@ namespace Com._welnoza.ClientWeb.Controllers
             var orders = from order in printQuotation.Orders
                          group order by order.QuotationId;
 
-            printQuotation.TotalDiscount = orders.Sum(t => t.Sum(e => e.MarketAmount - e.Amount));
-            printQuotation.TotalMarketAmount = orders.Sum(t => t.Sum(e => e.MarketAmount));
+            printQuotation.TotalDiscount = orders.Sum(t => t.First().Quotation.MarketAmount - t.Sum(e => e.Amount));
+            printQuotation.TotalMarketAmount = orders.Sum(t => t.First().Quotation.MarketAmount);
             printQuotation.TotalAmount = orders.Sum(t => t.Sum(e => e.Amount));
-            printQuotation.FeeDelivery = orders.Sum(t => t.Sum(e => e.FeeDelivery));
-            printQuotation.FeeDesign = orders.Sum(t => t.Sum(e => e.FeeDesign));
-            printQuotation.FeeInstallation = orders.Sum(t => t.Sum(e => e.FeeInstallation));
-            printQuotation.FeeOther = orders.Sum(t => t.Sum(e => e.FeeOther));
+            printQuotation.FeeDelivery = orders.Sum(t => t.First().Quotation.FeeDelivery);
+            printQuotation.FeeDesign = orders.Sum(t => t.First().Quotation.FeeDesign);
+            printQuotation.FeeInstallation = orders.Sum(t => t.First().Quotation.FeeInstallation);
+            printQuotation.FeeOther = orders.Sum(t => t.First().Quotation.FeeOther);
             printQuotation.OrderMemo = string.Join(";", orders.Where(t => !string.IsNullOrEmpty(string.Concat(t.Select(e => e.Memo)))).Select(t => string.Concat(t.Select(e => e.Memo))));
             var SummaryRow = sheet.CreateRow(currenRowt++);
             SummaryRow.CreateCell(0).SetCellValue(string.Format("{0}{1}{2}{3}金額：{4}{5}總金額：{6} ", (printQuotation.FeeInstallation > 0 ? string.Format("設置費：${0} ", printQuotation.FeeInstallation) : ""), (printQuotation.FeeDelivery > 0 ? string.Format("運送費：${0} ", printQuotation.FeeDelivery) : ""), (printQuotation.FeeDesign > 0 ? string.Format("設計費：${0} ", printQuotation.FeeDesign) : ""), (printQuotation.FeeOther > 0 ? string.Format("其它費：${0} ", printQuotation.FeeOther) : ""), string.Format("${0}", printQuotation.TotalMarketAmount), printQuotation.TotalDiscount == 0 ? "" : string.Format(" 折讓：${0} ", printQuotation.TotalDiscount), string.Format("${0}", printQuotation.TotalAmount)));

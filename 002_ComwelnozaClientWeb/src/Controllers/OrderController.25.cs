@@ -7,6 +7,7 @@ using System.Linq;
 using System.Web.Mvc;
 using NPOI.SS.UserModel;
 using Com._welnoza.ClientWeb.Utilities;
+using Com._welnoza.ClientWeb.Common;
 
 namespace Com._welnoza.ClientWeb.Controllers
 {
@@ -17,7 +18,7 @@ namespace Com._welnoza.ClientWeb.Controllers
         /// </summary>
         public ActionResult PrintDeliveryExcel(string OrderNos)
         {
-            bool hasPermission = GetLoginUser().Permissions.Contains((int)Enums.Node.PrintDeliveryExcel);
+            bool hasPermission = GetLoginUser().PermissionList.Contains(PT_PermissionType.P1_客户订单_订单金额显示);
             
             //Nos用來比對工單號
             var orderNos = OrderNos.Substring(0, OrderNos.Length).Split(',');
@@ -193,15 +194,15 @@ namespace Com._welnoza.ClientWeb.Controllers
             //加總項目
             var group = Delivery.Orders.GroupBy(m => m.OrderNo);
 
-            Delivery.TotalDiscount = group.Sum(m => m.First().Order.TotalDiscount);
-            Delivery.TotalMarketAmount = group.Sum(m => m.First().Order.TotalMarketAmount);
-            Delivery.TotalAmount = group.Sum(m => m.First().Order.TotalAmount);
-            Delivery.TotalPaid = group.Sum(m => m.First().Order.TotalPaid);
+            Delivery.TotalDiscount = group.Sum(m => m.First().Order.Discount ?? 0);
+            Delivery.TotalMarketAmount = group.Sum(m => m.First().Order.MarketAmount);
+            Delivery.TotalAmount = group.Sum(m => m.First().Order.Amount);
+            Delivery.TotalPaid = group.Sum(m => m.First().Order.Paid ?? 0);
             Delivery.TotalUnpaid = Delivery.TotalAmount - Delivery.TotalPaid;
             Delivery.FeeDelivery = group.Sum(m => m.First().Order.FeeDelivery);
-            Delivery.FeeDesign = group.Sum(m => m.First().Order.FeeDelivery2);
-            Delivery.FeeInstallation = group.Sum(m => m.First().Order.FeeDelivery2);
-            Delivery.FeeOther = group.Sum(m => m.First().Order.FeeDelivery);
+            Delivery.FeeDesign = group.Sum(m => m.First().Order.FeeDesign);
+            Delivery.FeeInstallation = group.Sum(m => m.First().Order.FeeInstallation);
+            Delivery.FeeOther = group.Sum(m => m.First().Order.FeeOther);
             Delivery.FeeTax = group.Sum(m => m.First().Order.FeeTax);
             Delivery.OrderMemo = string.Join(",", group.Where(m => m.First().Order.Memo != null).Select(m => $"{m.First().OrderNo} {m.First().Order.Memo}"));
 

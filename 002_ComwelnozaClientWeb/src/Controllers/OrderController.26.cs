@@ -8,6 +8,7 @@ using System.Web;
 using System.Web.Mvc;
 using Com._welnoza.ClientWeb.Models;
 using Com._welnoza.ClientWeb.Database;
+using Com._welnoza.ClientWeb.Resources;
 using System.ComponentModel;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.Util;
@@ -183,13 +184,13 @@ namespace Com._welnoza.ClientWeb.Controllers
             var temp = from o in delivery.Orders
                        group o by o.OrderNo into gr
                        select gr;
-            delivery.TotalDiscount = temp.Sum(i => i.First().Order.DiscountPrice);
-            delivery.TotalMarketAmount = temp.Sum(i => i.First().Order.OrderMarketAmount);
-            delivery.TotalAmount = temp.Sum(i => i.First().Order.OrderPrice - i.First().Order.ExtraPrice + i.First().Order.DeliveryPrice);
-            delivery.TotalPaid = temp.Sum(i => i.First().Order.AdvancedPayment);
+            delivery.TotalDiscount = temp.Sum(i => i.First().Order.Discount ?? 0);
+            delivery.TotalMarketAmount = temp.Sum(i => i.First().Order.MarketAmount);
+            delivery.TotalAmount = temp.Sum(i => i.First().Order.Amount);
+            delivery.TotalPaid = temp.Sum(i => i.First().Order.Paid ?? 0);
             delivery.TotalUnpaid = delivery.TotalAmount - delivery.TotalPaid;
 
-            delivery.OrderMemo = String.Join(";", temp.Where(i => !string.IsNullOrEmpty(i.First().Order.OrderMemo)).Select(i => i.First().Order.OrderMemo));
+            delivery.OrderMemo = String.Join(";", temp.Where(i => !string.IsNullOrEmpty(i.First().Order.Memo)).Select(i => i.First().Order.Memo));
 
 
             #region 备注

@@ -201,7 +201,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 
             #region 计算合计 和 打印 每个项目聚合结果
             var gOrder = dm.Orders.GroupBy(s => s.OrderNo);
-            dm.TotalDiscount = gOrder.Sum(s => s.First().Order.Discount);
+            dm.TotalDiscount = gOrder.Sum(s => s.First().Order.Discount ?? 0);
             dm.TotalMarketAmount = gOrder.Sum(s => s.First().Order.MarketAmount);
             dm.TotalAmount = gOrder.Sum(s => s.First().Order.Amount);
             dm.TotalPaid = gOrder.Sum(s => s.First().Order.Paid.HasValue ? s.First().Order.Paid.Value : 0);
@@ -261,7 +261,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             qm.RouterDirectory.Add("sOrderAging", sOrderAging);
 
             ////构造查询条件，并执行查询
-            qm.Query = GetOrderAgingQuery(sCustomerNo, sContact, sCustomerName, sOrderAging);
+            qm.Query = GetOrders(sCustomerNo, sContact, sCustomerName, sOrderAging);
 
             ////计算翻页信息
             pager.TotalRecord = qm.Query.Count();
@@ -290,6 +290,14 @@ namespace Com._welnoza.ClientWeb.Controllers
 
             return View(qm);
 
+        }
+
+        /// <summary>
+        /// 在会话中保存订单账龄的查询条件
+        /// </summary>
+        private void SaveOrderAgingQueryModel(Com._welnoza.ClientWeb.Models.OrderAging model)
+        {
+            Session["OrderAgingQueryModel"] = model.RouterDirectory;
         }
     }
 }

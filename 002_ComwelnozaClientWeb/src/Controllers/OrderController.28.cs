@@ -22,7 +22,7 @@ namespace Com._welnoza.ClientWeb.Controllers
         {
             // PaymentStatus is stored as a string, so the enum's numeric value is compared as
             // text.
-            var paymentStatus = ((int)PaymentStatus.支付成功).ToString();
+            var paymentStatus = ((int)OrderPaymentStatus.已支付).ToString();
 
             var queryable = from item in Context.Order
                             where item.IsActive && item.Approved && item.PaymentStatus != paymentStatus && item.Amount > 0
@@ -65,7 +65,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             if (orderAging != null)
             {
                 DateTime? beginDate = null;
-                DateTime? endDate = null;
+                DateTime endDate;
                 // The band's bounds come back through beginDate and endDate; a null beginDate
                 // means the band has no lower limit, so only the upper bound is applied.
                 this.DetermineOderAgingDate((OrderAgingType)orderAging, out beginDate, out endDate);
@@ -73,8 +73,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 {
                     queryable = queryable.Where(p => p.TransactionDate >= beginDate);
                 }
-                // The upper bound is exclusive and applied even when endDate is null; a nullable
-                // comparison with null matches no rows, so the result is then empty.
+                // The upper bound is exclusive.
                 queryable = queryable.Where(p => p.TransactionDate < endDate);
             }
             // Sorting happens after every filter so the caller can page the result in

@@ -2,6 +2,7 @@ using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Models;
 using Com._welnoza.ClientWeb.Model;
 using Com._welnoza.ClientWeb.Utilities;
+using Com._welnoza.ClientWeb.Common;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using System;
@@ -21,19 +22,19 @@ namespace Com._welnoza.ClientWeb.Controllers
 
             // The count and the exported rows come from separate evaluations of the same source.
             // Export is capped at 30000 orders, and a notice row is added when more exist.
-            var source = GetOrderInfo(sCustomerNo, sContact, sCustomerName, sOrderAging);
+            var source = GetOrders(sCustomerNo, sContact, sCustomerName, sOrderAging);
             var count = source.Count();
 
             data.Orders = source.Take(30000).ToList();
 
             //Format order amount info by checking user's permission
-            FormatOrderAmount(data);
+            FormatOrderList(data);
 
             //创建Excel文件的对象
             var workbook = new HSSFWorkbook();
             var ms = new System.IO.MemoryStream();
             //添加一个sheet
-            var sheet1 = workbook.CreateSheet(Resources.AgingReport);
+            var sheet1 = workbook.CreateSheet(Resources.String.System.Resources.AgingReport);
 
             var ourCompany = GetCompanySettings();
 
@@ -68,7 +69,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             // This leaves a blank row between the address block and the title.
             index++;
 
-            sheet1.CreateRow(index++).CreateCell(4).SetCellValue(Resources.AgingReport);
+            sheet1.CreateRow(index++).CreateCell(4).SetCellValue(Resources.String.System.Resources.AgingReport);
             sheet1.GetRow(index - 1).GetCell(4).CellStyle = cellStyle;
 
             var headerText = string.Join(",",
@@ -429,7 +430,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             // This applies without permission P0407. Every amount, and the price and amount of
             // each detail line, is zeroed in place, so anything rendered from this object
             // afterwards shows zeros.
-            if (!GetLoginUser().PermissionList.Contains(PermissionKey.P0407))
+            if (!GetLoginUser().PermissionList.Contains(PT_PermissionType.P4_订单成本核算))
             {
                 order.Amount = 0;
                 order.Discount = 0;
@@ -513,7 +514,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             model.RouterDirectory.Add("sCustomerNo", sCustomerNo);
             model.RouterDirectory.Add("sUserName", sUserName);
 
-            var source = GetPaymentSource(sBeginDate, sEndDate, sCustomerNo, sPaymentType, sUserName, sCustomerName);
+            var source = getOrderPaymentQuery(sBeginDate, sEndDate, sCustomerNo, sPaymentType, sUserName, sCustomerName);
 
             pagerConfig.TotalRecord = source.Count();
             // An Entity Framework Sum over an empty query on a non-nullable value throws, because

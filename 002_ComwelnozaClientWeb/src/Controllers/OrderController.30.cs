@@ -210,5 +210,10 @@ namespace Com._welnoza.ClientWeb.Controllers
             return qOrderPayment;
         }
         #endregion
+
+        /// <summary>
+        /// 导出Excel文件的内容类型
+        /// </summary>
+        private const string CONTENT_TYPE = "application/vnd.ms-excel";
     }
 }

@@ -27,7 +27,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             json.JsonRequestBehavior = JsonRequestBehavior.AllowGet;
             var item = Context.Material.FirstOrDefault(x => x.Id == MaterialId);
             // This throws if MaterialId matches no material, because FirstOrDefault returns null.
-            var techs = item.MaterialTechnic.Select(x => new { x.Id, x.sTechnic, x.MachEmpPrice, x.TechFee }).ToList();
+            var techs = item.MaterialTechnic.Select(x => new { x.Id, sTechnic = x.Technic.Name, MachEmpPrice = x.FactoryPrice, TechFee = x.SailPrice }).ToList();
 
             CustomerMaterial customerMaterial = null;
             if (CustomerNo.HasValue)
@@ -84,7 +84,7 @@ namespace Com._welnoza.ClientWeb.Controllers
         {
             var model = new QuotationModel();
             var template = GetOrderTemplate();
-            FillDropDownList(model);
+            InitViewModel(model);
             model.OrderTemplateString = template.Template;
             model.TemplateNo = template.TemplateNo;
             model.QuotationDate = DateTime.Now;
@@ -113,7 +113,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             model.OrderTemplateString = quotationEntity.OrderTemplate.Template;
             model.BindFromOrderEntity(quotationEntity);
             model.QuotationId = quotationEntity.Id;
-            FillDropDownList(model);
+            InitViewModel(model);
             // The order number is passed as null so that the lookup goes by quotation id.
             CheckAndFillCustomerDdl(null, id, model.DdlCustomer);
             model.hContactNo = model.ContactNo;

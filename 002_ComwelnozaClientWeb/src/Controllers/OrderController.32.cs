@@ -24,7 +24,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 
             // The log is built from the stored amount before it is overwritten below; reordering
             // these steps would log the new amount against itself.
-            var quotationLog = MakeQuotationLog(order.Id, quotation.Amount, order.RealAmount);
+            var quotationLog = LogQuotation(order.Id, quotation.Amount, order.RealAmount);
             if (quotationLog != null)
             {
                 Context.QuotationLog.Add(quotationLog);
@@ -61,7 +61,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             quotation.QuotationDate = order.QuotationDate;
             quotation.Memo = order.Memo;
 
-            UpdateModifyInfo(order, quotation);
+            SetQuotationTaxInfo(order, quotation);
 
             // All materials are loaded once so each line's cost lookup happens in memory instead
             // of issuing one query per line.

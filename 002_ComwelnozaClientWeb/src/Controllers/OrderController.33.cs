@@ -25,7 +25,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             viewModel.RouterDirectory.Add("sBeginDate", sBeginDate);
             viewModel.RouterDirectory.Add("sEndDate", sEndDate);
 
-            var data = GetOrderArrearsList(sBeginDate, sEndDate);
+            var data = DataListPaidDebt(sBeginDate, sEndDate);
             config.TotalRecord = data.Count();
             // Totals are summed over all matching rows, not just the current page. With no rows
             // they keep their default values.
@@ -55,7 +55,7 @@ namespace Com._welnoza.ClientWeb.Controllers
         {
             List<OrderArrearsItem> projects = null;
 
-            var data = GetOrderArrearsList(sBeginDate, sEndDate);
+            var data = DataListPaidDebt(sBeginDate, sEndDate);
 
             // The full count is taken before the cap so the warning row below can tell whether
             // rows were dropped.
@@ -171,9 +171,9 @@ namespace Com._welnoza.ClientWeb.Controllers
 
             foreach (var t in items)
             {
-                // Only the first row matching material, technic, parameter and option is priced.
-                // Items with no matching row add nothing.
-                var o = mts.FirstOrDefault(m => m.MaterialId == materialId && m.TechnicId == t.TechnicId && m.ParamId == t.ParamId && m.ParamValue == t.OptionId);
+                // Only the first row matching material and technic is priced. Items with no
+                // matching row add nothing.
+                var o = mts.FirstOrDefault(m => m.MaterialId == materialId && m.TechnicId == t.TechnicId);
 
                 if (o != null)
                 {

@@ -106,6 +106,11 @@ namespace Com._welnoza.ClientWeb.Database {
 	    /// 工艺文本
 	    /// </summary>
 		public string TechnicText { get; set; }
+	    
+	    /// <summary>
+	    /// 报表打印标记（ORDER_PRODUCT_TAG），标为不打印的明细不计入报价单名称
+	    /// </summary>
+		public int IsReportPrint { get; set; }
 	
 	    public virtual Material Material { get; set; }
 	    public virtual PriceUnit PriceUnit { get; set; }

@@ -14,6 +14,11 @@ namespace Com._welnoza.ClientWeb.Models
 
         public string QuotationIds { get; set; }
 
+        /// <summary>
+        /// 所选报价单的主键
+        /// </summary>
+        public List<int> Nos { get; set; }
+
         public int ColumnSpan1 { get; set; }
 
         public int ColumnCount { get; set; }
