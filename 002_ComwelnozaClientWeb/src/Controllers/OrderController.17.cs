@@ -1,4 +1,5 @@
 using Com._welnoza.ClientWeb.Database;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
@@ -152,5 +153,52 @@ namespace Com._welnoza.ClientWeb.Controllers
             return result;
         }
 
+        /// <summary>
+        /// 复制订单明细的内容（不含主键、订单编号与导航属性），用于以旧订单为底新建订单
+        /// </summary>
+        private void CopyOrderDetail(OrderDetail target, OrderDetail source)
+        {
+            target.Detail = source.Detail;
+            target.DetailText = source.DetailText;
+            target.Category = source.Category;
+            target.CategoryName = source.CategoryName;
+            target.ReportCategory = source.ReportCategory;
+            target.Number = source.Number;
+            target.Price = source.Price;
+            target.Amount = source.Amount;
+            target.Memo = source.Memo;
+            target.OrderName = source.OrderName;
+            target.PriceUnitId = source.PriceUnitId;
+            target.MaterialId = source.MaterialId;
+            target.MaterialCostPrice = source.MaterialCostPrice;
+            target.MaterialName = source.MaterialName;
+            target.StockNumber = source.StockNumber;
+            target.Technic = source.Technic;
+            target.TechnicText = source.TechnicText;
+        }
+
+        /// <summary>
+        /// 外协订单编号前缀
+        /// </summary>
+        private const string FactoryOrderNoBiginPrefix = "G";
+
+        /// <summary>
+        /// 新外协订单号：G 加交易日期 yyyyMMdd 加三位流水号（当日已有最大流水号加1），如 G20260105003
+        /// </summary>
+        private string GetNewFactoryOrderNo(DateTime transactionDate)
+        {
+            string prefix = FactoryOrderNoBiginPrefix + transactionDate.ToString("yyyyMMdd");
+            var factoryOrderNos = Context.FactoryOrder.Where(m => m.FactoryOrderNo.StartsWith(prefix)).Select(m => m.FactoryOrderNo).ToList();
+            int max = 0;
+            foreach (var factoryOrderNo in factoryOrderNos)
+            {
+                int sn;
+                if (int.TryParse(factoryOrderNo.Substring(prefix.Length), out sn) && sn > max)
+                {
+                    max = sn;
+                }
+            }
+            return prefix + (max + 1).ToString().PadLeft(3, '0');
+        }
     }
 }

@@ -238,29 +238,5 @@ namespace Com._welnoza.ClientWeb.Controllers
         {
             model.DdlUser = BindUserDdl();
         }
-
-        /// <summary>
-        /// 复制订单明细的内容（不含主键、订单编号与导航属性），用于以旧订单为底新建订单
-        /// </summary>
-        private void CopyOrderDetail(OrderDetail target, OrderDetail source)
-        {
-            target.Detail = source.Detail;
-            target.DetailText = source.DetailText;
-            target.Category = source.Category;
-            target.CategoryName = source.CategoryName;
-            target.ReportCategory = source.ReportCategory;
-            target.Number = source.Number;
-            target.Price = source.Price;
-            target.Amount = source.Amount;
-            target.Memo = source.Memo;
-            target.OrderName = source.OrderName;
-            target.PriceUnitId = source.PriceUnitId;
-            target.MaterialId = source.MaterialId;
-            target.MaterialCostPrice = source.MaterialCostPrice;
-            target.MaterialName = source.MaterialName;
-            target.StockNumber = source.StockNumber;
-            target.Technic = source.Technic;
-            target.TechnicText = source.TechnicText;
-        }
     }
 }

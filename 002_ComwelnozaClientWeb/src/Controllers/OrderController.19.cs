@@ -400,29 +400,5 @@ namespace Com._welnoza.ClientWeb.Controllers
             }
             return result;
         }       
-
-        /// <summary>
-        /// 外协订单编号前缀
-        /// </summary>
-        private const string FactoryOrderNoBiginPrefix = "G";
-
-        /// <summary>
-        /// 新外协订单号：G 加交易日期 yyyyMMdd 加三位流水号（当日已有最大流水号加1），如 G20260105003
-        /// </summary>
-        private string GetNewFactoryOrderNo(DateTime transactionDate)
-        {
-            string prefix = FactoryOrderNoBiginPrefix + transactionDate.ToString("yyyyMMdd");
-            var factoryOrderNos = Context.FactoryOrder.Where(m => m.FactoryOrderNo.StartsWith(prefix)).Select(m => m.FactoryOrderNo).ToList();
-            int max = 0;
-            foreach (var factoryOrderNo in factoryOrderNos)
-            {
-                int sn;
-                if (int.TryParse(factoryOrderNo.Substring(prefix.Length), out sn) && sn > max)
-                {
-                    max = sn;
-                }
-            }
-            return prefix + (max + 1).ToString().PadLeft(3, '0');
-        }
     }
 }
