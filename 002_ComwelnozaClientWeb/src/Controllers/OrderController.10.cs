@@ -4,6 +4,7 @@ using System.Web;
 using System.Web.Mvc;
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Models;
+using Com._welnoza.ClientWeb.Model;
 using Com._welnoza.ClientWeb.Utilities;
 using NPOI.HSSF.UserModel;
 using System.Data.Entity.SqlServer;

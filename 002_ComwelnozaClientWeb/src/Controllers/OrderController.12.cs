@@ -39,7 +39,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                                                       string sUserName)
         {
             CustomerStatement cs = new CustomerStatement();
-            cs.Query = GetCustomerStatement(sStatus,
+            cs.Query = GetOrdersList(sStatus,
                                             sBeginDate,
                                             sEndDate,
                                             sCustomerNo,
@@ -66,7 +66,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             {
                 cs.Orders = cs.Query.ToList();
 
-                AddWhereClauseIntoCustomerStatement(cs);
+                CalculateOrderTotals(cs);
 
                 CompanySetting cSettings = GetCompanySettings();
                 int nRowsIndex = 0;

@@ -1,6 +1,8 @@
 namespace Com._welnoza.ClientWeb.Controllers
 {
+    using Com._welnoza.ClientWeb.Common;
     using Com._welnoza.ClientWeb.Database;
+    using Com._welnoza.ClientWeb.Models;
     using Com._welnoza.ClientWeb.Utilities;
     using System;
     using System.Linq;
@@ -29,7 +31,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             var wf = Context.WorkFlow.FirstOrDefault(o => o.WorkFlowNo == WorkFlowNo);
             if (wf == null)
             {
-                jr.Data = new JsonResponse(
+                jr.Data = new ResultMsg<ErrorCode, string>(
                     ErrorCode.NoEntityFound,
                     MSG_NoEntityFound);
                 return jr;
@@ -44,7 +46,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 
             if (step == null)
             {
-                jr.Data = new JsonResponse(
+                jr.Data = new ResultMsg<ErrorCode, string>(
                     ErrorCode.NoEntityFound,
                     MSG_NoEntityFound);
                 return jr;
@@ -66,7 +68,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                         ItemText = o.WorkFlowStepName
                     }).ToList();
             }
-            jr.Data = new JsonResponse<System.Collections.Generic.List<Common.SimpleItemList>>(
+            jr.Data = new ResultMsg<ErrorCode, System.Collections.Generic.List<Common.SimpleItemList>>(
                ErrorCode.Success,
                list);
             return jr;
@@ -88,7 +90,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             var step = Context.WorkFlowStep.FirstOrDefault(o => o.WorkFlowStepNo == WorkFlowStepNo);
             if (step == null)
             {
-                jr.Data = new JsonResponse(
+                jr.Data = new ResultMsg<ErrorCode, string>(
                     ErrorCode.NoEntityFound,
                     MSG_NoEntityFound);
                 return jr;
@@ -108,7 +110,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             }
             // The third value tells the client whether this step ends the workflow, as the string
             // "IsEndPoint" or "NotEndPoint".
-            jr.Data = new JsonResponse<System.Collections.Generic.List<Common.SimpleItemList>, string>(
+            jr.Data = new ResultMsg<ErrorCode, System.Collections.Generic.List<Common.SimpleItemList>, string>(
                 ErrorCode.Success,
                 list,
                 step.IsEndPoint ? "IsEndPoint" : "NotEndPoint");

@@ -11,6 +11,7 @@ using System.Web.Script.Serialization;
 using Com._welnoza.ClientWeb.Models;
 using Com._welnoza.ClientWeb.Model;
 using Com._welnoza.ClientWeb.Database;
+using OrderModel = Com._welnoza.ClientWeb.Models.OrderModel;
 
 namespace Com._welnoza.ClientWeb.Controllers
 {
@@ -56,7 +57,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             }
 
             //单据类型不一致
-            if(model.Orders.GroupBy(x=>x.TemplateNo).ToList().Count>1)
+            if(model.Orders.GroupBy(x=>x.Order.TemplateNo).ToList().Count>1)
             {
                 throw new Exception("单据类型不一致不能打印");
             }
@@ -150,7 +151,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                     }
 
                     //单据类型不一致
-                    if (model.Orders.GroupBy(x => x.TemplateNo).ToList().Count > 1)
+                    if (model.Orders.GroupBy(x => x.Order.TemplateNo).ToList().Count > 1)
                     {
                         throw new Exception("单据类型不一致不能打印");
                     }
@@ -194,7 +195,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             OrderModel model = new OrderModel();
             OrderTemplateModel template = GetOrderTemplate();
             JavaScriptSerializer serializer = new JavaScriptSerializer();
-            FillDefaultOrderInformation(model);
+            InitViewModel(model);
             model.OrderNo = AUTO_NUMBER;
             model.OrderTemplate = template.Template;
             model.TemplateNo = template.TemplateNo;

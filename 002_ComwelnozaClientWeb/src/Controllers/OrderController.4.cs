@@ -209,7 +209,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 
 
 
-            OrderLog log = CreateOrderLog(order.OrderNo, amount, order.Amount);
+            OrderLog log = LogOrder(order.OrderNo, amount, order.Amount);
             if (log != null)
             {
                 log.IsPublic = false;

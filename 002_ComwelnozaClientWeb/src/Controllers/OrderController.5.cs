@@ -18,6 +18,8 @@ namespace Com._welnoza.ClientWeb.Controllers
 {
     public partial class OrderController : BaseController
     {
+        private readonly UploadFileHelper _uploadFileHelper = new UploadFileHelper();
+
         #region  对外接口
         /// <summary>
         /// 添加一个新的订单
@@ -207,7 +209,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                     {
                         // The cost price is the material's cost plus the price of its technic.
                         // Lines with no MaterialId get no cost price.
-                        orderDetail.MaterialCostPrice = material.FirstOrDefault(c => c.MaterialId == d.MaterialId).CostPrice + GetTechnicPriceFromTechnicObject(orderDetail.MaterialId, orderDetail.Technic);
+                        orderDetail.MaterialCostPrice = material.FirstOrDefault(c => c.Id == d.MaterialId).CostPrice + GetTechnicPriceFromTechnicObject(orderDetail.MaterialId, orderDetail.Technic);
                     }
 
                     order.OrderDetail.Add(orderDetail);

@@ -46,7 +46,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             }
             // The log takes the stored amount before it is overwritten below, so this call must
             // stay ahead of the assignment to entity.Amount.
-            OrderLog orderLog = CreateOrderLog(order.OrderNo, entity.Amount, order.RealAmount);
+            OrderLog orderLog = LogOrder(order.OrderNo, entity.Amount, order.RealAmount);
             if (orderLog != null)
             {
                 // Manual edits of the order amount do not need to be made public.
@@ -75,7 +75,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             entity.ExpectDeliveryDate = order.ExpectDeliveryDate;
             entity.IsInvoiced = order.IsInvoiced;
 
-            UpdateDistance(order, entity);
+            SetOrderTaxInfo(order, entity);
             // All materials are loaded once so each line's cost lookup runs in memory rather than
             // as a query per line.
             List<Material> mList = Context.Material.ToList();
@@ -109,7 +109,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                     {
                         // Cost price is the material's cost plus the technic surcharge; an unknown
                         // MaterialId makes FirstOrDefault return null and this line throws.
-                        od.MaterialCostPrice = mList.Where(m => m.MaterialId == od.MaterialId.Value).FirstOrDefault().CostPrice + GetTechnicPriceFromTechnicObject(od.MaterialId, od.Technic);
+                        od.MaterialCostPrice = mList.Where(m => m.Id == od.MaterialId.Value).FirstOrDefault().CostPrice + GetTechnicPriceFromTechnicObject(od.MaterialId, od.Technic);
                     }
                     entity.OrderDetail.Add(od);
                     // New lines skip the update branch, and because their Id is 0 the delete pass
@@ -129,7 +129,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 
                         // The comparison uses the stored MaterialId and Technic, so it must run
                         // before those fields are overwritten further down.
-                        odltd.MaterialCostPrice = mList.Where(m => m.MaterialId == item.MaterialId.Value).FirstOrDefault().CostPrice + GetTechnicPriceFromTechnicObject(item.MaterialId, item.Technic);
+                        odltd.MaterialCostPrice = mList.Where(m => m.Id == item.MaterialId.Value).FirstOrDefault().CostPrice + GetTechnicPriceFromTechnicObject(item.MaterialId, item.Technic);
                     }
 
                     odltd.PriceUnitId = item.PriceUnitId;

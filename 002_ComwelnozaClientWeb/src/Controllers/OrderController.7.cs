@@ -84,14 +84,14 @@ namespace Com._welnoza.ClientWeb.Controllers
             Database.Order order = Context.Order.FirstOrDefault(m => m.OrderNo == OrderNumber);
             if (order == null)
             {
-                jsonResult.Data = RetMsg(ReturnCode.Failure, MSG_NoEntityFound);
+                jsonResult.Data = new ResultMsg<ReturnCode, string>(ReturnCode.Failed, MSG_NoEntityFound);
                 return jsonResult;
             }
             else
             {
                 order.IsActive = false;
                 Context.SaveChanges();
-                jsonResult.Data = RetMsgWithSuccess(ReturnCode.Success);
+                jsonResult.Data = new ResultMsg<ReturnCode>(ReturnCode.Success);
             }
             return jsonResult;
         }
@@ -117,7 +117,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 Database.Order order = Context.Order.FirstOrDefault(m => m.OrderNo == orderNo);
                 if (order == null)
                 {
-                    jsonResult.Data = RetMsg(ReturnCode.Failure, MSG_NoEntityFound);
+                    jsonResult.Data = new ResultMsg<ReturnCode, string>(ReturnCode.Failed, MSG_NoEntityFound);
                     return jsonResult;
                 }
                 else
@@ -186,7 +186,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                     Context.SaveChanges();
                 }
             }
-            jsonResult.Data = RetMsgWithSuccess(ReturnCode.Success);
+            jsonResult.Data = new ResultMsg<ReturnCode>(ReturnCode.Success);
             return jsonResult;
         }
 
@@ -208,7 +208,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 Database.Order order = Context.Order.FirstOrDefault(m => m.OrderNo == orderNo);
                 if (order == null)
                 {
-                    jsonResult.Data = RetMsg(ReturnCode.Failure, MSG_NoEntityFound);
+                    jsonResult.Data = new ResultMsg<ReturnCode, string>(ReturnCode.Failed, MSG_NoEntityFound);
                     return jsonResult;
                 }
                 else
@@ -217,7 +217,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 }
             }
             Context.SaveChanges();
-            jsonResult.Data = RetMsgWithSuccess(ReturnCode.Success);
+            jsonResult.Data = new ResultMsg<ReturnCode>(ReturnCode.Success);
             return jsonResult;
         }
 
@@ -239,7 +239,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             List<SimpleItemList<int, string, bool, string>> lstContact = null;
             // Without the contact-phone permission, ContactList stays null and is sent as null
             // rather than as an empty list.
-            if (GetLoginUser().PermissionList.Contains(PermissionId.Order_OrderInfo_SeeContactTel))
+            if (GetLoginUser().PermissionList.Contains(PermissionNoConstants.P0902))
             {
                 // Only active contacts are returned. Phone joins mobile and landline with a slash.
                 // For example, mobile "111" and phone "222" give "111/222", a missing mobile gives

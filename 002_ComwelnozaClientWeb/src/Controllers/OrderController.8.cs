@@ -59,7 +59,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 ViewBag.sEndDate = sEndDate;
             }
 
-            model.Query = GetOrderQuery(sStatus, sBeginDate, sEndDate, sCustomerNo, sPaymentStatus, null, sInvoiceStatus, sContact, sCustomerName: sCustomerName, sUserName: sUserName);
+            model.Query = GetOrdersList(sStatus, sBeginDate, sEndDate, sCustomerNo, sPaymentStatus, null, sInvoiceStatus, sContact, sCustomerName, sUserName);
 
             // 资料总笔数
             pagerConfig.TotalRecord = model.Query.Count();
@@ -79,8 +79,8 @@ namespace Com._welnoza.ClientWeb.Controllers
             // The page is read once here, so the view does not query the database again.
             model.Orders = orders.ToList();
 
-            SetPagerInfo(model);
-            SetUserStatus(model);
+            CalculateOrderTotals(model);
+            FormatOrderList(model);
 
             return View(model);
         }

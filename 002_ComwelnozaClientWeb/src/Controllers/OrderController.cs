@@ -7,6 +7,7 @@ using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Common;
 using Com._welnoza.ClientWeb.Utilities;
 using Com._welnoza.ClientWeb.Models;
+using Com._welnoza.ClientWeb.Model;
 namespace Com._welnoza.ClientWeb.Controllers
 {
     [Authorization]
@@ -38,7 +39,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             model.RouterDirectory.Add(nameof(sInvoiceStatus), sInvoiceStatus);
             model.RouterDirectory.Add(nameof(sDueDay), sDueDay);
             #endregion
-            var qry = GetOrdersQueryable(sStatus, sBeginDate, sEndDate, sCustomerNo, sPaymentStatus, sFactoryNo, sKey, sUserName, sWorkFlow, sContact,
+            var qry = filterOrder(sStatus, sBeginDate, sEndDate, sCustomerNo, sPaymentStatus, sFactoryNo, sKey, sUserName, sWorkFlow, sContact,
                 sCompletionBDate,sCompletionEDate,sMaterialId,sInvoiceStatus,sDueDay);
             config.TotalRecord = qry.Count();
             #region 查詢筆數
@@ -162,7 +163,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 throw new Exception("No Data for printing !");
 
             }
-            if (model.Orders.GroupBy(order => order.OrderId).ToList().Count > 1)
+            if (model.Orders.GroupBy(order => order.OrderNo).ToList().Count > 1)
             {
                 throw new Exception("選擇多筆不同的订单列印!訂單編號應該一致！");
             }
@@ -187,18 +188,18 @@ namespace Com._welnoza.ClientWeb.Controllers
                 model.Phone = model.Settings.PhoneFaxOnReport;
             }
             model.ColumnCount = 4 + (model.Settings.PrintDeliveryOrderNo ? 1 : 0) + (model.Settings.PrintDeliveryMaterial ? 1 : 0) + (model.Settings.PrintDeliveryUnit ? 1 : 0) + (model.Settings.PrintDeliveryMemo ? 1 : 0) + (model.Settings.PrintDeliveryCategory ? 1 : 0) + (model.Settings.PrintDeliveryTransactionDate ? 1 : 0) + (model.Settings.PrintDeliveryDetail ? 1 : 0);
-            var group = model.Orders.GroupBy(o => o.Order.Code);
+            var group = model.Orders.GroupBy(o => o.Order.OrderNo);
 
             model.TotalDiscount = group.Sum(o => o.First().Order.Discount.HasValue ? o.First().Order.Discount.Value : 0);
-            model.TotalMarketAmount = group.Sum(o => o.First().Order.MarketingAmount.HasValue ? o.First().Order.MarketingAmount.Value : 0);
+            model.TotalMarketAmount = group.Sum(o => o.First().Order.MarketAmount);
             model.TotalAmount = group.Sum(o => o.First().Order.Amount);
             model.TotalPaid = group.Sum(o => o.First().Order.Paid.HasValue ? o.First().Order.Paid.Value : 0);
             model.TotalUnpaid = model.TotalAmount - model.TotalPaid;
-            model.FeeDelivery = group.Sum(o => o.First().Order.DeliveryFee);
-            model.FeeDesign = group.Sum(o => o.First().Order.DesignFee);
-            model.FeeInstallation = group.Sum(o => o.First().Order.InstallationFee);
-            model.FeeOther = group.Sum(o => o.First().Order.OtherFee);
-            model.FeeTax = group.Sum(o => o.First().Order.Tax);
+            model.FeeDelivery = group.Sum(o => o.First().Order.FeeDelivery);
+            model.FeeDesign = group.Sum(o => o.First().Order.FeeDesign);
+            model.FeeInstallation = group.Sum(o => o.First().Order.FeeInstallation);
+            model.FeeOther = group.Sum(o => o.First().Order.FeeOther);
+            model.FeeTax = group.Sum(o => o.First().Order.FeeTax);
             model.OrderMemo = String.Join(" ; ", group.Where(o=> !String.IsNullOrEmpty(o.First().Order.Memo)).Select(o => o.First().Order.Memo));
             FormatOrderAmount(model, fDisplayWorkFlowColumn);
             return View(model);

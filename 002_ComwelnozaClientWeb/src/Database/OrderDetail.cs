@@ -107,6 +107,21 @@ namespace Com._welnoza.ClientWeb.Database
         /// </summary>
         public string TechnicText { get; set; }
 
+        /// <summary>
+        /// 打印时不显示
+        /// </summary>
+        public bool NoShow { get; set; }
+
+        /// <summary>
+        /// 是否配件
+        /// </summary>
+        public Nullable<bool> IsAccessory { get; set; }
+
+        /// <summary>
+        /// 是否删除
+        /// </summary>
+        public bool IsDeleted { get; set; }
+
 
         /// <summary>
         /// Optional link to the material record; MaterialId is nullable, so this can be null, and

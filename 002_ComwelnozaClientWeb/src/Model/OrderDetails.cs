@@ -53,6 +53,11 @@ namespace Com._welnoza.ClientWeb.Model
         /// 内部备注
         /// </summary>
         public string Memo { get; set; }
+
+        /// <summary>
+        /// 物料id
+        /// </summary>
+        public int? MaterialId { get; set; }
     }
 
     /// <summary>

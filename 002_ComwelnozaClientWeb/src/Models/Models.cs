@@ -16,6 +16,11 @@ namespace Com._welnoza.ClientWeb.Models
 
         public decimal Amount { get; set; }
 
+        /// <summary>
+        /// 销售金额（外发单的 MarketAmount 由此合计）
+        /// </summary>
+        public decimal MarketAmount { get; set; }
+
         public string Category { get; set; }
 
         public string ReportCategory { get; set; }
@@ -86,6 +91,11 @@ namespace Com._welnoza.ClientWeb.Models
         public decimal? FactoryPrice { get; set; }
 
         public decimal? FactoryAmount { get; set; }
+
+        /// <summary>
+        /// 销售金额（外发单的 MarketAmount 由此合计）
+        /// </summary>
+        public decimal? MarketAmount { get; set; }
 
         public string FactoryMemo { get; set; }
     }
