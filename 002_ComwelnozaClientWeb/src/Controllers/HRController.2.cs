@@ -173,7 +173,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 // flag, insurance flag, house-fund flag, tax flag, base salary, insurance base,
                 // house-fund base. For example, "True,True,False,True,5000,3000,3000". The order
                 // must match the format written in SaveEmployeeSalaryBasicInfo.
-                var values = settings.FirstOrDefault(x => x.SettingName == EmployeeSettingItem.Base).SettingValue.Split(',');
+                var values = settings.FirstOrDefault(x => x.SettingType == (int)SalarySettingType.基础配置).SettingValue.Split(',');
                 model.HasSalary = bool.Parse(values[0]);
                 model.HasInsurance = bool.Parse(values[1]);
                 model.HasHouseFund = bool.Parse(values[2]);
@@ -184,27 +184,27 @@ namespace Com._welnoza.ClientWeb.Controllers
 
                 // Each rate setting holds two comma-separated numbers read into the "1" and "2"
                 // fields, for example "8,20" gives YangLao1 = 8 and YangLao2 = 20.
-                values = settings.FirstOrDefault(x => x.SettingName == EmployeeSettingItem.YangLao).SettingValue.Split(',');
+                values = settings.FirstOrDefault(x => x.SettingType == (int)SalarySettingType.养老保险).SettingValue.Split(',');
                 model.YangLao1 = float.Parse(values[0]);
                 model.YangLao2 = float.Parse(values[1]);
 
-                values = settings.FirstOrDefault(x => x.SettingName == EmployeeSettingItem.YiLiao).SettingValue.Split(',');
+                values = settings.FirstOrDefault(x => x.SettingType == (int)SalarySettingType.医疗保险).SettingValue.Split(',');
                 model.YiLiao1 = float.Parse(values[0]);
                 model.YiLiao2 = float.Parse(values[1]);
 
-                values = settings.FirstOrDefault(x => x.SettingName == EmployeeSettingItem.ShengYu).SettingValue.Split(',');
+                values = settings.FirstOrDefault(x => x.SettingType == (int)SalarySettingType.生育保险).SettingValue.Split(',');
                 model.ShengYu1 = float.Parse(values[0]);
                 model.ShengYu2 = float.Parse(values[1]);
 
-                values = settings.FirstOrDefault(x => x.SettingName == EmployeeSettingItem.GongShang).SettingValue.Split(',');
+                values = settings.FirstOrDefault(x => x.SettingType == (int)SalarySettingType.工伤保险).SettingValue.Split(',');
                 model.GongShang1 = float.Parse(values[0]);
                 model.GongShang2 = float.Parse(values[1]);
 
-                values = settings.FirstOrDefault(x => x.SettingName == EmployeeSettingItem.ShiYe).SettingValue.Split(',');
+                values = settings.FirstOrDefault(x => x.SettingType == (int)SalarySettingType.失业保险).SettingValue.Split(',');
                 model.ShiYe1 = float.Parse(values[0]);
                 model.ShiYe2 = float.Parse(values[1]);
 
-                values = settings.FirstOrDefault(x => x.SettingName == EmployeeSettingItem.HouseFund).SettingValue.Split(',');
+                values = settings.FirstOrDefault(x => x.SettingType == (int)SalarySettingType.公积金).SettingValue.Split(',');
                 model.HouseFund1 = float.Parse(values[0]);
                 model.HouseFund2 = float.Parse(values[1]);
 
@@ -229,22 +229,22 @@ namespace Com._welnoza.ClientWeb.Controllers
             // Writes the same field order that EmployeeDetail reads back by index. Reordering or
             // adding a field here needs the matching change there. bool.ToString() yields
             // "True"/"False", which bool.Parse accepts.
-            settings.FirstOrDefault(x => x.SettingName == EmployeeSettingItem.Base).SettingValue = string.Format("{0},{1},{2},{3},{4},{5},{6}",
+            settings.FirstOrDefault(x => x.SettingType == (int)SalarySettingType.基础配置).SettingValue = string.Format("{0},{1},{2},{3},{4},{5},{6}",
                         model.HasSalary.ToString(), model.HasInsurance.ToString(), model.HasHouseFund.ToString(), model.HasTax.ToString(),
                         model.BaseSalary.ToString(), model.InsuranceBase.ToString(), model.HouseFundBase.ToString());
             // Each rate pair is stored as "first,second" so EmployeeDetail can split on the comma
             // into the "1" and "2" model fields.
-            settings.FirstOrDefault(x => x.SettingName == EmployeeSettingItem.YangLao).SettingValue = string.Format("{0},{1}",
+            settings.FirstOrDefault(x => x.SettingType == (int)SalarySettingType.养老保险).SettingValue = string.Format("{0},{1}",
                         model.YangLao1.ToString(), model.YangLao2.ToString());
-            settings.FirstOrDefault(x => x.SettingName == EmployeeSettingItem.YiLiao).SettingValue = string.Format("{0},{1}",
+            settings.FirstOrDefault(x => x.SettingType == (int)SalarySettingType.医疗保险).SettingValue = string.Format("{0},{1}",
                         model.YiLiao1.ToString(), model.YiLiao2.ToString());
-            settings.FirstOrDefault(x => x.SettingName == EmployeeSettingItem.ShengYu).SettingValue = string.Format("{0},{1}",
+            settings.FirstOrDefault(x => x.SettingType == (int)SalarySettingType.生育保险).SettingValue = string.Format("{0},{1}",
                         model.ShengYu1.ToString(), model.ShengYu2.ToString());
-            settings.FirstOrDefault(x => x.SettingName == EmployeeSettingItem.GongShang).SettingValue = string.Format("{0},{1}",
+            settings.FirstOrDefault(x => x.SettingType == (int)SalarySettingType.工伤保险).SettingValue = string.Format("{0},{1}",
                         model.GongShang1.ToString(), model.GongShang2.ToString());
-            settings.FirstOrDefault(x => x.SettingName == EmployeeSettingItem.ShiYe).SettingValue = string.Format("{0},{1}",
+            settings.FirstOrDefault(x => x.SettingType == (int)SalarySettingType.失业保险).SettingValue = string.Format("{0},{1}",
                         model.ShiYe1.ToString(), model.ShiYe2.ToString());
-            settings.FirstOrDefault(x => x.SettingName == EmployeeSettingItem.HouseFund).SettingValue = string.Format("{0},{1}",
+            settings.FirstOrDefault(x => x.SettingType == (int)SalarySettingType.公积金).SettingValue = string.Format("{0},{1}",
                        model.HouseFund1.ToString(), model.HouseFund2.ToString());
 
             // One SaveChanges call persists all seven setting rows together.

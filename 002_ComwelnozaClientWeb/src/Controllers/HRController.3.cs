@@ -7,6 +7,7 @@ using System.Web.UI.WebControls;
 using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Models;
 using Com._welnoza.ClientWeb.Utilities;
+using CompanySalarySettingType = Com._welnoza.ClientWeb.Common.CompanySalarySettingType;
 
 namespace Com._welnoza.ClientWeb.Controllers
 {
@@ -65,7 +66,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 #endregion
 
                 #region 新增EmployeeSalarySetting
-                List<SystemSetting> oSystemSettingList = Context.SystemSetting.Where(p=>p.SettingName==SYSTEM_SETTING_DEFAULT_DEPARTMENT).ToList();
+                List<SystemSetting> oSystemSettingList = Context.SystemSetting.ToList();
                 List<string> sValues = new List<string>();
                 sValues.Add(oSystemSettingList.First(p => p.SettingName == SYSTEM_SETTING_CAO_LAO).SettingValue2);
                 sValues.Add(oSystemSettingList.First(p => p.SettingName == SYSTEM_SETTING_HOUSE_FUND).SettingValue2);
@@ -164,35 +165,35 @@ namespace Com._welnoza.ClientWeb.Controllers
         {
             SalarySettingModel model = new SalarySettingModel();
             List<CompanySalarySetting> oList = Context.CompanySalarySetting.ToList();
-            string[] values = oList.FirstOrDefault(p => p.SettingType == SYSTEM_SETTING_CAO_LAO).SettingValue.Split(',');
+            string[] values = oList.FirstOrDefault(p => p.SettingType == (int)CompanySalarySettingType.养老保险).SettingValue.Split(',');
 
             model.YangLao1 = float.Parse(values[0]);
             model.YangLao2 = float.Parse(values[1]);
             model.Insurance13 = float.Parse(values[2]);
             model.Insurance14 = float.Parse(values[3]);
 
-            values = oList.FirstOrDefault(p => p.SettingType == SYSTEM_SETTING_YI_LIAO).SettingValue.Split(',');
+            values = oList.FirstOrDefault(p => p.SettingType == (int)CompanySalarySettingType.医疗保险).SettingValue.Split(',');
 
             model.YiLiao1 = float.Parse(values[0]);
             model.YiLiao2 = float.Parse(values[1]);
             model.Insurance23 = float.Parse(values[2]);
             model.Insurance24 = float.Parse(values[3]);
 
-            values = oList.FirstOrDefault(p => p.SettingType == SYSTEM_SETTING_SHENG_YU).SettingValue.Split(',');
+            values = oList.FirstOrDefault(p => p.SettingType == (int)CompanySalarySettingType.生育保险).SettingValue.Split(',');
 
             model.ShengYu1 = float.Parse(values[0]);
             model.ShengYu2 = float.Parse(values[1]);
             model.Insurance33 = float.Parse(values[2]);
             model.Insurance34 = float.Parse(values[3]);
 
-            values = oList.FirstOrDefault(p => p.SettingType == SYSTEM_SETTING_GONG_SHANG).SettingValue.Split(',');
+            values = oList.FirstOrDefault(p => p.SettingType == (int)CompanySalarySettingType.工伤保险).SettingValue.Split(',');
 
             model.GongShang1 = float.Parse(values[0]);
             model.GongShang2 = float.Parse(values[1]);
             model.Insurance43 = float.Parse(values[2]);
             model.Insurance44 = float.Parse(values[3]);
 
-            values = oList.FirstOrDefault(p => p.SettingType == SYSTEM_SETTING_SHI_YE).SettingValue.Split(',');
+            values = oList.FirstOrDefault(p => p.SettingType == (int)CompanySalarySettingType.失业保险).SettingValue.Split(',');
 
             model.ShiYe1 = float.Parse(values[0]);
             model.ShiYe2 = float.Parse(values[1]);
@@ -200,7 +201,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             model.Insurance54 = float.Parse(values[3]);
 
 
-            values = oList.FirstOrDefault(p => p.SettingType == SYSTEM_SETTING_HOUSE_FUND).SettingValue.Split(',');
+            values = oList.FirstOrDefault(p => p.SettingType == (int)CompanySalarySettingType.公积金).SettingValue.Split(',');
 
             model.HouseFund1 = float.Parse(values[0]);
             model.HouseFund2 = float.Parse(values[1]);
@@ -220,37 +221,37 @@ namespace Com._welnoza.ClientWeb.Controllers
             JsonResult jr = new JsonResult();
             List<CompanySalarySetting> oList = Context.CompanySalarySetting.ToList();
 
-            oList.FirstOrDefault(p => p.SettingType == SYSTEM_SETTING_CAO_LAO).SettingValue = string.Format("{0},{1},{2},{3}",
+            oList.FirstOrDefault(p => p.SettingType == (int)CompanySalarySettingType.养老保险).SettingValue = string.Format("{0},{1},{2},{3}",
                 model.YangLao1.ToString(),
                 model.YangLao2.ToString(),
                 model.Insurance13.ToString(),
                 model.Insurance14.ToString());
 
-            oList.FirstOrDefault(p => p.SettingType == SYSTEM_SETTING_YI_LIAO).SettingValue = string.Format("{0},{1},{2},{3}",
+            oList.FirstOrDefault(p => p.SettingType == (int)CompanySalarySettingType.医疗保险).SettingValue = string.Format("{0},{1},{2},{3}",
                 model.YiLiao1.ToString(),
                 model.YiLiao2.ToString(),
                 model.Insurance23.ToString(),
                 model.Insurance24.ToString());
 
-            oList.FirstOrDefault(p => p.SettingType == SYSTEM_SETTING_SHENG_YU).SettingValue = string.Format("{0},{1},{2},{3}",
+            oList.FirstOrDefault(p => p.SettingType == (int)CompanySalarySettingType.生育保险).SettingValue = string.Format("{0},{1},{2},{3}",
                 model.ShengYu1.ToString(),
                 model.ShengYu2.ToString(),
                 model.Insurance33.ToString(),
                 model.Insurance34.ToString());
 
-            oList.FirstOrDefault(p => p.SettingType == SYSTEM_SETTING_GONG_SHANG).SettingValue = string.Format("{0},{1},{2},{3}",
+            oList.FirstOrDefault(p => p.SettingType == (int)CompanySalarySettingType.工伤保险).SettingValue = string.Format("{0},{1},{2},{3}",
                 model.GongShang1.ToString(),
                 model.GongShang2.ToString(),
                 model.Insurance43.ToString(),
                 model.Insurance44.ToString());
 
-            oList.FirstOrDefault(p => p.SettingType == SYSTEM_SETTING_SHI_YE).SettingValue = string.Format("{0},{1},{2},{3}",
+            oList.FirstOrDefault(p => p.SettingType == (int)CompanySalarySettingType.失业保险).SettingValue = string.Format("{0},{1},{2},{3}",
                 model.ShiYe1.ToString(),
                 model.ShiYe2.ToString(),
                 model.Insurance53.ToString(),
                 model.Insurance54.ToString());
 
-            oList.FirstOrDefault(p => p.SettingType == SYSTEM_SETTING_HOUSE_FUND).SettingValue = string.Format("{0},{1},{2},{3}",
+            oList.FirstOrDefault(p => p.SettingType == (int)CompanySalarySettingType.公积金).SettingValue = string.Format("{0},{1},{2},{3}",
                 model.HouseFund1.ToString(),
                 model.HouseFund2.ToString(),
                 model.HouseFund13.ToString(),

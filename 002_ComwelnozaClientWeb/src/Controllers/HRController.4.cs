@@ -39,7 +39,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 ViewBag.message = string.Format("{0}操作成功！", message);
             }
 
-            var list = GetEmployeeSalaryList(((int)PaySendStatus.NoPaid).ToString(), sMonthSn, null);
+            var list = GetEmployeeSalaryInfo(((int)EmployeeSalaryStatus.未发).ToString(), sMonthSn, null);
             pageConfig.TotalRecord = list.Count();
             int skipCount = (pageConfig.CurrentPage - 1) * pageConfig.PageSize;
 
@@ -148,7 +148,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 sl.MonthSn = month;
                 sl.AdustAmount = 0;
 
-                sl.SalaryStatus = (int)PaySendStatus.NoPaid;
+                sl.SalaryStatus = (int)EmployeeSalaryStatus.未发;
                 sl.PerformanceAmount = 0;
 
                 sl.BaseSalary = salaryCfg.BaseSalary;
@@ -157,7 +157,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 {
 
                     //津贴
-                    if (set.SettingType == (int)SettingType.Allowance)
+                    if (set.SettingType == (int)SalarySettingType.津贴)
                     {
                         EmployeeSalaryAllowance allo = new EmployeeSalaryAllowance();
                         allo.AllowanceName = set.SettingName;
@@ -166,7 +166,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                     }
 
                     //扣款项目
-                    if (set.SettingType == (int)SettingType.Deduct)
+                    if (set.SettingType == (int)SalarySettingType.扣款)
                     {
                         EmployeeSalaryDeduct dd = new EmployeeSalaryDeduct();
                         dd.DeductName = set.SettingName;
@@ -177,7 +177,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 
                     //只有交纳了社保才计算
                     //养老保险
-                    if (set.SettingType == (int)SettingType.PensionInsurance)
+                    if (set.SettingType == (int)SalarySettingType.养老保险)
                     {
                         if (salaryCfg.hasInsurance)
                         {
@@ -193,7 +193,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                     }
 
                     //医疗保险
-                    if (set.SettingType == (int)SettingType.MedicalInsurance)
+                    if (set.SettingType == (int)SalarySettingType.医疗保险)
                     {
                         if (salaryCfg.hasInsurance)
                         {
@@ -208,7 +208,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                     }
 
                     //生育保险
-                    if (set.SettingType == (int)SettingType.MaternityInsurance)
+                    if (set.SettingType == (int)SalarySettingType.生育保险)
                     {
                         if (salaryCfg.hasInsurance)
                         {
@@ -223,7 +223,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                     }
 
                     //工伤保险
-                    if (set.SettingType == (int)SettingType.WorkInjuryInsurance)
+                    if (set.SettingType == (int)SalarySettingType.工伤保险)
                     {
                         if (salaryCfg.hasInsurance)
                         {
@@ -238,7 +238,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                     }
 
                     //失业保险
-                    if (set.SettingType == (int)SettingType.UnemploymentrInsurance)
+                    if (set.SettingType == (int)SalarySettingType.失业保险)
                     {
                         if (salaryCfg.hasInsurance)
                         {
@@ -253,7 +253,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                     }
 
                     //住房公积金
-                    if (set.SettingType == (int)SettingType.HousingFund)
+                    if (set.SettingType == (int)SalarySettingType.公积金)
                     {
                         if (salaryCfg.hasHouseFund)
                         {
@@ -274,7 +274,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 
 
                 //计算个人所得税
-                CalculateTax(salaryCfg, taxCfg, sl);
+                CalculateSalary(salaryCfg, taxCfg, sl);
 
                 successCount++;
                 Context.EmployeeSalary.Add(sl);
@@ -334,7 +334,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             //获取工资配置
             var insuranceCfg = GetInsuranceRangeConfig();
             var taxCfg = GetSalaryTaxConfig();
-            CalculateTax(salaryCfg, taxCfg, salarye);
+            CalculateSalary(salaryCfg, taxCfg, salarye);
 
             Context.SaveChanges();
 

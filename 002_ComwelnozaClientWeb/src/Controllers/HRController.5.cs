@@ -72,12 +72,12 @@ namespace Com._welnoza.ClientWeb.Controllers
             decimal netpay = salary.BaseSalary + salary.PerformanceAmount + salary.AdustAmount;
             if (salary.EmployeeSalaryAllowance.Count > 0)
             {
-                addition = salary.EmployeeSalaryAllowance.Sum(w => w.Amount);
+                addition = salary.EmployeeSalaryAllowance.Sum(w => w.AllowanceAmount);
                 netpay = netpay + addition;
             }
             if (salary.EmployeeSalaryDeduct.Count > 0)
             {
-                minus = salary.EmployeeSalaryDeduct.Sum(w => w.Amount);
+                minus = salary.EmployeeSalaryDeduct.Sum(w => w.DeductAmount);
                 netpay = netpay - minus;
             }
             foreach (var item in salary.EmployeeSalaryInsurance)
@@ -259,7 +259,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             // The global setting is a comma list of seven fields in fixed order: salary, insurance
             // and house fund flags, tax flag, then base salary, insurance base and house fund
             // base. A missing setting or a bad field throws.
-            var str = settings.FirstOrDefault(w => w.Setting == EmployeeSalarySettingType.全局).SettingValue.Split(',');
+            var str = settings.FirstOrDefault(w => w.SettingType == (int)SalarySettingType.基础配置).SettingValue.Split(',');
             cfg.HasSalary = bool.Parse(str[0]);
             cfg.hasInsurance = bool.Parse(str[1]);
             cfg.hasHouseFund = bool.Parse(str[2]);
@@ -270,26 +270,26 @@ namespace Com._welnoza.ClientWeb.Controllers
 
             // Each ratio setting holds two comma-separated values, read in order into the fields
             // ending in 1 and 2.
-            str = settings.FirstOrDefault(w => w.Setting == EmployeeSalarySettingType.个人比例一).SettingValue.Split(',');
+            str = settings.FirstOrDefault(w => w.SettingType == (int)SalarySettingType.养老保险).SettingValue.Split(',');
             cfg.YangLao1 = decimal.Parse(str[0]);
             cfg.YangLao2 = decimal.Parse(str[1]);
 
-            str = settings.FirstOrDefault(w => w.Setting == EmployeeSalarySettingType.个人比例二).SettingValue.Split(',');
+            str = settings.FirstOrDefault(w => w.SettingType == (int)SalarySettingType.医疗保险).SettingValue.Split(',');
             cfg.YiLiao1 = decimal.Parse(str[0]);
             cfg.YiLiao2 = decimal.Parse(str[1]);
 
-            str = settings.FirstOrDefault(w => w.Setting == EmployeeSalarySettingType.个人比例三).SettingValue.Split(',');
+            str = settings.FirstOrDefault(w => w.SettingType == (int)SalarySettingType.生育保险).SettingValue.Split(',');
             cfg.ShengYu1 = decimal.Parse(str[0]);
             cfg.ShengYu2 = decimal.Parse(str[1]);
 
-            str = settings.FirstOrDefault(w => w.Setting == EmployeeSalarySettingType.个人比例四).SettingValue.Split(',');
+            str = settings.FirstOrDefault(w => w.SettingType == (int)SalarySettingType.工伤保险).SettingValue.Split(',');
             cfg.GongShang1 = decimal.Parse(str[0]);
             cfg.GongShang2 = decimal.Parse(str[1]);
 
-            str = settings.FirstOrDefault(w => w.Setting == EmployeeSalarySettingType.个人比例五).SettingValue.Split(',');
+            str = settings.FirstOrDefault(w => w.SettingType == (int)SalarySettingType.失业保险).SettingValue.Split(',');
             cfg.ShiYe1 = decimal.Parse(str[0]);
             cfg.ShiYe2 = decimal.Parse(str[1]);
-            str = settings.FirstOrDefault(w => w.Setting == EmployeeSalarySettingType.公积金).SettingValue.Split(',');
+            str = settings.FirstOrDefault(w => w.SettingType == (int)SalarySettingType.公积金).SettingValue.Split(',');
             cfg.HouseFund1 = decimal.Parse(str[0]);
             cfg.HouseFund2 = decimal.Parse(str[1]);
             return cfg;
@@ -301,32 +301,32 @@ namespace Com._welnoza.ClientWeb.Controllers
             var settings = Context.CompanySalarySetting.ToList();
             // Each company range holds four values in order: personal lower bound, company lower
             // bound, personal upper bound, company upper bound.
-            var str = settings.FirstOrDefault(w => w.Setting == CompanySalarySettingType.养老保险).SettingValue.Split(',');
+            var str = settings.FirstOrDefault(w => w.SettingType == (int)CompanySalarySettingType.养老保险).SettingValue.Split(',');
             cfg.YangLaoL1 = decimal.Parse(str[0]);
             cfg.YangLaoL2 = decimal.Parse(str[1]);
             cfg.YangLaoH1 = decimal.Parse(str[2]);
             cfg.YangLaoH2 = decimal.Parse(str[3]);
-            str = settings.FirstOrDefault(w => w.Setting == CompanySalarySettingType.医疗保险).SettingValue.Split(',');
+            str = settings.FirstOrDefault(w => w.SettingType == (int)CompanySalarySettingType.医疗保险).SettingValue.Split(',');
             cfg.YiLiaoL1 = decimal.Parse(str[0]);
             cfg.YiLiaoL2 = decimal.Parse(str[1]);
             cfg.YiLiaoH1 = decimal.Parse(str[2]);
             cfg.YiLiaoH2 = decimal.Parse(str[3]);
-            str = settings.FirstOrDefault(w => w.Setting == CompanySalarySettingType.生育保险).SettingValue.Split(',');
+            str = settings.FirstOrDefault(w => w.SettingType == (int)CompanySalarySettingType.生育保险).SettingValue.Split(',');
             cfg.ShengYuL1 = decimal.Parse(str[0]);
             cfg.ShengYuL2 = decimal.Parse(str[1]);
             cfg.ShengYuH1 = decimal.Parse(str[2]);
             cfg.ShengYuH2 = decimal.Parse(str[3]);
-            str = settings.FirstOrDefault(w => w.Setting == CompanySalarySettingType.工伤保险).SettingValue.Split(',');
+            str = settings.FirstOrDefault(w => w.SettingType == (int)CompanySalarySettingType.工伤保险).SettingValue.Split(',');
             cfg.GongShangL1 = decimal.Parse(str[0]);
             cfg.GongShangL2 = decimal.Parse(str[1]);
             cfg.GongShangH1 = decimal.Parse(str[2]);
             cfg.GongShangH2 = decimal.Parse(str[3]);
-            str = settings.FirstOrDefault(w => w.Setting == CompanySalarySettingType.失业保险).SettingValue.Split(',');
+            str = settings.FirstOrDefault(w => w.SettingType == (int)CompanySalarySettingType.失业保险).SettingValue.Split(',');
             cfg.ShiYeL1 = decimal.Parse(str[0]);
             cfg.ShiYeL2 = decimal.Parse(str[1]);
             cfg.ShiYeH1 = decimal.Parse(str[2]);
             cfg.ShiYeH2 = decimal.Parse(str[3]);
-            str = settings.FirstOrDefault(w => w.Setting == CompanySalarySettingType.公积金).SettingValue.Split(',');
+            str = settings.FirstOrDefault(w => w.SettingType == (int)CompanySalarySettingType.公积金).SettingValue.Split(',');
             cfg.HouseFundL1 = decimal.Parse(str[0]);
             cfg.HouseFundL2 = decimal.Parse(str[1]);
             cfg.HouseFundH1 = decimal.Parse(str[2]);
@@ -376,7 +376,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             }
             ViewBag.sMonthSn = sMonthSn;
             //数据
-            var query = GetEmployeeSalaryLists(2.ToString(), sMonthSn, sEmployeeName);
+            var query = GetEmployeeSalaryInfo(2.ToString(), sMonthSn, sEmployeeName);
             // The total is counted on the full filtered query before paging, so the pager sees
             // every matching row.
             _pagerConfig.TotalRecord = query.Count();

@@ -25,7 +25,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 throw new Exception();
             }
 
-            var models = GetPayrollExcelModel("1", MonthSn, null).ToList();
+            var models = GetEmployeeSalaryInfo("1", MonthSn, null).ToList();
 
             var workSheetName = StringResource.UserList + MonthSn;
             
@@ -83,7 +83,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 row.CreateCell(cellIndex++).SetCellValue(NFormat.FormatWithEmpty(paymodel.IncomeTax));
 
                 //Medical
-                var item2 = paymodel.Insurances.FirstOrDefault(m => m.InsuranceCategory2 == 4);
+                var item2 = paymodel.Insurances.FirstOrDefault(m => m.InsuranceType == (int)SalaryInsuranceType.医疗保险);
                 // Only the first insurance record of each category is shown; any further record of
                 // that category is ignored. A missing category still writes an empty cell, so the
                 // later columns stay aligned.
@@ -113,7 +113,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 
 
                 //Old age pensions
-                item2 = paymodel.Insurances.FirstOrDefault(m => m.InsuranceCategory2 == 5);
+                item2 = paymodel.Insurances.FirstOrDefault(m => m.InsuranceType == (int)SalaryInsuranceType.养老保险);
                 if (item2 != null)
                 {
                     var amountCell = string.Empty;
@@ -136,7 +136,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 
 
                 //Unemployment 
-                item2 = paymodel.Insurances.FirstOrDefault(m => m.InsuranceCategory2 == 6);
+                item2 = paymodel.Insurances.FirstOrDefault(m => m.InsuranceType == (int)SalaryInsuranceType.失业保险);
                 if (item2 != null)
                 {
                     var amountCell = string.Empty;
@@ -159,7 +159,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 
 
                 //Occupational injury
-                item2 = paymodel.Insurances.FirstOrDefault(m => m.InsuranceCategory2 == 7);
+                item2 = paymodel.Insurances.FirstOrDefault(m => m.InsuranceType == (int)SalaryInsuranceType.工伤保险);
                 if (item2 != null)
                 {
                     var amountCell = string.Empty;
@@ -182,7 +182,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 
 
                 //freight
-                item2 = paymodel.Insurances.FirstOrDefault(m => m.InsuranceCategory2 == 8);
+                item2 = paymodel.Insurances.FirstOrDefault(m => m.InsuranceType == (int)SalaryInsuranceType.生育保险);
                 if (item2 != null)
                 {
                     var amountCell = string.Empty;
@@ -205,7 +205,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 
 
                 //retirement
-                item2 = paymodel.Insurances.FirstOrDefault(m => m.InsuranceCategory2 == 9);
+                item2 = paymodel.Insurances.FirstOrDefault(m => m.InsuranceType == (int)SalaryInsuranceType.公积金);
                 if (item2 != null)
                 {
                     var amountCell = string.Empty;

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
+using MvcPager;
 
 namespace Com._welnoza.ClientWeb.Controllers
 {
@@ -121,7 +122,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 
             var ret = Context.User.Where(x => x.IsActive == true && x.IsAdmin == false).ToList().Select(x => new SimpleItemList()
             {
-                ItemValue = x.UserId,
+                ItemValue = x.UserId.ToString(),
                 ItemText = string.Format("{0}", x.Employee.EmployeeName)
             }).ToList();
             ret.Insert(0, new SimpleItemList() { ItemValue = String.Empty, ItemText = blankText });
