@@ -107,7 +107,9 @@ namespace Com._welnoza.ClientWeb.Controllers
                 {
                     // Users without P0201 still see each sub-order, but OrderAmount and
                     // ProductionAmount are sent as 0, so a zero here can mean either a hidden
-                    // price or a real zero.
+                    // price or a real zero. The sub-order's own fields are read through the
+                    // link row's FactoryOrder (OrderAmount is its MarketAmount, ProductionAmount
+                    // its Amount).
                     var showPrice = user.PermissionList.Contains(PermissionNoConstants.P0201);
                     // The filter runs in the database, and ToList comes before Select because the
                     // projection calls ToString on dates, which Entity Framework cannot translate
@@ -117,24 +119,20 @@ namespace Com._welnoza.ClientWeb.Controllers
                         ).ToList()
                         .Select(f => new OrderFactoryModel()
                         {
-                            OrderFactoryOrderNo = f.OrderFactoryOrderNo,
+                            OrderFactoryOrderNo = f.Id,
                             FactoryOrderNo = f.FactoryOrderNo,
                             OrderNo = f.OrderNo,
-                            FactoryId = f.FactoryId,
-                            FactoryName = f.Factory.FactoryName,
-                            Memo = f.Memo,
-                            OrderAmount = showPrice ? f.OrderAmount : 0,
-                            ProductionAmount = showPrice ? f.ProductionAmount : 0,
-                            ProductionCreator = f.ProductionCreator,
-                            ProductionCreateTime = f.ProductionCreateTime.HasValue ? f.ProductionCreateTime.Value : DateTime.MinValue,
-                            ProductionCreateTimeString = f.ProductionCreateTime.HasValue ? f.ProductionCreateTime.Value.ToString("yyyy-MM-dd HH:mm") : "",
-                            ReceiveTime = f.ReceiveTime,
-                            ReceiveTimeString = f.ReceiveTime.HasValue ? f.ReceiveTime.Value.ToString("yyyy-MM-dd") : "",
-                            EstimatedDeliveryDate = f.EstimatedDeliveryDate,
-                            EstimatedDeliveryDateString = f.EstimatedDeliveryDate.HasValue
-                            ? f.EstimatedDeliveryDate.Value.ToString("yyyy-MM-dd") : "",
-                            SupplierApproveTime = f.SupplierApproveTime,
-                            SupplierApproveTimeString = f.SupplierApproveTime.HasValue ? f.SupplierApproveTime.Value.ToString("yyyy-MM-dd HH:mm") : ""
+                            FactoryId = f.FactoryOrder.FactoryNo,
+                            FactoryName = f.FactoryOrder.Factory.FactoryName,
+                            Memo = f.FactoryOrder.Memo,
+                            OrderAmount = showPrice ? f.FactoryOrder.MarketAmount : 0,
+                            ProductionAmount = showPrice ? f.FactoryOrder.Amount : 0,
+                            ProductionCreator = f.FactoryOrder.Creator,
+                            ProductionCreateTime = f.FactoryOrder.CreateTime,
+                            ProductionCreateTimeString = f.FactoryOrder.CreateTime.ToString("yyyy-MM-dd HH:mm"),
+                            EstimatedDeliveryDate = f.FactoryOrder.ExpectDeliveryDate,
+                            EstimatedDeliveryDateString = f.FactoryOrder.ExpectDeliveryDate.HasValue
+                            ? f.FactoryOrder.ExpectDeliveryDate.Value.ToString("yyyy-MM-dd") : ""
                         }).ToList();
                 }
                 else
@@ -154,10 +152,10 @@ namespace Com._welnoza.ClientWeb.Controllers
                 model.DeliveryType = order.DeliveryType;
                 model.IsInvoiced = order.IsInvoiced;
                 model.CompletionDateString = order.CompletionDate.HasValue ? order.CompletionDate.Value.ToString("yyyy-MM-dd") : "";
-                // PaymentStatus is stored as a string, so the enum values are cast to int and
-                // turned to strings before comparing. Paid and Billed show as normal, and every
+                // PaymentStatus is stored as a string, so the enum value is cast to int and
+                // turned to a string before comparing. Only 已支付 shows as normal, and every
                 // other status, including an unknown one, shows as having a balance.
-                if (order.PaymentStatus == ((int)Com._welnoza.ClientWeb.Common.OrderPaymentStatus.Paid).ToString() || order.PaymentStatus == ((int)OrderPaymentStatus.Billed).ToString())
+                if (order.PaymentStatus == ((int)Com._welnoza.ClientWeb.Common.OrderPaymentStatus.已支付).ToString())
                 {
                     model.Css = "status-normal";
                 }
@@ -246,23 +244,22 @@ namespace Com._welnoza.ClientWeb.Controllers
                         Addition3 = memo.Createtime.ToString("yyyy-MM-dd")
                     });
                 }
+                // The order's lines under the entity's own members, with the price unit's name.
                 var details = order.OrderDetail.Select(d => new OrderDetails()
                 {
-                    Height = d.Height,
-                    Length = d.Length,
-                    OrderDetailNo = d.OrderDetailNo,
+                    Id = d.Id,
                     OrderNo = d.OrderNo,
-                    Position = d.Position,
-                    Quantity = d.Quantity,
-                    SalePrice = d.SalePrice,
-                    ProductionComment = d.ProductionComment,
-                    ProductionUnitPrice = d.ProductionUnitPrice == null ? 0 : (decimal)d.ProductionUnitPrice,
-                    SalesComment = d.SalesComment,
-                    ProductName = d.ProductName,
-                    ProductStyle = d.ProductStyle,
+                    Number = d.Number,
+                    Price = d.Price,
+                    Amount = d.Amount,
+                    TechnicText = d.TechnicText,
+                    MaterialCostPrice = d.MaterialCostPrice == null ? 0 : (decimal)d.MaterialCostPrice,
+                    DetailText = d.DetailText,
+                    OrderName = d.OrderName,
+                    CategoryName = d.CategoryName,
                     Memo = d.Memo,
-                    UnitID = d.UnitID,
-                    UnitName = d.CodeUnit.UnitName
+                    PriceUnitId = d.PriceUnitId,
+                    UnitName = d.PriceUnit == null ? "" : d.PriceUnit.Name
                 }).ToList();
 
                 model.OrderDetails = details;

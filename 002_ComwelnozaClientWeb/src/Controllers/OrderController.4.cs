@@ -13,6 +13,7 @@ using System.Data.Entity;
 using System.Data.Entity.Core.Objects;
 using System.Data.SqlClient;
 using Com._welnoza.ClientWeb.Model;
+using OrderModel = Com._welnoza.ClientWeb.Models.OrderModel;
 
 namespace Com._welnoza.ClientWeb.Controllers
 {
@@ -58,25 +59,15 @@ namespace Com._welnoza.ClientWeb.Controllers
                 order.OrderTemplate = order.OrderTemplate1.Template;
             }
             entity.BindFromOrderEntity(order);
-            entity.FactoryList = order.OrderFactoryOrder.Where(item => item.TakeAmount > 0).Select(item => new OrderFactoryModel()
+            // The linked factory orders with an amount, read through the link row's FactoryOrder.
+            entity.FactoryList = order.OrderFactoryOrder.Where(item => item.FactoryOrder.Amount > 0).Select(item => new OrderFactoryModel()
             {
-                CreateTime = item.CreateTime,
-                FactoryNo = item.FactoryNo,
-                EstimatedPrinting = item.EstimatedPrinting,
-                Image1 = item.Image1,
-                IsRePrint = item.IsRePrint,
-                TakeAmount = item.TakeAmount,
-                Reason = item.Reason,
-                PhotoBook_Font = item.PhotoBook_Font,
-                OrderTime = item.Order.OrderTime,
-                OrderSign = item.OrderSign,
-                SpineWord = item.SpineWord,
-                Image2 = item.Image2,
-                Image3 = item.Image3,
-                Image4 = item.Image4,
-                Image5 = item.Image5
+                CreateTime = item.FactoryOrder.CreateTime,
+                FactoryNo = item.FactoryOrder.FactoryNo,
+                TakeAmount = item.FactoryOrder.Amount,
+                OrderTime = item.Order.CreatedTime
             }).ToList();
-            BindDL(entity);
+            InitViewModel(entity);
             CheckAndFillCustomerDdl(OrderNo, null, entity.DdlCustomer);
             entity.hContactNo = entity.ContactNo;
             if (order.WorkFlowNo == null)
@@ -89,7 +80,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             }
 
             entity.OrderDetailString = "";
-            List<OrderDetail> list = entity.OrderDetail.Select(item => new OrderDetail { ID = item.ID, Amount = item.Amount, Price = item.Price, MarketPrice = item.MarketPrice, Memo = item.Memo, Name = item.Name, PageCount = item.PageCount, ProductID = item.ProductID, TempID = item.TempID, Total = item.Total, MarketTotal = item.MarketTotal }).ToList();
+            List<OrderDetail> list = entity.OrderDetail.Select(item => { OrderDetail detail = new OrderDetail { Id = item.Id }; CopyOrderDetail(detail, item); return detail; }).ToList();
             JavaScriptSerializer jsSerializer = new JavaScriptSerializer();
             entity.OrderDetailString = jsSerializer.Serialize(list);
             return View(entity);
@@ -139,29 +130,19 @@ namespace Com._welnoza.ClientWeb.Controllers
                 order.OrderTemplate = order.OrderTemplate1.Template;
             }
             entity.BindFromOrderEntity(order);
-            BindDL(entity);
+            InitViewModel(entity);
             CheckAndFillCustomerDdl(OrderNo, null, entity.DdlCustomer);
             entity.hContactNo = entity.ContactNo;
             entity.OrderDetailString = "";
-            entity.FactoryList = order.OrderFactoryOrder.Where(item => item.TakeAmount > 0).Select(item => new OrderFactoryModel()
+            // The linked factory orders with an amount, read through the link row's FactoryOrder.
+            entity.FactoryList = order.OrderFactoryOrder.Where(item => item.FactoryOrder.Amount > 0).Select(item => new OrderFactoryModel()
             {
-                CreateTime = item.CreateTime,
-                FactoryNo = item.FactoryNo,
-                EstimatedPrinting = item.EstimatedPrinting,
-                Image1 = item.Image1,
-                IsRePrint = item.IsRePrint,
-                TakeAmount = item.TakeAmount,
-                Reason = item.Reason,
-                PhotoBook_Font = item.PhotoBook_Font,
-                OrderTime = item.Order.OrderTime,
-                OrderSign = item.OrderSign,
-                SpineWord = item.SpineWord,
-                Image2 = item.Image2,
-                Image3 = item.Image3,
-                Image4 = item.Image4,
-                Image5 = item.Image5
+                CreateTime = item.FactoryOrder.CreateTime,
+                FactoryNo = item.FactoryOrder.FactoryNo,
+                TakeAmount = item.FactoryOrder.Amount,
+                OrderTime = item.Order.CreatedTime
             }).ToList();
-            List<OrderDetail> list = entity.OrderDetail.Select(item => new OrderDetail { ID = item.ID, Amount = item.Amount, Price = item.Price, MarketPrice = item.MarketPrice, Memo = item.Memo, Name = item.Name, PageCount = item.PageCount, ProductID = item.ProductID, TempID = item.TempID, Total = item.Total, MarketTotal = item.MarketTotal }).ToList();
+            List<OrderDetail> list = entity.OrderDetail.Select(item => { OrderDetail detail = new OrderDetail { Id = item.Id }; CopyOrderDetail(detail, item); return detail; }).ToList();
             JavaScriptSerializer jsSerializer = new JavaScriptSerializer();
             entity.OrderDetailString = jsSerializer.Serialize(list);
             return View(entity);
