@@ -43,6 +43,8 @@ INSERT INTO dbo."WorkFlowStep" ("WorkFlowStepNo", "WorkFlowStepName", "WorkFlowN
   (20, '下单', 1, false, '21', 10, '', '', '0', true, false, false, NULL, false),
   (21, 'Bestellung erstellt', 1, false, '22', 1, '', '', '1', true, true, false, 100, true),
   (22, 'Bestellung abgeschlossen', 1, true, '', 99, '', '', '100', true, false, true, NULL, false);
+INSERT INTO dbo."SystemSetting" ("SettingName", "SettingValue2") VALUES
+  ('养老保险', 'False,False,False,False,0,0,0'), ('公积金', '0,0'), ('医疗保险', '0,0'), ('生育保险', '0,0'), ('工伤保险', '0,0'), ('失业保险', '0,0'), ('个税起征点', '0,0');
 INSERT INTO dbo."CompanySalarySetting" ("SettingType", "SettingValue") VALUES (0, '0,0,0,0'), (1, '0,0,0,0'), (2, '0,0,0,0'), (3, '0,0,0,0'), (4, '0,0,0,0'), (5, '0,0,0,0'), (10, '0,0,0,0');
 SELECT setval(pg_get_serial_sequence('dbo."OrderStatus"', 'StatusNo'), 99), setval(pg_get_serial_sequence('dbo."WorkFlow"', 'WorkFlowNo'), 1),
   setval(pg_get_serial_sequence('dbo."WorkFlowStep"', 'WorkFlowStepNo'), 22);
