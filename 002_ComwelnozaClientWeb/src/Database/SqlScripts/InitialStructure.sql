@@ -153,21 +153,22 @@ ALTER TABLE dbo."FactoryMaterial" ADD FOREIGN KEY ("FactoryNo") REFERENCES dbo."
 ALTER TABLE dbo."FactoryMaterial" ADD FOREIGN KEY ("MaterialId") REFERENCES dbo."Material" ON DELETE CASCADE DEFERRABLE INITIALLY DEFERRED;
 CREATE FUNCTION dbo.split_list(s text, sep text DEFAULT ',') RETURNS SETOF text LANGUAGE sql IMMUTABLE AS $$
   SELECT DISTINCT btrim(x) FROM unnest(string_to_array($1, coalesce(nullif($2, ''), ','))) x WHERE btrim(x) <> '' $$;
--- QueryCustomerPrices: every active customer x active order material (filtered by customer and/or material) with the customer's own price
+-- QueryCustomerPrices: every active customer x active order material (filtered by customer and/or material) with the customer's own price and how far it is above the material's
 CREATE FUNCTION dbo."QueryCustomerPrices"(customer_no text, material_id integer)
-RETURNS TABLE ("CustomerNo" integer, "CustomerName" text, "MaterialId" integer, "MaterialName" text, "SailPrice" numeric, "UnitName" text)
+RETURNS TABLE ("CustomerNo" integer, "CustomerName" text, "MaterialId" integer, "MaterialName" text, "SailPrice" numeric, "UnitName" text, "IsOverPrice" boolean, "OverPriceValue" numeric)
 LANGUAGE sql STABLE AS $$
-  SELECT c."CustomerNo", c."CustomerShortName", m."Id", m."Name", cm."SailPrice", u."Name"
+  SELECT c."CustomerNo", c."CustomerShortName", m."Id", m."Name", cm."SailPrice", u."Name", coalesce(cm."SailPrice" > m."SailPrice", false), cm."SailPrice" - m."SailPrice"
   FROM dbo."Customer" c CROSS JOIN dbo."Material" m
   LEFT JOIN LATERAL (SELECT x."SailPrice" FROM dbo."CustomerMaterial" x WHERE x."CustomerNo" = c."CustomerNo" AND x."MaterialId" = m."Id" ORDER BY x."Id" DESC LIMIT 1) cm ON true
   LEFT JOIN dbo."PriceUnit" u ON u."Id" = m."PriceUnitId"
   WHERE c."IsActive" AND m."IsActive" AND m."ForOrder" AND (nullif($1, '') IS NULL OR c."CustomerNo"::text = btrim($1)) AND ($2 IS NULL OR m."Id" = $2)
   ORDER BY m."Id", c."SearchKey", c."CustomerNo" $$;
--- QueryFactoryPrices: every active factory x active material (filtered by factory and/or material) with the factory's own price
+-- QueryFactoryPrices: every active factory x active order material (filtered by factory and/or material) with the factory's own price and the two sort positions
 CREATE FUNCTION dbo."QueryFactoryPrices"(factory_no text, material_id integer)
-RETURNS TABLE ("FactoryNo" integer, "FactoryName" text, "MaterialId" integer, "MaterialName" text, "SailPrice" numeric, "UnitName" text)
+RETURNS TABLE ("FactoryNo" integer, "FactoryName" text, "MaterialId" integer, "MaterialName" text, "SailPrice" numeric, "UnitName" text, "MaterialSort" integer, "FactorySort" integer)
 LANGUAGE sql STABLE AS $$
-  SELECT f."FactoryNo", f."FactoryName", m."Id", m."Name", fm."SailPrice", u."Name"
+  SELECT f."FactoryNo", f."FactoryName", m."Id", m."Name", fm."SailPrice", u."Name",
+    (row_number() OVER (PARTITION BY m."Id" ORDER BY f."SearchKey", f."FactoryNo"))::integer, (row_number() OVER (PARTITION BY f."FactoryNo" ORDER BY m."CategoryId", m."Id"))::integer
   FROM dbo."Factory" f CROSS JOIN dbo."Material" m
   LEFT JOIN LATERAL (SELECT x."SailPrice" FROM dbo."FactoryMaterial" x WHERE x."FactoryNo" = f."FactoryNo" AND x."MaterialId" = m."Id" ORDER BY x."Id" DESC LIMIT 1) fm ON true
   LEFT JOIN dbo."PriceUnit" u ON u."Id" = m."PriceUnitId"
