@@ -321,13 +321,13 @@ BEGIN
   END LOOP;
 END $$;
 -- BatchProcessOrderPerformance: settles commission of the listed orders as FinanceController.GetAutoPerformance computes it
--- (CompanyConfiguration PerformanceCalculationType 1 = by amount, else by profit; PerformanceCalculationRatio %), marks CtStatus; RESULT 0 ok, 1 (nothing changed) empty list or an unknown order
+-- (CompanyConfiguration PerformanceCalculationType 1 = by amount, else by profit; PerformanceCalculationRatio %), marks CtStatus; RESULT 1 ok (the caller's success value), 0 (nothing changed) empty list or an unknown order
 CREATE FUNCTION dbo."BatchProcessOrderPerformance"(order_nos text, separator text, OUT "RESULT" integer) LANGUAGE plpgsql AS $$
 #variable_conflict use_column
 DECLARE t integer; r numeric; o dbo."Order"; amt numeric; nos text[] := ARRAY(SELECT dbo.split_list($1, $2));
 BEGIN
-  "RESULT" := CASE WHEN cardinality(nos) = 0 OR (SELECT count(*) FROM dbo."Order" x WHERE x."OrderNo" = ANY (nos)) < cardinality(nos) THEN 1 ELSE 0 END;
-  IF "RESULT" = 1 THEN RETURN; END IF;
+  "RESULT" := CASE WHEN cardinality(nos) = 0 OR (SELECT count(*) FROM dbo."Order" x WHERE x."OrderNo" = ANY (nos)) < cardinality(nos) THEN 0 ELSE 1 END;
+  IF "RESULT" = 0 THEN RETURN; END IF;
   SELECT coalesce(nullif(btrim(c."SettingValue"), '')::integer, 1) INTO t FROM dbo."CompanyConfiguration" c WHERE c."SettingName" = 'PerformanceCalculationType';
   SELECT coalesce(nullif(replace(btrim(c."SettingValue"), '%', ''), '')::numeric, 0) INTO r FROM dbo."CompanyConfiguration" c WHERE c."SettingName" = 'PerformanceCalculationRatio';
   t := coalesce(t, 1); r := coalesce(r, 0);
