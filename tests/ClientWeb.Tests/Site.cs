@@ -57,6 +57,24 @@ public static class Site
         login.SignIn(login.Context.User.Include("Employee").First(u => u.LoginId == AdminLoginId));
     }
 
+    static HostedSite hosted;
+    static string cookie;
+
+    /// <summary>
+    /// One request through the whole site (routing, filters, action, views) of a hosted copy of the
+    /// current build; signedIn puts the first user in the session as the login does. A form makes it a POST.
+    /// </summary>
+    public static PageResult Page(string pathAndQuery, string form = null, bool signedIn = true)
+    {
+        lock (typeof(Site))
+        {
+            if (hosted == null) hosted = HostedSite.Start();
+            PageResult result = hosted.Process(pathAndQuery, form, signedIn, cookie);
+            if (result.Cookie != null) cookie = result.Cookie;
+            return result;
+        }
+    }
+
     /// <summary>A JSON action's data as the browser would read it.</summary>
     public static dynamic Json(ActionResult result)
     {
