@@ -36,6 +36,12 @@ namespace Com._welnoza.ClientWeb.Controllers
             return RedirectToAction("Index", "Finance");
         }
 
+        /// <summary>The route's start page: the user's workbench (我的工作台), MySpace/Index.</summary>
+        public ActionResult Dashboard()
+        {
+            return RedirectToAction("Index", "MySpace");
+        }
+
         public ActionResult Contact()
         {
             return View();

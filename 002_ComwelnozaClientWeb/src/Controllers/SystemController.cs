@@ -38,8 +38,10 @@ namespace Com._welnoza.ClientWeb.Controllers
                 setting = Context.Configuration.FirstOrDefault(x => x.SettingName == "factory");
             }
             // Every material category is loaded in full on each call, before the configuration row
-            // is checked, so the query runs even when the reply is an error.
-            var categories = Context.MaterialCategory.ToList().Select(x => x).ToList();
+            // is checked, so the query runs even when the reply is an error. Only the category's own
+            // columns are sent: its Material collection leads back to the category (a cycle the
+            // JSON serializer refuses).
+            var categories = Context.MaterialCategory.ToList().Select(x => new { x.Id, x.Name, x.IsActive, x.Creator, x.CreateTime, x.CategoryNumber }).ToList();
             if (setting == null)
             {
                 // Result 1 signals failure with a message; result 0 carries detail, history and
@@ -92,7 +94,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             {
                 setting = Context.Configuration.FirstOrDefault(x => x.SettingName == "factory");
             }
-            var categories = Context.MaterialCategory.ToList().Select(x => x).ToList();
+            var categories = Context.MaterialCategory.ToList().Select(x => new { x.Id, x.Name, x.IsActive, x.Creator, x.CreateTime, x.CategoryNumber }).ToList();
             // Even when the saved template exists, a missing default configuration row for the
             // type makes the call fail with result 1.
             if (setting == null)
