@@ -291,6 +291,9 @@ class Translator
             else if (t.K == T.SysVar && t.S.Equals("@@identity", StringComparison.OrdinalIgnoreCase)) ts[i] = Raw("lastval()");
             else if (t.K == T.SysVar && t.S.Equals("@@version", StringComparison.OrdinalIgnoreCase)) ts[i] = Raw("version()");
             else if (t.W("like")) ts[i] = Raw("ILIKE"); // SQL Server's default collation compares case-insensitively
+            // COUNT is int in SQL Server but bigint in PostgreSQL, whose SUM over it then gives numeric
+            else if (t.W("count") && Next(ts, i + 1, x => x.O("(")))
+            { int c = Close(ts, i + 1); if (!Next(ts, c + 1, x => x.W("over"))) ts.Insert(c + 1, Raw("::integer")); }
             else if (t.W("insert") && !Next(ts, i + 1, x => x.W("into"))) ts.Insert(i + 1, Raw("INTO"));
             else if (t.W("delete") && !Next(ts, i + 1, x => x.W("from"))) ts.Insert(i + 1, Raw("FROM"));
             else if (t.O("(") && Next(ts, i + 1, x => x.W("nolock")) && Next(ts, i + 2, x => x.O(")")))

@@ -107,7 +107,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             JsonResult jsonResult = new JsonResult();
             string infoStr = string.Empty;
 
-            OrderNumber = string.Join("\r\n", OrderNumber.Split(',').Where(m => !string.IsNullOrEmpty(m)).ToList());
+            OrderNumber = string.Join(",", OrderNumber.Split(',').Where(m => !string.IsNullOrEmpty(m)).ToList());
             List<string> arrOrderNumber = OrderNumber.Split(',').ToList();
             foreach (string orderNo in arrOrderNumber)
             {
@@ -201,7 +201,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             JsonResult jsonResult = new JsonResult();
             string infoStr = string.Empty;
 
-            OrderNumber = string.Join("\r\n", OrderNumber.Split(',').Where(m => !string.IsNullOrEmpty(m)).ToList());
+            OrderNumber = string.Join(",", OrderNumber.Split(',').Where(m => !string.IsNullOrEmpty(m)).ToList());
             List<string> arrOrderNumber = OrderNumber.Split(',').ToList();
             foreach (string orderNo in arrOrderNumber)
             {

@@ -32,7 +32,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             // The page is rendered from its own address rather than the current request, so
             // loginguid is what ties the rendered page to the signed-in user. OrderNos is
             // URL-encoded so separators in the list survive as one query value.
-            string pdfUrl = string.Format("{0}/Print/DeliveryHtml?OrderNos={1}&loginguid={2}", HOST_URL, HttpUtility.UrlEncode(OrderNos), GetLoginUser().GUID); 
+            string pdfUrl = string.Format("{0}/Order/PrintDelivery?OrderNos={1}&guid={2}", HOST_URL, HttpUtility.UrlEncode(OrderNos), GetLoginUser().GUID); 
             // Appending .pdf to code, which already ends in .pdf, gives a path like
             // <dir>\yyyyMMdd.pdf.pdf.
             string pdfFilePath = string.Format("{0}{1}", code, ".pdf");
@@ -84,7 +84,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 
             // Ids is encoded for the same reason as the order numbers: so the list reaches the
             // print page as one query value.
-            string pdfUrl = string.Format("{0}/Print/QuotationHtml?Ids={1}&loginguid={2}", HOST_URL, HttpUtility.UrlEncode(Ids), GetLoginUser().GUID);
+            string pdfUrl = string.Format("{0}/Order/PrintQuotation?Ids={1}&guid={2}", HOST_URL, HttpUtility.UrlEncode(Ids), GetLoginUser().GUID);
             string pdfFilePath = string.Format("{0}{1}", code, ".pdf");
             string picFilePath = string.Format("{0}{1}", code, ".jpg");
             pdfFilePath = System.IO.Path.Combine(FILE_GENERATION_PATH, pdfFilePath);
@@ -127,7 +127,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 
             // This builds the same kind of page address with the same user binding, pointing at
             // the placed-order print page.
-            string pdfUrl = string.Format("{0}/Print/OrderHtml?OrderNos={1}&loginguid={2}", HOST_URL, HttpUtility.UrlEncode(OrderNos), GetLoginUser().GUID);
+            string pdfUrl = string.Format("{0}/Order/PrintOrder?OrderNos={1}&guid={2}", HOST_URL, HttpUtility.UrlEncode(OrderNos), GetLoginUser().GUID);
             string pdfFilePath = string.Format("{0}{1}", code, ".pdf");
             string picFilePath = string.Format("{0}{1}", code, ".jpg");
             pdfFilePath = System.IO.Path.Combine(FILE_GENERATION_PATH, pdfFilePath);
@@ -168,7 +168,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 
             // The free-text memo and address are URL-encoded because they can hold spaces,
             // ampersands or non-ASCII text that would otherwise split the query.
-            string pdfUrl = string.Format("{0}/Print/InstallationHtml?OrderNos={1}&loginguid={2}&installMemo={3}&deliveryAddress={4}", 
+            string pdfUrl = string.Format("{0}/Order/PrintInstallation?OrderNos={1}&guid={2}&installMemo={3}&deliveryAddress={4}", 
                 HOST_URL, HttpUtility.UrlEncode(OrderNos), GetLoginUser().GUID, HttpUtility.UrlEncode(installMemo), HttpUtility.UrlEncode(deliveryAddress));
             string pdfFilePath = string.Format("{0}{1}", code, ".pdf");
             string picFilePath = string.Format("{0}{1}", code, ".jpg");

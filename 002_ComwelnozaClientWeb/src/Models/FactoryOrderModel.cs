@@ -134,6 +134,7 @@ namespace Com._welnoza.ClientWeb.Models
 
         public JsonOrder()
         {
+            DetailString = string.Empty;
         }
     }
 

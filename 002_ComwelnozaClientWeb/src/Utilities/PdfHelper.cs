@@ -45,7 +45,7 @@ namespace Com._welnoza.ClientWeb.Utilities
             var newProcess = new Process();
             string orientation = isLandscape ? "Landscape" : "Portrait";
 
-            string args = string.Format("--page-size A4 --default-header --zoom 0.64 --outline --outline-depth 4 --orientation \"{0}\" toc \"file://{1}\" \"{2}\"", orientation, SafePathArgument(htmlFile), SafePathArgument(pdfFile));
+            string args = string.Format("--page-size A4 --default-header --zoom 0.64 --outline --outline-depth 4 --orientation \"{0}\" toc \"{1}\" \"{2}\"", orientation, SafePathArgument(htmlFile), SafePathArgument(pdfFile));
             foreach (var kv in cookies)
             {
                 args = string.Format("{0} --cookie \"{1}\" \"{2}\" {3}", "", HttpUtility.UrlEncode(kv.Key), HttpUtility.UrlEncode(kv.Value), args);
