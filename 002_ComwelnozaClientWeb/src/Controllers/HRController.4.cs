@@ -116,7 +116,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             }
 
 
-            DateTime startdt = DateTime.Parse(month + "-01");
+            DateTime startdt = DateTime.ParseExact(month, "yyyyMM", null);
             DateTime enddt = startdt.AddMonths(1);
             var employees = Context.Employee.Include(c => c.EmployeeSalarySetting)
                .Where(e => (e.LeaveDate.HasValue == false || e.LeaveDate >= startdt) && (e.OnboardDate.HasValue == false || e.OnboardDate < enddt))

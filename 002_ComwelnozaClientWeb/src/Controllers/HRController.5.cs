@@ -367,12 +367,12 @@ namespace Com._welnoza.ClientWeb.Controllers
             _pagerConfig.PageSize = 50;
             _EmployeeSalaryList.RouterDirectory.Add("sEmployeeName", sEmployeeName);
             _EmployeeSalaryList.RouterDirectory.Add("sMonthSn", sMonthSn);
-            // An empty month defaults to the previous month as "yyyy/MM". The route values above
+            // An empty month defaults to the previous month as "yyyyMM", as stored. The route values above
             // keep the caller's original empty value, so paging links do not pin the default
             // month.
             if (string.IsNullOrEmpty(sMonthSn))
             {
-                sMonthSn = DateTime.Now.AddMonths(-1).ToString("yyyy/MM");
+                sMonthSn = DateTime.Now.AddMonths(-1).ToString("yyyyMM");
             }
             ViewBag.sMonthSn = sMonthSn;
             //数据
@@ -386,6 +386,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             int linenumber = (_pagerConfig.CurrentPage - 1) * _pagerConfig.PageSize;
             var result = query.Skip(linenumber).Take(_pagerConfig.PageSize);
             _EmployeeSalaryList.Salaries = result.ToList();
+            _EmployeeSalaryList.PagerConfig = _pagerConfig;
             return View(_EmployeeSalaryList);
         }
     }

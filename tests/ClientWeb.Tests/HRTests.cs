@@ -1,0 +1,303 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Web.Mvc;
+using Com._welnoza.ClientWeb.Common;
+using Com._welnoza.ClientWeb.Controllers;
+using Com._welnoza.ClientWeb.Database;
+using Com._welnoza.ClientWeb.Models;
+using Com._welnoza.ClientWeb.Utilities;
+using Xunit;
+
+[Collection("Jobs")]
+public class HRTests
+{
+    /// <summary>
+    /// Saves a new employee through the site. The licence stand-in refuses, so the site keeps the
+    /// trial's limit of three employees: each test makes at most two and removes them again.
+    /// </summary>
+    static int NewEmployee(string name, string loginId)
+    {
+        var answer = Jobs.Json("/HR/SaveEmployee", Jobs.Form("Id", 0, "EmployeeName", name, "DepartmentId", Root(), "EmployeeType", 1, "EmployeeStatus", 1,
+            "Mobile", loginId, "isActive", "true", "loginId", loginId, "password", "pw" + loginId));
+        Assert.Equal(0, answer["ReturnValue"]);
+        return (int)answer["Id"];
+    }
+
+    static int Root()
+    {
+        using (var db = Jobs.Db()) return db.Department.First(d => d.IsRoot).Id;
+    }
+
+    static void Remove(params int[] employeeIds)
+    {
+        using (var db = Jobs.Db())
+        {
+            foreach (var e in db.Employee.Where(x => employeeIds.Contains(x.Id)).ToList())
+            {
+                db.EmployeeSalary.RemoveRange(e.EmployeeSalary);
+                db.EmployeeSalarySetting.RemoveRange(e.EmployeeSalarySetting);
+                db.User.RemoveRange(e.User);
+                db.Employee.Remove(e);
+            }
+            db.SaveChanges();
+        }
+    }
+
+    static User UserOf(int employeeId)
+    {
+        using (var db = Jobs.Db()) return db.User.First(u => u.EmployeeId == employeeId);
+    }
+
+    [Fact]
+    public void Departments_AddListEditDelete()
+    {
+        string tag = Jobs.Tag();
+        Assert.Equal(0, Jobs.Json("/HR/AddDepartment", Jobs.Form("DepartmentName", "车间" + tag, "Memo", "m"))["ReturnCode"]);
+        Assert.Equal(0, Jobs.Json("/HR/AddDepartment", Jobs.Form("DepartmentName", "财务" + tag))["ReturnCode"]);
+        string page = Jobs.Html("/HR/Department");
+        Assert.Contains("车间" + tag, page);
+        Assert.Contains("财务" + tag, page);
+
+        int id;
+        using (var db = Jobs.Db()) id = db.Department.First(d => d.DepartmentName == "车间" + tag).Id;
+        Assert.Equal(0, Jobs.Json("/HR/UpdateDepartment", Jobs.Form("Id", id, "DepartmentName", "一车间" + tag, "Memo", "m2"))["ReturnCode"]);
+        var got = (Dictionary<string, object>)Jobs.Json("/HR/GetDepartment?Id=" + id)["ReturnValue"];
+        Assert.Equal("一车间" + tag, got["DepartmentName"]);
+        Assert.Equal("m2", got["Memo"]);
+
+        Assert.Equal(0, Jobs.Json("/HR/DeleteDepartment", Jobs.Form("Id", id))["ReturnCode"]);
+        Assert.DoesNotContain("一车间" + tag, Jobs.Html("/HR/Department"));
+        Assert.Equal(1, Jobs.Json("/HR/DeleteDepartment", Jobs.Form("Id", id))["ReturnCode"]);
+        Assert.Equal(1, Jobs.Json("/HR/GetDepartment?Id=" + id)["ReturnCode"]);
+        Assert.Equal(1, Jobs.Json("/HR/UpdateDepartment", Jobs.Form("Id", id, "DepartmentName", "x"))["ReturnCode"]);
+    }
+
+    [Fact]
+    public void Employees_SaveListDetailResetPasswordDelete()
+    {
+        string tag = Jobs.Tag();
+        string login1 = "139" + tag.Substring(0, 8), login2 = "137" + tag.Substring(0, 8);
+        int a = 0, b = 0;
+        try
+        {
+            a = NewEmployee("张" + tag, login1);
+            // a login that another user has: refused, for a new employee and for an edit
+            Assert.Equal(1, Jobs.Json("/HR/SaveEmployee", Jobs.Form("Id", 0, "EmployeeName", "x", "isActive", "true", "loginId", login1))["ReturnValue"]);
+            Func<string, string, string, object> edit = (name, active, login) => Jobs.Json("/HR/SaveEmployee", Jobs.Form("Id", a, "EmployeeName", name, "DepartmentId", Root(),
+                "EmployeeType", 1, "EmployeeStatus", 1, "isActive", active, "loginId", login))["ReturnValue"];
+            Assert.Equal(1, edit("王" + tag, "true", Site.AdminLoginId));
+            Assert.Equal(0, edit("王" + tag, "false", login1));
+            Assert.Equal("王" + tag, UserOf(a).UserName);
+            Assert.False(UserOf(a).IsActive);
+            Assert.Equal(2, Jobs.Json("/HR/SaveEmployee", Jobs.Form("Id", -5, "EmployeeName", "x", "isActive", "true"))["ReturnValue"]);
+
+            b = NewEmployee("李" + tag, login2);
+            string page = Jobs.Html("/HR/Employee?sKeywords=" + tag);
+            Assert.Contains("王" + tag, page);
+            Assert.Contains("李" + tag, page);
+            Assert.Contains(login2, Jobs.Html("/HR/EmployeeDetail?Id=" + b));
+
+            // the unlicensed site keeps to three employees, and then edits none
+            using (var db = Jobs.Db()) Assert.True(db.Employee.Count() >= 3);
+            Assert.Equal(3, Jobs.Json("/HR/SaveEmployee", Jobs.Form("Id", 0, "EmployeeName", "x", "isActive", "true", "loginId", "x" + tag))["ReturnValue"]);
+            Assert.Equal(3, edit("赵" + tag, "true", login1));
+
+            // the user list for choosing leaves out the admin
+            var names = Jobs.Controller<HRController>().BindUserDdlWithOutAdmin().Select(x => x.ItemText).ToList();
+            Assert.Contains("李" + tag, names);
+            Assert.DoesNotContain(names, n => n == "管理员");
+
+            int userId = UserOf(a).UserId;
+            Assert.Equal(0, Jobs.Json("/HR/ResetUserPassword", Jobs.Form("UserId", userId, "Password", "new" + tag))["ReturnCode"]);
+            Assert.Equal(MD5Utility.MD5Encrypt("new" + tag), UserOf(a).Password);
+            Assert.Equal(1, Jobs.Json("/HR/ResetUserPassword", Jobs.Form("UserId", -1, "Password", "x"))["ReturnCode"]);
+
+            // the employee goes with its user and salary settings
+            Assert.Equal(0, Jobs.Json("/HR/DeleteEmployee", Jobs.Form("Id", a))["state"]);
+            using (var db = Jobs.Db())
+            {
+                Assert.False(db.User.Any(u => u.UserId == userId));
+                Assert.False(db.EmployeeSalarySetting.Any(s => s.EmployeeId == a));
+            }
+            Assert.DoesNotContain("王" + tag, Jobs.Html("/HR/Employee?sKeywords=" + tag));
+            Assert.Equal(1, Jobs.Json("/HR/DeleteEmployee", Jobs.Form("Id", a))["state"]);
+        }
+        finally { Remove(a, b); }
+    }
+
+    [Fact]
+    public void Permissions_ReadUpdateCopyAndThePagesTheyOpen()
+    {
+        string tag = Jobs.Tag();
+        int a = 0;
+        try
+        {
+            a = NewEmployee("权" + tag, "136" + tag.Substring(0, 8));
+            int userId = UserOf(a).UserId;
+            Assert.Equal(0, Jobs.Json("/HR/UpdateUserPermission", Jobs.Form("UserId", userId, "Permission", "[\"P0501\",\"P0601\"]"))["state"]);
+            Assert.Equal(new object[] { "P0501", "P0601" }, (object[])Jobs.Json("/HR/GetUserPermission?UserId=" + userId)["data"]);
+
+            // signed in as that user: the department page opens, the employee page is refused
+            Site.NewRequest();
+            var login = Site.Controller<LoginAs>();
+            login.SignIn(login.Context.User.First(u => u.UserId == userId));
+            var hr = Site.Controller<HRController>();
+            Func<string, Action> open = action => () => ((PermissionAttribute)typeof(HRController).GetMethod(action).GetCustomAttributes(typeof(PermissionAttribute), true)[0])
+                .OnActionExecuting(new ActionExecutingContext(hr.ControllerContext, new ReflectedActionDescriptor(typeof(HRController).GetMethod(action), action, new ReflectedControllerDescriptor(typeof(HRController))), new Dictionary<string, object>()));
+            open("Department")();
+            Assert.Throws<NoPermissionException>(open("Employee"));
+
+            int admin;
+            string adminPermissions;
+            using (var db = Jobs.Db())
+            {
+                var u = db.User.First(x => x.LoginId == Site.AdminLoginId);
+                admin = u.UserId;
+                adminPermissions = u.Permissions;
+            }
+            Assert.Equal(0, Jobs.Json("/HR/CopyPermission", Jobs.Form("sUserId", admin, "dUserId", userId))["state"]);
+            Assert.Equal(adminPermissions.Split(','), ((object[])Jobs.Json("/HR/GetUserPermission?UserId=" + userId)["data"]).Cast<string>());
+            Assert.Equal(0, Jobs.Json("/HR/UpdateUserPermission", Jobs.Form("UserId", userId, "Permission", "[]"))["state"]);
+            Assert.Empty((object[])Jobs.Json("/HR/GetUserPermission?UserId=" + userId)["data"]);
+            Assert.Equal(1, Jobs.Json("/HR/GetUserPermission?UserId=-1")["state"]);
+            Assert.Equal(1, Jobs.Json("/HR/UpdateUserPermission", Jobs.Form("UserId", -1, "Permission", "[]"))["state"]);
+        }
+        finally { Remove(a); }
+    }
+
+    class LoginAs : AccountController
+    {
+        public void SignIn(User user) { SetLoginSession(null, user, false); }
+    }
+
+    static string[] CompanyRanges()
+    {
+        using (var db = Jobs.Db()) return db.CompanySalarySetting.OrderBy(s => s.Id).Select(s => s.SettingValue).ToArray();
+    }
+
+    static void RestoreCompanyRanges(string[] values)
+    {
+        using (var db = Jobs.Db())
+        {
+            var rows = db.CompanySalarySetting.OrderBy(s => s.Id).ToList();
+            for (int i = 0; i < rows.Count; i++) rows[i].SettingValue = values[i];
+            db.SaveChanges();
+        }
+    }
+
+    static string Ranges(string yangLao)
+    {
+        return Jobs.Form("YangLao1", yangLao.Split(',')[0], "YangLao2", yangLao.Split(',')[1], "Insurance13", yangLao.Split(',')[2], "Insurance14", yangLao.Split(',')[3],
+            "YiLiao1", 0, "YiLiao2", 0, "Insurance23", 0, "Insurance24", 0, "ShengYu1", 0, "ShengYu2", 0, "Insurance33", 0, "Insurance34", 0,
+            "GongShang1", 0, "GongShang2", 0, "Insurance43", 0, "Insurance44", 0, "ShiYe1", 0, "ShiYe2", 0, "Insurance53", 0, "Insurance54", 0,
+            "HouseFund1", 0, "HouseFund2", 0, "HouseFund13", 0, "HouseFund14", 0);
+    }
+
+    static void SalaryBasics(int employeeId, int baseSalary, int insuranceBase, int yangLaoPersonal, int yangLaoCompany)
+    {
+        Assert.Equal(0, Jobs.Json("/HR/SaveEmployeeSalaryBasicInfo", Jobs.Form("EmployeeId", employeeId, "HasSalary", "true", "HasInsurance", "true", "HasHouseFund", "false", "HasTax", "true",
+            "BaseSalary", baseSalary, "InsuranceBase", insuranceBase, "HouseFundBase", 0, "YangLao1", yangLaoPersonal, "YangLao2", yangLaoCompany, "YiLiao1", 0, "YiLiao2", 0,
+            "ShengYu1", 0, "ShengYu2", 0, "GongShang1", 0, "GongShang2", 0, "ShiYe1", 0, "ShiYe2", 0, "HouseFund1", 0, "HouseFund2", 0))["state"]);
+    }
+
+    [Fact]
+    public void SalarySettings_CompanyRangesAndEmployeeBasics()
+    {
+        string tag = Jobs.Tag();
+        var saved = CompanyRanges();
+        int a = 0;
+        try
+        {
+            Assert.Equal(0, Jobs.Json("/HR/SaveSalaryBasicInfo", Ranges("101,202,1003,2004"))["ReturnValue"]);
+            string page = Jobs.Html("/HR/SalarySetting");
+            foreach (var v in new[] { "101", "202", "1003", "2004" }) Assert.Contains("value=\"" + v + "\"", page);
+
+            a = NewEmployee("薪" + tag, "135" + tag.Substring(0, 8));
+            SalaryBasics(a, 5000, 3000, 8, 20);
+            page = Jobs.Html("/HR/EmployeeDetail?Id=" + a);
+            Assert.Contains("name=\"BaseSalary\" value=\"5000\"", page);
+            Assert.Contains("name=\"YangLao2\" value=\"20\"", page);
+            Assert.Contains("name=\"HasSalary\" value=\"true\" checked", page);
+        }
+        finally { Remove(a); RestoreCompanyRanges(saved); }
+    }
+
+    [Fact]
+    public void FormatInsurance_KeepsEachShareInsideItsRange()
+    {
+        var ranges = new InsuranceRangeConfig { YangLaoL1 = 100, YangLaoL2 = 200, YangLaoH1 = 1000, YangLaoH2 = 2000 };
+        var low = new EmployeeSalaryInsurance { InsuranceAmountP = 50, InsuranceAmountC = 2500 };
+        Jobs.Controller<HRController>().FormatInsurance(low, ranges, SalaryInsuranceType.养老保险);
+        Assert.Equal(100m, low.InsuranceAmountP);
+        Assert.Equal(2000m, low.InsuranceAmountC);
+        var inside = new EmployeeSalaryInsurance { InsuranceAmountP = 240.456m, InsuranceAmountC = 600 };
+        Jobs.Controller<HRController>().FormatInsurance(inside, ranges, SalaryInsuranceType.养老保险);
+        Assert.Equal(240.46m, inside.InsuranceAmountP);
+        Assert.Equal(600m, inside.InsuranceAmountC);
+    }
+
+    [Fact]
+    public void Payroll_GenerateSetPerformanceAdjustHistoryExcelDelete()
+    {
+        string tag = Jobs.Tag();
+        var random = new Random();
+        string month = (2060 + random.Next(40)).ToString() + (1 + random.Next(12)).ToString("00");
+        var saved = CompanyRanges();
+        int a = 0, b = 0;
+        try
+        {
+            Assert.Equal(0, Jobs.Json("/HR/SaveSalaryBasicInfo", Ranges("100,200,1000,2000"))["ReturnValue"]);
+            a = NewEmployee("甲" + tag, "134" + tag.Substring(0, 8));
+            b = NewEmployee("乙" + tag, "133" + tag.Substring(0, 8));
+            SalaryBasics(a, 5000, 3000, 8, 20);
+            SalaryBasics(b, 4000, 3000, 8, 20);
+
+            Assert.Equal(0, Jobs.Json("/HR/GeneratePayroll", Jobs.Form("month", month, "type", 1))["success"]);
+            string page = Jobs.Html("/HR/Payroll?sMonthSn=" + month);
+            Assert.Contains("甲" + tag, page);
+            Assert.Contains("乙" + tag, page);
+            // a second run keeps what is there
+            Assert.Equal(0, Jobs.Json("/HR/GeneratePayroll", Jobs.Form("month", month, "type", 0))["count"]);
+
+            EmployeeSalary salary;
+            using (var db = Jobs.Db()) salary = db.EmployeeSalary.First(s => s.EmployeeId == a && s.MonthSn == month);
+            // 5000 less the personal pension share (8% of 3000) is under the tax base of 5000
+            Assert.Equal(4760m, salary.NetPay);
+            Assert.Equal(0m, salary.IncomeTax);
+
+            // with 1000 performance the whole 5760 falls in the 3% bracket
+            Assert.Equal(0, Jobs.Json("/HR/SetPerformance", Jobs.Form("id", salary.Id, "amount", 1000))["success"]);
+            Assert.Equal(0, Jobs.Json("/HR/SetAdjust", Jobs.Form("id", salary.Id, "reason", "补贴", "amount", -100))["status"]);
+            using (var db = Jobs.Db()) salary = db.EmployeeSalary.First(s => s.Id == salary.Id);
+            Assert.Equal(169.8m, salary.IncomeTax);
+            Assert.Equal(5490.2m, salary.NetPay);
+            Assert.Equal(6260m, salary.TotalCost);
+            Assert.Equal(1, Jobs.Json("/HR/SetPerformance", Jobs.Form("id", -1, "amount", 1))["success"]);
+            Assert.Equal(1, Jobs.Json("/HR/SetAdjust", Jobs.Form("id", -1, "reason", "x", "amount", 1))["status"]);
+
+            var sheet = Jobs.Sheet(Jobs.Controller<HRController>().GetPayrollExcel(month));
+            var cells = Jobs.Cells(sheet).ToList();
+            Assert.Contains("甲" + tag, cells);
+            Assert.Contains("乙" + tag, cells);
+            Assert.Contains("补贴:-100.00", cells);
+
+            // paid salaries are the history
+            using (var db = Jobs.Db())
+            {
+                db.EmployeeSalary.First(s => s.Id == salary.Id).SalaryStatus = (int)EmployeeSalaryStatus.已发;
+                db.SaveChanges();
+            }
+            Assert.Contains("5490.2", Jobs.Html("/HR/PayrollHistory?sMonthSn=" + month + "&sEmployeeName=" + Uri.EscapeDataString("甲" + tag)));
+            Assert.DoesNotContain("甲" + tag, Jobs.Html("/HR/Payroll?sMonthSn=" + month));
+
+            int other;
+            using (var db = Jobs.Db()) other = db.EmployeeSalary.First(s => s.EmployeeId == b && s.MonthSn == month).Id;
+            Assert.Equal(0, Jobs.Json("/HR/DeleteEmployeeSalary", Jobs.Form("id", other))["success"]);
+            Assert.DoesNotContain("乙" + tag, Jobs.Html("/HR/Payroll?sMonthSn=" + month));
+            Site.Page("/HR/DeleteExistedUnPaidSalary", Jobs.Form("month", month));
+            using (var db = Jobs.Db()) Assert.False(db.EmployeeSalary.Any(s => s.MonthSn == month));
+        }
+        finally { Remove(a, b); RestoreCompanyRanges(saved); }
+    }
+}
