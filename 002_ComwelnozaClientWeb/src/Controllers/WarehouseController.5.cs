@@ -318,21 +318,68 @@ namespace Com._welnoza.ClientWeb.Controllers
             return null_object;
         }
 
+        /// <summary>
+        /// 出库单审核：出库物料从库存中扣除
+        /// </summary>
         public void UpdateStockAdd(StockOut stockIn)
         {
+            foreach (var detail in stockIn.StockOutDetail)
+            {
+                ChangeStock(detail.MaterialId, -detail.Number);
+            }
         }
 
 
+        /// <summary>
+        /// 出库单撤销审核：出库物料退回库存
+        /// </summary>
         public void UpdateStockDeduct(StockOut stockIn)
         {
+            foreach (var detail in stockIn.StockOutDetail)
+            {
+                ChangeStock(detail.MaterialId, detail.Number);
+            }
         }
 
 
+        /// <summary>
+        /// 进货单批准：进货物料加入库存
+        /// </summary>
         public void UpdateStockAdd(StockIn stockIn)
         {
+            foreach (var detail in stockIn.StockInDetail)
+            {
+                ChangeStock(detail.MaterialId, detail.Number);
+            }
         }
+        /// <summary>
+        /// 进货单驳回批准：进货物料从库存中扣回
+        /// </summary>
         public void UpdateStockDeduct(StockIn stockIn)
         {
+            foreach (var detail in stockIn.StockInDetail)
+            {
+                ChangeStock(detail.MaterialId, -detail.Number);
+            }
+        }
+
+        /// <summary>
+        /// 物料库存（每个物料一行）增减数量；没有库存行的物料新建一行
+        /// </summary>
+        private void ChangeStock(int materialId, decimal number)
+        {
+            var stock = Context.Stock.Local.FirstOrDefault(s => s.MaterialId == materialId)
+                ?? Context.Stock.FirstOrDefault(s => s.MaterialId == materialId);
+            if (stock == null)
+            {
+                stock = new Stock { MaterialId = materialId, Number = 0, InStockTime = DateTime.Now };
+                Context.Stock.Add(stock);
+            }
+            stock.Number += number;
+            if (number > 0)
+            {
+                stock.InStockTime = DateTime.Now;
+            }
         }
 
         private StockInLog LogGenerate(int warehouseId, decimal originalAmount, decimal newAmount)
