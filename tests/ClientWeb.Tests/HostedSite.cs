@@ -90,6 +90,7 @@ public class HostedSite : MarshalByRefObject
         }
 
         public override string GetUriPath() { return "/" + page; }
+        public override string GetPathInfo() { return string.Empty; }
         public override string GetFilePath() { return "/" + page; }
         public override string GetPathInfo() { return string.Empty; }
         public override string GetRawUrl() { return "/" + page + (query.Length > 0 ? "?" + query : string.Empty); }

@@ -10,6 +10,9 @@ using System.Web.SessionState;
 using Com._welnoza.ClientWeb.Controllers;
 using Com._welnoza.ClientWeb.Database;
 
+// The tests share the signed-in request (HttpContext.Current) and the configuration system, so they run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>
 /// Runs the site's controllers in-process against the database that start.sh installed. The staff
 /// login stops at CheckMd5 (the product's own view file is not in the repository), so the tests
