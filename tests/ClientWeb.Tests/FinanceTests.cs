@@ -82,6 +82,18 @@ static class Jobs
         return o;
     }
 
+    /// <summary>Removes the orders whose number starts with the tag and the customers named with it.</summary>
+    public static void Remove(string tag)
+    {
+        using (var db = Db())
+        {
+            db.Order.RemoveRange(db.Order.Where(o => o.OrderNo.StartsWith(tag)));
+            db.SaveChanges();
+            db.Customer.RemoveRange(db.Customer.Where(c => c.CustomerShortName.EndsWith(tag)));
+            db.SaveChanges();
+        }
+    }
+
     public static void SetCompanySetting(string name, string value)
     {
         using (var db = Db())
@@ -202,6 +214,13 @@ public class FinanceTests
         Assert.Contains("销售订单 80.00 70.00", Text(page));
         // without the sales line the balance only covers what is listed
         Assert.Contains("结余 -20.00", Text(Jobs.Html("/Finance/Report?sb=" + d + "&se=" + d + "&so=false")));
+
+        // the PDF, made from the template's HTML with the ledger of the range
+        var pdf = (FilePathResult)Jobs.Controller<FinanceController>().GetFinanceReport(d, d, true, true, true, true);
+        Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(System.IO.File.ReadAllBytes(pdf.FileName), 0, 4));
+        string html = Text(System.IO.File.ReadAllText(System.IO.Path.ChangeExtension(pdf.FileName, "html")));
+        Assert.Contains("结余 130.00", html);
+        Assert.Contains("杂费" + tag + " " + d, html);
     }
 
     static string Text(string html)
@@ -256,6 +275,7 @@ public class FinanceTests
         {
             Jobs.SetCompanySetting("PerformanceCalculationType", type);
             Jobs.SetCompanySetting("PerformanceCalculationRatio", ratio);
+            Jobs.Remove(tag);
         }
     }
 }
