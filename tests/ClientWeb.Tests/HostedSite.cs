@@ -92,7 +92,6 @@ public class HostedSite : MarshalByRefObject
         public override string GetUriPath() { return "/" + page; }
         public override string GetPathInfo() { return string.Empty; }
         public override string GetFilePath() { return "/" + page; }
-        public override string GetPathInfo() { return string.Empty; }
         public override string GetRawUrl() { return "/" + page + (query.Length > 0 ? "?" + query : string.Empty); }
         public override string GetHttpVerbName() { return body == null ? "GET" : "POST"; }
         public override byte[] GetPreloadedEntityBody() { return body; }
