@@ -266,7 +266,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 model.TotalFreeAmount = list.Sum(m => m.FreeAmount);
             }
 
-            model.Deposits = list.ToPagedList(pagerConfig.CurrentPage, pagerConfig.PageSize);
+            model.Deposits = list.OrderByDescending(m => m.CreateTime).ToPagedList(pagerConfig.CurrentPage, pagerConfig.PageSize);
             model.PagerConfig = pagerConfig;
             return View(model);
         }

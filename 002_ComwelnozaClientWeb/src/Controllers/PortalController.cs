@@ -27,12 +27,47 @@ namespace Com._welnoza.ClientWeb.Controllers
         public ActionResult Account()
         {
             PortalUser user = GetPortLoginUser();
+            //未登入時顯示登入畫面
+            if (user == null)
+            {
+                return View();
+            }
             ViewBag.CustomerName = user.CustomerName;
             ViewBag.CompanyName = user.CompanyName;
             ViewBag.CompanyPhone = user.CompanyPhone;
             ViewBag.LoginId = user.LoginId;
             ViewBag.Balance = Context.Customer.FirstOrDefault(m => m.CustomerNo == user.CustomerNo).Balance;
             return View();
+        }
+
+        /// <summary>
+        /// 客戶登入
+        /// </summary>
+        /// <param name="LoginId">登入帳號</param>
+        /// <param name="Password">密碼</param>
+        /// <returns>登入結果</returns>
+        [HttpPost]
+        public JsonResult Account(string LoginId, string Password)
+        {
+            JsonResult result = new JsonResult();
+            Customer customer = Context.Customer.FirstOrDefault(m => m.LoginId == LoginId && m.CanLogin);
+            if (customer == null || MD5Utility.MD5Encrypt(Password) != customer.Password)
+            {
+                result.Data = new ResultMsg<int>(1);
+                return result;
+            }
+            CompanySetting companySetting = GetCompanySettings();
+            PortalUser user = new PortalUser();
+            user.CustomerNo = customer.CustomerNo;
+            user.CustomerName = customer.CustomerFullName;
+            user.LoginId = customer.LoginId;
+            user.LoginName = customer.CustomerShortName;
+            user.CompanyName = companySetting.CompanyNameOnReport;
+            user.CompanyPhone = companySetting.PhoneFaxOnReport;
+            Session[LOGIN_USER] = null;
+            Session[PORTAL_LOGIN_USER] = user;
+            result.Data = new ResultMsg<int>(0);
+            return result;
         }
 
         /// <summary>
@@ -51,7 +86,7 @@ namespace Com._welnoza.ClientWeb.Controllers
         public ActionResult LogOut()
         {
             Session[PORTAL_LOGIN_USER] = null;
-            return RedirectToAction("WeiXin");
+            return RedirectToAction("Account");
         }
 
         private ActionResult CheckUrlValid(string url)
