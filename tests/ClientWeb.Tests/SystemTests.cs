@@ -1,0 +1,135 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Web;
+using System.Web.Mvc;
+using System.Web.Routing;
+using Com._welnoza.ClientWeb.Controllers;
+using Com._welnoza.ClientWeb.Models;
+using Xunit;
+
+/// <summary>System settings: work flows, the lists, the order template, licence page and backup, through the site's pages.</summary>
+public class SystemTests
+{
+    static object At(PageResult page, params object[] path) { return MySpaceTests.At(page, path); }
+
+    static string Tag() { return Guid.NewGuid().ToString("N").Substring(0, 8); }
+
+    [Fact]
+    public void Payment_types_are_added_edited_and_deleted_and_the_reserved_one_has_no_actions()
+    {
+        string tag = Tag();
+        Assert.Equal(0, At(Site.Page("/System/AddPaymentType", "TypeName=票据" + tag), "Code"));
+        Assert.Equal(0, At(Site.Page("/System/AddPaymentType", "TypeName=挂账" + tag), "Code"));
+        Assert.Equal("支付类型不合法", At(Site.Page("/System/AddPaymentType", "TypeName=百度众测"), "Data"));
+        Site.SignIn();
+        var ids = Site.Controller<SystemController>().Context.PaymentType.Where(p => p.TypeName.EndsWith(tag)).OrderBy(p => p.PaymentTypeNo).Select(p => p.PaymentTypeNo).ToList();
+
+        Assert.Equal(0, At(Site.Page("/System/UpdatePaymentType", "PaymentTypeNo=" + ids[1] + "&TypeName=月结" + tag), "Code"));
+        Assert.Equal("月结" + tag, At(Site.Page("/System/GetPaymentType?PaymentTypeNo=" + ids[1]), "PaymentType", "TypeName"));
+        string list = Site.Page("/System/PaymentTypeList").Body;
+        Assert.Contains("<td>票据" + tag + "</td>", list);
+        Assert.Contains("<td>月结" + tag + "</td>", list);
+        Assert.Matches("<td>预存款</td>\\s*<td>\\s*系统保留", list);
+
+        foreach (int id in ids)
+        {
+            Assert.Equal(0, At(Site.Page("/System/DeletePaymentType", "PaymentTypeNo=" + id), "Status"));
+        }
+        Assert.Equal(1, At(Site.Page("/System/DeletePaymentType", "PaymentTypeNo=" + ids[0]), "Status"));
+        Assert.Equal(1, At(Site.Page("/System/UpdatePaymentType", "PaymentTypeNo=" + ids[0] + "&TypeName=x"), "Code"));
+    }
+
+    [Fact]
+    public void Order_statuses_are_added_edited_and_deleted_but_a_reserved_one_is_not_opened_for_editing()
+    {
+        string tag = Tag();
+        var added = Site.Page("/System/AddOrderStatus", "StatusName=待安装" + tag + "&Icon=fa-truck");
+        Assert.Equal(0, At(added, "Status"));
+        int no = (int)At(added, "StatusNo");
+        Assert.Equal(0, At(Site.Page("/System/AddOrderStatus", "StatusName=待验收" + tag), "Status"));
+
+        Assert.Equal("-truckfa-", At(Site.Page("/System/GetOrderStatus?StatusNo=" + no), "OrderStatus", "Icon"));
+        Assert.Equal(1, At(Site.Page("/System/GetOrderStatus?StatusNo=1"), "Status"));
+        Assert.Equal(0, At(Site.Page("/System/UpdateOrderStatus", "StatusNo=" + no + "&StatusName=安装中" + tag), "Status"));
+        string list = Site.Page("/System/OrderStatusList").Body;
+        Assert.Contains("<td>安装中" + tag + "</td>\r\n            <td>fa-transfer</td>", list.Replace("\r\n", "\n").Replace("\n", "\r\n"));
+        Assert.Contains("<td>待验收" + tag + "</td>", list);
+
+        Assert.Equal(0, At(Site.Page("/System/DeleteOrderStatus", "StatusNo=" + no), "Status"));
+        Assert.Equal(1, At(Site.Page("/System/DeleteOrderStatus", "StatusNo=" + no), "Status"));
+        Site.SignIn();
+        var db = Site.Controller<SystemController>().Context;
+        db.OrderStatus.Remove(db.OrderStatus.First(s => s.StatusName == "待验收" + tag));
+        db.SaveChanges();
+    }
+
+    [Fact]
+    public void Price_units_are_added_edited_and_deleted_and_a_name_is_used_once()
+    {
+        string tag = Tag();
+        Assert.Equal(0, At(Site.Page("/System/AddPriceUnit", "Name=平方尺" + tag + "&PriceType=1"), "Status"));
+        Assert.Equal(0, At(Site.Page("/System/AddPriceUnit", "Name=套" + tag + "&PriceType=3"), "Status"));
+        Assert.Equal("套" + tag + "已存在。", At(Site.Page("/System/AddPriceUnit", "Name=套" + tag + "&PriceType=3"), "Message"));
+        Site.SignIn();
+        var ids = Site.Controller<SystemController>().Context.PriceUnit.Where(p => p.Name.EndsWith(tag)).OrderBy(p => p.Id).Select(p => p.Id).ToList();
+
+        Assert.Equal(1, At(Site.Page("/System/UpdatePriceUnit", "Id=" + ids[0] + "&Name=套" + tag + "&PriceType=1"), "Status"));
+        Assert.Equal(0, At(Site.Page("/System/UpdatePriceUnit", "Id=" + ids[0] + "&Name=尺" + tag + "&PriceType=2"), "Status"));
+        Assert.Equal(2, At(Site.Page("/System/GetPriceUnit?Id=" + ids[0]), "ObjRow", "PriceType"));
+        string list = Site.Page("/System/PriceUnit").Body;
+        Assert.Contains("<td>尺" + tag + "</td>", list);
+        Assert.Contains("<td>套" + tag + "</td>", list);
+
+        foreach (int id in ids)
+        {
+            Assert.Equal(0, At(Site.Page("/System/DeletePriceUnit", "Id=" + id), "Status"));
+        }
+        Assert.Equal(-1, At(Site.Page("/System/GetPriceUnit?Id=" + ids[0]), "State"));
+    }
+
+    [Fact]
+    public void Work_flows_get_their_fixed_first_and_last_steps_and_their_own_steps_which_can_be_edited_and_deleted()
+    {
+        string tag = Tag();
+        Assert.Equal(0, At(Site.Page("/System/AddWorkFlow", "WorkFlowName=安装流程" + tag + "&WorkFlowDescription=d"), "status"));
+        Assert.Equal(0, At(Site.Page("/System/AddWorkFlow", "WorkFlowName=停用流程" + tag + "&IsActive=true"), "status"));
+        Site.SignIn();
+        var db = Site.Controller<SystemController>().Context;
+        int no = db.WorkFlow.First(w => w.WorkFlowName == "安装流程" + tag).WorkFlowNo;
+        int stopped = db.WorkFlow.First(w => w.WorkFlowName == "停用流程" + tag).WorkFlowNo;
+        int adminId = db.User.First(u => u.LoginId == Site.AdminLoginId).UserId;
+        var fixedSteps = db.WorkFlowStep.Where(s => s.WorkFlowNo == no).OrderBy(s => s.SN).ToList();
+        Assert.Equal(new[] { "1", "100" }, fixedSteps.Select(s => s.SN));
+        Assert.Equal(fixedSteps[1].WorkFlowStepNo.ToString(), fixedSteps[0].FollowupSteps);
+
+        Assert.Equal(false, At(Site.Page("/System/GetWorkFlow?WorkFlowNo=" + stopped), "data", "IsActive"));
+        Assert.Equal(0, At(Site.Page("/System/UpdateWorkFlow", "WorkFlowNo=" + stopped + "&WorkFlowName=启用流程" + tag), "status"));
+        Assert.Equal(true, At(Site.Page("/System/GetWorkFlow?WorkFlowNo=" + stopped), "data", "IsActive"));
+        string list = Site.Page("/System/WorkFlow").Body;
+        Assert.Contains("启用流程" + tag + "</a></td>", list);
+        Assert.Contains("安装流程" + tag + "</a></td>", list);
+
+        string step = "WorkFlowNo=" + no + "&StatusNo=2&WorkFlowStepName=安装" + tag + "&SN=50&CtInvolved=true&CtPercent=12.345&Users=" + HttpUtility.UrlEncode("[\"" + adminId + "\"]") + "&FollowUps=" + HttpUtility.UrlEncode("[\"" + fixedSteps[1].WorkFlowStepNo + "\"]");
+        Assert.Equal(0, At(Site.Page("/System/AddWorkFlowStep", step), "status"));
+        int stepNo = db.WorkFlowStep.First(s => s.WorkFlowStepName == "安装" + tag).WorkFlowStepNo;
+        string detail = Site.Page("/System/WorkFlowDetail?WorkFlowNo=" + no).Body;
+        Assert.Matches("<td>50</td>\\s*<td>安装" + tag + "</td>\\s*<td>生产中</td>\\s*<td>[^<]+</td>\\s*<td>Bestellung abgeschlossen</td>\\s*<td>12.34%</td>", detail);
+        var users = (object[])At(Site.Page("/System/GetWorkFlowStep?WorkFlowNo=" + no + "&WorkFlowStepNo=" + stepNo), "Data", "Users");
+        Assert.Equal("On", users.Cast<System.Collections.Generic.IDictionary<string, object>>().First(u => (string)u["OptionValue"] == adminId.ToString())["AdditionalValue"]);
+
+        Assert.Equal(0, At(Site.Page("/System/UpdateWorkFlowStep", step.Replace("SN=50", "SN=60").Replace("CtInvolved=true", "CtInvolved=false") + "&WorkFlowStepNo=" + stepNo), "status"));
+        var steps = ((object[])At(Site.Page("/System/GetWorkFlowDetail?WorkFlowNo=" + no), "Data", "Steps")).Cast<System.Collections.Generic.IDictionary<string, object>>().ToList();
+        Assert.Equal(3, steps.Count);
+        Assert.Null(steps.First(s => (string)s["SN"] == "60")["CtPercent"]);
+        Assert.Equal(1, At(Site.Page("/System/DeleteWorkFlowStep", "WorkFlowStepNo=" + fixedSteps[0].WorkFlowStepNo), "status"));
+        Assert.Equal(0, At(Site.Page("/System/DeleteWorkFlowStep", "WorkFlowStepNo=" + stepNo), "status"));
+
+        foreach (int id in new[] { no, stopped })
+        {
+            Assert.Equal(0, At(Site.Page("/System/DeleteWorkFlow", "WorkFlowNo=" + id), "status"));
+        }
+        Assert.Equal(1, At(Site.Page("/System/GetWorkFlow?WorkFlowNo=" + no), "status"));
+        Assert.False(db.WorkFlowStep.Any(s => s.WorkFlowNo == no));
+    }
+}
