@@ -132,4 +132,73 @@ public class SystemTests
         Assert.Equal(1, At(Site.Page("/System/GetWorkFlow?WorkFlowNo=" + no), "status"));
         Assert.False(db.WorkFlowStep.Any(s => s.WorkFlowNo == no));
     }
+
+    [Fact]
+    public void Order_and_factory_templates_are_saved_with_their_history_and_the_original_stays()
+    {
+        Site.SignIn();
+        var site = Site.Controller<SystemController>();
+        foreach (int type in new[] { 1, 2 })
+        {
+            string current = type == 1 ? site.GetOrderTemplate().Template : site.GetFactoryOrderTemplate().Templdate;
+            // The same template with other spacing, so pages made meanwhile read the same template.
+            string data = current + new string(' ', new Random().Next(1, 40));
+            try
+            {
+                Assert.Equal(0, At(Site.Page("/System/UpdateOrderTemplate", "type=" + type + "&data=" + HttpUtility.UrlEncode(data)), "OpResult"));
+                var original = Site.Page("/System/GetOriginalTemplate?type=" + type + "&historyType=" + type);
+                Assert.Equal(0, At(original, "result"));
+                Assert.Equal(type == 1, ((System.Collections.Generic.IDictionary<string, object>)new System.Web.Script.Serialization.JavaScriptSerializer().DeserializeObject(original.Body)).ContainsKey("unitList"));
+                string newest = (string)At(original, "historyList", 0, "No");
+                Site.SignIn();
+                var db = Site.Controller<SystemController>().Context;
+                Assert.Equal(data, type == 1 ? db.OrderTemplate.Find(int.Parse(newest)).Template : db.FactoryTemplate.Find(int.Parse(newest)).Template);
+                Assert.Equal(0, At(Site.Page("/System/GetHistoryTemplate?type=" + type + "&no=" + newest), "result"));
+                Assert.Equal(1, At(Site.Page("/System/GetHistoryTemplate?type=" + type + "&no=0"), "result"));
+                Assert.Contains(type == 1 ? "客户订单模板" : "外协订单模板", Site.Page("/System/OrderTemplate?type=" + type).Body);
+            }
+            finally
+            {
+                Site.Page("/System/UpdateOrderTemplate", "type=" + type + "&data=" + HttpUtility.UrlEncode(current));
+            }
+        }
+    }
+
+    [Fact]
+    public void Licence_page_shows_versions_and_machine_code_refuses_a_wrong_code_and_updates_the_machine_code()
+    {
+        string machine = new Com._welnoza.ClientWeb.Utilities.LicenseHelper().getMNum();
+        string page = Site.Page("/System/License").Body;
+        Assert.Contains("<td>" + BaseController.APPLICATION_VERSION + "</td>", page);
+        Assert.Contains("<td>" + machine + "</td>", page);
+        Assert.Contains("未授权", page);
+
+        var refused = Site.Page("/System/SetLicense", "machineSn=" + machine + "&licenseKey=ABCD-1234-WRONG");
+        Assert.Equal(-1, At(refused, "State"));
+        Assert.Equal("授權碼配對失敗！", At(refused, "Message"));
+        Site.SignIn();
+        Assert.Equal("", Site.Controller<SystemController>().Context.Configuration.First(c => c.SettingName == "License_SN").SettingValue);
+
+        var updated = Site.Page("/System/UpdateMachineSn", "");
+        Assert.Equal(1, At(updated, "State"));
+        Assert.Equal(machine, At(updated, "MachineSn"));
+        Assert.Contains("未授权", Site.Page("/System/License").Body);
+    }
+
+    [Fact]
+    public void A_backup_is_a_database_dump_in_the_backup_folder_listed_and_deleted_only_there()
+    {
+        Site.SignIn();
+        var folder = new DirectoryInfo(BaseController.DATABASE_BACKUP_PATH);
+        var before = folder.Exists ? folder.GetFiles("*.bak").Select(f => f.Name).ToList() : new System.Collections.Generic.List<string>();
+        Assert.Equal(1, At(Site.Page("/System/BackupDatabase", ""), "State"));
+        var file = folder.GetFiles("*.bak").Single(f => !before.Contains(f.Name));
+        Assert.Contains("PostgreSQL database dump", File.ReadLines(file.FullName).Take(5).Aggregate((a, b) => a + b));
+        Assert.Contains("<td>" + file.Name + "</td>", Site.Page("/System/BackupDB").Body);
+
+        Assert.Equal(-1, At(Site.Page("/System/DeleteBackupFile", "fileName=" + HttpUtility.UrlEncode("../Backup/../" + file.Name)), "State"));
+        Assert.True(File.Exists(file.FullName));
+        Assert.Equal(1, At(Site.Page("/System/DeleteBackupFile", "fileName=" + file.Name), "State"));
+        Assert.False(File.Exists(file.FullName));
+    }
 }
