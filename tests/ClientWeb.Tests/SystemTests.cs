@@ -202,3 +202,82 @@ public class SystemTests
         Assert.False(File.Exists(file.FullName));
     }
 }
+
+[CollectionDefinition("Company settings", DisableParallelization = true)]
+public class CompanySettingsCollection { }
+
+/// <summary>The company settings form, saved in-process (its post carries three file inputs, sent empty here).</summary>
+[Collection("Company settings")]
+public class CompanySettingsTests
+{
+    class NoFile : HttpPostedFileBase
+    {
+        public override string FileName { get { return ""; } }
+        public override int ContentLength { get { return 0; } }
+    }
+
+    class NoFiles : HttpFileCollectionBase
+    {
+        public override HttpPostedFileBase this[string name] { get { return new NoFile(); } }
+    }
+
+    class FormRequest : HttpRequestWrapper
+    {
+        public FormRequest(HttpRequest request) : base(request) { }
+        public override HttpFileCollectionBase Files { get { return new NoFiles(); } }
+    }
+
+    class FormContext : HttpContextWrapper
+    {
+        readonly HttpContext context;
+        public FormContext(HttpContext context) : base(context) { this.context = context; }
+        public override HttpRequestBase Request { get { return new FormRequest(context.Request); } }
+    }
+
+    static SystemController Form()
+    {
+        var controller = Site.Controller<SystemController>();
+        controller.ControllerContext = new ControllerContext(new FormContext(HttpContext.Current), new RouteData(), controller);
+        return controller;
+    }
+
+    [Fact]
+    public void Saved_settings_read_back_as_saved_and_reach_the_signed_in_user()
+    {
+        Site.SignIn();
+        CompanySetting saved = Form().GetCompanySettings();
+        string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+        try
+        {
+            CompanySetting c = Form().GetCompanySettings();
+            c.CompanyNameOnReport = "公司" + tag;
+            c.PhoneFaxOnReport = "电话" + tag;
+            c.PageSize = 250;
+            c.PrintDeliveryEmptyRow = !saved.PrintDeliveryEmptyRow;
+            c.PrintOrderOrderNo = !saved.PrintOrderOrderNo;
+            c.EnableSimpleOrder = !saved.EnableSimpleOrder;
+            c.PerformanceCalculationRatio = 15;
+            c.PrintDeliveryBottomText = "  谢谢惠顾 ";
+            Assert.Equal("~/System/Settings", ((RedirectResult)Form().Settings(c)).Url);
+
+            CompanySetting read = Form().GetCompanySettings();
+            Assert.Equal("电话" + tag, read.PhoneFaxOnReport);
+            Assert.Equal(20, read.PageSize);
+            Assert.Equal(c.PrintDeliveryEmptyRow, read.PrintDeliveryEmptyRow);
+            Assert.Equal(c.PrintOrderOrderNo, read.PrintOrderOrderNo);
+            Assert.Equal(c.EnableSimpleOrder, read.EnableSimpleOrder);
+            Assert.Equal(15f, read.PerformanceCalculationRatio);
+            Assert.Equal("谢谢惠顾", read.PrintDeliveryBottomText);
+
+            LoginUser user = Form().GetLoginUser();
+            Assert.Equal("公司" + tag, user.CompanyName);
+            Assert.Equal(c.EnableSimpleOrder, user.EnableSimpleOrder);
+            Assert.Contains("value=\"公司" + tag + "\"", Site.Page("/System/Settings").Body);
+        }
+        finally
+        {
+            Site.SignIn();
+            Form().Settings(saved);
+        }
+    }
+}

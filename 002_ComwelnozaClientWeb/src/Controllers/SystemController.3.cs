@@ -10,6 +10,7 @@ using System.Web.Script.Serialization;
 using System.Runtime.CompilerServices;
 using Com._welnoza.ClientWeb.Utilities;
 using Com._welnoza.ClientWeb.Models;
+using Com._welnoza.ClientWeb.Helper;
 
 namespace Com._welnoza.ClientWeb.Controllers
 {
@@ -36,9 +37,9 @@ namespace Com._welnoza.ClientWeb.Controllers
             // InvalidOperationException if it is missing. Values are changed on tracked entities
             // and only written by SaveChanges at the end.
             Context.CompanyConfiguration.First(p => p.SettingName == "CompanyNameOnReport").SettingValue = c.CompanyNameOnReport;
-            Context.CompanyConfiguration.First(p => p.SettingName == "PostCodeOnReport").SettingValue = string.IsNullOrEmpty(c.PostCodeOnReport) ? "" : c.PostCodeOnReport;
-            Context.CompanyConfiguration.First(p => p.SettingName == "PhoneFaxOnReport").SettingValue = c.PhoneFaxOnReport;
-            Context.CompanyConfiguration.First(p => p.SettingName == "AddressOnReport").SettingValue = string.IsNullOrEmpty(c.AddressOnReport) ? "" : c.AddressOnReport;
+            Context.CompanyConfiguration.First(p => p.SettingName == "CompanyPostCodeOnReport").SettingValue = string.IsNullOrEmpty(c.PostCodeOnReport) ? "" : c.PostCodeOnReport;
+            Context.CompanyConfiguration.First(p => p.SettingName == "CompanyPhoneNumberOnReport").SettingValue = c.PhoneFaxOnReport;
+            Context.CompanyConfiguration.First(p => p.SettingName == "CompanyAddressOnReport").SettingValue = string.IsNullOrEmpty(c.AddressOnReport) ? "" : c.AddressOnReport;
             // Limits are applied before the values are stored. A page size of 0, below 0, or above
             // 200 becomes 20, so 250 is saved as "20".
             c.PageSize = c.PageSize <= 0 || c.PageSize > 200 ? 20 : c.PageSize;
@@ -47,12 +48,12 @@ namespace Com._welnoza.ClientWeb.Controllers
             c.PrintDeliveryEmptyRowNumber = c.PrintDeliveryEmptyRowNumber <= 0 || c.PrintDeliveryEmptyRowNumber > 100 ? 20 : c.PrintDeliveryEmptyRowNumber;
             c.PrintOrderEmptyRowNumber = c.PrintOrderEmptyRowNumber <= 0 || c.PrintOrderEmptyRowNumber > 100 ? 20 : c.PrintOrderEmptyRowNumber;
 
-            // These flags are stored as "1"/"0", while the flags further down use bool.ToString()
-            // and store "True"/"False". Readers must parse each setting in its own format.
-            Context.CompanyConfiguration.First(p => p.SettingName == "ReceiveNoticeByMail").SettingValue = c.ReceiveNoticeByMail ? "1" : "0";
-            Context.CompanyConfiguration.First(p => p.SettingName == "PrintDeliveryEmptyRow").SettingValue = c.PrintDeliveryEmptyRow ? "1" : "0";
+            // These flags are stored as RequestResult.Yes or "0", which GetCompanySettings compares
+            // as stored; the flags further down use bool.ToString() and store "True"/"False".
+            Context.CompanyConfiguration.First(p => p.SettingName == "ReceiveNoticeByMail").SettingValue = c.ReceiveNoticeByMail ? RequestResult.Yes : "0";
+            Context.CompanyConfiguration.First(p => p.SettingName == "PrintDeliveryEmptyRow").SettingValue = c.PrintDeliveryEmptyRow ? RequestResult.Yes : "0";
             Context.CompanyConfiguration.First(p => p.SettingName == "PrintDeliveryEmptyRowNumber").SettingValue = c.PrintDeliveryEmptyRowNumber.ToString();
-            Context.CompanyConfiguration.First(p => p.SettingName == "PrintOrderEmptyRow").SettingValue = c.PrintOrderEmptyRow ? "1" : "0";
+            Context.CompanyConfiguration.First(p => p.SettingName == "PrintOrderEmptyRow").SettingValue = c.PrintOrderEmptyRow ? RequestResult.Yes : "0";
             Context.CompanyConfiguration.First(p => p.SettingName == "PrintOrderEmptyRowNumber").SettingValue = c.PrintOrderEmptyRowNumber.ToString();
             Context.CompanyConfiguration.First(p => p.SettingName == "PageSize").SettingValue = c.PageSize.ToString();
 
@@ -61,12 +62,12 @@ namespace Com._welnoza.ClientWeb.Controllers
             Context.CompanyConfiguration.First(p => p.SettingName == "PrintOrderMethod").SettingValue = c.PrintOrderMethod.ToString();
             // The two order-mode flags are joined with a comma, giving for example "True,False";
             // standard comes first and simple second.
-            Context.CompanyConfiguration.First(p => p.SettingName == "EnableOrderModel").SettingValue = string.Format("{0},{1}", c.EnableStandarOrder.ToString(),c.EnableSimpleOrder.ToString());
-            Context.CompanyConfiguration.First(p => p.SettingName == "EnableFactoryOrderModel").SettingValue = string.Format("{0},{1}", c.EnableStandarFactoryOrder.ToString(), c.EnableSimpleFactoryOrder.ToString());
+            Context.CompanyConfiguration.First(p => p.SettingName == "EnableOrder").SettingValue = string.Format("{0},{1}", c.EnableStandarOrder.ToString(),c.EnableSimpleOrder.ToString());
+            Context.CompanyConfiguration.First(p => p.SettingName == "EnableFactoryOrder").SettingValue = string.Format("{0},{1}", c.EnableStandarFactoryOrder.ToString(), c.EnableSimpleFactoryOrder.ToString());
             Context.CompanyConfiguration.First(p => p.SettingName == "DeductStock").SettingValue = c.DeductStock.ToString();
             Context.CompanyConfiguration.First(p => p.SettingName == "DeductStockLessThenZero").SettingValue = c.DeductStockLessThenZero.ToString();
 
-            Context.CompanyConfiguration.First(p => p.SettingName == "PrintInstallEmptyRow").SettingValue = c.PrintInstallEmptyRow ? "1" : "0";
+            Context.CompanyConfiguration.First(p => p.SettingName == "PrintInstallEmptyRow").SettingValue = c.PrintInstallEmptyRow ? RequestResult.Yes : "0";
             Context.CompanyConfiguration.First(p => p.SettingName == "PrintInstallEmptyRowNumber").SettingValue = c.PrintInstallEmptyRowNumber.ToString();
 
             Context.CompanyConfiguration.First(p => p.SettingName == "PrintInstallMethod").SettingValue = c.PrintInstallMethod.ToString();
@@ -107,8 +108,9 @@ namespace Com._welnoza.ClientWeb.Controllers
             Context.CompanyConfiguration.First(p => p.SettingName == "ShowOrderTotalAmount").SettingValue = c.ShowOrderTotalAmount.ToString();
             Context.CompanyConfiguration.First(p => p.SettingName == "ShowOrderDueDay").SettingValue = c.ShowOrderDueDay.ToString();
             Context.CompanyConfiguration.First(p => p.SettingName == "PerformanceCalculationType").SettingValue = c.PerformanceCalculationType.ToString();
-            // The ratio is stored with a percent sign, so 15 is saved as "15%".
-            Context.CompanyConfiguration.First(p => p.SettingName == "PerformanceCalculationRatio").SettingValue = string.Format("{0}%", c.PerformanceCalculationRatio);
+            // The ratio is stored as a plain number, as GetCompanySettings and the performance
+            // calculation parse it.
+            Context.CompanyConfiguration.First(p => p.SettingName == "PerformanceCalculationRatio").SettingValue = c.PerformanceCalculationRatio.ToString();
 
             HttpPostedFileBase file = Request.Files["ImgOnOrderFile"];
             string imgOnOrderfileNewType;

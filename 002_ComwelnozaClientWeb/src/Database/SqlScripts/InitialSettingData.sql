@@ -5,17 +5,17 @@ INSERT INTO dbo."Configuration" ("SettingName", "SettingValue") VALUES
   ('计税比例', '5000+3000,3,0|12000,10,210|25000,20,1410|35000,25,2660|55000,30,4410|80000,35,7160|999999999,45,15160');
 INSERT INTO dbo."CompanyConfiguration" ("SettingName", "SettingValue") VALUES
   ('CompanyNameOnReport', ''), ('CompanyPhoneNumberOnReport', ''), ('CompanyAddressOnReport', ''), ('CompanyPostCodeOnReport', ''), ('CompanyLogoOnReport', ''),
-  ('PhoneFaxOnReport', ''), ('AddressOnReport', ''), ('PostCodeOnReport', ''), ('ReceiveNoticeByMail', 'no'), ('PageSize', '20'),
-  ('PrintDeliveryEmptyRow', 'no'), ('PrintDeliveryEmptyRowNumber', '0'), ('PrintOrderEmptyRow', 'no'), ('PrintOrderEmptyRowNumber', '0'), ('PrintInstallEmptyRow', 'no'), ('PrintInstallEmptyRowNumber', '0'),
-  ('EnableOrder', 'yes,yes'), ('EnableFactoryOrder', 'yes,yes'), ('EnableOrderModel', 'True,True'), ('EnableFactoryOrderModel', 'True,True'), ('OrderEditDefaultModel', '1'),
+  ('PhoneFaxOnReport', ''), ('AddressOnReport', ''), ('PostCodeOnReport', ''), ('ReceiveNoticeByMail', '0'), ('PageSize', '20'),
+  ('PrintDeliveryEmptyRow', '0'), ('PrintDeliveryEmptyRowNumber', '0'), ('PrintOrderEmptyRow', '0'), ('PrintOrderEmptyRowNumber', '0'), ('PrintInstallEmptyRow', '0'), ('PrintInstallEmptyRowNumber', '0'),
+  ('EnableOrder', 'True,True'), ('EnableFactoryOrder', 'True,True'), ('EnableOrderModel', 'True,True'), ('EnableFactoryOrderModel', 'True,True'), ('OrderEditDefaultModel', '1'),
   ('PrintDeliveryMethod', '1'), ('PrintOrderMethod', '1'), ('PrintInstallMethod', '1'), ('ImgOnDeliveryPrint', ''), ('ImgOnOrderPrint', ''), ('ImgOnInstallPrint', ''),
-  ('DeductStock', 'no'), ('DeductStockLessThenZero', 'no'),
-  ('PrintDeliveryOrderNo', 'yes'), ('PrintDeliveryMaterial', 'yes'), ('PrintDeliveryUnit', 'yes'), ('PrintDeliveryMemo', 'yes'), ('PrintDeliveryOrderMemo', 'yes'), ('PrintDeliveryCategory', 'yes'),
-  ('PrintDeliveryShowPersonalPhone', 'no'), ('PrintDeliveryTransactionDate', 'yes'), ('PrintDeliveryDetail', 'yes'),
-  ('PrintOrderOrderNo', 'yes'), ('PrintOrderMaterial', 'yes'), ('PrintOrderUnit', 'yes'), ('PrintOrderMemo', 'yes'), ('PrintOrderOrderMemo', 'yes'), ('PrintOrderCategory', 'yes'),
-  ('PrintInstallOrderNo', 'yes'), ('PrintInstallMaterial', 'yes'), ('PrintInstallUnit', 'yes'), ('PrintInstallMemo', 'yes'), ('PrintInstallOrderMemo', 'yes'), ('PrintInstallCategory', 'yes'),
-  ('WidthUnit', '米'), ('UnitYardMeter', '米'), ('ShowCustomerCategory', 'no'), ('PrintDeliveryBottomText', ''), ('PrintCommonFontSize', '12'), ('PrintCommonMargin', '10,10,10,10'),
-  ('PrintCommonFontName', 'Arial'), ('ShowSimpleFactoryItem', 'no'), ('ShowRightFactoryItem', 'no'), ('EnableWorkFlow', 'yes'), ('ShowOrderTotalAmount', 'yes'),
+  ('DeductStock', 'False'), ('DeductStockLessThenZero', 'False'),
+  ('PrintDeliveryOrderNo', 'True'), ('PrintDeliveryMaterial', 'True'), ('PrintDeliveryUnit', 'True'), ('PrintDeliveryMemo', 'True'), ('PrintDeliveryOrderMemo', 'True'), ('PrintDeliveryCategory', 'True'),
+  ('PrintDeliveryShowPersonalPhone', 'False'), ('PrintDeliveryTransactionDate', 'True'), ('PrintDeliveryDetail', 'True'),
+  ('PrintOrderOrderNo', 'True'), ('PrintOrderMaterial', 'True'), ('PrintOrderUnit', 'True'), ('PrintOrderMemo', 'True'), ('PrintOrderOrderMemo', 'True'), ('PrintOrderCategory', 'True'),
+  ('PrintInstallOrderNo', 'True'), ('PrintInstallMaterial', 'True'), ('PrintInstallUnit', 'True'), ('PrintInstallMemo', 'True'), ('PrintInstallOrderMemo', 'True'), ('PrintInstallCategory', 'True'),
+  ('WidthUnit', '米'), ('UnitYardMeter', '米'), ('ShowCustomerCategory', 'False'), ('PrintDeliveryBottomText', ''), ('PrintCommonFontSize', '12'), ('PrintCommonMargin', '10,10,10,10'),
+  ('PrintCommonFontName', 'Arial'), ('ShowSimpleFactoryItem', 'False'), ('ShowRightFactoryItem', 'False'), ('EnableWorkFlow', 'True'), ('ShowOrderTotalAmount', 'True'),
   ('ShowOrderDueDay', 'True'), ('ShowCustomer_Flag', 'True'), ('PerformanceCalculationType', '1'), ('PerformanceCalculationRatio', '0'), ('ProduceProcessType', 'WorkFlow'), ('WorkFlowProcess', '1');
 INSERT INTO dbo."RoleGroup" ("RoleGroupNo", "RoleGroupName") VALUES ('P00', '基本权限'), ('P01', '客户订单'), ('P02', '外协订单'), ('P03', '客户外协'), ('P04', '财务收支'), ('P05', '人力资源'), ('P06', '统计报表'), ('P07', '系统配置'), ('P08', '库存管理'), ('P09', '其它');
 INSERT INTO dbo."Permission" ("PermissionNo", "RoleGroupNo", "PermissionName", "IsDefault") VALUES
