@@ -18,7 +18,8 @@ namespace Com._welnoza.ClientWeb.Utilities
 
         public void OnAuthorization(AuthorizationContext filterContext)
         {
-            if (filterContext.HttpContext.Session[SessionKey] != null)
+            // Actions marked [AllowAnonymous] (the print pages wkhtmltopdf fetches with the user's guid) pass too.
+            if (filterContext.HttpContext.Session[SessionKey] != null || filterContext.ActionDescriptor.IsDefined(typeof(AllowAnonymousAttribute), true))
             {
                 return;
             }

@@ -18,12 +18,13 @@ namespace Com._welnoza.ClientWeb.Utilities
         /// <returns></returns>
         public bool WKHtmlToPdf(string htmlFile, string pdfFile, bool isLandscape)
         {
+            // No toc page: Debian's wkhtmltopdf (unpatched Qt) takes a single input document only.
             var newProcess = new Process();
             var orientation = isLandscape ? "Landscape" : "Portrait";
             var newStartInfo = new ProcessStartInfo
             {
                 FileName = Path.Combine(PDF_TOOLS_PATH, "wkhtmltopdf"),
-                Arguments = string.Format("--page-size A4 --default-header --zoom 0.64 --outline {1} --orientation \"{2}\" {0} \"file://{3}\" \"{4}\"", "toc", "--outline-depth 4", orientation, SafePathArgument(htmlFile), SafePathArgument(pdfFile)),
+                Arguments = string.Format("--page-size A4 --default-header --zoom 0.64 --outline {1} --orientation \"{2}\" {0} \"file://{3}\" \"{4}\"", "", "--outline-depth 4", orientation, SafePathArgument(htmlFile), SafePathArgument(pdfFile)),
                 WindowStyle = ProcessWindowStyle.Hidden
             };
             newProcess.StartInfo = newStartInfo;
@@ -42,10 +43,11 @@ namespace Com._welnoza.ClientWeb.Utilities
         /// <returns></returns>
         public bool WKHtmlToPdfDyn(string htmlFile, string pdfFile, bool isLandscape, List<KeyValuePair<string, string>> cookies)
         {
+            // No toc page: Debian's wkhtmltopdf (unpatched Qt) takes a single input document only.
             var newProcess = new Process();
             string orientation = isLandscape ? "Landscape" : "Portrait";
 
-            string args = string.Format("--page-size A4 --default-header --zoom 0.64 --outline --outline-depth 4 --orientation \"{0}\" toc \"{1}\" \"{2}\"", orientation, SafePathArgument(htmlFile), SafePathArgument(pdfFile));
+            string args = string.Format("--page-size A4 --default-header --zoom 0.64 --outline --outline-depth 4 --orientation \"{0}\" \"{1}\" \"{2}\"", orientation, SafePathArgument(htmlFile), SafePathArgument(pdfFile));
             foreach (var kv in cookies)
             {
                 args = string.Format("{0} --cookie \"{1}\" \"{2}\" {3}", "", HttpUtility.UrlEncode(kv.Key), HttpUtility.UrlEncode(kv.Value), args);

@@ -1,0 +1,216 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Web.Mvc;
+using System.Web.Script.Serialization;
+using Com._welnoza.ClientWeb.Controllers;
+using Com._welnoza.ClientWeb.Database;
+using NPOI.HSSF.UserModel;
+using Xunit;
+
+/// <summary>
+/// Rows the order tests share: a customer with its own material price, a factory, and two orders
+/// entered through the order form's actions (a standard one with a factory line and a simple one).
+/// The orders are deleted for good afterwards: the unlicensed site holds 30 orders in all.
+/// </summary>
+public class OrderRows : IDisposable
+{
+    public readonly string Tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+    public readonly int CustomerNo, FactoryNo, MaterialId, TemplateNo;
+    public readonly string Standard, Simple;
+    public readonly WorkFlowStep Begin;
+
+    public OrderRows()
+    {
+        using (var db = new db9pm2cEntities())
+        {
+            var customer = new Customer { CustomerFullName = "Cust" + Tag + " Ltd", CustomerShortName = "Cust" + Tag, IsActive = true, CreatedDate = DateTime.Now, Balance = 50 };
+            var factory = new Factory { FactoryName = "Fac" + Tag, IsActive = true };
+            var category = new MaterialCategory { Name = "Cat" + Tag, IsActive = true, Creator = "t", CreateTime = DateTime.Now };
+            db.Customer.Add(customer); db.Factory.Add(factory); db.MaterialCategory.Add(category);
+            db.SaveChanges();
+            var material = new Material { Name = "Mat" + Tag, CategoryId = category.Id, CostPrice = 2, SailPrice = 5, PriceUnitId = 3, ForOrder = true, Creator = "t", CreateTime = DateTime.Now, IsActive = true };
+            db.Material.Add(material);
+            db.SaveChanges();
+            db.CustomerMaterial.Add(new CustomerMaterial { CustomerNo = customer.CustomerNo, MaterialId = material.Id, SailPrice = 7 });
+            db.FactoryMaterial.Add(new FactoryMaterial { FactoryNo = factory.FactoryNo, MaterialId = material.Id, SailPrice = 3 });
+            db.Contact.Add(new Contact { ContactName = "Li" + Tag, CustomerNo = customer.CustomerNo, IsActive = true, IsMain = true, Mobile = "13900000000" });
+            db.SaveChanges();
+            CustomerNo = customer.CustomerNo; FactoryNo = factory.FactoryNo; MaterialId = material.Id;
+            Begin = db.WorkFlowStep.First(w => w.IsBeginPoint && w.WorkFlow.IsActive);
+        }
+        Site.SignIn();
+        TemplateNo = Site.Controller<OrderController>().GetOrderTemplate().TemplateNo;
+        Standard = Add("Add", 30, "", "[{\"MaterialId\":" + MaterialId + ",\"OrderName\":\"Door" + Tag + "\",\"Category\":\"c" + Tag + "\",\"Number\":2,\"Price\":5,\"Amount\":10,\"PriceUnitId\":3,\"FactoryNo\":" + FactoryNo
+            + ",\"FactoryNumber\":2,\"FactoryPrice\":3,\"FactoryAmount\":6,\"MarketAmount\":10},{\"MaterialId\":" + MaterialId + ",\"OrderName\":\"Window" + Tag + "\",\"Category\":\"c" + Tag + "\",\"Number\":4,\"Price\":5,\"Amount\":20}]");
+        Simple = Add("SimpleAdd", 12, ",\"WorkFlowNo\":" + Begin.WorkFlowNo + ",\"WorkFlowStepNo\":" + Begin.WorkFlowStepNo, "[{\"OrderName\":\"Sign" + Tag + "\",\"Category\":\"s" + Tag + "\",\"Number\":3,\"Price\":4,\"Amount\":12}]");
+    }
+
+    public string Basic(int amount, string extra = "")
+    {
+        return "{\"CustomerNo\":" + CustomerNo + ",\"Contact\":\"Li" + Tag + "\",\"TransactionDate\":\"" + DateTime.Today.ToString("yyyy-MM-dd") + "\",\"RealAmount\":" + amount
+            + ",\"MarketAmount\":" + amount + ",\"DeliveryAddress\":\"Road " + Tag + "\",\"TemplateNo\":" + TemplateNo + extra + "}";
+    }
+
+    string Add(string action, int amount, string extra, string lines)
+    {
+        var controller = OrderTests.Licensed();
+        var answer = OrderTests.Json(action == "Add" ? controller.Add(Basic(amount, extra), lines, "[]") : controller.SimpleAdd(Basic(amount, extra), lines, "[]"));
+        Assert.True(0 == (int)(answer.ContainsKey("status") ? answer["status"] : answer["val"]), new JavaScriptSerializer().Serialize(answer));
+        using (var db = new db9pm2cEntities())
+            return db.Order.Where(o => o.CustomerNo == CustomerNo).OrderByDescending(o => o.CreatedTime).First().OrderNo;
+    }
+
+    public static string Form(params string[] pairs)
+    {
+        return string.Join("&", Enumerable.Range(0, pairs.Length / 2).Select(i => pairs[2 * i] + "=" + Uri.EscapeDataString(pairs[2 * i + 1])));
+    }
+
+    public void Dispose()
+    {
+        using (var db = new db9pm2cEntities())
+            foreach (var no in db.Order.Where(o => o.CustomerNo == CustomerNo).Select(o => o.OrderNo).ToList())
+                OrderTests.Post("/Order/RealDelete", "OrderNumber=" + no);
+    }
+}
+
+/// <summary>Orders (issue 8): list, entry, simple entry, prices, work flow, payments, memos, attachments, recycle bin.</summary>
+public class OrderTests : IClassFixture<OrderRows>
+{
+    readonly OrderRows rows;
+    public OrderTests(OrderRows rows) { this.rows = rows; }
+
+    internal static Dictionary<string, object> Post(string path, string form)
+    {
+        PageResult result = Site.Page(path, form);
+        Assert.True(200 == result.Status, path + ": " + result.Body);
+        return (Dictionary<string, object>)new JavaScriptSerializer().DeserializeObject(result.Body);
+    }
+
+    /// <summary>A JSON action's data as the browser reads it.</summary>
+    internal static Dictionary<string, object> Json(ActionResult result)
+    {
+        var serializer = new JavaScriptSerializer();
+        return (Dictionary<string, object>)serializer.DeserializeObject(serializer.Serialize(((JsonResult)result).Data));
+    }
+
+    /// <summary>
+    /// The signed-in admin's order controller on a licensed site: the unlicensed limit counts every
+    /// order in the database, which the other tests fill too.
+    /// </summary>
+    internal static OrderController Licensed()
+    {
+        Site.SignIn();
+        var controller = Site.Controller<OrderController>();
+        controller.GetLoginUser().SoftwareIsAuthorized = true;
+        return controller;
+    }
+
+    internal static string Show(string path)
+    {
+        PageResult result = Site.Page(path);
+        Assert.True(200 == result.Status, path + ": " + result.Body);
+        return result.Body;
+    }
+
+    static Order Load(string no)
+    {
+        using (var db = new db9pm2cEntities())
+            return db.Order.Include("OrderDetail").Include("OrderFlow").Include("OrderMemo").Include("OrderPayment").First(o => o.OrderNo == no);
+    }
+
+    [Fact]
+    public void Order_list_filters_by_customer_and_key_and_pages()
+    {
+        string list = Show("/Order/Index?sCustomerNo=" + rows.CustomerNo);
+        Assert.Contains(rows.Standard, list);
+        Assert.Contains(rows.Simple, list);
+        Assert.Contains("共 2 条", list);
+        string found = Show("/Order/Index?sKey=Sign" + rows.Tag);
+        Assert.Contains(rows.Simple, found);
+        Assert.DoesNotContain(rows.Standard, found);
+        Assert.DoesNotContain(rows.Standard, Show("/Order/Index?sCustomerNo=" + rows.CustomerNo + "&page=2"));
+    }
+
+    [Fact]
+    public void Standard_order_is_entered_with_its_factory_order_shown_and_edited()
+    {
+        Assert.Contains("Window" + rows.Tag, Show("/Order/Edit?OrderNo=" + rows.Standard));
+        Assert.Contains(rows.Standard, Show("/Order/OrderDetailInfo?orderNo=" + rows.Standard));
+        var detail = (Dictionary<string, object>)Post("/Order/GetDetail", "OrderNo=" + rows.Standard)["Data"];
+        Assert.Equal(new[] { "Door" + rows.Tag, "Window" + rows.Tag }, ((object[])detail["OrderDetails"]).Select(d => (string)((Dictionary<string, object>)d)["OrderName"]).OrderBy(n => n));
+        var factory = (Dictionary<string, object>)((object[])detail["Factories"]).Single();
+        Assert.Equal("Fac" + rows.Tag, factory["FactoryName"]);
+        Assert.Equal(6m, Convert.ToDecimal(factory["ProductionAmount"]));
+        Assert.Equal(0, Post("/Order/GetOrderDetail", "OrderNo=" + rows.Standard)["IntResult"]);
+
+        // A prepayment above the amount is refused and nothing is stored.
+        var refused = Json(Licensed().Add(rows.Basic(5, ",\"PrePaid\":9,\"PrePaidPaymentType\":\"现金\""), "[]", "[]"));
+        Assert.Equal(1, refused["status"]);
+
+        var order = Load(rows.Standard);
+        var door = order.OrderDetail.First(d => d.OrderName.StartsWith("Door"));
+        string lines = "[{\"Id\":" + door.Id + ",\"OrderName\":\"Door" + rows.Tag + "\",\"Category\":\"c" + rows.Tag + "\",\"Number\":3,\"Price\":5,\"Amount\":15,\"MaterialId\":" + rows.MaterialId + "}]";
+        var basic = rows.Basic(15, ",\"OrderNo\":\"" + rows.Standard + "\"");
+        Assert.NotEqual(1, Json(Licensed().Update(basic, lines))["IntResult"]); // 9: saved, no "报表查看" entry in the permission list
+        order = Load(rows.Standard);
+        Assert.Equal(15m, order.Amount);
+        Assert.Equal(3m, order.OrderDetail.Single().Number);
+        Assert.Equal(BaseController.MSG_NoEntityFound, Json(Licensed().Update(basic.Replace(rows.Standard, "none"), lines))["StringResult"]);
+    }
+
+    [Fact]
+    public void Simple_order_is_entered_and_edited()
+    {
+        Assert.Contains("/Order/SimpleAdd", Show("/Order/SimpleCreate"));
+        string page = Show("/Order/SimpleEdit?OrderNo=" + rows.Simple);
+        Assert.Contains("Sign" + rows.Tag, page);
+        Assert.Contains("/Order/SimpleUpdate", page);
+        var line = Load(rows.Simple).OrderDetail.Single();
+        string lines = "[{\"Id\":" + line.Id + ",\"OrderName\":\"Sign" + rows.Tag + "\",\"Number\":3,\"Price\":4,\"Amount\":12},{\"OrderName\":\"Pole" + rows.Tag + "\",\"Number\":1,\"Price\":6,\"Amount\":6}]";
+        var answer = Json(Licensed().SimpleUpdate(rows.Basic(18, ",\"OrderNo\":\"" + rows.Simple + "\""), lines, "[]"));
+        Assert.Equal(0, answer["Code"]);
+        var order = Load(rows.Simple);
+        Assert.Equal(18m, order.Amount);
+        Assert.Equal(2, order.OrderDetail.Count(d => !d.IsDeleted));
+    }
+
+    [Fact]
+    public void Order_form_helpers_answer_prices_history_customers_and_contacts()
+    {
+        var price = Post("/Order/GetCustomerAndFactoryPrice", "CustomerNo=" + rows.CustomerNo + "&FactoryNo=" + rows.FactoryNo + "&MaterialId=" + rows.MaterialId);
+        Assert.Equal(7m, Convert.ToDecimal(price["CustomerPrice"]));
+        Assert.Equal(3m, Convert.ToDecimal(price["FactoryPrice"]));
+        Assert.Equal(7m, Convert.ToDecimal(Post("/Order/GetCustomerPrice", "CustomerNo=" + rows.CustomerNo + "&MaterialId=" + rows.MaterialId)["Data"]));
+        Assert.Equal(0, Post("/Order/GetMaterialTechnicsWithCFPrice", "MaterialId=" + rows.MaterialId + "&CustomerNo=" + rows.CustomerNo + "&FactoryNo=" + rows.FactoryNo)["a"]);
+        Assert.Equal(5m, Convert.ToDecimal(Post("/Order/GetOrderHistoryPrice", "CustomerNo=" + rows.CustomerNo + "&CategoryNo=c" + rows.Tag)["Price"]));
+        Assert.NotEmpty((object[])Post("/Order/GetOrderHistoryByCategoryAndCustomer", "CustomerNo=" + rows.CustomerNo + "&CategoryNo=c" + rows.Tag)["data"]);
+        Assert.Contains("Cust" + rows.Tag, new JavaScriptSerializer().Serialize(Post("/Order/GetAutoCompleteCustomer", "orderNo=" + rows.Simple)));
+        Assert.Contains("Fac" + rows.Tag, new JavaScriptSerializer().Serialize(Post("/Order/GetJsonCustomerFactoryPriceUnit", "orderNo=" + rows.Simple)["FactoryList"]));
+        Assert.Contains("Li" + rows.Tag, new JavaScriptSerializer().Serialize(Post("/Order/GetContactAndPaymentType", "CustomerNo=" + rows.CustomerNo)["ContactList"]));
+        Assert.Equal(0m, Licensed().GetTechnicPriceFromTechnicObject(rows.MaterialId, "[]"));
+        Assert.Contains(rows.Standard, Show("/Order/QueryPrice?sCustomerNo=" + rows.CustomerNo));
+    }
+
+    [Fact]
+    public void Order_moves_to_the_next_work_flow_step_with_a_cooperator()
+    {
+        var next = (Dictionary<string, object>)Post("/Order/GetOrderNextStep", "OrderNo=" + rows.Simple)["Model"];
+        Assert.Equal(rows.Begin.WorkFlowStepName, next["StepName"]);
+        string step = (string)((Dictionary<string, object>)((object[])next["FollowUps"]).First())["ItemValue"];
+        Assert.Equal(0, Post("/Order/GetWorkFlowNextSteps", "WorkFlowNo=" + rows.Begin.WorkFlowNo + "&WorkFlowStepNo=" + rows.Begin.WorkFlowStepNo)["Code"]);
+        Assert.Equal(0, Post("/Order/GetWorkFlowStepUsers", "WorkFlowStepNo=" + step)["Code"]);
+        Assert.Equal(0, Post("/Order/ChangeCurrentStepCooperators", "OrderNo=" + rows.Simple + "&cooperators=" + Uri.EscapeDataString("[{\"ItemValue\":\"1\",\"ItemText\":\"admin\"}]"))["result"]);
+        using (var db = new db9pm2cEntities())
+            Assert.True(db.OrderUser.Any(u => u.OrderNo == rows.Simple && u.UserId == 1 && u.IsCooperator));
+        Assert.Equal(0, Post("/Order/OrderFlowToNext", "OrderNo=" + rows.Simple + "&UserId=1&NextType=&cooperators=[]")["result"]);
+        Assert.Equal(1, ((Dictionary<string, object>)Post("/Order/GetOrderCurrentStep", "OrderNo=" + rows.Simple)["Model"])["UserId"]);
+        // Handing the step on to the step it is already at is refused.
+        Assert.Equal(1, Post("/Order/OrderFlowToNext", "OrderNo=" + rows.Simple + "&WorkFlowStepNo=" + rows.Begin.WorkFlowStepNo + "&UserId=1&NextType=CompleteStatus&cooperators=[]")["result"]);
+        Assert.Equal(0, Post("/Order/OrderFlowToNext", "OrderNo=" + rows.Simple + "&WorkFlowStepNo=" + step + "&UserId=1&NextType=CompleteStatus&cooperators=[]")["result"]);
+        var order = Load(rows.Simple);
+        Assert.Equal(2, order.OrderFlow.Count(f => f.WorkFlowStepNo == int.Parse(step) || f.WorkFlowStepNo == rows.Begin.WorkFlowStepNo));
+        using (var db = new db9pm2cEntities())
+            Assert.Equal(db.WorkFlowStep.Find(int.Parse(step)).StatusNo, order.OrderStatusNo);
+    }
+}
