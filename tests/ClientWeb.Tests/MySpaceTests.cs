@@ -93,7 +93,7 @@ public class MySpaceTests
 
         Assert.Equal(0, At(Site.Page("/MySpace/UpdateToDo", "Id=" + ids[1] + "&Title=丙" + tag + "&Memo=m2&Status=1&ExecuteDate=" + date), "Code"));
         Assert.Equal("丙" + tag, At(Site.Page("/MySpace/GetToDo?Id=" + ids[1]), "Title"));
-        string list = Site.Page("/MySpace/ToDoList?sk=" + tag).Body;
+        string list = Site.Page("/MySpace/ToDoList?sb=" + date + "&se=" + date + "&sk=" + tag).Body;
         Assert.Contains("<td>甲" + tag + "</td>", list);
         Assert.Contains("<td>丙" + tag + "</td>", list);
         string done = Site.Page("/MySpace/ToDoList?ss=2&sk=" + tag).Body;
