@@ -213,4 +213,101 @@ public class OrderTests : IClassFixture<OrderRows>
         using (var db = new db9pm2cEntities())
             Assert.Equal(db.WorkFlowStep.Find(int.Parse(step)).StatusNo, order.OrderStatusNo);
     }
+
+    [Fact]
+    public void Payments_and_invoices_set_the_payment_status()
+    {
+        decimal amount = Load(rows.Simple).Amount;
+        Assert.Equal("收款金额大于欠款金额，请检查", Post("/Order/PaymentAdd", "OrderNo=" + rows.Simple + "&PaymentAmount=" + (amount + 1) + "&PaymentType=现金&PaymentMemo=")["Message"]);
+        Assert.Equal(BaseController.MSG_NoEntityFound, Post("/Order/PaymentAdd", "OrderNo=" + rows.Simple + "&PaymentAmount=1&PaymentType=none&PaymentMemo=")["Message"]);
+        Assert.Equal(0, Post("/Order/PaymentAdd", "OrderNo=" + rows.Simple + "&PaymentAmount=2&PaymentType=现金&PaymentMemo=first" + rows.Tag)["ErrorCode"]);
+        Assert.Equal("2", Load(rows.Simple).PaymentStatus);
+        Assert.Equal(0, Post("/Order/BatchPaymentAdd", "OrderNos=" + rows.Simple + "&PaymentAmount=" + (Load(rows.Simple).Amount - 2) + "&PaymentType=现金&PaymentMemo=rest")["ErrorCode"]);
+        var order = Load(rows.Simple);
+        Assert.Equal("3", order.PaymentStatus);
+        Assert.Equal(order.Amount, order.Paid);
+        Assert.Equal(2, order.OrderPayment.Count);
+        var detail = (Dictionary<string, object>)Post("/Order/GetPaymentDetail", "OrderNo=" + rows.Simple)["Data"];
+        Assert.Equal("已支付", detail["PaymentStatus"]);
+        Assert.Contains("first" + rows.Tag, (string)detail["History"]);
+        Assert.Equal(0, Post("/Order/BatchInvoiceAdd", "OrderNos=" + rows.Simple + "," + rows.Standard)["ErrorCode"]);
+        Assert.True(Load(rows.Standard).IsInvoiced && Load(rows.Simple).IsInvoiced);
+    }
+
+    [Fact]
+    public void Memos_are_added_and_shown_with_the_delivery_details()
+    {
+        var memo = (Dictionary<string, object>)Post("/Order/AddOrderMemo", "OrderNo=" + rows.Standard + "&Memo=" + Uri.EscapeDataString(" call first " + rows.Tag + " "))["ObjResult"];
+        Assert.Equal("call first " + rows.Tag, memo["Addition1"]);
+        Assert.Equal(1, Post("/Order/AddOrderMemo", "OrderNo=none&Memo=x")["IntResult"]);
+        var detail = (Dictionary<string, object>)Post("/Order/GetDetail", "OrderNo=" + rows.Standard)["Data"];
+        Assert.Contains("call first " + rows.Tag, new JavaScriptSerializer().Serialize(detail["OrderMemos"]));
+        var install = (Dictionary<string, object>)new JavaScriptSerializer().DeserializeObject(Show("/Order/GetInstallationMemo?OrderNos=" + rows.Standard));
+        Assert.Equal("Road " + rows.Tag, install["DeliveryAddress"]);
+    }
+
+    class UploadedFile : System.Web.HttpPostedFileBase
+    {
+        readonly byte[] content;
+        readonly string name;
+        public UploadedFile(string name, string text) { this.name = name; content = System.Text.Encoding.UTF8.GetBytes(text); }
+        public override string FileName { get { return name; } }
+        public override int ContentLength { get { return content.Length; } }
+        public override void SaveAs(string filename) { System.IO.File.WriteAllBytes(filename, content); }
+    }
+
+    /// <summary>Server.MapPath in-process answers under the site folder, as the hosted site would.</summary>
+    class SiteContext : System.Web.HttpContextWrapper
+    {
+        class SiteServer : System.Web.HttpServerUtilityWrapper
+        {
+            public SiteServer() : base(System.Web.HttpContext.Current.Server) { }
+            public override string MapPath(string path) { return System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../002_ComwelnozaClientWeb/src", path.TrimStart('~', '/')); }
+        }
+        public SiteContext() : base(System.Web.HttpContext.Current) { }
+        public override System.Web.HttpServerUtilityBase Server { get { return new SiteServer(); } }
+    }
+
+    static OrderController Uploader()
+    {
+        Site.SignIn();
+        var controller = new OrderController();
+        controller.ControllerContext = new ControllerContext(new SiteContext(), new System.Web.Routing.RouteData(), controller);
+        return controller;
+    }
+
+    [Fact]
+    public void Attachments_are_uploaded_listed_downloaded_and_deleted()
+    {
+        var refused = Json(Uploader().FileUpload(new UploadedFile("page.aspx", "x"), rows.Standard));
+        Assert.Equal("文件类型不支持上传", ((Dictionary<string, object>)refused["Data"])["ErrorInfo"]);
+        var uploaded = (Dictionary<string, object>)Json(Uploader().FileUpload(new UploadedFile("plan.txt", "plan " + rows.Tag), rows.Standard))["Data"];
+        Assert.Equal(0, uploaded["Flag"]);
+        var listed = (Dictionary<string, object>)((object[])Post("/Order/GetOrderAttachments", "OrderNo=" + rows.Standard)["Attachments"]).Single();
+        Assert.Equal("plan.txt", listed["ItemText"]);
+        var file = (FilePathResult)Site.Controller<OrderController>().DownLoadAttachment(int.Parse((string)listed["ItemValue"]));
+        Assert.Equal("plan " + rows.Tag, System.IO.File.ReadAllText(file.FileName));
+        Assert.Equal(0, Post("/Order/DeleteAttachment", "OrderNo=" + rows.Standard + "&FileNo=" + listed["ItemValue"])["Flag"]);
+        Assert.Empty((object[])Post("/Order/GetOrderAttachments", "OrderNo=" + rows.Standard)["Attachments"]);
+        Assert.False(System.IO.File.Exists(file.FileName));
+    }
+
+    [Fact]
+    public void Deleted_order_goes_to_the_recycle_bin_is_restored_and_deleted_for_good()
+    {
+        Assert.Equal(0, Json(Licensed().Add(rows.Basic(8), "[{\"OrderName\":\"Bin" + rows.Tag + "\",\"Number\":1,\"Price\":8,\"Amount\":8}]", "[]"))["status"]);
+        string no;
+        using (var db = new db9pm2cEntities())
+            no = db.OrderDetail.First(d => d.OrderName == "Bin" + rows.Tag).OrderNo;
+        Assert.Equal(0, Post("/Order/Delete", "OrderNumber=" + no)["Code"]);
+        Assert.False(Load(no).IsActive);
+        Assert.Contains(no, Show("/Order/Recycle"));
+        Assert.DoesNotContain(no, Show("/Order/Index?sCustomerNo=" + rows.CustomerNo));
+        Assert.Equal(0, Post("/Order/Restore", "OrderNumber=" + no + "," + rows.Standard)["Code"]);
+        Assert.True(Load(no).IsActive);
+        Assert.Equal(0, Post("/Order/RealDelete", "OrderNumber=" + no + ",")["Code"]);
+        using (var db = new db9pm2cEntities())
+            Assert.False(db.Order.Any(o => o.OrderNo == no));
+        Assert.NotEqual(0, Post("/Order/Delete", "OrderNumber=" + no)["Code"]);
+    }
 }
