@@ -11,12 +11,7 @@ using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using Xunit;
 
-/// <summary>The customer and portal tests run alone: the hosted site and the in-process requests share the config system.</summary>
-[CollectionDefinition("Customers", DisableParallelization = true)]
-public class CustomersCollection { }
-
 /// <summary>Customers, contacts, factories and customer categories (issue 7), as the signed-in admin.</summary>
-[Collection("Customers")]
 public class CustomerTests
 {
     internal static string Unique(string prefix) { return prefix + Guid.NewGuid().ToString("N").Substring(0, 8); }
@@ -194,6 +189,7 @@ public class CustomerTests
     [Fact]
     public void Customers_are_imported_from_an_excel_file_with_their_contacts()
     {
+        Assert.Contains("name=\"fileToUpload\"", Show("/Customer/Import"));
         string name = Unique("导入");
         var answer = Import(ImportHeader,
             new[] { name + "甲", "", "", "", "", "", "", "王五", "13911112222", "赵六", "021-5555", "", "" },

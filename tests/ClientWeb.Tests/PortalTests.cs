@@ -10,7 +10,6 @@ using Com._welnoza.ClientWeb.Database;
 using Xunit;
 
 /// <summary>The customer portal (issue 17), over HTTP against the started site.</summary>
-[Collection("Customers")]
 public class PortalTests
 {
     /// <summary>A form POST to the started site with the customer's cookies; status, location and body.</summary>
@@ -88,8 +87,7 @@ public class PortalTests
     /// <summary>A simple order as the new-order page sends it (the order template in effect, two lines).</summary>
     static string SimpleAdd(CookieContainer cookies, string memo)
     {
-        int template;
-        using (var db = CustomerTests.Db()) template = db.OrderTemplate.OrderByDescending(m => m.CreateDate).First().TemplateNo;
+        string template = System.Text.RegularExpressions.Regex.Match(Site.Get("/Portal/CreateOrder", cookies), "TemplateNo: (\\d+)").Groups[1].Value;
         string answer = Send("/Portal/SimpleAdd", "BasicInfo=" + Order("{\"Contact\":\"张三\",\"DeliveryType\":\"客户自提\",\"DeliveryAddress\":\"上海\",\"IsInvoiced\":false,\"Memo\":\"" + memo + "\",\"TemplateNo\":" + template + ",\"WidthUnit\":\"米\"}")
             + "&orderDetails=" + Order("[{\"Id\":0,\"OrderName\":\"海报\",\"DetailText\":\"A3\",\"Category\":\"印刷\",\"Number\":\"2\",\"PriceUnitId\":\"3\",\"Memo\":\"m\"},{\"Id\":0,\"OrderName\":\"名片\",\"Number\":\"100\"}]"), cookies);
         Assert.Equal("{\"Code\":0}", answer);
