@@ -104,7 +104,8 @@ public class ChartTests
             Assert.Contains("默认流程", page);
             // two orders, 400 in all, 200 profit from the one with a cost record
             Assert.Contains("管理员 2 100.00 % 400.00 100.00 % 200.00 100.00 %", page.Replace("100.00%", "100.00 %"));
-            Assert.DoesNotContain("管理员", Text(Jobs.Html("/Chart/UserPerformance?TBeginDate=" + day.AddDays(1).ToString("yyyy-MM-dd") + "&TEndDate=" + day.AddDays(1).ToString("yyyy-MM-dd"))).Replace("<span>管理员</span>", ""));
+            string next = day.AddDays(1).ToString("yyyy-MM-dd");
+            Assert.DoesNotContain("管理员", Text(Jobs.Html("/Chart/UserPerformance?TBeginDate=" + next + "&TEndDate=" + next)));
 
             string cost = Text(Jobs.Html("/Chart/ChartOrderCost?BeginDate=" + d + "&EndDate=" + d));
             Assert.Contains("2 400.0000 100.0000 300.0000 75.00", cost);

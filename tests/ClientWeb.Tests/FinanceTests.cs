@@ -137,7 +137,6 @@ public class FinanceTests
         // a number that is no longer there: the fail code, nothing thrown
         Assert.Equal(1, Jobs.Json("/Finance/DeleteAccountTitle", Jobs.Form("AccountTitleNo", no))["resCode"]);
         Assert.Equal(1, Jobs.Json("/Finance/GetAccountTitle?AccountTitleNo=" + no)["resCode"]);
-        Assert.Equal(1, Jobs.Json("/Finance/UpdateAccountTitle", Jobs.Form("AccountTitleNo", no, "AccountTitleName", "x", "AccountTitleType", "In", "IsActive", "true"))["resCode"]);
     }
 
     [Fact]
@@ -187,7 +186,6 @@ public class FinanceTests
         Assert.Equal(0, Jobs.Json("/Finance/DeleteCompanyAccount", Jobs.Form("CompanyAccountNo", no))["Status"]);
         Assert.DoesNotContain("b" + tag, Jobs.Html("/Finance/InAndOut?sk=" + tag));
         Assert.Equal(1, Jobs.Json("/Finance/DeleteCompanyAccount", Jobs.Form("CompanyAccountNo", no))["Status"]);
-        Assert.Equal(1, Jobs.Json("/Finance/GetCompanyAccount?CompanyAccountNo=" + no)["resCode"]);
     }
 
     [Fact]

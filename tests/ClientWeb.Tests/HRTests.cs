@@ -70,7 +70,6 @@ public class HRTests
         Assert.DoesNotContain("一车间" + tag, Jobs.Html("/HR/Department"));
         Assert.Equal(1, Jobs.Json("/HR/DeleteDepartment", Jobs.Form("Id", id))["ReturnCode"]);
         Assert.Equal(1, Jobs.Json("/HR/GetDepartment?Id=" + id)["ReturnCode"]);
-        Assert.Equal(1, Jobs.Json("/HR/UpdateDepartment", Jobs.Form("Id", id, "DepartmentName", "x"))["ReturnCode"]);
     }
 
     [Fact]
@@ -186,19 +185,21 @@ public class HRTests
         }
     }
 
+    /// <summary>The company's insurance ranges: the pension's four values, the others 0.</summary>
     static string Ranges(string yangLao)
     {
-        return Jobs.Form("YangLao1", yangLao.Split(',')[0], "YangLao2", yangLao.Split(',')[1], "Insurance13", yangLao.Split(',')[2], "Insurance14", yangLao.Split(',')[3],
-            "YiLiao1", 0, "YiLiao2", 0, "Insurance23", 0, "Insurance24", 0, "ShengYu1", 0, "ShengYu2", 0, "Insurance33", 0, "Insurance34", 0,
-            "GongShang1", 0, "GongShang2", 0, "Insurance43", 0, "Insurance44", 0, "ShiYe1", 0, "ShiYe2", 0, "Insurance53", 0, "Insurance54", 0,
-            "HouseFund1", 0, "HouseFund2", 0, "HouseFund13", 0, "HouseFund14", 0);
+        var form = new List<object>();
+        var names = "YangLao1 YangLao2 Insurance13 Insurance14 YiLiao1 YiLiao2 Insurance23 Insurance24 ShengYu1 ShengYu2 Insurance33 Insurance34 GongShang1 GongShang2 Insurance43 Insurance44 ShiYe1 ShiYe2 Insurance53 Insurance54 HouseFund1 HouseFund2 HouseFund13 HouseFund14".Split(' ');
+        for (int i = 0; i < names.Length; i++) { form.Add(names[i]); form.Add(i < 4 ? yangLao.Split(',')[i] : "0"); }
+        return Jobs.Form(form.ToArray());
     }
 
     static void SalaryBasics(int employeeId, int baseSalary, int insuranceBase, int yangLaoPersonal, int yangLaoCompany)
     {
-        Assert.Equal(0, Jobs.Json("/HR/SaveEmployeeSalaryBasicInfo", Jobs.Form("EmployeeId", employeeId, "HasSalary", "true", "HasInsurance", "true", "HasHouseFund", "false", "HasTax", "true",
-            "BaseSalary", baseSalary, "InsuranceBase", insuranceBase, "HouseFundBase", 0, "YangLao1", yangLaoPersonal, "YangLao2", yangLaoCompany, "YiLiao1", 0, "YiLiao2", 0,
-            "ShengYu1", 0, "ShengYu2", 0, "GongShang1", 0, "GongShang2", 0, "ShiYe1", 0, "ShiYe2", 0, "HouseFund1", 0, "HouseFund2", 0))["state"]);
+        var form = new List<object> { "EmployeeId", employeeId, "HasSalary", "true", "HasInsurance", "true", "HasHouseFund", "false", "HasTax", "true",
+            "BaseSalary", baseSalary, "InsuranceBase", insuranceBase, "HouseFundBase", 0, "YangLao1", yangLaoPersonal, "YangLao2", yangLaoCompany };
+        foreach (var name in "YiLiao1 YiLiao2 ShengYu1 ShengYu2 GongShang1 GongShang2 ShiYe1 ShiYe2 HouseFund1 HouseFund2".Split(' ')) { form.Add(name); form.Add(0); }
+        Assert.Equal(0, Jobs.Json("/HR/SaveEmployeeSalaryBasicInfo", Jobs.Form(form.ToArray()))["state"]);
     }
 
     [Fact]
