@@ -7,8 +7,12 @@ using Xunit;
 
 /// <summary>Goods received and issued, their payments, stock query and warning, supplier statement (issue 12).</summary>
 [Collection("Warehouse")]
-public class StockTests
+public class StockTests : IDisposable
 {
+    readonly List<int> made = new List<int>();
+
+    public void Dispose() { Kit.Cleanup(made); }
+
     /// <summary>Posts a new goods-received note as its edit page does and returns the stored note.</summary>
     static StockIn AddStockIn(Supplier supplier, decimal amount, params object[] lines)
     {
@@ -25,7 +29,7 @@ public class StockTests
     public void Goods_received_are_added_edited_approved_into_stock_and_back_and_deleted()
     {
         Supplier supplier; Material a, b;
-        using (var db = Kit.Db()) { supplier = Kit.NewSupplier(db); a = Kit.NewMaterial(db); b = Kit.NewMaterial(db); }
+        using (var db = Kit.Db()) { supplier = Kit.NewSupplier(db); a = Kit.NewMaterial(db, made); b = Kit.NewMaterial(db, made); }
         string basic = Kit.Json(new { SupplierId = supplier.Id, Type = 1, StockInTime = "2026-01-05 10:00", Operator = "张三", Memo = "x", RealAmount = 20, MarketAmount = 20, PrePaid = 30 });
         var refused = Kit.Post("/Warehouse/StockInAdd", "BasicInfo", basic, "stockInDetails", "[]");
         Assert.Equal(1, refused["stockNameRepeatFlag"]);   // prepaid above the amount
@@ -63,7 +67,7 @@ public class StockTests
     public void Payments_on_goods_received_set_their_payment_status()
     {
         Supplier supplier; Material a;
-        using (var db = Kit.Db()) { supplier = Kit.NewSupplier(db); a = Kit.NewMaterial(db); }
+        using (var db = Kit.Db()) { supplier = Kit.NewSupplier(db); a = Kit.NewMaterial(db, made); }
         var first = AddStockIn(supplier, 100, a, 50);
         var second = AddStockIn(supplier, 30, a, 15);
         var due = (Dictionary<string, object>)Kit.Post("/Warehouse/GetStockInPaymentDetail", "Id", first.Id)["Info"];
@@ -95,7 +99,7 @@ public class StockTests
         Material a;
         using (var db = Kit.Db())
         {
-            a = Kit.NewMaterial(db);
+            a = Kit.NewMaterial(db, made);
             db.Stock.Add(new Stock { MaterialId = a.Id, Number = 10, InStockTime = DateTime.Now });
             db.SaveChanges();
         }
@@ -132,8 +136,8 @@ public class StockTests
         using (var db = Kit.Db())
         {
             category = Kit.NewCategory(db);
-            low = Kit.NewMaterial(db, 10, category);
-            enough = Kit.NewMaterial(db, 5, category);
+            low = Kit.NewMaterial(db, made, 10, category);
+            enough = Kit.NewMaterial(db, made, 5, category);
             db.Stock.Add(new Stock { MaterialId = low.Id, Number = 3, InStockTime = DateTime.Now });
             db.Stock.Add(new Stock { MaterialId = enough.Id, Number = 5, InStockTime = DateTime.Now });
             db.SaveChanges();
@@ -154,7 +158,7 @@ public class StockTests
     public void Supplier_statement_lists_the_suppliers_goods_received_as_page_and_excel()
     {
         Supplier supplier; Material a, b;
-        using (var db = Kit.Db()) { supplier = Kit.NewSupplier(db); a = Kit.NewMaterial(db); b = Kit.NewMaterial(db); }
+        using (var db = Kit.Db()) { supplier = Kit.NewSupplier(db); a = Kit.NewMaterial(db, made); b = Kit.NewMaterial(db, made); }
         var one = AddStockIn(supplier, 14, a, 4, b, 3);
         var two = AddStockIn(supplier, 10, a, 5);
         Kit.Post("/Warehouse/StockInPaymentAdd", "Id", two.Id, "PaymentAmount", 10, "PaymentType", "现金");

@@ -30,7 +30,7 @@ static class Kit
     public static string Page(string path)
     {
         var r = Site.Page(path);
-        Assert.True(r.Status == 200, path + " => " + r.Status + " " + r.Body);
+        Assert.True(r.Status == 200, path + " => " + r.Status + " " + Error(r.Body));
         return r.Body;
     }
 
@@ -38,8 +38,23 @@ static class Kit
     public static Dictionary<string, object> Post(string path, params object[] form)
     {
         var r = Site.Page(path, Form(form));
-        Assert.True(r.Status == 200, path + " => " + r.Status + " " + r.Body);
+        Assert.True(r.Status == 200, path + " => " + r.Status + " " + Error(r.Body));
         return new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(r.Body);
+    }
+
+    /// <summary>A JSON action that answers GET.</summary>
+    public static Dictionary<string, object> GetJson(string path)
+    {
+        return new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(Page(path));
+    }
+
+    /// <summary>The exception message and stack of an error page.</summary>
+    static string Error(string body)
+    {
+        body = body ?? "";
+        int start = Math.Max(0, body.IndexOf("class=\"exceptionMessage\""));
+        string text = System.Net.WebUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Replace(body.Substring(start), "<[^>]+>", ""));
+        return text.Length > 2500 ? text.Substring(0, 2500) : text;
     }
 
     public static string Json(object o) { return new JavaScriptSerializer().Serialize(o); }
@@ -67,7 +82,7 @@ static class Kit
     }
 
     /// <summary>A stock material (unit 件) in a new category, made directly so the unlicensed material limit does not refuse it.</summary>
-    public static Material NewMaterial(db9pm2cEntities db, decimal? safetyStock = null, MaterialCategory category = null)
+    public static Material NewMaterial(db9pm2cEntities db, List<int> made, decimal? safetyStock = null, MaterialCategory category = null)
     {
         var material = new Material
         {
@@ -76,7 +91,38 @@ static class Kit
         };
         db.Material.Add(material);
         db.SaveChanges();
+        made.Add(material.Id);
         return material;
+    }
+
+    /// <summary>
+    /// Removes the materials a test made, with the notes, stock and prices that use them, so the
+    /// unlicensed limit of 10 materials is not used up by tests.
+    /// </summary>
+    public static void Cleanup(List<int> materialIds)
+    {
+        using (var db = Db())
+        {
+            foreach (var note in db.StockIn.Where(s => s.StockInDetail.Any(d => materialIds.Contains(d.MaterialId))).ToList())
+            {
+                db.StockInPayment.RemoveRange(note.StockInPayment);
+                db.StockInLog.RemoveRange(note.StockInLog);
+                db.StockInDetail.RemoveRange(note.StockInDetail);
+                db.StockIn.Remove(note);
+            }
+            foreach (var note in db.StockOut.Where(s => s.StockOutDetail.Any(d => materialIds.Contains(d.MaterialId))).ToList())
+            {
+                db.StockOutLog.RemoveRange(note.StockOutLog);
+                db.StockOutDetail.RemoveRange(note.StockOutDetail);
+                db.StockOut.Remove(note);
+            }
+            db.Stock.RemoveRange(db.Stock.Where(s => materialIds.Contains(s.MaterialId)));
+            db.MaterialTechnic.RemoveRange(db.MaterialTechnic.Where(s => materialIds.Contains(s.MaterialId)));
+            db.CustomerMaterial.RemoveRange(db.CustomerMaterial.Where(s => materialIds.Contains(s.MaterialId)));
+            db.FactoryMaterial.RemoveRange(db.FactoryMaterial.Where(s => materialIds.Contains(s.MaterialId)));
+            db.Material.RemoveRange(db.Material.Where(m => materialIds.Contains(m.Id)));
+            db.SaveChanges();
+        }
     }
 
     public static Supplier NewSupplier(db9pm2cEntities db)

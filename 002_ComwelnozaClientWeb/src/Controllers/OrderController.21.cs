@@ -66,10 +66,10 @@ namespace Com._welnoza.ClientWeb.Controllers
             PagerConfig pc = GetPagerConfig(page);
 
             // 搜索条件
-            viewModel.RouterDirectory.Add("customerName", sCustomerName);
-            viewModel.RouterDirectory.Add("beginDate", sBeginDate);
-            viewModel.RouterDirectory.Add("endDate", sEndDate);
-            viewModel.RouterDirectory.Add("key", sKey);
+            viewModel.RouterDirectory.Add("sCustomerName", sCustomerName);
+            viewModel.RouterDirectory.Add("sBeginDate", sBeginDate);
+            viewModel.RouterDirectory.Add("sEndDate", sEndDate);
+            viewModel.RouterDirectory.Add("sKey", sKey);
 
             var list = GetQuotations(sCustomerName, sBeginDate, sEndDate, sKey);
 
@@ -167,7 +167,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 
             var list = viewModel.QuotationDetail.Select(e =>
             {
-                return e;
+                return DetailWithoutLinks(e);
             }).ToList();
 
             var js = new JavaScriptSerializer();
@@ -176,6 +176,20 @@ namespace Com._welnoza.ClientWeb.Controllers
 
 
             return View(viewModel);
+        }
+
+        /// <summary>
+        /// 报价单明细的副本，只有字段没有导航属性（序列化给页面时不会循环引用）
+        /// </summary>
+        private static QuotationDetail DetailWithoutLinks(QuotationDetail e)
+        {
+            return new QuotationDetail
+            {
+                Id = e.Id, QuotationId = e.QuotationId, Detail = e.Detail, DetailText = e.DetailText, Category = e.Category, CategoryName = e.CategoryName,
+                ReportCategory = e.ReportCategory, Number = e.Number, Price = e.Price, Amount = e.Amount, Memo = e.Memo, QuotationName = e.QuotationName,
+                PriceUnitId = e.PriceUnitId, MaterialId = e.MaterialId, MaterialCostPrice = e.MaterialCostPrice, MaterialName = e.MaterialName,
+                StockNumber = e.StockNumber, Technic = e.Technic, TechnicText = e.TechnicText, IsReportPrint = e.IsReportPrint
+            };
         }
 
         /// <summary>

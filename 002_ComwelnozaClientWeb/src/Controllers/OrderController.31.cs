@@ -120,7 +120,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             model.OrderDetailString = "";
             // The quotation details are serialized to JSON so the page script can rebuild the
             // detail rows.
-            var itemsCopy = model.QuotationDetail.Select(x => x).ToList();
+            var itemsCopy = model.QuotationDetail.Select(x => DetailWithoutLinks(x)).ToList();
             JavaScriptSerializer serializer2 = new JavaScriptSerializer();
             model.OrderDetailString = serializer2.Serialize(itemsCopy);
             return View(model);
