@@ -15,6 +15,7 @@ SA_PWD=${SQL_SA_PASSWORD:-Sa_local_1}
 DB_PWD=${DB_PASSWORD:-Db9pm2c_local_1}
 export MONO_IOMAP=all
 mkdir -p "$DATA"/{Templates,Generated,Logo,Attachments,Backup,run,log}
+cp -f "$WWW"/Templates/* "$DATA/Templates/"
 RUN=$DATA/run
 
 started() { [ -f "$RUN/$1.pid" ] && kill -0 "$(cat "$RUN/$1.pid")" 2>/dev/null; }
