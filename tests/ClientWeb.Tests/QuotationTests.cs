@@ -42,7 +42,7 @@ public class QuotationTests : IDisposable
         var quotation = Add(customer, Line("名片", 2, 30, 0, material.Id), Line("海报", 4, 10));
         Assert.Equal("名片;海报", quotation.QuotationName);
         Assert.Equal(2m, quotation.QuotationDetail.Single(d => d.QuotationName == "名片").MaterialCostPrice);   // the material's cost price
-        Add(Kit.Unique("客户"), Line("传单", 1, 5));
+        var other = Add(Kit.Unique("客户"), Line("传单", 1, 5));
 
         string list = Kit.Page("/Order/QuotationList?sCustomerName=" + customer);
         Assert.Contains("名片;海报", list);
@@ -61,6 +61,7 @@ public class QuotationTests : IDisposable
         Assert.Equal(0, Kit.Post("/Order/QuotationDelete", "Id", quotation.Id)["Code"]);
         Assert.Equal(1, Kit.Post("/Order/QuotationDelete", "Id", quotation.Id)["Code"]);
         Assert.Equal(1, Kit.Post("/Order/GetQuotationDetail", "Id", quotation.Id)["code"]);
+        Kit.Post("/Order/QuotationDelete", "Id", other.Id);
     }
 
     [Fact]

@@ -86,12 +86,10 @@ public class StockTests : IDisposable
         Assert.Equal(0, Kit.Post("/Warehouse/StockInBatchPaymentAdd", "Ids", ids, "PaymentAmount", 90, "PaymentType", "银行转账")["ErrorCode"]);
         using (var db = Kit.Db())
         {
-            Assert.All(db.StockIn.Where(s => s.Id == first.Id || s.Id == second.Id).ToList(), s => Assert.Equal((short)SupplierPaymentStatusPaid, s.PaymentStatus));
+            Assert.All(db.StockIn.Where(s => s.Id == first.Id || s.Id == second.Id).ToList(), s => Assert.Equal(3, s.PaymentStatus));   // 已支付
             Assert.Equal(3, db.StockInPayment.Count(p => p.StockInId == first.Id || p.StockInId == second.Id));
         }
     }
-
-    const int SupplierPaymentStatusPaid = (int)Com._welnoza.ClientWeb.Common.SupplierPaymentStatus.已支付;
 
     [Fact]
     public void Goods_issued_are_added_edited_approved_out_of_stock_and_back_and_deleted()

@@ -81,7 +81,7 @@ static class Kit
         return category;
     }
 
-    /// <summary>A stock material (unit 件) in a new category, made directly so the unlicensed material limit does not refuse it.</summary>
+    /// <summary>A stock material (unit 件), made directly: the unlicensed limit refuses SaveMaterial.</summary>
     public static Material NewMaterial(db9pm2cEntities db, List<int> made, decimal? safetyStock = null, MaterialCategory category = null)
     {
         var material = new Material
@@ -95,10 +95,7 @@ static class Kit
         return material;
     }
 
-    /// <summary>
-    /// Removes the materials a test made, with the notes, stock and prices that use them, so the
-    /// unlicensed limit of 10 materials is not used up by tests.
-    /// </summary>
+    /// <summary>Removes a test's materials and what uses them (the unlicensed limit is 10 materials).</summary>
     public static void Cleanup(List<int> materialIds)
     {
         using (var db = Db())

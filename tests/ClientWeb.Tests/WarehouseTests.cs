@@ -113,6 +113,7 @@ public class WarehouseTests : IDisposable
     {
         string number = Kit.Unique("N"), a = Kit.Unique("码"), b = Kit.Unique("码");
         using (var db = Kit.Db()) { var c = Kit.NewCategory(db); c.CategoryNumber = number; db.SaveChanges(); }
+        Assert.Contains("物料代码", Kit.Page("/Warehouse/MaterialImport"));
         Assert.Equal("请上传格式为xls与xlsx的文件", Import(Book(Header), "物料.txt")["msg"]);
         Assert.StartsWith("表头：", (string)Import(Book(new object[] { "名称" }))["msg"]);
         Assert.StartsWith("计量单位不存在：吨", (string)Import(Book(Header, new object[] { a, "甲", null, null, null, "吨", "原材料", number }))["msg"]);
@@ -219,7 +220,7 @@ public class WarehouseTests : IDisposable
             db.SaveChanges();
         }
         Assert.Equal(4.25m, Convert.ToDecimal(Kit.Post("/Warehouse/UpdateFactoryPrice", "factoryNo", from.FactoryNo, "materialId", material.Id, "sailPrice", 4.25)["sailPrice"]));
-        Assert.Contains("4.25", Kit.Page("/Warehouse/FactoryPrice?sMaterialId=" + material.Id));
+        Assert.Contains("4.25", Kit.Page("/Warehouse/FactoryPrice?sMaterialId=" + material.Id + "&sFactoryNo=" + from.FactoryNo));
         Assert.Equal(0, Kit.Post("/Warehouse/CopyFactoryPrice", "sourceFactoryNo", from.FactoryNo, "destinationFactoryNo", to.FactoryNo)["stat"]);
         Site.SignIn();
         var rows = Kit.Sheet(Site.Controller<WarehouseController>().GetFactoryPriceExcel(material.Id, null));
