@@ -11,6 +11,7 @@ using Xunit;
 /// <summary>
 /// Rows the order tests share: a customer with its own material price, a factory, and two orders
 /// entered through the order form's actions (a standard one with a factory line and a simple one).
+/// The tests of both order classes share them, each reading only what it changed itself.
 /// The orders are deleted for good afterwards: the unlicensed site holds 30 orders in all.
 /// </summary>
 public class OrderRows : IDisposable
@@ -74,8 +75,12 @@ public class OrderRows : IDisposable
     }
 }
 
+[CollectionDefinition("Orders")]
+public class OrderCollection : ICollectionFixture<OrderRows> { }
+
 /// <summary>Orders (issue 8): list, entry, simple entry, prices, work flow, payments, memos, attachments, recycle bin.</summary>
-public class OrderTests : IClassFixture<OrderRows>
+[Collection("Orders")]
+public class OrderTests
 {
     readonly OrderRows rows;
     public OrderTests(OrderRows rows) { this.rows = rows; }
