@@ -163,4 +163,27 @@ public class OrderReportTests
         Assert.Contains("Sign" + rows.Tag, PdfText(((FilePathResult)pdf.PrintOrderPdf(rows.Standard + "," + rows.Simple)).FileName));
         Assert.Contains("gate " + rows.Tag, PdfText(((FilePathResult)pdf.PrintInstallationPdf(rows.Standard, "gate " + rows.Tag, "Road " + rows.Tag)).FileName));
     }
+
+    [Fact]
+    public void Quotation_prints_to_pdf()
+    {
+        using (var db = new db9pm2cEntities())
+        {
+            var quotation = new Quotation { QuotationName = "Offer" + rows.Tag, CustomerNo = rows.CustomerNo, CustomerName = "Cust" + rows.Tag, QuotationDate = DateTime.Today, Amount = 9, MarketAmount = 9, CreatorId = 1, Creator = "t", CreatedTime = DateTime.Now };
+            quotation.QuotationDetail.Add(new QuotationDetail { QuotationName = "Banner" + rows.Tag, DetailText = "2x1", Number = 1, Price = 9, Amount = 9 });
+            db.Quotation.Add(quotation);
+            db.SaveChanges();
+            try
+            {
+                Site.SignIn();
+                Assert.Contains("Banner" + rows.Tag, PdfText(((FilePathResult)Site.Controller<PdfController>().PrintQuotationPdf(quotation.Id.ToString())).FileName));
+            }
+            finally
+            {
+                db.QuotationDetail.RemoveRange(quotation.QuotationDetail.ToList());
+                db.Quotation.Remove(quotation);
+                db.SaveChanges();
+            }
+        }
+    }
 }
