@@ -162,6 +162,13 @@ public class OrderReportTests
         Assert.Contains(rows.Standard, PdfText(((FilePathResult)pdf.PrintOrderPdf(rows.Standard + "," + rows.Simple)).FileName));
         Assert.Contains("Sign" + rows.Tag, PdfText(((FilePathResult)pdf.PrintOrderPdf(rows.Standard + "," + rows.Simple)).FileName));
         Assert.Contains("gate " + rows.Tag, PdfText(((FilePathResult)pdf.PrintInstallationPdf(rows.Standard, "gate " + rows.Tag, "Road " + rows.Tag)).FileName));
+        string factoryOrder;
+        using (var db = new db9pm2cEntities())
+            factoryOrder = db.OrderFactoryOrder.Single(f => f.OrderNo == rows.Standard).FactoryOrderNo;
+        string factory = PdfText(((FilePathResult)pdf.PrintFactoryOrderPdf(factoryOrder)).FileName);
+        Assert.Contains("Fac" + rows.Tag, factory);
+        Assert.Contains("Door" + rows.Tag, factory);
+        Assert.StartsWith("403", Site.Get("/Pdf/FactoryOrderHtml?FactoryOrderNos=" + factoryOrder + "&guid=none"));
     }
 
     [Fact]

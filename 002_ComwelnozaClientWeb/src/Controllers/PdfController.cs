@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 using Com._welnoza.ClientWeb.Utilities;
@@ -30,7 +31,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             code = System.IO.Path.Combine(FILE_GENERATION_PATH, code);
 
             // The page is rendered from its own address rather than the current request, so
-            // loginguid is what ties the rendered page to the signed-in user. OrderNos is
+            // the user's guid is what ties the rendered page to the signed-in user. OrderNos is
             // URL-encoded so separators in the list survive as one query value.
             string pdfUrl = string.Format("{0}/Order/PrintDelivery?OrderNos={1}&guid={2}", HOST_URL, HttpUtility.UrlEncode(OrderNos), GetLoginUser().GUID); 
             // Appending .pdf to code, which already ends in .pdf, gives a path like
@@ -209,9 +210,9 @@ namespace Com._welnoza.ClientWeb.Controllers
 
             code = System.IO.Path.Combine(FILE_GENERATION_PATH, code);
 
-            // FactoryOrderNos is encoded like the other number lists, and the same loginguid
+            // FactoryOrderNos is encoded like the other number lists, and the same guid
             // binding applies.
-            string pdfUrl = string.Format("{0}/Print/FactoryOrderHtml?FactoryOrderNos={1}&loginguid={2}", HOST_URL, HttpUtility.UrlEncode(FactoryOrderNos), GetLoginUser().GUID);
+            string pdfUrl = string.Format("{0}/Pdf/FactoryOrderHtml?FactoryOrderNos={1}&guid={2}", HOST_URL, HttpUtility.UrlEncode(FactoryOrderNos), GetLoginUser().GUID);
             string pdfFilePath = string.Format("{0}{1}", code, ".pdf");
             string picFilePath = string.Format("{0}{1}", code, ".jpg");
             pdfFilePath = System.IO.Path.Combine(FILE_GENERATION_PATH, pdfFilePath);
@@ -236,6 +237,22 @@ namespace Com._welnoza.ClientWeb.Controllers
 
             //返回给浏览器
             return File(pdfFilePath, "application/pdf");
+        }
+
+        /// <summary>
+        /// The factory order page PrintFactoryOrderPdf renders: the lines of the listed factory
+        /// orders. wkhtmltopdf fetches it without the session, so the user's guid identifies it.
+        /// </summary>
+        [AllowAnonymous]
+        public ActionResult FactoryOrderHtml(string FactoryOrderNos, string guid)
+        {
+            if (GetLoginUser() == null && (string.IsNullOrEmpty(guid) || !Context.User.Any(u => u.GUID == guid)))
+            {
+                return new HttpStatusCodeResult(403);
+            }
+            var nos = FactoryOrderNos.Split(',');
+            ViewBag.Settings = GetCompanySettings();
+            return View(Context.FactoryOrderDetail.Where(d => nos.Contains(d.FactoryOrderNo)).OrderBy(d => d.FactoryOrderNo).ToList());
         }
     }
 }
