@@ -48,6 +48,7 @@ public class QuotationTests : IDisposable
         Assert.Contains("名片;海报", list);
         Assert.DoesNotContain("传单", list);
         Assert.Contains("海报", Kit.Page("/Order/QuotationEdit?Id=" + quotation.Id));
+        Assert.Contains("value=\"孙八\"", Kit.Page("/Order/QuotationCreate?Id=" + quotation.Id));   // a new quotation for the same contact
 
         var kept = quotation.QuotationDetail.Single(d => d.QuotationName == "名片");
         var update = Kit.Post("/Order/QuotationUpdate", "BasicInfo", Kit.Json(Basic(customer, 120, quotation.Id)), "orderDetails", Kit.Json(new[] { Line("名片", 3, 30, kept.Id, material.Id), Line("画册", 1, 30) }));
