@@ -18,8 +18,8 @@ public class HomeTests
     [Fact]
     public void The_error_page_names_a_missing_permission_a_missing_page_or_any_other_fault()
     {
-        Assert.Contains("<h2>您没有该操作权限，请联系管理员开通</h2>", Site.Page("/Home/Error?id=401").Body);
-        Assert.Contains("<h2>您要找的页面走丢了</h2>", Site.Page("/Home/Error?id=404").Body);
+        Assert.Contains("<h2>您没有该操作权限，请联系管理员开通</h2>", Site.Page("/Home/Error/401").Body);
+        Assert.Contains("<h2>您要找的页面走丢了</h2>", Site.Page("/Home/Error/404").Body);
         Assert.Contains("<h2>程序出错了</h2>", Site.Page("/Home/Error").Body);
     }
 
