@@ -171,16 +171,16 @@ public class WarehouseTests : IDisposable
     public void Suppliers_are_saved_listed_exported_and_deleted()
     {
         string name = Kit.Unique("供应商");
-        var saved = Kit.Post("/Warehouse/SaveSupplier", "Id", 0, "Name", name, "Contact", "赵六", "Mobile", "13900000001", "Bank", "工行");
+        var saved = Kit.Post("/Warehouse/SaveSupplier", "Id", 0, "Name", name, "Contact", "赵六", "Mobile", "13900000001", "Bank", "工行", "BankAccount", "6222");
         Assert.Equal(0, saved["result"]);
         int id = (int)saved["message"];
         Assert.Equal(WarehouseController.MSG_NameAlreadyExist, Kit.Post("/Warehouse/SaveSupplier", "Id", 0, "Name", name)["message"]);
-        Assert.Equal(0, Kit.Post("/Warehouse/SaveSupplier", "Id", id, "Name", name, "Contact", "钱七")["result"]);
+        Assert.Equal(0, Kit.Post("/Warehouse/SaveSupplier", "Id", id, "Name", name, "Contact", "钱七", "Bank", "工行", "BankAccount", "6222")["result"]);
         Assert.Equal("钱七", ((Dictionary<string, object>)Kit.GetJson("/Warehouse/GetSupplier?Id=" + id)["entity"])["Contact"]);
         Assert.Contains("钱七", Kit.Page("/Warehouse/Supplier?sKeywords=" + name));
         Site.SignIn();
         var rows = Kit.Sheet(Site.Controller<WarehouseController>().GetSupplierExcel(name));
-        Assert.Equal(name, rows.Last()[0]);
+        Assert.Equal(new[] { name, "钱七", "", "", "", "6222", "", "工行" }, rows.Last().Take(8));   // the edit posts no mobile; 银行账户, 账户名称, 开户行
         Assert.Equal(0, Kit.Post("/Warehouse/DeleteSupplier", "Id", id)["result"]);
         Assert.Equal(1, Kit.Post("/Warehouse/DeleteSupplier", "Id", id)["result"]);
     }

@@ -161,7 +161,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 row.CreateCell(cellIndex++).SetCellValue(item.Phone);
                 row.CreateCell(cellIndex++).SetCellValue(item.Mobile);
                 row.CreateCell(cellIndex++).SetCellValue(item.Email);
-                row.CreateCell(cellIndex++).SetCellValue(item.Bank);
+                row.CreateCell(cellIndex++).SetCellValue(item.BankAccount);
                 row.CreateCell(cellIndex++).SetCellValue(item.BankAccountName);
                 row.CreateCell(cellIndex++).SetCellValue(item.Bank);
                 row.CreateCell(cellIndex++).SetCellValue(item.Memo);
