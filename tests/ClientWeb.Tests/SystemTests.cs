@@ -203,11 +203,7 @@ public class SystemTests
     }
 }
 
-[CollectionDefinition("Company settings", DisableParallelization = true)]
-public class CompanySettingsCollection { }
-
 /// <summary>The company settings form, saved in-process (its post carries three file inputs, sent empty here).</summary>
-[Collection("Company settings")]
 public class CompanySettingsTests
 {
     class NoFile : HttpPostedFileBase
