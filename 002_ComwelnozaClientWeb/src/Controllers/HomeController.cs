@@ -33,7 +33,8 @@ namespace Com._welnoza.ClientWeb.Controllers
         }
         public ActionResult Index()
         {
-            return RedirectToAction("Index", "Finance");
+            // FinanceController has no Index action; the start page is the dashboard.
+            return RedirectToAction("Dashboard");
         }
 
         /// <summary>The route's start page: the user's workbench (我的工作台), MySpace/Index.</summary>
