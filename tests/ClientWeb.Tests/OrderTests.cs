@@ -140,6 +140,7 @@ public class OrderTests
     [Fact]
     public void Standard_order_is_entered_with_its_factory_order_shown_and_edited()
     {
+        Assert.Contains("/Order/Add", Show("/Order/Create"));
         Assert.Contains("Window" + rows.Tag, Show("/Order/Edit?OrderNo=" + rows.Standard));
         Assert.Contains(rows.Standard, Show("/Order/OrderDetailInfo?orderNo=" + rows.Standard));
         var detail = (Dictionary<string, object>)Post("/Order/GetDetail", "OrderNo=" + rows.Standard)["Data"];
