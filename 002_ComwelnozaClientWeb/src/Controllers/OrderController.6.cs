@@ -265,8 +265,8 @@ namespace Com._welnoza.ClientWeb.Controllers
                 JavaScriptSerializer jss = new JavaScriptSerializer();
                 foreach (JsonOrder orderTemp in result)
                 {
-                    // DetailString is never filled by the projection above, so what Detail ends up
-                    // holding depends on how JsonOrder handles an unset string.
+                    // DetailString is never filled by the projection above; JsonOrder starts it
+                    // empty, so Detail comes back null.
                     orderTemp.Detail = jss.Deserialize<object>(orderTemp.DetailString);
                     orderTemp.DetailString = orderTemp.DetailString;
                 }
