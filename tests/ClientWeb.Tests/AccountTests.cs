@@ -20,11 +20,4 @@ public class AccountTests
         Assert.False(user.SoftwareIsAuthorized);
         Assert.True(user.PageSize > 0);
     }
-
-    [Fact]
-    public void A_page_without_a_signed_in_user_goes_to_the_login()
-    {
-        string answer = Site.Get("/Customer/Index");
-        Assert.StartsWith("302 /Account/Login", answer);
-    }
 }

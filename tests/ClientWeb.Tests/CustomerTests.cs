@@ -1,47 +1,16 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Web;
-using System.Web.Mvc;
-using System.Web.Script.Serialization;
 using Com._welnoza.ClientWeb.Controllers;
 using Com._welnoza.ClientWeb.Database;
-using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using Xunit;
+using static TestKit;
 
 /// <summary>Customers, contacts, factories and customer categories (issue 7), as the signed-in admin.</summary>
 public class CustomerTests
 {
-    internal static string Unique(string prefix) { return prefix + Guid.NewGuid().ToString("N").Substring(0, 8); }
-
-    internal static Dictionary<string, object> Post(string path, string form)
-    {
-        PageResult result = Site.Page(path, form);
-        Assert.True(result.Status == 200, result.Body);
-        return new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(result.Body);
-    }
-
-    /// <summary>A JSON action's data as the browser would read it.</summary>
-    internal static Dictionary<string, object> Data(ActionResult result)
-    {
-        var serializer = new JavaScriptSerializer();
-        return serializer.Deserialize<Dictionary<string, object>>(serializer.Serialize(((JsonResult)result).Data));
-    }
-
-    internal static object Field(Dictionary<string, object> data, string name, string inner)
-    {
-        return ((Dictionary<string, object>)data[name])[inner];
-    }
-
-    static string Show(string path)
-    {
-        PageResult result = Site.Page(path);
-        Assert.True(result.Status == 200, result.Body);
-        return result.Body;
-    }
-
     /// <summary>A customer row of its own, straight into the table (Add stops at ten rows on an unlicensed site).</summary>
     internal static Customer NewCustomer(string name, string loginId = null, string password = null)
     {
@@ -54,49 +23,33 @@ public class CustomerTests
         }
     }
 
-    internal static db9pm2cEntities Db() { Site.NewRequest(); return new db9pm2cEntities(); }
-
-    /// <summary>The signed-in admin's controller, on a site whose licence is in order.</summary>
-    static CustomerController Licensed()
-    {
-        Site.SignIn();
-        var controller = Site.Controller<CustomerController>();
-        controller.GetLoginUser().SoftwareIsAuthorized = true;
-        return controller;
-    }
-
-    static ISheet Sheet(ActionResult result)
-    {
-        return new HSSFWorkbook(((FileStreamResult)result).FileStream).GetSheetAt(0);
-    }
-
     [Fact]
     public void Customers_are_added_found_by_keyword_edited_and_deleted()
     {
         string name = Unique("客户");
-        var controller = Licensed();
+        var controller = Licensed<CustomerController>();
         var first = Data(controller.Add(new Customer { CustomerFullName = name + "甲公司", CustomerShortName = name + "甲", SearchKey = name, Phone = "13900000001" }, "张三"));
         var second = Data(controller.Add(new Customer { CustomerFullName = name + "乙公司", CustomerShortName = name + "乙", SearchKey = name, Phone = "02100000001" }, "李四"));
         Assert.Equal(0, first["Code"]);
 
-        string page = Show("/Customer/Index?Keywords=" + HttpUtility.UrlEncode(name));
+        string page = Page("/Customer/Index?Keywords=" + HttpUtility.UrlEncode(name));
         Assert.Contains(name + "甲公司", page);
         Assert.Contains(name + "乙公司", page);
         Assert.Contains("张三 13900000001", page);
 
         int no = (int)second["CustomerNo"];
         Assert.Equal(0, Data(controller.Update(new Customer { CustomerNo = no, CustomerFullName = name + "丙公司", CustomerShortName = name + "丙", SearchKey = name, IsActive = true }))["Code"]);
-        Assert.Equal(name + "丙公司", Field(Post("/Customer/GetCustomer", "customerNo=" + no), "DbModel", "CustomerFullName"));
+        Assert.Equal(name + "丙公司", At(Json("/Customer/GetCustomer", "customerNo=" + no), "DbModel", "CustomerFullName"));
 
-        Assert.Equal(0, Post("/Customer/Delete", "customerNo=" + no)["Code"]);
-        Assert.DoesNotContain(name + "丙公司", Show("/Customer/Index?Keywords=" + HttpUtility.UrlEncode(name)));
+        Assert.Equal(0, Json("/Customer/Delete", "customerNo=" + no)["Code"]);
+        Assert.DoesNotContain(name + "丙公司", Page("/Customer/Index?Keywords=" + HttpUtility.UrlEncode(name)));
     }
 
     [Fact]
     public void A_customer_whose_full_or_short_name_is_taken_is_refused()
     {
         string name = Unique("重名");
-        var controller = Licensed();
+        var controller = Licensed<CustomerController>();
         Assert.Equal(0, Data(controller.Add(new Customer { CustomerFullName = name + "公司", CustomerShortName = name }, null))["Code"]);
         var again = Data(controller.Add(new Customer { CustomerFullName = name + "另一公司", CustomerShortName = name }, null));
         Assert.Equal("客户全称已存在", again["Message"]);
@@ -112,7 +65,7 @@ public class CustomerTests
             for (int n = db.Customer.Count(); n < 10; n++) NewCustomer(Unique("凑数"));
         }
         string name = Unique("未授权");
-        var answer = Post("/Customer/Add", "CustomerFullName=" + HttpUtility.UrlEncode(name) + "&CustomerShortName=" + HttpUtility.UrlEncode(name));
+        var answer = Json("/Customer/Add", "CustomerFullName=" + HttpUtility.UrlEncode(name) + "&CustomerShortName=" + HttpUtility.UrlEncode(name));
         Assert.Equal(1, answer["Code"]);
         Assert.Contains("未授权", (string)answer["Message"]);
     }
@@ -127,7 +80,7 @@ public class CustomerTests
             db.Customer.Add(new Customer { CustomerFullName = name, CustomerShortName = name + "2", CreatedDate = DateTime.Now, IsActive = true });
             db.SaveChanges();
         }
-        string page = Show("/Customer/DuplicatedNameCheck");
+        string page = Page("/Customer/DuplicatedNameCheck");
         Assert.Contains(name + "1", page);
         Assert.Contains(name + "2", page);
     }
@@ -136,7 +89,7 @@ public class CustomerTests
     public void A_reset_portal_password_lets_the_customer_in()
     {
         var customer = NewCustomer(Unique("重置"), Unique("r"), "old-password");
-        Assert.Equal(0, Post("/Customer/ResetPassword", "CustomerNo=" + customer.CustomerNo + "&Password=new-password")["Code"]);
+        Assert.Equal(0, Json("/Customer/ResetPassword", "CustomerNo=" + customer.CustomerNo + "&Password=new-password")["Code"]);
         Assert.Equal(1, PortalTests.SignIn(customer.LoginId, "old-password", new System.Net.CookieContainer())["Code"]);
         Assert.Equal(0, PortalTests.SignIn(customer.LoginId, "new-password", new System.Net.CookieContainer())["Code"]);
     }
@@ -145,42 +98,21 @@ public class CustomerTests
     public void Deposits_are_listed_with_their_totals_and_raise_the_balance_which_then_blocks_deleting()
     {
         var customer = NewCustomer(Unique("充值"));
-        Assert.Equal(0, Post("/Customer/AddDeposite", "CustomerNo=" + customer.CustomerNo + "&RealAmount=100&FreeAmount=10&Memo=first")["Code"]);
-        Assert.Equal(0, Post("/Customer/AddDeposite", "CustomerNo=" + customer.CustomerNo + "&RealAmount=50&FreeAmount=0&Memo=second")["Code"]);
-        Assert.Equal("当前客户在数据库中不存在", Post("/Customer/AddDeposite", "CustomerNo=-1&RealAmount=1&FreeAmount=0")["Message"]);
+        Assert.Equal(0, Json("/Customer/AddDeposite", "CustomerNo=" + customer.CustomerNo + "&RealAmount=100&FreeAmount=10&Memo=first")["Code"]);
+        Assert.Equal(0, Json("/Customer/AddDeposite", "CustomerNo=" + customer.CustomerNo + "&RealAmount=50&FreeAmount=0&Memo=second")["Code"]);
+        Assert.Equal("当前客户在数据库中不存在", Json("/Customer/AddDeposite", "CustomerNo=-1&RealAmount=1&FreeAmount=0")["Message"]);
 
-        string page = Show("/Customer/Deposit?CustomerNo=" + customer.CustomerNo);
+        string page = Page("/Customer/Deposit?CustomerNo=" + customer.CustomerNo);
         Assert.Contains("first", page);
         Assert.Contains("second", page);
         Assert.Contains("<td>合计</td><td>150.0000</td><td>10.0000</td>", page);
-        Assert.Equal(160m, Convert.ToDecimal(Field(Post("/Customer/GetCustomer", "customerNo=" + customer.CustomerNo), "DbModel", "Balance")));
-        Assert.Equal("客户账户有余额，不允许删除！", Post("/Customer/Delete", "customerNo=" + customer.CustomerNo)["Message"]);
-    }
-
-    class UploadedFile : HttpPostedFileBase
-    {
-        readonly MemoryStream content;
-        readonly string name;
-        public UploadedFile(string name, byte[] bytes) { this.name = name; content = new MemoryStream(bytes); }
-        public override string FileName { get { return name; } }
-        public override int ContentLength { get { return (int)content.Length; } }
-        public override Stream InputStream { get { return content; } }
-        public override void SaveAs(string filename) { File.WriteAllBytes(filename, content.ToArray()); }
+        Assert.Equal(160m, Convert.ToDecimal(At(Json("/Customer/GetCustomer", "customerNo=" + customer.CustomerNo), "DbModel", "Balance")));
+        Assert.Equal("客户账户有余额，不允许删除！", Json("/Customer/Delete", "customerNo=" + customer.CustomerNo)["Message"]);
     }
 
     static Dictionary<string, object> Import(params string[][] rows)
     {
-        var book = new HSSFWorkbook();
-        ISheet sheet = book.CreateSheet("客户");
-        for (int r = 0; r < rows.Length; r++)
-        {
-            IRow row = sheet.CreateRow(r);
-            for (int c = 0; c < rows[r].Length; c++) row.CreateCell(c).SetCellValue(rows[r][c]);
-        }
-        var stream = new MemoryStream();
-        book.Write(stream);
-        Site.SignIn();
-        var answer = Data(Site.Controller<CustomerController>().FileUpload(new UploadedFile("customers.xls", stream.ToArray())));
+        var answer = Data(Controller<CustomerController>().FileUpload(new Upload("customers.xls", Book("客户", rows))));
         return (Dictionary<string, object>)answer["Data"];
     }
 
@@ -189,7 +121,7 @@ public class CustomerTests
     [Fact]
     public void Customers_are_imported_from_an_excel_file_with_their_contacts()
     {
-        Assert.Contains("name=\"fileToUpload\"", Show("/Customer/Import"));
+        Assert.Contains("name=\"fileToUpload\"", Page("/Customer/Import"));
         string name = Unique("导入");
         var answer = Import(ImportHeader,
             new[] { name + "甲", "", "", "", "", "", "", "王五", "13911112222", "赵六", "021-5555", "", "" },
@@ -223,32 +155,32 @@ public class CustomerTests
     public void Factories_are_added_listed_edited_and_deleted()
     {
         string name = Unique("工厂");
-        var first = Post("/Customer/AddFactory", "FactoryName=" + name + "A&SearchKey=" + name + "&Contact=" + HttpUtility.UrlEncode("老王\r\n老李") + "&Phone=021-1");
-        Post("/Customer/AddFactory", "FactoryName=" + name + "B&SearchKey=" + name);
-        Assert.Equal("材料供应商名称已存在", Post("/Customer/AddFactory", "FactoryName=" + name + "B")["Message"]);
+        var first = Json("/Customer/AddFactory", "FactoryName=" + name + "A&SearchKey=" + name + "&Contact=" + HttpUtility.UrlEncode("老王\r\n老李") + "&Phone=021-1");
+        Json("/Customer/AddFactory", "FactoryName=" + name + "B&SearchKey=" + name);
+        Assert.Equal("材料供应商名称已存在", Json("/Customer/AddFactory", "FactoryName=" + name + "B")["Message"]);
 
-        string page = Show("/Customer/Factory?Keywords=" + name);
+        string page = Page("/Customer/Factory?Keywords=" + name);
         Assert.Contains(name + "A", page);
         Assert.Contains(name + "B", page);
 
         int no = (int)first["FactoryNo"];
-        Assert.Equal("材料供应商名称已存在", Post("/Customer/UpdateFactory", "FactoryNo=" + no + "&FactoryName=" + name + "B")["Message"]);
-        Assert.Equal(0, Post("/Customer/UpdateFactory", "FactoryNo=" + no + "&FactoryName=" + name + "C&SearchKey=" + name + "&Mobile=13900000000")["Code"]);
-        Assert.Equal("13900000000", Post("/Customer/GetFactory", "FactoryNo=" + no)["Mobile"]);
+        Assert.Equal("材料供应商名称已存在", Json("/Customer/UpdateFactory", "FactoryNo=" + no + "&FactoryName=" + name + "B")["Message"]);
+        Assert.Equal(0, Json("/Customer/UpdateFactory", "FactoryNo=" + no + "&FactoryName=" + name + "C&SearchKey=" + name + "&Mobile=13900000000")["Code"]);
+        Assert.Equal("13900000000", Json("/Customer/GetFactory", "FactoryNo=" + no)["Mobile"]);
 
-        Assert.Equal(0, Post("/Customer/DeleteFactory", "FactoryNo=" + no)["Code"]);
-        Assert.DoesNotContain(name + "C", Show("/Customer/Factory?Keywords=" + name));
-        Assert.Equal(BaseController.MSG_NoEntityFound, Post("/Customer/DeleteFactory", "FactoryNo=" + no)["Message"]);
+        Assert.Equal(0, Json("/Customer/DeleteFactory", "FactoryNo=" + no)["Code"]);
+        Assert.DoesNotContain(name + "C", Page("/Customer/Factory?Keywords=" + name));
+        Assert.Equal(BaseController.MSG_NoEntityFound, Json("/Customer/DeleteFactory", "FactoryNo=" + no)["Message"]);
     }
 
     [Fact]
     public void Customer_categories_are_added_listed_renamed_and_deleted_unless_a_customer_has_one()
     {
         string name = Unique("类型");
-        Assert.Equal(0, Post("/Customer/CategoryAdd", "Name=" + name + "A&Color=red")["Code"]);
-        Post("/Customer/CategoryAdd", "Name=" + name + "B");
-        Assert.Equal("客户类型名称已存在", Post("/Customer/CategoryAdd", "Name=" + name + "B")["Message"]);
-        Assert.Contains(name + "B", Show("/Customer/Category"));
+        Assert.Equal(0, Json("/Customer/CategoryAdd", "Name=" + name + "A&Color=red")["Code"]);
+        Json("/Customer/CategoryAdd", "Name=" + name + "B");
+        Assert.Equal("客户类型名称已存在", Json("/Customer/CategoryAdd", "Name=" + name + "B")["Message"]);
+        Assert.Contains(name + "B", Page("/Customer/Category"));
 
         int a, b;
         using (var db = Db())
@@ -256,9 +188,9 @@ public class CustomerTests
             a = db.CustomerCategory.Single(m => m.Name == name + "A").Id;
             b = db.CustomerCategory.Single(m => m.Name == name + "B").Id;
         }
-        Assert.Equal("客户类型名称已存在", Post("/Customer/CategoryUpdate", "Id=" + a + "&Name=" + name + "B")["Message"]);
-        Assert.Equal(0, Post("/Customer/CategoryUpdate", "Id=" + a + "&Name=" + name + "C&Color=blue")["Code"]);
-        Assert.Contains(name + "C", Show("/Customer/Category"));
+        Assert.Equal("客户类型名称已存在", Json("/Customer/CategoryUpdate", "Id=" + a + "&Name=" + name + "B")["Message"]);
+        Assert.Equal(0, Json("/Customer/CategoryUpdate", "Id=" + a + "&Name=" + name + "C&Color=blue")["Code"]);
+        Assert.Contains(name + "C", Page("/Customer/Category"));
 
         var customer = NewCustomer(Unique("有类型"));
         using (var db = Db())
@@ -266,10 +198,10 @@ public class CustomerTests
             db.Customer.Find(customer.CustomerNo).CategoryId = b;
             db.SaveChanges();
         }
-        Assert.Contains(customer.CustomerShortName, Show("/Customer/Index?sCategory=" + b));
-        Assert.Equal("客户类型已被客户绑定，不允许删除！", Post("/Customer/DeleteCategory", "Id=" + b)["Message"]);
-        Assert.Equal(0, Post("/Customer/DeleteCategory", "Id=" + a)["Code"]);
-        Assert.DoesNotContain(name + "C", Show("/Customer/Category"));
+        Assert.Contains(customer.CustomerShortName, Page("/Customer/Index?sCategory=" + b));
+        Assert.Equal("客户类型已被客户绑定，不允许删除！", Json("/Customer/DeleteCategory", "Id=" + b)["Message"]);
+        Assert.Equal(0, Json("/Customer/DeleteCategory", "Id=" + a)["Code"]);
+        Assert.DoesNotContain(name + "C", Page("/Customer/Category"));
     }
 
     [Fact]
@@ -278,9 +210,8 @@ public class CustomerTests
         string name = Unique("导出");
         NewCustomer(name + "1");
         NewCustomer(name + "2");
-        Post("/Customer/AddFactory", "FactoryName=" + name + "厂&SearchKey=" + name + "&Phone=021-2");
-        Site.SignIn();
-        ISheet customers = Sheet(Site.Controller<CustomerController>().GetCustomerExcel(name, null));
+        Json("/Customer/AddFactory", "FactoryName=" + name + "厂&SearchKey=" + name + "&Phone=021-2");
+        ISheet customers = Sheet(Controller<CustomerController>().GetCustomerExcel(name, null));
         Assert.Equal("客户简称", customers.GetRow(0).GetCell(1).StringCellValue);
         Assert.Equal(new[] { name + "1", name + "2" }, new[] { customers.GetRow(1).GetCell(1).StringCellValue, customers.GetRow(2).GetCell(1).StringCellValue });
         Assert.Equal(2, customers.LastRowNum);
@@ -293,26 +224,25 @@ public class CustomerTests
     {
         var customer = NewCustomer(Unique("联系"));
         string c = "&CustomerNo=" + customer.CustomerNo;
-        var first = (Dictionary<string, object>)Post("/Contact/Add", "ContactName=甲" + c + "&Mobile=13900000002")["data"];
+        var first = (Dictionary<string, object>)Json("/Contact/Add", "ContactName=甲" + c + "&Mobile=13900000002")["data"];
         Assert.Equal(true, first["IsMain"]);
-        var second = (Dictionary<string, object>)Post("/Contact/Add", "ContactName=乙" + c + "&Phone=021-3&IsMain=true")["data"];
+        var second = (Dictionary<string, object>)Json("/Contact/Add", "ContactName=乙" + c + "&Phone=021-3&IsMain=true")["data"];
 
-        string page = Show("/Contact/Index?sCustomerNo=" + customer.CustomerNo);
+        string page = Page("/Contact/Index?sCustomerNo=" + customer.CustomerNo);
         Assert.Contains("value=\"甲\"", page);
         Assert.Contains("value=\"乙\"", page);
-        Assert.Equal(false, Post("/Contact/GetContact", "ContactNo=" + first["ContactNo"])["IsMain"]);
+        Assert.Equal(false, Json("/Contact/GetContact", "ContactNo=" + first["ContactNo"])["IsMain"]);
 
-        Assert.Equal(1, Post("/Contact/Update", "ContactNo=" + first["ContactNo"] + "&ContactName=丙" + c + "&Email=a@b.c&IsMain=true")["status"]);
-        Assert.Equal(-1, Post("/Contact/Update", "ContactNo=-1&ContactName=丁" + c)["status"]);
-        var listed = (System.Collections.ArrayList)Post("/Customer/GetContactByCustomerNo", "CustomerNo=" + customer.CustomerNo)["ContactList"];
+        Assert.Equal(1, Json("/Contact/Update", "ContactNo=" + first["ContactNo"] + "&ContactName=丙" + c + "&Email=a@b.c&IsMain=true")["status"]);
+        Assert.Equal(-1, Json("/Contact/Update", "ContactNo=-1&ContactName=丁" + c)["status"]);
+        var listed = (object[])Json("/Customer/GetContactByCustomerNo", "CustomerNo=" + customer.CustomerNo)["ContactList"];
         Assert.Equal(new[] { "丙 a@b.c True", "乙  False" }, listed.Cast<Dictionary<string, object>>().OrderBy(m => (bool)m["IsMain"] ? 0 : 1).Select(m => m["ContactName"] + " " + m["Email"] + " " + m["IsMain"]));
 
-        Site.SignIn();
-        ISheet sheet = Sheet(Site.Controller<ContactController>().GetContactExcel(customer.CustomerNo, null));
+        ISheet sheet = Sheet(Controller<ContactController>().GetContactExcel(customer.CustomerNo, null));
         Assert.Equal(2, sheet.LastRowNum);
         Assert.Equal(customer.CustomerFullName, sheet.GetRow(1).GetCell(0).StringCellValue);
 
-        Assert.Equal(1, Post("/Contact/Delete", "ContactNo=" + second["ContactNo"])["status"]);
-        Assert.DoesNotContain("value=\"乙\"", Show("/Contact/Index?sCustomerNo=" + customer.CustomerNo));
+        Assert.Equal(1, Json("/Contact/Delete", "ContactNo=" + second["ContactNo"])["status"]);
+        Assert.DoesNotContain("value=\"乙\"", Page("/Contact/Index?sCustomerNo=" + customer.CustomerNo));
     }
 }

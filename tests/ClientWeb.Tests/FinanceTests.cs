@@ -1,69 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Web;
 using System.Web.Mvc;
-using System.Web.Script.Serialization;
 using Com._welnoza.ClientWeb.Controllers;
 using Com._welnoza.ClientWeb.Database;
-using NPOI.HSSF.UserModel;
 using Xunit;
+using static TestKit;
 
-/// <summary>Rows and requests the finance, HR and chart job tests share (one collection: they change company settings).</summary>
+/// <summary>Rows the finance, HR and chart job tests share (one collection: they change company settings).</summary>
 static class Jobs
 {
-    public static string Tag() { return Guid.NewGuid().ToString("N").Substring(0, 10); }
-
-    public static string Form(params object[] pairs)
-    {
-        var parts = new List<string>();
-        for (int i = 0; i < pairs.Length; i += 2) parts.Add(pairs[i] + "=" + HttpUtility.UrlEncode(Convert.ToString(pairs[i + 1], System.Globalization.CultureInfo.InvariantCulture)));
-        return string.Join("&", parts);
-    }
-
-    /// <summary>A JSON action's answer through the whole site.</summary>
-    public static Dictionary<string, object> Json(string path, string form = null)
-    {
-        var r = Site.Page(path, form);
-        Assert.True(r.Status == 200, path + " " + r.Status + " " + r.Body);
-        return (Dictionary<string, object>)new JavaScriptSerializer().DeserializeObject(r.Body);
-    }
-
-    public static string Html(string path)
-    {
-        var r = Site.Page(path);
-        Assert.True(r.Status == 200, path + " " + r.Status + " " + r.Body);
-        return r.Body;
-    }
-
-    public static db9pm2cEntities Db() { Site.SignIn(); return new db9pm2cEntities(); }
-
-    public static T Controller<T>() where T : Controller, new() { Site.SignIn(); return Site.Controller<T>(); }
-
-    /// <summary>The sheet of an Excel file action's answer.</summary>
-    public static NPOI.SS.UserModel.ISheet Sheet(ActionResult result)
-    {
-        return new HSSFWorkbook(((FileStreamResult)result).FileStream).GetSheetAt(0);
-    }
-
-    public static IEnumerable<string> Cells(NPOI.SS.UserModel.ISheet sheet)
-    {
-        for (int r = 0; r <= sheet.LastRowNum; r++)
-        {
-            var row = sheet.GetRow(r);
-            if (row == null) continue;
-            foreach (var c in row.Cells) yield return c.ToString();
-        }
-    }
-
-    public static Customer Customer(db9pm2cEntities db, string name)
-    {
-        var c = new Customer { CustomerFullName = name, CustomerShortName = name, IsActive = true, CreatedDate = DateTime.Now };
-        db.Customer.Add(c);
-        db.SaveChanges();
-        return c;
-    }
-
     /// <summary>An approved order with one detail line, handled by the first user on the default workflow's commission step (21).</summary>
     public static Order Order(db9pm2cEntities db, Customer customer, string no, DateTime date, decimal amount, decimal paid, string category = "c")
     {
@@ -113,17 +59,17 @@ public class FinanceTests
     [Fact]
     public void AccountTitles_AddListEditDelete()
     {
-        string tag = Jobs.Tag();
-        Assert.Equal(0, Jobs.Json("/Finance/AddAccountTitle", Jobs.Form("AccountTitleName", "房租" + tag, "AccountTitleType", "Out", "IsActive", "true", "Memo", "m"))["resCode"]);
-        Assert.Equal(0, Jobs.Json("/Finance/AddAccountTitle", Jobs.Form("AccountTitleName", "利息" + tag, "AccountTitleType", "In", "IsActive", "true"))["resCode"]);
-        string page = Jobs.Html("/Finance/AccountTitle");
+        string tag = Unique();
+        Assert.Equal(0, Json("/Finance/AddAccountTitle", Form("AccountTitleName", "房租" + tag, "AccountTitleType", "Out", "IsActive", "true", "Memo", "m"))["resCode"]);
+        Assert.Equal(0, Json("/Finance/AddAccountTitle", Form("AccountTitleName", "利息" + tag, "AccountTitleType", "In", "IsActive", "true"))["resCode"]);
+        string page = Page("/Finance/AccountTitle");
         Assert.Contains("房租" + tag, page);
         Assert.Contains("利息" + tag, page);
 
         int no;
-        using (var db = Jobs.Db()) no = db.AccountTitle.First(a => a.AccountTitleName == "房租" + tag).AccountTitleNo;
-        Assert.Equal(0, Jobs.Json("/Finance/UpdateAccountTitle", Jobs.Form("AccountTitleNo", no, "AccountTitleName", "租金" + tag, "AccountTitleType", "In", "IsActive", "false", "Memo", "m2"))["resCode"]);
-        var title = Jobs.Json("/Finance/GetAccountTitle?AccountTitleNo=" + no);
+        using (var db = Db()) no = db.AccountTitle.First(a => a.AccountTitleName == "房租" + tag).AccountTitleNo;
+        Assert.Equal(0, Json("/Finance/UpdateAccountTitle", Form("AccountTitleNo", no, "AccountTitleName", "租金" + tag, "AccountTitleType", "In", "IsActive", "false", "Memo", "m2"))["resCode"]);
+        var title = Json("/Finance/GetAccountTitle?AccountTitleNo=" + no);
         Assert.Equal("租金" + tag, title["AccountTitleName"]);
         Assert.Equal("In", title["AccountTitleType"]);
         Assert.Equal(false, title["IsActive"]);
@@ -132,19 +78,19 @@ public class FinanceTests
         Assert.Contains("房租" + tag, memo);
         Assert.Contains("租金" + tag, memo);
 
-        Assert.Equal(0, Jobs.Json("/Finance/DeleteAccountTitle", Jobs.Form("AccountTitleNo", no))["resCode"]);
-        Assert.DoesNotContain("租金" + tag, Jobs.Html("/Finance/AccountTitle"));
+        Assert.Equal(0, Json("/Finance/DeleteAccountTitle", Form("AccountTitleNo", no))["resCode"]);
+        Assert.DoesNotContain("租金" + tag, Page("/Finance/AccountTitle"));
         // a number that is no longer there: the fail code, nothing thrown
-        Assert.Equal(1, Jobs.Json("/Finance/DeleteAccountTitle", Jobs.Form("AccountTitleNo", no))["resCode"]);
-        Assert.Equal(1, Jobs.Json("/Finance/GetAccountTitle?AccountTitleNo=" + no)["resCode"]);
+        Assert.Equal(1, Json("/Finance/DeleteAccountTitle", Form("AccountTitleNo", no))["resCode"]);
+        Assert.Equal(1, Json("/Finance/GetAccountTitle?AccountTitleNo=" + no)["resCode"]);
     }
 
     [Fact]
     public void CompanyAccounts_AddListTotalsEditExcelDelete()
     {
-        string tag = Jobs.Tag();
+        string tag = Unique();
         int inNo, outNo;
-        using (var db = Jobs.Db())
+        using (var db = Db())
         {
             var titleIn = new AccountTitle { AccountTitleName = "收入" + tag, AccountTitleType = "In", IsActive = true, Creator = "t", Createtime = DateTime.Now };
             var titleOut = new AccountTitle { AccountTitleName = "支出" + tag, AccountTitleType = "Out", IsActive = true, Creator = "t", Createtime = DateTime.Now };
@@ -154,49 +100,49 @@ public class FinanceTests
             inNo = titleIn.AccountTitleNo;
             outNo = titleOut.AccountTitleNo;
         }
-        Assert.Equal(0, Jobs.Json("/Finance/AddCompanyAccount", Jobs.Form("AccountTitleNo", inNo, "TransactionDate", "2041-03-05", "Amount", "100.1", "Memo", "a" + tag))["resCode"]);
-        Assert.Equal(0, Jobs.Json("/Finance/AddCompanyAccount", Jobs.Form("AccountTitleNo", outNo, "TransactionDate", "2041-03-06", "Amount", "40", "Memo", "b" + tag))["resCode"]);
-        Assert.Equal(0, Jobs.Json("/Finance/AddCompanyAccount", Jobs.Form("AccountTitleNo", inNo, "TransactionDate", "2041-03-07", "Amount", "200.24", "Memo", "c" + tag))["resCode"]);
+        Assert.Equal(0, Json("/Finance/AddCompanyAccount", Form("AccountTitleNo", inNo, "TransactionDate", "2041-03-05", "Amount", "100.1", "Memo", "a" + tag))["resCode"]);
+        Assert.Equal(0, Json("/Finance/AddCompanyAccount", Form("AccountTitleNo", outNo, "TransactionDate", "2041-03-06", "Amount", "40", "Memo", "b" + tag))["resCode"]);
+        Assert.Equal(0, Json("/Finance/AddCompanyAccount", Form("AccountTitleNo", inNo, "TransactionDate", "2041-03-07", "Amount", "200.24", "Memo", "c" + tag))["resCode"]);
 
         // the keyword matches the memo or the title name; totals cover the whole filter, rounded for display
-        string page = Jobs.Html("/Finance/InAndOut?sk=" + tag);
+        string page = Page("/Finance/InAndOut?sk=" + tag);
         Assert.Contains("a" + tag, page);
         Assert.Contains("b" + tag, page);
         Assert.Contains("收入合计 300.34 支出合计 40", page);
         // the end date takes in its whole day
-        Assert.DoesNotContain("c" + tag, Jobs.Html("/Finance/InAndOut?sk=" + tag + "&sb=2041-03-05&se=2041-03-06"));
+        Assert.DoesNotContain("c" + tag, Page("/Finance/InAndOut?sk=" + tag + "&sb=2041-03-05&se=2041-03-06"));
 
-        var c = Jobs.Controller<FinanceController>();
-        var sheet = Jobs.Sheet(c.GetInAndOutExcel(null, null, "2041-03-05", "2041-03-06", tag, null));
-        var cells = Jobs.Cells(sheet).ToList();
+        var c = Controller<FinanceController>();
+        var sheet = Sheet(c.GetInAndOutExcel(null, null, "2041-03-05", "2041-03-06", tag, null));
+        var cells = Cells(sheet).ToList();
         Assert.Contains("a" + tag, cells);
         Assert.Contains("b" + tag, cells);
         Assert.DoesNotContain("c" + tag, cells);
         Assert.Equal("ROUND(SUM(D5:D6),2)", sheet.GetRow(6).GetCell(3).CellFormula);
 
         int no;
-        using (var db = Jobs.Db()) no = db.CompanyAccount.First(a => a.Memo == "b" + tag).CompanyAccountNo;
-        Assert.Equal(0, Jobs.Json("/Finance/UpdateCompanyAccount", Jobs.Form("CompanyAccountNo", no, "AccountTitleNo", inNo, "TransactionDate", "2041-03-06", "Amount", "45", "Memo", "b" + tag))["resCode"]);
-        var entry = Jobs.Json("/Finance/GetCompanyAccount?CompanyAccountNo=" + no);
+        using (var db = Db()) no = db.CompanyAccount.First(a => a.Memo == "b" + tag).CompanyAccountNo;
+        Assert.Equal(0, Json("/Finance/UpdateCompanyAccount", Form("CompanyAccountNo", no, "AccountTitleNo", inNo, "TransactionDate", "2041-03-06", "Amount", "45", "Memo", "b" + tag))["resCode"]);
+        var entry = Json("/Finance/GetCompanyAccount?CompanyAccountNo=" + no);
         Assert.Equal(45m, Convert.ToDecimal(entry["Amount"]));
         Assert.Equal("2041-03-06", ((string)entry["TransactionDateStr"]).Substring(0, 10).Replace('/', '-'));
         Assert.Contains("支出" + tag, (string)entry["AutoMemo"]);
-        Assert.Contains("收入合计 345.34 支出合计 0", Jobs.Html("/Finance/InAndOut?sk=" + tag));
+        Assert.Contains("收入合计 345.34 支出合计 0", Page("/Finance/InAndOut?sk=" + tag));
 
-        Assert.Equal(0, Jobs.Json("/Finance/DeleteCompanyAccount", Jobs.Form("CompanyAccountNo", no))["Status"]);
-        Assert.DoesNotContain("b" + tag, Jobs.Html("/Finance/InAndOut?sk=" + tag));
-        Assert.Equal(1, Jobs.Json("/Finance/DeleteCompanyAccount", Jobs.Form("CompanyAccountNo", no))["Status"]);
+        Assert.Equal(0, Json("/Finance/DeleteCompanyAccount", Form("CompanyAccountNo", no))["Status"]);
+        Assert.DoesNotContain("b" + tag, Page("/Finance/InAndOut?sk=" + tag));
+        Assert.Equal(1, Json("/Finance/DeleteCompanyAccount", Form("CompanyAccountNo", no))["Status"]);
     }
 
     [Fact]
     public void Report_SumsOrdersAndLedgerOfTheRange()
     {
-        string tag = Jobs.Tag();
+        string tag = Unique();
         // a day of its own, far ahead, so only this test's rows are in the range
         var day = new DateTime(2050, 1, 1).AddDays(new Random().Next(3000));
-        using (var db = Jobs.Db())
+        using (var db = Db())
         {
-            var customer = Jobs.Customer(db, "报表" + tag);
+            var customer = NewCustomer(db, "报表" + tag);
             Jobs.Order(db, customer, tag + "1", day, 100, 30);
             Jobs.Order(db, customer, tag + "2", day.AddHours(20), 50, 50);
             var title = new AccountTitle { AccountTitleName = "杂费" + tag, AccountTitleType = "Out", IsActive = true, Creator = "t", Createtime = DateTime.Now };
@@ -205,37 +151,32 @@ public class FinanceTests
             db.SaveChanges();
         }
         string d = day.ToString("yyyy-MM-dd");
-        string page = Jobs.Html("/Finance/Report?sb=" + d + "&se=" + d);
+        string page = Page("/Finance/Report?sb=" + d + "&se=" + d);
         Assert.Contains("销售 150.00", Text(page));
         Assert.Contains("杂费" + tag + " 20.00", Text(page));
         Assert.Contains("结余 130.00", Text(page));
         Assert.Contains("销售订单 80.00 70.00", Text(page));
         // without the sales line the balance only covers what is listed
-        Assert.Contains("结余 -20.00", Text(Jobs.Html("/Finance/Report?sb=" + d + "&se=" + d + "&so=false")));
+        Assert.Contains("结余 -20.00", Text(Page("/Finance/Report?sb=" + d + "&se=" + d + "&so=false")));
 
         // the PDF, made from the template's HTML with the ledger of the range
-        var pdf = (FilePathResult)Jobs.Controller<FinanceController>().GetFinanceReport(d, d, true, true, true, true);
+        var pdf = (FilePathResult)Controller<FinanceController>().GetFinanceReport(d, d, true, true, true, true);
         Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(System.IO.File.ReadAllBytes(pdf.FileName), 0, 4));
         string html = Text(System.IO.File.ReadAllText(System.IO.Path.ChangeExtension(pdf.FileName, "html")));
         Assert.Contains("结余 130.00", html);
         Assert.Contains("杂费" + tag + " " + d, html);
     }
 
-    static string Text(string html)
-    {
-        return System.Text.RegularExpressions.Regex.Replace(System.Text.RegularExpressions.Regex.Replace(html, "<[^>]+>", " "), "\\s+", " ");
-    }
-
     [Fact]
     public void Performance_ListAutoSplitAndBatchSettlement()
     {
-        string tag = Jobs.Tag();
+        string tag = Unique();
         string type = null, ratio = null;
-        using (var db = Jobs.Db())
+        using (var db = Db())
         {
             type = db.CompanyConfiguration.First(c => c.SettingName == "PerformanceCalculationType").SettingValue;
             ratio = db.CompanyConfiguration.First(c => c.SettingName == "PerformanceCalculationRatio").SettingValue;
-            var customer = Jobs.Customer(db, "绩效" + tag);
+            var customer = NewCustomer(db, "绩效" + tag);
             var o = Jobs.Order(db, customer, tag + "1", DateTime.Today, 1000, 0);
             var second = db.User.First(u => u.LoginId == Site.AdminLoginId);
             o.OrderUser.Add(new OrderUser { WorkFlowStepNo = 21, UserId = second.UserId, UserName = second.UserName, IsCooperator = true });
@@ -246,28 +187,28 @@ public class FinanceTests
         {
             Jobs.SetCompanySetting("PerformanceCalculationType", "1");
             Jobs.SetCompanySetting("PerformanceCalculationRatio", "10");
-            string page = Jobs.Html("/Finance/Performance?sKey=" + tag);
+            string page = Page("/Finance/Performance?sKey=" + tag);
             Assert.Contains(tag + "1", page);
             Assert.Contains(tag + "2", page);
 
             // by amount: 10% of 1000 is the pool; step 21 takes 100% of it, split evenly over its two users
-            var auto = (Dictionary<string, object>)Jobs.Json("/Finance/GetAutoPerformance?orderNo=" + tag + "1")["order"];
+            var auto = (Dictionary<string, object>)Json("/Finance/GetAutoPerformance?orderNo=" + tag + "1")["order"];
             Assert.Equal(100m, Convert.ToDecimal(auto["CtAmount"]));
             var users = ((object[])auto["Users"]).Cast<Dictionary<string, object>>().ToList();
             Assert.Equal(2, users.Count);
             Assert.All(users, u => Assert.Equal(50m, Convert.ToDecimal(u["CtAmount"])));
             Assert.All(users, u => Assert.Equal(50m, Convert.ToDecimal(u["CtRatio"])));
 
-            Assert.Equal(1, Jobs.Json("/Finance/BatchProcessOrderPerformance", Jobs.Form("OrderNos", tag + "1," + tag + "2,"))["status"]);
-            var stored = (Dictionary<string, object>)Jobs.Json("/Finance/GetOrderPerformance?orderNo=" + tag + "2")["order"];
+            Assert.Equal(1, Json("/Finance/BatchProcessOrderPerformance", Form("OrderNos", tag + "1," + tag + "2,"))["status"]);
+            var stored = (Dictionary<string, object>)Json("/Finance/GetOrderPerformance?orderNo=" + tag + "2")["order"];
             Assert.Equal(50m, Convert.ToDecimal(stored["CtAmount"]));
             Assert.Equal(50m, Convert.ToDecimal(((Dictionary<string, object>)((object[])stored["Users"])[0])["CtAmount"]));
             // settled orders are the ones the reconciled filter lists
-            Assert.Contains(tag + "2", Jobs.Html("/Finance/Performance?sKey=" + tag + "&sCtStatus=1"));
-            Assert.DoesNotContain(tag + "2", Jobs.Html("/Finance/Performance?sKey=" + tag + "&sCtStatus=0"));
+            Assert.Contains(tag + "2", Page("/Finance/Performance?sKey=" + tag + "&sCtStatus=1"));
+            Assert.DoesNotContain(tag + "2", Page("/Finance/Performance?sKey=" + tag + "&sCtStatus=0"));
 
             // an unknown order number: nothing is settled and the answer says so
-            Assert.Equal(0, Jobs.Json("/Finance/BatchProcessOrderPerformance", Jobs.Form("OrderNos", tag + "1,nosuch" + tag))["status"]);
+            Assert.Equal(0, Json("/Finance/BatchProcessOrderPerformance", Form("OrderNos", tag + "1,nosuch" + tag))["status"]);
         }
         finally
         {

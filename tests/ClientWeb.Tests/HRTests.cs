@@ -8,6 +8,7 @@ using Com._welnoza.ClientWeb.Database;
 using Com._welnoza.ClientWeb.Models;
 using Com._welnoza.ClientWeb.Utilities;
 using Xunit;
+using static TestKit;
 
 [Collection("Jobs")]
 public class HRTests
@@ -18,7 +19,7 @@ public class HRTests
     /// </summary>
     static int NewEmployee(string name, string loginId)
     {
-        var answer = Jobs.Json("/HR/SaveEmployee", Jobs.Form("Id", 0, "EmployeeName", name, "DepartmentId", Root(), "EmployeeType", 1, "EmployeeStatus", 1,
+        var answer = Json("/HR/SaveEmployee", Form("Id", 0, "EmployeeName", name, "DepartmentId", Root(), "EmployeeType", 1, "EmployeeStatus", 1,
             "Mobile", loginId, "isActive", "true", "loginId", loginId, "password", "pw" + loginId));
         Assert.Equal(0, answer["ReturnValue"]);
         return (int)answer["Id"];
@@ -26,12 +27,12 @@ public class HRTests
 
     static int Root()
     {
-        using (var db = Jobs.Db()) return db.Department.First(d => d.IsRoot).Id;
+        using (var db = Db()) return db.Department.First(d => d.IsRoot).Id;
     }
 
     static void Remove(params int[] employeeIds)
     {
-        using (var db = Jobs.Db())
+        using (var db = Db())
         {
             foreach (var e in db.Employee.Where(x => employeeIds.Contains(x.Id)).ToList())
             {
@@ -46,81 +47,81 @@ public class HRTests
 
     static User UserOf(int employeeId)
     {
-        using (var db = Jobs.Db()) return db.User.First(u => u.EmployeeId == employeeId);
+        using (var db = Db()) return db.User.First(u => u.EmployeeId == employeeId);
     }
 
     [Fact]
     public void Departments_AddListEditDelete()
     {
-        string tag = Jobs.Tag();
-        Assert.Equal(0, Jobs.Json("/HR/AddDepartment", Jobs.Form("DepartmentName", "车间" + tag, "Memo", "m"))["ReturnCode"]);
-        Assert.Equal(0, Jobs.Json("/HR/AddDepartment", Jobs.Form("DepartmentName", "财务" + tag))["ReturnCode"]);
-        string page = Jobs.Html("/HR/Department");
+        string tag = Unique();
+        Assert.Equal(0, Json("/HR/AddDepartment", Form("DepartmentName", "车间" + tag, "Memo", "m"))["ReturnCode"]);
+        Assert.Equal(0, Json("/HR/AddDepartment", Form("DepartmentName", "财务" + tag))["ReturnCode"]);
+        string page = Page("/HR/Department");
         Assert.Contains("车间" + tag, page);
         Assert.Contains("财务" + tag, page);
 
         int id;
-        using (var db = Jobs.Db()) id = db.Department.First(d => d.DepartmentName == "车间" + tag).Id;
-        Assert.Equal(0, Jobs.Json("/HR/UpdateDepartment", Jobs.Form("Id", id, "DepartmentName", "一车间" + tag, "Memo", "m2"))["ReturnCode"]);
-        var got = (Dictionary<string, object>)Jobs.Json("/HR/GetDepartment?Id=" + id)["ReturnValue"];
+        using (var db = Db()) id = db.Department.First(d => d.DepartmentName == "车间" + tag).Id;
+        Assert.Equal(0, Json("/HR/UpdateDepartment", Form("Id", id, "DepartmentName", "一车间" + tag, "Memo", "m2"))["ReturnCode"]);
+        var got = (Dictionary<string, object>)Json("/HR/GetDepartment?Id=" + id)["ReturnValue"];
         Assert.Equal("一车间" + tag, got["DepartmentName"]);
         Assert.Equal("m2", got["Memo"]);
 
-        Assert.Equal(0, Jobs.Json("/HR/DeleteDepartment", Jobs.Form("Id", id))["ReturnCode"]);
-        Assert.DoesNotContain("一车间" + tag, Jobs.Html("/HR/Department"));
-        Assert.Equal(1, Jobs.Json("/HR/DeleteDepartment", Jobs.Form("Id", id))["ReturnCode"]);
-        Assert.Equal(1, Jobs.Json("/HR/GetDepartment?Id=" + id)["ReturnCode"]);
+        Assert.Equal(0, Json("/HR/DeleteDepartment", Form("Id", id))["ReturnCode"]);
+        Assert.DoesNotContain("一车间" + tag, Page("/HR/Department"));
+        Assert.Equal(1, Json("/HR/DeleteDepartment", Form("Id", id))["ReturnCode"]);
+        Assert.Equal(1, Json("/HR/GetDepartment?Id=" + id)["ReturnCode"]);
     }
 
     [Fact]
     public void Employees_SaveListDetailResetPasswordDelete()
     {
-        string tag = Jobs.Tag();
+        string tag = Unique();
         string login1 = "139" + tag.Substring(0, 8), login2 = "137" + tag.Substring(0, 8);
         int a = 0, b = 0;
         try
         {
             a = NewEmployee("张" + tag, login1);
             // a login that another user has: refused, for a new employee and for an edit
-            Assert.Equal(1, Jobs.Json("/HR/SaveEmployee", Jobs.Form("Id", 0, "EmployeeName", "x", "isActive", "true", "loginId", login1))["ReturnValue"]);
-            Func<string, string, string, object> edit = (name, active, login) => Jobs.Json("/HR/SaveEmployee", Jobs.Form("Id", a, "EmployeeName", name, "DepartmentId", Root(),
+            Assert.Equal(1, Json("/HR/SaveEmployee", Form("Id", 0, "EmployeeName", "x", "isActive", "true", "loginId", login1))["ReturnValue"]);
+            Func<string, string, string, object> edit = (name, active, login) => Json("/HR/SaveEmployee", Form("Id", a, "EmployeeName", name, "DepartmentId", Root(),
                 "EmployeeType", 1, "EmployeeStatus", 1, "isActive", active, "loginId", login))["ReturnValue"];
             Assert.Equal(1, edit("王" + tag, "true", Site.AdminLoginId));
             Assert.Equal(0, edit("王" + tag, "false", login1));
             Assert.Equal("王" + tag, UserOf(a).UserName);
             Assert.False(UserOf(a).IsActive);
-            Assert.Equal(2, Jobs.Json("/HR/SaveEmployee", Jobs.Form("Id", -5, "EmployeeName", "x", "isActive", "true"))["ReturnValue"]);
+            Assert.Equal(2, Json("/HR/SaveEmployee", Form("Id", -5, "EmployeeName", "x", "isActive", "true"))["ReturnValue"]);
 
             b = NewEmployee("李" + tag, login2);
-            string page = Jobs.Html("/HR/Employee?sKeywords=" + tag);
+            string page = Page("/HR/Employee?sKeywords=" + tag);
             Assert.Contains("王" + tag, page);
             Assert.Contains("李" + tag, page);
-            Assert.Contains(login2, Jobs.Html("/HR/EmployeeDetail?Id=" + b));
+            Assert.Contains(login2, Page("/HR/EmployeeDetail?Id=" + b));
 
             // the unlicensed site keeps to three employees, and then edits none
-            using (var db = Jobs.Db()) Assert.True(db.Employee.Count() >= 3);
-            Assert.Equal(3, Jobs.Json("/HR/SaveEmployee", Jobs.Form("Id", 0, "EmployeeName", "x", "isActive", "true", "loginId", "x" + tag))["ReturnValue"]);
+            using (var db = Db()) Assert.True(db.Employee.Count() >= 3);
+            Assert.Equal(3, Json("/HR/SaveEmployee", Form("Id", 0, "EmployeeName", "x", "isActive", "true", "loginId", "x" + tag))["ReturnValue"]);
             Assert.Equal(3, edit("赵" + tag, "true", login1));
 
             // the user list for choosing leaves out the admin
-            var names = Jobs.Controller<HRController>().BindUserDdlWithOutAdmin().Select(x => x.ItemText).ToList();
+            var names = Controller<HRController>().BindUserDdlWithOutAdmin().Select(x => x.ItemText).ToList();
             Assert.Contains("李" + tag, names);
             Assert.DoesNotContain(names, n => n == "管理员");
 
             int userId = UserOf(a).UserId;
-            Assert.Equal(0, Jobs.Json("/HR/ResetUserPassword", Jobs.Form("UserId", userId, "Password", "new" + tag))["ReturnCode"]);
+            Assert.Equal(0, Json("/HR/ResetUserPassword", Form("UserId", userId, "Password", "new" + tag))["ReturnCode"]);
             Assert.Equal(MD5Utility.MD5Encrypt("new" + tag), UserOf(a).Password);
-            Assert.Equal(1, Jobs.Json("/HR/ResetUserPassword", Jobs.Form("UserId", -1, "Password", "x"))["ReturnCode"]);
+            Assert.Equal(1, Json("/HR/ResetUserPassword", Form("UserId", -1, "Password", "x"))["ReturnCode"]);
 
             // the employee goes with its user and salary settings
-            Assert.Equal(0, Jobs.Json("/HR/DeleteEmployee", Jobs.Form("Id", a))["state"]);
-            using (var db = Jobs.Db())
+            Assert.Equal(0, Json("/HR/DeleteEmployee", Form("Id", a))["state"]);
+            using (var db = Db())
             {
                 Assert.False(db.User.Any(u => u.UserId == userId));
                 Assert.False(db.EmployeeSalarySetting.Any(s => s.EmployeeId == a));
             }
-            Assert.DoesNotContain("王" + tag, Jobs.Html("/HR/Employee?sKeywords=" + tag));
-            Assert.Equal(1, Jobs.Json("/HR/DeleteEmployee", Jobs.Form("Id", a))["state"]);
+            Assert.DoesNotContain("王" + tag, Page("/HR/Employee?sKeywords=" + tag));
+            Assert.Equal(1, Json("/HR/DeleteEmployee", Form("Id", a))["state"]);
         }
         finally { Remove(a, b); }
     }
@@ -128,14 +129,14 @@ public class HRTests
     [Fact]
     public void Permissions_ReadUpdateCopyAndThePagesTheyOpen()
     {
-        string tag = Jobs.Tag();
+        string tag = Unique();
         int a = 0;
         try
         {
             a = NewEmployee("权" + tag, "136" + tag.Substring(0, 8));
             int userId = UserOf(a).UserId;
-            Assert.Equal(0, Jobs.Json("/HR/UpdateUserPermission", Jobs.Form("UserId", userId, "Permission", "[\"P0501\",\"P0601\"]"))["state"]);
-            Assert.Equal(new object[] { "P0501", "P0601" }, (object[])Jobs.Json("/HR/GetUserPermission?UserId=" + userId)["data"]);
+            Assert.Equal(0, Json("/HR/UpdateUserPermission", Form("UserId", userId, "Permission", "[\"P0501\",\"P0601\"]"))["state"]);
+            Assert.Equal(new object[] { "P0501", "P0601" }, (object[])Json("/HR/GetUserPermission?UserId=" + userId)["data"]);
 
             // signed in as that user: the department page opens, the employee page is refused
             Site.NewRequest();
@@ -149,18 +150,18 @@ public class HRTests
 
             int admin;
             string adminPermissions;
-            using (var db = Jobs.Db())
+            using (var db = Db())
             {
                 var u = db.User.First(x => x.LoginId == Site.AdminLoginId);
                 admin = u.UserId;
                 adminPermissions = u.Permissions;
             }
-            Assert.Equal(0, Jobs.Json("/HR/CopyPermission", Jobs.Form("sUserId", admin, "dUserId", userId))["state"]);
-            Assert.Equal(adminPermissions.Split(','), ((object[])Jobs.Json("/HR/GetUserPermission?UserId=" + userId)["data"]).Cast<string>());
-            Assert.Equal(0, Jobs.Json("/HR/UpdateUserPermission", Jobs.Form("UserId", userId, "Permission", "[]"))["state"]);
-            Assert.Empty((object[])Jobs.Json("/HR/GetUserPermission?UserId=" + userId)["data"]);
-            Assert.Equal(1, Jobs.Json("/HR/GetUserPermission?UserId=-1")["state"]);
-            Assert.Equal(1, Jobs.Json("/HR/UpdateUserPermission", Jobs.Form("UserId", -1, "Permission", "[]"))["state"]);
+            Assert.Equal(0, Json("/HR/CopyPermission", Form("sUserId", admin, "dUserId", userId))["state"]);
+            Assert.Equal(adminPermissions.Split(','), ((object[])Json("/HR/GetUserPermission?UserId=" + userId)["data"]).Cast<string>());
+            Assert.Equal(0, Json("/HR/UpdateUserPermission", Form("UserId", userId, "Permission", "[]"))["state"]);
+            Assert.Empty((object[])Json("/HR/GetUserPermission?UserId=" + userId)["data"]);
+            Assert.Equal(1, Json("/HR/GetUserPermission?UserId=-1")["state"]);
+            Assert.Equal(1, Json("/HR/UpdateUserPermission", Form("UserId", -1, "Permission", "[]"))["state"]);
         }
         finally { Remove(a); }
     }
@@ -172,12 +173,12 @@ public class HRTests
 
     static string[] CompanyRanges()
     {
-        using (var db = Jobs.Db()) return db.CompanySalarySetting.OrderBy(s => s.Id).Select(s => s.SettingValue).ToArray();
+        using (var db = Db()) return db.CompanySalarySetting.OrderBy(s => s.Id).Select(s => s.SettingValue).ToArray();
     }
 
     static void RestoreCompanyRanges(string[] values)
     {
-        using (var db = Jobs.Db())
+        using (var db = Db())
         {
             var rows = db.CompanySalarySetting.OrderBy(s => s.Id).ToList();
             for (int i = 0; i < rows.Count; i++) rows[i].SettingValue = values[i];
@@ -191,7 +192,7 @@ public class HRTests
         var form = new List<object>();
         var names = "YangLao1 YangLao2 Insurance13 Insurance14 YiLiao1 YiLiao2 Insurance23 Insurance24 ShengYu1 ShengYu2 Insurance33 Insurance34 GongShang1 GongShang2 Insurance43 Insurance44 ShiYe1 ShiYe2 Insurance53 Insurance54 HouseFund1 HouseFund2 HouseFund13 HouseFund14".Split(' ');
         for (int i = 0; i < names.Length; i++) { form.Add(names[i]); form.Add(i < 4 ? yangLao.Split(',')[i] : "0"); }
-        return Jobs.Form(form.ToArray());
+        return Form(form.ToArray());
     }
 
     static void SalaryBasics(int employeeId, int baseSalary, int insuranceBase, int yangLaoPersonal, int yangLaoCompany)
@@ -199,24 +200,24 @@ public class HRTests
         var form = new List<object> { "EmployeeId", employeeId, "HasSalary", "true", "HasInsurance", "true", "HasHouseFund", "false", "HasTax", "true",
             "BaseSalary", baseSalary, "InsuranceBase", insuranceBase, "HouseFundBase", 0, "YangLao1", yangLaoPersonal, "YangLao2", yangLaoCompany };
         foreach (var name in "YiLiao1 YiLiao2 ShengYu1 ShengYu2 GongShang1 GongShang2 ShiYe1 ShiYe2 HouseFund1 HouseFund2".Split(' ')) { form.Add(name); form.Add(0); }
-        Assert.Equal(0, Jobs.Json("/HR/SaveEmployeeSalaryBasicInfo", Jobs.Form(form.ToArray()))["state"]);
+        Assert.Equal(0, Json("/HR/SaveEmployeeSalaryBasicInfo", Form(form.ToArray()))["state"]);
     }
 
     [Fact]
     public void SalarySettings_CompanyRangesAndEmployeeBasics()
     {
-        string tag = Jobs.Tag();
+        string tag = Unique();
         var saved = CompanyRanges();
         int a = 0;
         try
         {
-            Assert.Equal(0, Jobs.Json("/HR/SaveSalaryBasicInfo", Ranges("101,202,1003,2004"))["ReturnValue"]);
-            string page = Jobs.Html("/HR/SalarySetting");
+            Assert.Equal(0, Json("/HR/SaveSalaryBasicInfo", Ranges("101,202,1003,2004"))["ReturnValue"]);
+            string page = Page("/HR/SalarySetting");
             foreach (var v in new[] { "101", "202", "1003", "2004" }) Assert.Contains("value=\"" + v + "\"", page);
 
             a = NewEmployee("薪" + tag, "135" + tag.Substring(0, 8));
             SalaryBasics(a, 5000, 3000, 8, 20);
-            page = Jobs.Html("/HR/EmployeeDetail?Id=" + a);
+            page = Page("/HR/EmployeeDetail?Id=" + a);
             Assert.Contains("name=\"BaseSalary\" value=\"5000\"", page);
             Assert.Contains("name=\"YangLao2\" value=\"20\"", page);
             Assert.Contains("name=\"HasSalary\" value=\"true\" checked", page);
@@ -229,11 +230,11 @@ public class HRTests
     {
         var ranges = new InsuranceRangeConfig { YangLaoL1 = 100, YangLaoL2 = 200, YangLaoH1 = 1000, YangLaoH2 = 2000 };
         var low = new EmployeeSalaryInsurance { InsuranceAmountP = 50, InsuranceAmountC = 2500 };
-        Jobs.Controller<HRController>().FormatInsurance(low, ranges, SalaryInsuranceType.养老保险);
+        Controller<HRController>().FormatInsurance(low, ranges, SalaryInsuranceType.养老保险);
         Assert.Equal(100m, low.InsuranceAmountP);
         Assert.Equal(2000m, low.InsuranceAmountC);
         var inside = new EmployeeSalaryInsurance { InsuranceAmountP = 240.456m, InsuranceAmountC = 600 };
-        Jobs.Controller<HRController>().FormatInsurance(inside, ranges, SalaryInsuranceType.养老保险);
+        Controller<HRController>().FormatInsurance(inside, ranges, SalaryInsuranceType.养老保险);
         Assert.Equal(240.46m, inside.InsuranceAmountP);
         Assert.Equal(600m, inside.InsuranceAmountC);
     }
@@ -241,63 +242,63 @@ public class HRTests
     [Fact]
     public void Payroll_GenerateSetPerformanceAdjustHistoryExcelDelete()
     {
-        string tag = Jobs.Tag();
+        string tag = Unique();
         var random = new Random();
         string month = (2060 + random.Next(40)).ToString() + (1 + random.Next(12)).ToString("00");
         var saved = CompanyRanges();
         int a = 0, b = 0;
         try
         {
-            Assert.Equal(0, Jobs.Json("/HR/SaveSalaryBasicInfo", Ranges("100,200,1000,2000"))["ReturnValue"]);
+            Assert.Equal(0, Json("/HR/SaveSalaryBasicInfo", Ranges("100,200,1000,2000"))["ReturnValue"]);
             a = NewEmployee("甲" + tag, "134" + tag.Substring(0, 8));
             b = NewEmployee("乙" + tag, "133" + tag.Substring(0, 8));
             SalaryBasics(a, 5000, 3000, 8, 20);
             SalaryBasics(b, 4000, 3000, 8, 20);
 
-            Assert.Equal(0, Jobs.Json("/HR/GeneratePayroll", Jobs.Form("month", month, "type", 1))["success"]);
-            string page = Jobs.Html("/HR/Payroll?sMonthSn=" + month);
+            Assert.Equal(0, Json("/HR/GeneratePayroll", Form("month", month, "type", 1))["success"]);
+            string page = Page("/HR/Payroll?sMonthSn=" + month);
             Assert.Contains("甲" + tag, page);
             Assert.Contains("乙" + tag, page);
             // a second run keeps what is there
-            Assert.Equal(0, Jobs.Json("/HR/GeneratePayroll", Jobs.Form("month", month, "type", 0))["count"]);
+            Assert.Equal(0, Json("/HR/GeneratePayroll", Form("month", month, "type", 0))["count"]);
 
             EmployeeSalary salary;
-            using (var db = Jobs.Db()) salary = db.EmployeeSalary.First(s => s.EmployeeId == a && s.MonthSn == month);
+            using (var db = Db()) salary = db.EmployeeSalary.First(s => s.EmployeeId == a && s.MonthSn == month);
             // 5000 less the personal pension share (8% of 3000) is under the tax base of 5000
             Assert.Equal(4760m, salary.NetPay);
             Assert.Equal(0m, salary.IncomeTax);
 
             // with 1000 performance the whole 5760 falls in the 3% bracket
-            Assert.Equal(0, Jobs.Json("/HR/SetPerformance", Jobs.Form("id", salary.Id, "amount", 1000))["success"]);
-            Assert.Equal(0, Jobs.Json("/HR/SetAdjust", Jobs.Form("id", salary.Id, "reason", "补贴", "amount", -100))["status"]);
-            using (var db = Jobs.Db()) salary = db.EmployeeSalary.First(s => s.Id == salary.Id);
+            Assert.Equal(0, Json("/HR/SetPerformance", Form("id", salary.Id, "amount", 1000))["success"]);
+            Assert.Equal(0, Json("/HR/SetAdjust", Form("id", salary.Id, "reason", "补贴", "amount", -100))["status"]);
+            using (var db = Db()) salary = db.EmployeeSalary.First(s => s.Id == salary.Id);
             Assert.Equal(169.8m, salary.IncomeTax);
             Assert.Equal(5490.2m, salary.NetPay);
             Assert.Equal(6260m, salary.TotalCost);
-            Assert.Equal(1, Jobs.Json("/HR/SetPerformance", Jobs.Form("id", -1, "amount", 1))["success"]);
-            Assert.Equal(1, Jobs.Json("/HR/SetAdjust", Jobs.Form("id", -1, "reason", "x", "amount", 1))["status"]);
+            Assert.Equal(1, Json("/HR/SetPerformance", Form("id", -1, "amount", 1))["success"]);
+            Assert.Equal(1, Json("/HR/SetAdjust", Form("id", -1, "reason", "x", "amount", 1))["status"]);
 
-            var sheet = Jobs.Sheet(Jobs.Controller<HRController>().GetPayrollExcel(month));
-            var cells = Jobs.Cells(sheet).ToList();
+            var sheet = Sheet(Controller<HRController>().GetPayrollExcel(month));
+            var cells = Cells(sheet).ToList();
             Assert.Contains("甲" + tag, cells);
             Assert.Contains("乙" + tag, cells);
             Assert.Contains("补贴:-100.00", cells);
 
             // paid salaries are the history
-            using (var db = Jobs.Db())
+            using (var db = Db())
             {
                 db.EmployeeSalary.First(s => s.Id == salary.Id).SalaryStatus = (int)EmployeeSalaryStatus.已发;
                 db.SaveChanges();
             }
-            Assert.Contains("5490.2", Jobs.Html("/HR/PayrollHistory?sMonthSn=" + month + "&sEmployeeName=" + Uri.EscapeDataString("甲" + tag)));
-            Assert.DoesNotContain("甲" + tag, Jobs.Html("/HR/Payroll?sMonthSn=" + month));
+            Assert.Contains("5490.2", Page("/HR/PayrollHistory?sMonthSn=" + month + "&sEmployeeName=" + Uri.EscapeDataString("甲" + tag)));
+            Assert.DoesNotContain("甲" + tag, Page("/HR/Payroll?sMonthSn=" + month));
 
             int other;
-            using (var db = Jobs.Db()) other = db.EmployeeSalary.First(s => s.EmployeeId == b && s.MonthSn == month).Id;
-            Assert.Equal(0, Jobs.Json("/HR/DeleteEmployeeSalary", Jobs.Form("id", other))["success"]);
-            Assert.DoesNotContain("乙" + tag, Jobs.Html("/HR/Payroll?sMonthSn=" + month));
-            Site.Page("/HR/DeleteExistedUnPaidSalary", Jobs.Form("month", month));
-            using (var db = Jobs.Db()) Assert.False(db.EmployeeSalary.Any(s => s.MonthSn == month));
+            using (var db = Db()) other = db.EmployeeSalary.First(s => s.EmployeeId == b && s.MonthSn == month).Id;
+            Assert.Equal(0, Json("/HR/DeleteEmployeeSalary", Form("id", other))["success"]);
+            Assert.DoesNotContain("乙" + tag, Page("/HR/Payroll?sMonthSn=" + month));
+            Site.Page("/HR/DeleteExistedUnPaidSalary", Form("month", month));
+            using (var db = Db()) Assert.False(db.EmployeeSalary.Any(s => s.MonthSn == month));
         }
         finally { Remove(a, b); RestoreCompanyRanges(saved); }
     }

@@ -8,6 +8,7 @@ public class HomeTests
     {
         Assert.StartsWith("302 /MySpace/Index", Site.Get("/"));
         Assert.StartsWith("302 /Account/Login?returnUrl=%2fMySpace%2fIndex", Site.Get("/MySpace/Index"));
+        Assert.StartsWith("302 /Account/Login", Site.Get("/Customer/Index"));   // any page, for a visitor
         var start = Site.Page("/");
         Assert.Equal("/MySpace/Index", start.Location);
         string workbench = Site.Page(start.Location).Body;

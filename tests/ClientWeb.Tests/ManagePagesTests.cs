@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Com._welnoza.ClientWeb.Database;
 using Xunit;
+using static TestKit;
 
 /// <summary>
 /// The management pages of Controllers/SecurityManage, SupplierManage, WareHouseManage and WorkShopManage
@@ -9,20 +10,7 @@ using Xunit;
 /// </summary>
 public class ManagePagesTests
 {
-    static readonly string Tag = Guid.NewGuid().ToString("N").Substring(0, 8);
-
-    static db9pm2cEntities Db()
-    {
-        Site.NewRequest();
-        return new db9pm2cEntities();
-    }
-
-    static string Ok(string path, string form = null)
-    {
-        PageResult page = Site.Page(path, form);
-        Assert.True(page.Status == 200, path + " => " + page.Status + "\n" + page.Body);
-        return page.Body;
-    }
+    static readonly string Tag = Unique();
 
     /// <summary>
     /// An id sent in the form: the hosted copy's request has the action name as its path info, so routing
@@ -36,7 +24,7 @@ public class ManagePagesTests
     /// <summary>Two materials of a new category; the first holds two stock rows (3 + 4.5).</summary>
     static Material[] Materials()
     {
-        string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+        string tag = Unique();
         using (var db = Db())
         {
             var category = new MaterialCategory { Name = "类别" + tag, IsActive = true, CreateTime = DateTime.Now };
@@ -53,14 +41,14 @@ public class ManagePagesTests
     [Fact]
     public void RoleAndPermissionPagesShowTheGroupAndItsOperations()
     {
-        Assert.Contains("/Role/RoleModification", Ok("/Role/Index"));
-        Assert.Contains("/Role/RoleModification", Ok("/Role/Index2"));
-        Assert.Contains("角色组：P08", Ok("/Role/RoleModification?group=P08"));
-        Assert.Contains("/Permission/GetPermissionByGroupNo", Ok("/Permission/Index"));
-        Assert.Contains("/Permission/GetPermissionByGroupNo", Ok("/Permission/Index2"));
+        Assert.Contains("/Role/RoleModification", Page("/Role/Index"));
+        Assert.Contains("/Role/RoleModification", Page("/Role/Index2"));
+        Assert.Contains("角色组：P08", Page("/Role/RoleModification?group=P08"));
+        Assert.Contains("/Permission/GetPermissionByGroupNo", Page("/Permission/Index"));
+        Assert.Contains("/Permission/GetPermissionByGroupNo", Page("/Permission/Index2"));
 
         // 3 = the first two operations; the page lists the eight operations the action sets
-        string body = Ok("/Permission/GetPermissionByGroupNo?groupno=P01&group=3");
+        string body = Page("/Permission/GetPermissionByGroupNo?groupno=P01&group=3");
         Assert.Contains("权限组：P01", body);
         Assert.Equal(8, body.Split(new[] { "type=\"checkbox\"" }, StringSplitOptions.None).Length - 1);
         Assert.Equal(2, body.Split(new[] { "checked=\"checked\"" }, StringSplitOptions.None).Length - 1);
@@ -84,47 +72,47 @@ public class ManagePagesTests
             db.SaveChanges();
             ids = made.Select(q => q.Id).ToArray();
         }
-        Assert.Contains("/Quotation/Quotation", Ok("/Quotation/Index"));
-        Assert.Contains("/Quotation/Quotation", Ok("/Quotation/Index2"));
-        Assert.Contains("量尺", Ok("/Quotation/Format"));
+        Assert.Contains("/Quotation/Quotation", Page("/Quotation/Index"));
+        Assert.Contains("/Quotation/Quotation", Page("/Quotation/Index2"));
+        Assert.Contains("量尺", Page("/Quotation/Format"));
 
         // the route's own "action" value comes before the query string, so the page's flags are posted
         // (as is the id: the hosted copy gives the route an "id" of its own, see IdForm)
-        string first = Ok("/Quotation/Quotation", "id=" + ids[0] + "&action=8");
+        string first = Page("/Quotation/Quotation", "id=" + ids[0] + "&action=8");
         Assert.Contains("报价甲" + Tag, first);
         Assert.Contains("客户甲" + Tag, first);
         Assert.Contains("行报价甲" + Tag, first);
         Assert.Contains("/Order/QuotationEdit?Id=" + ids[0], first);
 
-        string second = Ok("/Quotation/Quotation", IdForm(ids[1]));
+        string second = Page("/Quotation/Quotation", IdForm(ids[1]));
         Assert.Contains("行报价乙" + Tag, second);
         Assert.DoesNotContain("/Order/QuotationEdit", second);
 
-        Assert.Contains("新报价单", Ok("/Quotation/Quotation"));
-        Assert.Contains("没有该报价单", Ok("/Quotation/Quotation", IdForm(int.MaxValue)));
+        Assert.Contains("新报价单", Page("/Quotation/Quotation"));
+        Assert.Contains("没有该报价单", Page("/Quotation/Quotation", IdForm(int.MaxValue)));
     }
 
     [Fact]
     public void StockPagesShowTheProductsStockAndInStockByTheRight()
     {
         Material[] made = Materials();
-        Assert.Contains("value=\"库存管理\"", Ok("/Stock/Index"));
-        Assert.Contains("/Stock/InStock", Ok("/Stock/Index2"));
-        Assert.Contains("/Warehouse/Material", Ok("/Stock/Matching"));
+        Assert.Contains("value=\"库存管理\"", Page("/Stock/Index"));
+        Assert.Contains("/Stock/InStock", Page("/Stock/Index2"));
+        Assert.Contains("/Warehouse/Material", Page("/Stock/Matching"));
 
-        string first = Ok("/Stock/ProductDetail", IdForm(made[0].Id));
+        string first = Page("/Stock/ProductDetail", IdForm(made[0].Id));
         Assert.Contains(made[0].Name, first);
         Assert.Contains("<td>件</td>", first);
         Assert.Contains("<td>7.5000</td>", first);
-        string second = Ok("/Stock/ProductDetail", IdForm(made[1].Id));
+        string second = Page("/Stock/ProductDetail", IdForm(made[1].Id));
         Assert.Contains(made[1].Code, second);
         Assert.Contains("<td>0</td>", second);
-        Assert.Contains("新产品", Ok("/Stock/ProductDetail"));
+        Assert.Contains("新产品", Page("/Stock/ProductDetail"));
 
-        string inStock = Ok("/Stock/InStock", "action=库存管理&MaterialId=" + made[0].Id);
+        string inStock = Page("/Stock/InStock", "action=库存管理&MaterialId=" + made[0].Id);
         Assert.Contains("材料：" + made[0].Name, inStock);
         Assert.Contains("/Warehouse/StockInEdit", inStock);
-        string refused = Ok("/Stock/InStock", "action=0");
+        string refused = Page("/Stock/InStock", "action=0");
         Assert.Contains("未选择材料", refused);
         Assert.Contains("没有库存管理权限", refused);
     }
@@ -133,19 +121,19 @@ public class ManagePagesTests
     public void MaterialDetailShowsTheMaterialInItsSaveForm()
     {
         Material[] made = Materials();
-        Assert.Contains("/Material/MaterialDetail", Ok("/Material/Index"));
-        Assert.Contains("/Material/MaterialDetail", Ok("/Material/Index2"));
+        Assert.Contains("/Material/MaterialDetail", Page("/Material/Index"));
+        Assert.Contains("/Material/MaterialDetail", Page("/Material/Index2"));
 
         foreach (Material m in made)
         {
-            string body = Ok("/Material/MaterialDetail?pir=" + m.Id);
+            string body = Page("/Material/MaterialDetail?pir=" + m.Id);
             Assert.Contains("action=\"/Warehouse/SaveMaterial\"", body);
             Assert.Contains("name=\"Id\" value=\"" + m.Id + "\"", body);
             Assert.Contains("name=\"Name\" value=\"" + m.Name + "\"", body);
             Assert.Contains("name=\"CategoryId\" value=\"" + m.CategoryId + "\"", body);
         }
         // no material id: a new material (Id 0), which SaveMaterial adds
-        Assert.Contains("name=\"Id\" value=\"0\"", Ok("/Material/MaterialDetail"));
-        Assert.Contains("没有该材料", Ok("/Material/MaterialDetail?pir=" + int.MaxValue));
+        Assert.Contains("name=\"Id\" value=\"0\"", Page("/Material/MaterialDetail"));
+        Assert.Contains("没有该材料", Page("/Material/MaterialDetail?pir=" + int.MaxValue));
     }
 }

@@ -1,26 +1,13 @@
 using System;
 using System.Linq;
-using System.Web.Script.Serialization;
 using Com._welnoza.ClientWeb.Controllers;
 using Com._welnoza.ClientWeb.Database;
 using Xunit;
+using static TestKit;
 
 /// <summary>My space: the workbench, my orders, to-dos and my password, through the site's pages.</summary>
 public class MySpaceTests
 {
-    /// <summary>A value of a JSON answer by its path of member names and list positions.</summary>
-    public static object At(PageResult page, params object[] path)
-    {
-        object o;
-        try { o = new JavaScriptSerializer().DeserializeObject(page.Body); }
-        catch (ArgumentException) { throw new ArgumentException(page.Status + " " + page.Body); }
-        foreach (object step in path)
-        {
-            o = step is int ? ((object[])o)[(int)step] : ((System.Collections.Generic.IDictionary<string, object>)o)[(string)step];
-        }
-        return o;
-    }
-
     /// <summary>
     /// An order of a new customer in the default flow (1: step 21 "Bestellung erstellt" then 22), now
     /// at the given step; the admin handled step 21 and is named at it.
@@ -29,9 +16,8 @@ public class MySpaceTests
     {
         var db = site.Context;
         var admin = db.User.First(u => u.LoginId == Site.AdminLoginId);
-        var customer = db.Customer.Add(new Customer { CustomerFullName = name, CustomerShortName = name, IsActive = true, CreatedDate = DateTime.Now });
-        db.SaveChanges();
-        string no = "MS" + Guid.NewGuid().ToString("N").Substring(0, 12);
+        var customer = NewCustomer(db, name);
+        string no = Unique("MS");
         var order = new Order { OrderNo = no, OrderName = name, CustomerNo = customer.CustomerNo, Contact = "王", TransactionDate = DateTime.Today, ExpectDeliveryDate = DateTime.Today.AddDays(3), Amount = 12, MarketAmount = 12, PaymentStatus = "1", IsActive = true, Approved = true, OrderStatusNo = 1, WorkFlowNo = 1, WorkFlowStepNo = currentStep, Creator = admin.UserName, CreatorId = admin.UserId, CreatedTime = DateTime.Now, TemplateNo = site.GetOrderTemplate().TemplateNo };
         order.OrderDetail.Add(new OrderDetail { OrderName = name + "-行", CategoryName = "招牌", Number = 2, Price = 6, Amount = 12, CreateTime = DateTime.Now });
         db.Order.Add(order);
@@ -45,9 +31,8 @@ public class MySpaceTests
     [Fact]
     public void My_orders_list_those_waiting_for_me_and_those_I_took_part_in_with_their_detail()
     {
-        Site.SignIn();
-        var site = Site.Controller<MySpaceController>();
-        string tag = Guid.NewGuid().ToString("N").Substring(0, 6);
+        var site = Controller<MySpaceController>();
+        string tag = Unique();
         string mine1 = NewOrder(site, "待处理A" + tag, 21), mine2 = NewOrder(site, "待处理B" + tag, 21), passed = NewOrder(site, "已处理" + tag, 22);
 
         string waiting = Site.Page("/MySpace/UnProcessedOrder?sWorkFlow=1").Body;
@@ -72,19 +57,19 @@ public class MySpaceTests
     [Fact]
     public void To_dos_are_added_edited_completed_and_deleted_and_the_calendar_counts_them()
     {
-        string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+        string tag = Unique();
         DateTime day = new DateTime(2100, 1, 1).AddDays(new Random().Next(30000));
         string date = day.ToString("yyyy-MM-dd");
         foreach (string title in new[] { "甲" + tag, "乙" + tag })
         {
             Assert.Equal(0, At(Site.Page("/MySpace/AddToDo", "Title=" + title + "&Memo=m&Status=1&ExecuteDate=" + date), "Code"));
         }
-        Site.SignIn();
-        var ids = Site.Controller<MySpaceController>().Context.ToDo.Where(t => t.Title.EndsWith(tag)).OrderBy(t => t.Id).Select(t => t.Id).ToList();
+        var ids = Db().ToDo.Where(t => t.Title.EndsWith(tag)).OrderBy(t => t.Id).Select(t => t.Id).ToList();
         Assert.Equal(2, ids.Count);
 
-        Assert.Equal(2, At(Site.Page("/MySpace/GetMonthToDo?date=" + date), "Data", 0, "type"));
-        Assert.Equal(2, At(Site.Page("/MySpace/GetMonthToDo?date=" + date), "Data", 0, "number"));
+        var month = Site.Page("/MySpace/GetMonthToDo?date=" + date);
+        Assert.Equal(2, At(month, "Data", 0, "type"));
+        Assert.Equal(2, At(month, "Data", 0, "number"));
         Assert.Equal(0, At(Site.Page("/MySpace/CompleteToDo", "Id=" + ids[0]), "Code"));
         var calendar = Site.Page("/MySpace/GetMonthToDo?date=" + date);
         Assert.Equal(1, At(calendar, "Data", 0, "type"));
@@ -112,8 +97,7 @@ public class MySpaceTests
     [Fact]
     public void My_password_changes_only_with_the_right_old_one_and_a_new_one_of_six_characters()
     {
-        Site.SignIn();
-        var db = Site.Controller<MySpaceController>().Context;
+        var db = Db();
         var admin = db.User.First(u => u.LoginId == Site.AdminLoginId);
         string saved = admin.Password;
         admin.Password = Com._welnoza.ClientWeb.Utilities.MD5Utility.MD5Encrypt("old-pass");

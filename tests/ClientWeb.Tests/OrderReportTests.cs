@@ -8,9 +8,8 @@ using System.Text.RegularExpressions;
 using System.Web.Mvc;
 using Com._welnoza.ClientWeb.Controllers;
 using Com._welnoza.ClientWeb.Database;
-using NPOI.HSSF.UserModel;
-using NPOI.SS.UserModel;
 using Xunit;
+using static TestKit;
 
 /// <summary>Order printing, statements and reports, PDF printing (issue 9), on the order tests' rows.</summary>
 [Collection("Orders")]
@@ -19,23 +18,8 @@ public class OrderReportTests
     readonly OrderRows rows;
     public OrderReportTests(OrderRows rows) { this.rows = rows; }
 
-    static OrderController Controller()
-    {
-        Site.SignIn();
-        return Site.Controller<OrderController>();
-    }
-
     /// <summary>Every cell text of an exported workbook's first sheet.</summary>
-    static string Cells(ActionResult result)
-    {
-        Stream stream = result is FileStreamResult s ? s.FileStream : File.OpenRead(((FilePathResult)result).FileName);
-        ISheet sheet = WorkbookFactory.Create(stream).GetSheetAt(0);
-        var text = new StringBuilder();
-        for (int r = 0; r <= sheet.LastRowNum; r++)
-            foreach (ICell cell in sheet.GetRow(r) == null ? new List<ICell>() : sheet.GetRow(r).Cells)
-                text.Append(cell.ToString()).Append('|');
-        return text.ToString();
-    }
+    static string Excel(ActionResult result) { return string.Join("|", Cells(Sheet(result))); }
 
     /// <summary>
     /// The text wkhtmltopdf wrote: its content streams show glyph codes per font, which each font's
@@ -84,83 +68,83 @@ public class OrderReportTests
     public void Orders_print_as_pages_and_excel_files()
     {
         string both = rows.Standard + "," + rows.Simple;
-        string print = OrderTests.Show("/Order/PrintOrder?OrderNos=" + both);
+        string print = Page("/Order/PrintOrder?OrderNos=" + both);
         Assert.Contains("Door" + rows.Tag, print);
         Assert.Contains("Sign" + rows.Tag, print);
-        Assert.Contains("<td>10.0000</td>", OrderTests.Show("/Order/PrintDelivery?OrderNos=" + rows.Standard));
+        Assert.Contains("<td>10.0000</td>", Page("/Order/PrintDelivery?OrderNos=" + rows.Standard));
         // A delivery note is for one order only.
         Assert.Equal(500, Site.Page("/Order/PrintDelivery?OrderNos=" + both).Status);
-        Assert.Contains("up stairs " + rows.Tag, OrderTests.Show("/Order/PrintInstallation?OrderNos=" + rows.Standard + "&installMemo=up+stairs+" + rows.Tag + "&deliveryAddress=Road+" + rows.Tag));
+        Assert.Contains("up stairs " + rows.Tag, Page("/Order/PrintInstallation?OrderNos=" + rows.Standard + "&installMemo=up+stairs+" + rows.Tag + "&deliveryAddress=Road+" + rows.Tag));
         using (var db = new db9pm2cEntities())
             Assert.Equal("up stairs " + rows.Tag, db.Order.Find(rows.Standard).InstallMemo);
 
-        string order = Cells(Controller().PrintOrderExcel(both));
+        string order = Excel(Controller<OrderController>().PrintOrderExcel(both));
         Assert.Contains("Door" + rows.Tag, order);
         Assert.Contains("Sign" + rows.Tag, order);
-        Assert.Contains("Door" + rows.Tag, Cells(Controller().PrintDeliveryExcel(rows.Standard)));
-        Assert.Contains("Door" + rows.Tag, Cells(Controller().PrintInstallationExcel(rows.Standard, "memo", "Road " + rows.Tag)));
+        Assert.Contains("Door" + rows.Tag, Excel(Controller<OrderController>().PrintDeliveryExcel(rows.Standard)));
+        Assert.Contains("Door" + rows.Tag, Excel(Controller<OrderController>().PrintInstallationExcel(rows.Standard, "memo", "Road " + rows.Tag)));
     }
 
     [Fact]
     public void Customer_statement_shows_and_exports_the_customers_orders()
     {
-        string page = OrderTests.Show("/Order/CustomerStatement?sCustomerNo=" + rows.CustomerNo);
+        string page = Page("/Order/CustomerStatement?sCustomerNo=" + rows.CustomerNo);
         Assert.Contains(rows.Standard, page);
         Assert.Contains(rows.Simple, page);
-        string cells = Cells(Controller().GetCustomerStatementExcel(null, null, null, rows.CustomerNo.ToString(), null, null, null, null, null));
+        string cells = Excel(Controller<OrderController>().GetCustomerStatementExcel(null, null, null, rows.CustomerNo.ToString(), null, null, null, null, null));
         Assert.Contains(rows.Standard, cells);
         Assert.Contains(rows.Simple, cells);
-        Assert.DoesNotContain(rows.Simple, OrderTests.Show("/Order/CustomerStatement?sCustomerNo=" + rows.CustomerNo + "&sBeginDate=2000-01-01&sEndDate=2000-12-31"));
+        Assert.DoesNotContain(rows.Simple, Page("/Order/CustomerStatement?sCustomerNo=" + rows.CustomerNo + "&sBeginDate=2000-01-01&sEndDate=2000-12-31"));
     }
 
     [Fact]
     public void Order_aging_and_arrears_list_and_export_the_unpaid_orders()
     {
-        string aging = OrderTests.Show("/Order/OrderAging?sCustomerNo=" + rows.CustomerNo);
+        string aging = Page("/Order/OrderAging?sCustomerNo=" + rows.CustomerNo);
         Assert.Contains(rows.Standard, aging);
         Assert.Contains("1个月内", aging);
-        Assert.Contains(rows.Standard, Cells(Controller().GetOrderAgingExcel(rows.CustomerNo.ToString(), null, null, null)));
+        Assert.Contains(rows.Standard, Excel(Controller<OrderController>().GetOrderAgingExcel(rows.CustomerNo.ToString(), null, null, null)));
         string today = DateTime.Today.ToString("yyyy-MM-dd");
-        string arrears = OrderTests.Show("/Order/OrderArrears?sBeginDate=" + today + "&sEndDate=" + today);
+        string arrears = Page("/Order/OrderArrears?sBeginDate=" + today + "&sEndDate=" + today);
         Assert.Matches("<td>" + rows.CustomerNo + "</td><td>Cust" + rows.Tag + " Ltd</td><td>[12]</td>", arrears);
-        Assert.Contains("Cust" + rows.Tag, Cells(Controller().GetOrderArrearsExcel(today, today)));
-        Assert.DoesNotContain("Cust" + rows.Tag, OrderTests.Show("/Order/OrderArrears?sBeginDate=2000-01-01&sEndDate=2000-12-31"));
+        Assert.Contains("Cust" + rows.Tag, Excel(Controller<OrderController>().GetOrderArrearsExcel(today, today)));
+        Assert.DoesNotContain("Cust" + rows.Tag, Page("/Order/OrderArrears?sBeginDate=2000-01-01&sEndDate=2000-12-31"));
     }
 
     [Fact]
     public void Order_receipts_list_and_export_the_payments()
     {
-        Assert.Equal(0, OrderTests.Post("/Order/PaymentAdd", "OrderNo=" + rows.Standard + "&PaymentAmount=1&PaymentType=现金&PaymentMemo=receipt" + rows.Tag)["ErrorCode"]);
-        string page = OrderTests.Show("/Order/OrderReceipts?sCustomerNo=" + rows.CustomerNo);
+        Assert.Equal(0, Json("/Order/PaymentAdd", "OrderNo=" + rows.Standard + "&PaymentAmount=1&PaymentType=现金&PaymentMemo=receipt" + rows.Tag)["ErrorCode"]);
+        string page = Page("/Order/OrderReceipts?sCustomerNo=" + rows.CustomerNo);
         Assert.Contains("receipt" + rows.Tag, page);
         Assert.Contains(rows.Standard, page);
-        Assert.Contains("receipt" + rows.Tag, Cells(Controller().GetOrderReceiptsExcel(null, null, rows.CustomerNo.ToString(), null, null, null)));
-        Assert.DoesNotContain("receipt" + rows.Tag, OrderTests.Show("/Order/OrderReceipts?sCustomerNo=" + rows.CustomerNo + "&sPaymentType=none"));
+        Assert.Contains("receipt" + rows.Tag, Excel(Controller<OrderController>().GetOrderReceiptsExcel(null, null, rows.CustomerNo.ToString(), null, null, null)));
+        Assert.DoesNotContain("receipt" + rows.Tag, Page("/Order/OrderReceipts?sCustomerNo=" + rows.CustomerNo + "&sPaymentType=none"));
     }
 
     [Fact]
     public void Order_costs_are_entered_taken_from_the_order_listed_and_exported()
     {
-        var entered = OrderTests.Post("/Order/UpdateOrderCost", "OrderNo=" + rows.Standard + "&Cost=12.5&Type=1&Memo=design" + rows.Tag);
+        var entered = Json("/Order/UpdateOrderCost", "OrderNo=" + rows.Standard + "&Cost=12.5&Type=1&Memo=design" + rows.Tag);
         Assert.Equal(0, entered["Number"]);
-        var taken = OrderTests.Post("/Order/AutoGetOrderCost", "OrderNo=" + rows.Standard + "&Type=4");
+        var taken = Json("/Order/AutoGetOrderCost", "OrderNo=" + rows.Standard + "&Type=4");
         Assert.Equal(6m, Convert.ToDecimal(taken["Cost"]));
-        Assert.Equal(1, OrderTests.Post("/Order/AutoGetOrderCost", "OrderNo=" + rows.Simple + "&Type=4")["Number"]);
-        string page = OrderTests.Show("/Order/OrderCost?Key=" + rows.Standard);
+        Assert.Equal(1, Json("/Order/AutoGetOrderCost", "OrderNo=" + rows.Simple + "&Type=4")["Number"]);
+        string page = Page("/Order/OrderCost?Key=" + rows.Standard);
         Assert.Contains("design" + rows.Tag, page);
         Assert.Contains("12.5", page);
-        Assert.Contains("design" + rows.Tag, Cells(Controller().GetOrderCostExcel(DateTime.Today, DateTime.Today, rows.Standard)));
+        Assert.Contains("design" + rows.Tag, Excel(Controller<OrderController>().GetOrderCostExcel(DateTime.Today, DateTime.Today, rows.Standard)));
     }
 
     [Fact]
     public void Delivery_notes_orders_and_installation_sheets_print_to_pdf()
     {
-        Site.SignIn();
-        var pdf = Site.Controller<PdfController>();
+        var pdf = Controller<PdfController>();
         string delivery = PdfText(((FilePathResult)pdf.PrintDeliveryPdf(rows.Standard)).FileName);
         Assert.Contains("Door" + rows.Tag, delivery);
-        Assert.Contains(rows.Standard, PdfText(((FilePathResult)pdf.PrintOrderPdf(rows.Standard + "," + rows.Simple)).FileName));
-        Assert.Contains("Sign" + rows.Tag, PdfText(((FilePathResult)pdf.PrintOrderPdf(rows.Standard + "," + rows.Simple)).FileName));
+        string orders = PdfText(((FilePathResult)pdf.PrintOrderPdf(rows.Standard + "," + rows.Simple)).FileName);
+        Assert.Contains(rows.Standard, orders);
+        Assert.Contains("Sign" + rows.Tag, orders);
         Assert.Contains("gate " + rows.Tag, PdfText(((FilePathResult)pdf.PrintInstallationPdf(rows.Standard, "gate " + rows.Tag, "Road " + rows.Tag)).FileName));
         string factoryOrder;
         using (var db = new db9pm2cEntities())
@@ -182,8 +166,7 @@ public class OrderReportTests
             db.SaveChanges();
             try
             {
-                Site.SignIn();
-                Assert.Contains("Banner" + rows.Tag, PdfText(((FilePathResult)Site.Controller<PdfController>().PrintQuotationPdf(quotation.Id.ToString())).FileName));
+                Assert.Contains("Banner" + rows.Tag, PdfText(((FilePathResult)Controller<PdfController>().PrintQuotationPdf(quotation.Id.ToString())).FileName));
             }
             finally
             {

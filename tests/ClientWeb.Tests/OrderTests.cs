@@ -2,11 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web.Mvc;
-using System.Web.Script.Serialization;
 using Com._welnoza.ClientWeb.Controllers;
 using Com._welnoza.ClientWeb.Database;
-using NPOI.HSSF.UserModel;
 using Xunit;
+using static TestKit;
 
 /// <summary>
 /// Rows the order tests share: a customer with its own material price, a factory, and two orders
@@ -16,7 +15,7 @@ using Xunit;
 /// </summary>
 public class OrderRows : IDisposable
 {
-    public readonly string Tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+    public readonly string Tag = Unique();
     public readonly int CustomerNo, FactoryNo, MaterialId, TemplateNo;
     public readonly string Standard, Simple;
     public readonly WorkFlowStep Begin;
@@ -40,8 +39,7 @@ public class OrderRows : IDisposable
             CustomerNo = customer.CustomerNo; FactoryNo = factory.FactoryNo; MaterialId = material.Id;
             Begin = db.WorkFlowStep.First(w => w.IsBeginPoint && w.WorkFlow.IsActive);
         }
-        Site.SignIn();
-        TemplateNo = Site.Controller<OrderController>().GetOrderTemplate().TemplateNo;
+        TemplateNo = Controller<OrderController>().GetOrderTemplate().TemplateNo;
         Standard = Add("Add", 30, "", "[{\"MaterialId\":" + MaterialId + ",\"OrderName\":\"Door" + Tag + "\",\"Category\":\"c" + Tag + "\",\"Number\":2,\"Price\":5,\"Amount\":10,\"PriceUnitId\":3,\"FactoryNo\":" + FactoryNo
             + ",\"FactoryNumber\":2,\"FactoryPrice\":3,\"FactoryAmount\":6,\"MarketAmount\":10},{\"MaterialId\":" + MaterialId + ",\"OrderName\":\"Window" + Tag + "\",\"Category\":\"c" + Tag + "\",\"Number\":4,\"Price\":5,\"Amount\":20}]");
         Simple = Add("SimpleAdd", 12, ",\"WorkFlowNo\":" + Begin.WorkFlowNo + ",\"WorkFlowStepNo\":" + Begin.WorkFlowStepNo, "[{\"OrderName\":\"Sign" + Tag + "\",\"Category\":\"s" + Tag + "\",\"Number\":3,\"Price\":4,\"Amount\":12}]");
@@ -55,23 +53,18 @@ public class OrderRows : IDisposable
 
     string Add(string action, int amount, string extra, string lines)
     {
-        var controller = OrderTests.Licensed();
-        var answer = OrderTests.Json(action == "Add" ? controller.Add(Basic(amount, extra), lines, "[]") : controller.SimpleAdd(Basic(amount, extra), lines, "[]"));
-        Assert.True(0 == (int)(answer.ContainsKey("status") ? answer["status"] : answer["val"]), new JavaScriptSerializer().Serialize(answer));
+        var controller = Licensed<OrderController>();
+        var answer = Data(action == "Add" ? controller.Add(Basic(amount, extra), lines, "[]") : controller.SimpleAdd(Basic(amount, extra), lines, "[]"));
+        Assert.True(0 == (int)(answer.ContainsKey("status") ? answer["status"] : answer["val"]), ToJson(answer));
         using (var db = new db9pm2cEntities())
             return db.Order.Where(o => o.CustomerNo == CustomerNo).OrderByDescending(o => o.CreatedTime).First().OrderNo;
-    }
-
-    public static string Form(params string[] pairs)
-    {
-        return string.Join("&", Enumerable.Range(0, pairs.Length / 2).Select(i => pairs[2 * i] + "=" + Uri.EscapeDataString(pairs[2 * i + 1])));
     }
 
     public void Dispose()
     {
         using (var db = new db9pm2cEntities())
             foreach (var no in db.Order.Where(o => o.CustomerNo == CustomerNo).Select(o => o.OrderNo).ToList())
-                OrderTests.Post("/Order/RealDelete", "OrderNumber=" + no);
+                Json("/Order/RealDelete", "OrderNumber=" + no);
     }
 }
 
@@ -85,39 +78,6 @@ public class OrderTests
     readonly OrderRows rows;
     public OrderTests(OrderRows rows) { this.rows = rows; }
 
-    internal static Dictionary<string, object> Post(string path, string form)
-    {
-        PageResult result = Site.Page(path, form);
-        Assert.True(200 == result.Status, path + ": " + result.Body);
-        return (Dictionary<string, object>)new JavaScriptSerializer().DeserializeObject(result.Body);
-    }
-
-    /// <summary>A JSON action's data as the browser reads it.</summary>
-    internal static Dictionary<string, object> Json(ActionResult result)
-    {
-        var serializer = new JavaScriptSerializer();
-        return (Dictionary<string, object>)serializer.DeserializeObject(serializer.Serialize(((JsonResult)result).Data));
-    }
-
-    /// <summary>
-    /// The signed-in admin's order controller on a licensed site: the unlicensed limit counts every
-    /// order in the database, which the other tests fill too.
-    /// </summary>
-    internal static OrderController Licensed()
-    {
-        Site.SignIn();
-        var controller = Site.Controller<OrderController>();
-        controller.GetLoginUser().SoftwareIsAuthorized = true;
-        return controller;
-    }
-
-    internal static string Show(string path)
-    {
-        PageResult result = Site.Page(path);
-        Assert.True(200 == result.Status, path + ": " + result.Body);
-        return result.Body;
-    }
-
     static Order Load(string no)
     {
         using (var db = new db9pm2cEntities())
@@ -127,54 +87,54 @@ public class OrderTests
     [Fact]
     public void Order_list_filters_by_customer_and_key_and_pages()
     {
-        string list = Show("/Order/Index?sCustomerNo=" + rows.CustomerNo);
+        string list = Page("/Order/Index?sCustomerNo=" + rows.CustomerNo);
         Assert.Contains(rows.Standard, list);
         Assert.Contains(rows.Simple, list);
         Assert.Contains("共 2 条", list);
-        string found = Show("/Order/Index?sKey=Sign" + rows.Tag);
+        string found = Page("/Order/Index?sKey=Sign" + rows.Tag);
         Assert.Contains(rows.Simple, found);
         Assert.DoesNotContain(rows.Standard, found);
-        Assert.DoesNotContain(rows.Standard, Show("/Order/Index?sCustomerNo=" + rows.CustomerNo + "&page=2"));
+        Assert.DoesNotContain(rows.Standard, Page("/Order/Index?sCustomerNo=" + rows.CustomerNo + "&page=2"));
     }
 
     [Fact]
     public void Standard_order_is_entered_with_its_factory_order_shown_and_edited()
     {
-        Assert.Contains("/Order/Add", Show("/Order/Create"));
-        Assert.Contains("Window" + rows.Tag, Show("/Order/Edit?OrderNo=" + rows.Standard));
-        Assert.Contains(rows.Standard, Show("/Order/OrderDetailInfo?orderNo=" + rows.Standard));
-        var detail = (Dictionary<string, object>)Post("/Order/GetDetail", "OrderNo=" + rows.Standard)["Data"];
+        Assert.Contains("/Order/Add", Page("/Order/Create"));
+        Assert.Contains("Window" + rows.Tag, Page("/Order/Edit?OrderNo=" + rows.Standard));
+        Assert.Contains(rows.Standard, Page("/Order/OrderDetailInfo?orderNo=" + rows.Standard));
+        var detail = (Dictionary<string, object>)Json("/Order/GetDetail", "OrderNo=" + rows.Standard)["Data"];
         Assert.Equal(new[] { "Door" + rows.Tag, "Window" + rows.Tag }, ((object[])detail["OrderDetails"]).Select(d => (string)((Dictionary<string, object>)d)["OrderName"]).OrderBy(n => n));
         var factory = (Dictionary<string, object>)((object[])detail["Factories"]).Single();
         Assert.Equal("Fac" + rows.Tag, factory["FactoryName"]);
         Assert.Equal(6m, Convert.ToDecimal(factory["ProductionAmount"]));
-        Assert.Equal(0, Post("/Order/GetOrderDetail", "OrderNo=" + rows.Standard)["IntResult"]);
+        Assert.Equal(0, Json("/Order/GetOrderDetail", "OrderNo=" + rows.Standard)["IntResult"]);
 
         // A prepayment above the amount is refused and nothing is stored.
-        var refused = Json(Licensed().Add(rows.Basic(5, ",\"PrePaid\":9,\"PrePaidPaymentType\":\"现金\""), "[]", "[]"));
+        var refused = Data(Licensed<OrderController>().Add(rows.Basic(5, ",\"PrePaid\":9,\"PrePaidPaymentType\":\"现金\""), "[]", "[]"));
         Assert.Equal(1, refused["status"]);
 
         var order = Load(rows.Standard);
         var door = order.OrderDetail.First(d => d.OrderName.StartsWith("Door"));
         string lines = "[{\"Id\":" + door.Id + ",\"OrderName\":\"Door" + rows.Tag + "\",\"Category\":\"c" + rows.Tag + "\",\"Number\":3,\"Price\":5,\"Amount\":15,\"MaterialId\":" + rows.MaterialId + "}]";
         var basic = rows.Basic(15, ",\"OrderNo\":\"" + rows.Standard + "\"");
-        Assert.NotEqual(1, Json(Licensed().Update(basic, lines))["IntResult"]); // 9: saved, no "报表查看" entry in the permission list
+        Assert.NotEqual(1, Data(Licensed<OrderController>().Update(basic, lines))["IntResult"]); // 9: saved, no "报表查看" entry in the permission list
         order = Load(rows.Standard);
         Assert.Equal(15m, order.Amount);
         Assert.Equal(3m, order.OrderDetail.Single().Number);
-        Assert.Equal(BaseController.MSG_NoEntityFound, Json(Licensed().Update(basic.Replace(rows.Standard, "none"), lines))["StringResult"]);
+        Assert.Equal(BaseController.MSG_NoEntityFound, Data(Licensed<OrderController>().Update(basic.Replace(rows.Standard, "none"), lines))["StringResult"]);
     }
 
     [Fact]
     public void Simple_order_is_entered_and_edited()
     {
-        Assert.Contains("/Order/SimpleAdd", Show("/Order/SimpleCreate"));
-        string page = Show("/Order/SimpleEdit?OrderNo=" + rows.Simple);
+        Assert.Contains("/Order/SimpleAdd", Page("/Order/SimpleCreate"));
+        string page = Page("/Order/SimpleEdit?OrderNo=" + rows.Simple);
         Assert.Contains("Sign" + rows.Tag, page);
         Assert.Contains("/Order/SimpleUpdate", page);
         var line = Load(rows.Simple).OrderDetail.Single();
         string lines = "[{\"Id\":" + line.Id + ",\"OrderName\":\"Sign" + rows.Tag + "\",\"Number\":3,\"Price\":4,\"Amount\":12},{\"OrderName\":\"Pole" + rows.Tag + "\",\"Number\":1,\"Price\":6,\"Amount\":6}]";
-        var answer = Json(Licensed().SimpleUpdate(rows.Basic(18, ",\"OrderNo\":\"" + rows.Simple + "\""), lines, "[]"));
+        var answer = Data(Licensed<OrderController>().SimpleUpdate(rows.Basic(18, ",\"OrderNo\":\"" + rows.Simple + "\""), lines, "[]"));
         Assert.Equal(0, answer["Code"]);
         var order = Load(rows.Simple);
         Assert.Equal(18m, order.Amount);
@@ -184,36 +144,36 @@ public class OrderTests
     [Fact]
     public void Order_form_helpers_answer_prices_history_customers_and_contacts()
     {
-        var price = Post("/Order/GetCustomerAndFactoryPrice", "CustomerNo=" + rows.CustomerNo + "&FactoryNo=" + rows.FactoryNo + "&MaterialId=" + rows.MaterialId);
+        var price = Json("/Order/GetCustomerAndFactoryPrice", "CustomerNo=" + rows.CustomerNo + "&FactoryNo=" + rows.FactoryNo + "&MaterialId=" + rows.MaterialId);
         Assert.Equal(7m, Convert.ToDecimal(price["CustomerPrice"]));
         Assert.Equal(3m, Convert.ToDecimal(price["FactoryPrice"]));
-        Assert.Equal(7m, Convert.ToDecimal(Post("/Order/GetCustomerPrice", "CustomerNo=" + rows.CustomerNo + "&MaterialId=" + rows.MaterialId)["Data"]));
-        Assert.Equal(0, Post("/Order/GetMaterialTechnicsWithCFPrice", "MaterialId=" + rows.MaterialId + "&CustomerNo=" + rows.CustomerNo + "&FactoryNo=" + rows.FactoryNo)["a"]);
-        Assert.Equal(5m, Convert.ToDecimal(Post("/Order/GetOrderHistoryPrice", "CustomerNo=" + rows.CustomerNo + "&CategoryNo=c" + rows.Tag)["Price"]));
-        Assert.NotEmpty((object[])Post("/Order/GetOrderHistoryByCategoryAndCustomer", "CustomerNo=" + rows.CustomerNo + "&CategoryNo=c" + rows.Tag)["data"]);
-        Assert.Contains("Cust" + rows.Tag, new JavaScriptSerializer().Serialize(Post("/Order/GetAutoCompleteCustomer", "orderNo=" + rows.Simple)));
-        Assert.Contains("Fac" + rows.Tag, new JavaScriptSerializer().Serialize(Post("/Order/GetJsonCustomerFactoryPriceUnit", "orderNo=" + rows.Simple)["FactoryList"]));
-        Assert.Contains("Li" + rows.Tag, new JavaScriptSerializer().Serialize(Post("/Order/GetContactAndPaymentType", "CustomerNo=" + rows.CustomerNo)["ContactList"]));
-        Assert.Equal(0m, Licensed().GetTechnicPriceFromTechnicObject(rows.MaterialId, "[]"));
-        Assert.Contains(rows.Standard, Show("/Order/QueryPrice?sCustomerNo=" + rows.CustomerNo));
+        Assert.Equal(7m, Convert.ToDecimal(Json("/Order/GetCustomerPrice", "CustomerNo=" + rows.CustomerNo + "&MaterialId=" + rows.MaterialId)["Data"]));
+        Assert.Equal(0, Json("/Order/GetMaterialTechnicsWithCFPrice", "MaterialId=" + rows.MaterialId + "&CustomerNo=" + rows.CustomerNo + "&FactoryNo=" + rows.FactoryNo)["a"]);
+        Assert.Equal(5m, Convert.ToDecimal(Json("/Order/GetOrderHistoryPrice", "CustomerNo=" + rows.CustomerNo + "&CategoryNo=c" + rows.Tag)["Price"]));
+        Assert.NotEmpty((object[])Json("/Order/GetOrderHistoryByCategoryAndCustomer", "CustomerNo=" + rows.CustomerNo + "&CategoryNo=c" + rows.Tag)["data"]);
+        Assert.Contains("Cust" + rows.Tag, ToJson(Json("/Order/GetAutoCompleteCustomer", "orderNo=" + rows.Simple)));
+        Assert.Contains("Fac" + rows.Tag, ToJson(Json("/Order/GetJsonCustomerFactoryPriceUnit", "orderNo=" + rows.Simple)["FactoryList"]));
+        Assert.Contains("Li" + rows.Tag, ToJson(Json("/Order/GetContactAndPaymentType", "CustomerNo=" + rows.CustomerNo)["ContactList"]));
+        Assert.Equal(0m, Licensed<OrderController>().GetTechnicPriceFromTechnicObject(rows.MaterialId, "[]"));
+        Assert.Contains(rows.Standard, Page("/Order/QueryPrice?sCustomerNo=" + rows.CustomerNo));
     }
 
     [Fact]
     public void Order_moves_to_the_next_work_flow_step_with_a_cooperator()
     {
-        var next = (Dictionary<string, object>)Post("/Order/GetOrderNextStep", "OrderNo=" + rows.Simple)["Model"];
+        var next = (Dictionary<string, object>)Json("/Order/GetOrderNextStep", "OrderNo=" + rows.Simple)["Model"];
         Assert.Equal(rows.Begin.WorkFlowStepName, next["StepName"]);
         string step = (string)((Dictionary<string, object>)((object[])next["FollowUps"]).First())["ItemValue"];
-        Assert.Equal(0, Post("/Order/GetWorkFlowNextSteps", "WorkFlowNo=" + rows.Begin.WorkFlowNo + "&WorkFlowStepNo=" + rows.Begin.WorkFlowStepNo)["Code"]);
-        Assert.Equal(0, Post("/Order/GetWorkFlowStepUsers", "WorkFlowStepNo=" + step)["Code"]);
-        Assert.Equal(0, Post("/Order/ChangeCurrentStepCooperators", "OrderNo=" + rows.Simple + "&cooperators=" + Uri.EscapeDataString("[{\"ItemValue\":\"1\",\"ItemText\":\"admin\"}]"))["result"]);
+        Assert.Equal(0, Json("/Order/GetWorkFlowNextSteps", "WorkFlowNo=" + rows.Begin.WorkFlowNo + "&WorkFlowStepNo=" + rows.Begin.WorkFlowStepNo)["Code"]);
+        Assert.Equal(0, Json("/Order/GetWorkFlowStepUsers", "WorkFlowStepNo=" + step)["Code"]);
+        Assert.Equal(0, Json("/Order/ChangeCurrentStepCooperators", "OrderNo=" + rows.Simple + "&cooperators=" + Uri.EscapeDataString("[{\"ItemValue\":\"1\",\"ItemText\":\"admin\"}]"))["result"]);
         using (var db = new db9pm2cEntities())
             Assert.True(db.OrderUser.Any(u => u.OrderNo == rows.Simple && u.UserId == 1 && u.IsCooperator));
-        Assert.Equal(0, Post("/Order/OrderFlowToNext", "OrderNo=" + rows.Simple + "&UserId=1&NextType=&cooperators=[]")["result"]);
-        Assert.Equal(1, ((Dictionary<string, object>)Post("/Order/GetOrderCurrentStep", "OrderNo=" + rows.Simple)["Model"])["UserId"]);
+        Assert.Equal(0, Json("/Order/OrderFlowToNext", "OrderNo=" + rows.Simple + "&UserId=1&NextType=&cooperators=[]")["result"]);
+        Assert.Equal(1, ((Dictionary<string, object>)Json("/Order/GetOrderCurrentStep", "OrderNo=" + rows.Simple)["Model"])["UserId"]);
         // Handing the step on to the step it is already at is refused.
-        Assert.Equal(1, Post("/Order/OrderFlowToNext", "OrderNo=" + rows.Simple + "&WorkFlowStepNo=" + rows.Begin.WorkFlowStepNo + "&UserId=1&NextType=CompleteStatus&cooperators=[]")["result"]);
-        Assert.Equal(0, Post("/Order/OrderFlowToNext", "OrderNo=" + rows.Simple + "&WorkFlowStepNo=" + step + "&UserId=1&NextType=CompleteStatus&cooperators=[]")["result"]);
+        Assert.Equal(1, Json("/Order/OrderFlowToNext", "OrderNo=" + rows.Simple + "&WorkFlowStepNo=" + rows.Begin.WorkFlowStepNo + "&UserId=1&NextType=CompleteStatus&cooperators=[]")["result"]);
+        Assert.Equal(0, Json("/Order/OrderFlowToNext", "OrderNo=" + rows.Simple + "&WorkFlowStepNo=" + step + "&UserId=1&NextType=CompleteStatus&cooperators=[]")["result"]);
         var order = Load(rows.Simple);
         Assert.Equal(2, order.OrderFlow.Count(f => f.WorkFlowStepNo == int.Parse(step) || f.WorkFlowStepNo == rows.Begin.WorkFlowStepNo));
         using (var db = new db9pm2cEntities())
@@ -224,42 +184,32 @@ public class OrderTests
     public void Payments_and_invoices_set_the_payment_status()
     {
         decimal amount = Load(rows.Simple).Amount;
-        Assert.Equal("收款金额大于欠款金额，请检查", Post("/Order/PaymentAdd", "OrderNo=" + rows.Simple + "&PaymentAmount=" + (amount + 1) + "&PaymentType=现金&PaymentMemo=")["Message"]);
-        Assert.Equal(BaseController.MSG_NoEntityFound, Post("/Order/PaymentAdd", "OrderNo=" + rows.Simple + "&PaymentAmount=1&PaymentType=none&PaymentMemo=")["Message"]);
-        Assert.Equal(0, Post("/Order/PaymentAdd", "OrderNo=" + rows.Simple + "&PaymentAmount=2&PaymentType=现金&PaymentMemo=first" + rows.Tag)["ErrorCode"]);
+        Assert.Equal("收款金额大于欠款金额，请检查", Json("/Order/PaymentAdd", "OrderNo=" + rows.Simple + "&PaymentAmount=" + (amount + 1) + "&PaymentType=现金&PaymentMemo=")["Message"]);
+        Assert.Equal(BaseController.MSG_NoEntityFound, Json("/Order/PaymentAdd", "OrderNo=" + rows.Simple + "&PaymentAmount=1&PaymentType=none&PaymentMemo=")["Message"]);
+        Assert.Equal(0, Json("/Order/PaymentAdd", "OrderNo=" + rows.Simple + "&PaymentAmount=2&PaymentType=现金&PaymentMemo=first" + rows.Tag)["ErrorCode"]);
         Assert.Equal("2", Load(rows.Simple).PaymentStatus);
-        Assert.Equal(0, Post("/Order/BatchPaymentAdd", "OrderNos=" + rows.Simple + "&PaymentAmount=" + (Load(rows.Simple).Amount - 2) + "&PaymentType=现金&PaymentMemo=rest")["ErrorCode"]);
+        Assert.Equal(0, Json("/Order/BatchPaymentAdd", "OrderNos=" + rows.Simple + "&PaymentAmount=" + (Load(rows.Simple).Amount - 2) + "&PaymentType=现金&PaymentMemo=rest")["ErrorCode"]);
         var order = Load(rows.Simple);
         Assert.Equal("3", order.PaymentStatus);
         Assert.Equal(order.Amount, order.Paid);
         Assert.Equal(2, order.OrderPayment.Count);
-        var detail = (Dictionary<string, object>)Post("/Order/GetPaymentDetail", "OrderNo=" + rows.Simple)["Data"];
+        var detail = (Dictionary<string, object>)Json("/Order/GetPaymentDetail", "OrderNo=" + rows.Simple)["Data"];
         Assert.Equal("已支付", detail["PaymentStatus"]);
         Assert.Contains("first" + rows.Tag, (string)detail["History"]);
-        Assert.Equal(0, Post("/Order/BatchInvoiceAdd", "OrderNos=" + rows.Simple + "," + rows.Standard)["ErrorCode"]);
+        Assert.Equal(0, Json("/Order/BatchInvoiceAdd", "OrderNos=" + rows.Simple + "," + rows.Standard)["ErrorCode"]);
         Assert.True(Load(rows.Standard).IsInvoiced && Load(rows.Simple).IsInvoiced);
     }
 
     [Fact]
     public void Memos_are_added_and_shown_with_the_delivery_details()
     {
-        var memo = (Dictionary<string, object>)Post("/Order/AddOrderMemo", "OrderNo=" + rows.Standard + "&Memo=" + Uri.EscapeDataString(" call first " + rows.Tag + " "))["ObjResult"];
+        var memo = (Dictionary<string, object>)Json("/Order/AddOrderMemo", "OrderNo=" + rows.Standard + "&Memo=" + Uri.EscapeDataString(" call first " + rows.Tag + " "))["ObjResult"];
         Assert.Equal("call first " + rows.Tag, memo["Addition1"]);
-        Assert.Equal(1, Post("/Order/AddOrderMemo", "OrderNo=none&Memo=x")["IntResult"]);
-        var detail = (Dictionary<string, object>)Post("/Order/GetDetail", "OrderNo=" + rows.Standard)["Data"];
-        Assert.Contains("call first " + rows.Tag, new JavaScriptSerializer().Serialize(detail["OrderMemos"]));
-        var install = (Dictionary<string, object>)new JavaScriptSerializer().DeserializeObject(Show("/Order/GetInstallationMemo?OrderNos=" + rows.Standard));
+        Assert.Equal(1, Json("/Order/AddOrderMemo", "OrderNo=none&Memo=x")["IntResult"]);
+        var detail = (Dictionary<string, object>)Json("/Order/GetDetail", "OrderNo=" + rows.Standard)["Data"];
+        Assert.Contains("call first " + rows.Tag, ToJson(detail["OrderMemos"]));
+        var install = Json("/Order/GetInstallationMemo?OrderNos=" + rows.Standard);
         Assert.Equal("Road " + rows.Tag, install["DeliveryAddress"]);
-    }
-
-    class UploadedFile : System.Web.HttpPostedFileBase
-    {
-        readonly byte[] content;
-        readonly string name;
-        public UploadedFile(string name, string text) { this.name = name; content = System.Text.Encoding.UTF8.GetBytes(text); }
-        public override string FileName { get { return name; } }
-        public override int ContentLength { get { return content.Length; } }
-        public override void SaveAs(string filename) { System.IO.File.WriteAllBytes(filename, content); }
     }
 
     /// <summary>Server.MapPath in-process answers under the site folder, as the hosted site would.</summary>
@@ -285,35 +235,35 @@ public class OrderTests
     [Fact]
     public void Attachments_are_uploaded_listed_downloaded_and_deleted()
     {
-        var refused = Json(Uploader().FileUpload(new UploadedFile("page.aspx", "x"), rows.Standard));
+        var refused = Data(Uploader().FileUpload(new Upload("page.aspx", System.Text.Encoding.UTF8.GetBytes("x")), rows.Standard));
         Assert.Equal("文件类型不支持上传", ((Dictionary<string, object>)refused["Data"])["ErrorInfo"]);
-        var uploaded = (Dictionary<string, object>)Json(Uploader().FileUpload(new UploadedFile("plan.txt", "plan " + rows.Tag), rows.Standard))["Data"];
+        var uploaded = (Dictionary<string, object>)Data(Uploader().FileUpload(new Upload("plan.txt", System.Text.Encoding.UTF8.GetBytes("plan " + rows.Tag)), rows.Standard))["Data"];
         Assert.Equal(0, uploaded["Flag"]);
-        var listed = (Dictionary<string, object>)((object[])Post("/Order/GetOrderAttachments", "OrderNo=" + rows.Standard)["Attachments"]).Single();
+        var listed = (Dictionary<string, object>)((object[])Json("/Order/GetOrderAttachments", "OrderNo=" + rows.Standard)["Attachments"]).Single();
         Assert.Equal("plan.txt", listed["ItemText"]);
         var file = (FilePathResult)Site.Controller<OrderController>().DownLoadAttachment(int.Parse((string)listed["ItemValue"]));
         Assert.Equal("plan " + rows.Tag, System.IO.File.ReadAllText(file.FileName));
-        Assert.Equal(0, Post("/Order/DeleteAttachment", "OrderNo=" + rows.Standard + "&FileNo=" + listed["ItemValue"])["Flag"]);
-        Assert.Empty((object[])Post("/Order/GetOrderAttachments", "OrderNo=" + rows.Standard)["Attachments"]);
+        Assert.Equal(0, Json("/Order/DeleteAttachment", "OrderNo=" + rows.Standard + "&FileNo=" + listed["ItemValue"])["Flag"]);
+        Assert.Empty((object[])Json("/Order/GetOrderAttachments", "OrderNo=" + rows.Standard)["Attachments"]);
         Assert.False(System.IO.File.Exists(file.FileName));
     }
 
     [Fact]
     public void Deleted_order_goes_to_the_recycle_bin_is_restored_and_deleted_for_good()
     {
-        Assert.Equal(0, Json(Licensed().Add(rows.Basic(8), "[{\"OrderName\":\"Bin" + rows.Tag + "\",\"Number\":1,\"Price\":8,\"Amount\":8}]", "[]"))["status"]);
+        Assert.Equal(0, Data(Licensed<OrderController>().Add(rows.Basic(8), "[{\"OrderName\":\"Bin" + rows.Tag + "\",\"Number\":1,\"Price\":8,\"Amount\":8}]", "[]"))["status"]);
         string no;
         using (var db = new db9pm2cEntities())
             no = db.OrderDetail.First(d => d.OrderName == "Bin" + rows.Tag).OrderNo;
-        Assert.Equal(0, Post("/Order/Delete", "OrderNumber=" + no)["Code"]);
+        Assert.Equal(0, Json("/Order/Delete", "OrderNumber=" + no)["Code"]);
         Assert.False(Load(no).IsActive);
-        Assert.Contains(no, Show("/Order/Recycle"));
-        Assert.DoesNotContain(no, Show("/Order/Index?sCustomerNo=" + rows.CustomerNo));
-        Assert.Equal(0, Post("/Order/Restore", "OrderNumber=" + no + "," + rows.Standard)["Code"]);
+        Assert.Contains(no, Page("/Order/Recycle"));
+        Assert.DoesNotContain(no, Page("/Order/Index?sCustomerNo=" + rows.CustomerNo));
+        Assert.Equal(0, Json("/Order/Restore", "OrderNumber=" + no + "," + rows.Standard)["Code"]);
         Assert.True(Load(no).IsActive);
-        Assert.Equal(0, Post("/Order/RealDelete", "OrderNumber=" + no + ",")["Code"]);
+        Assert.Equal(0, Json("/Order/RealDelete", "OrderNumber=" + no + ",")["Code"]);
         using (var db = new db9pm2cEntities())
             Assert.False(db.Order.Any(o => o.OrderNo == no));
-        Assert.NotEqual(0, Post("/Order/Delete", "OrderNumber=" + no)["Code"]);
+        Assert.NotEqual(0, Json("/Order/Delete", "OrderNumber=" + no)["Code"]);
     }
 }

@@ -5,9 +5,9 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using System.Web;
-using System.Web.Script.Serialization;
 using Com._welnoza.ClientWeb.Database;
 using Xunit;
+using static TestKit;
 
 /// <summary>The customer portal (issue 17), over HTTP against the started site.</summary>
 public class PortalTests
@@ -35,18 +35,15 @@ public class PortalTests
         }
     }
 
-    internal static Dictionary<string, object> Json(string text) { return new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(text); }
-
     internal static Dictionary<string, object> SignIn(string loginId, string password, CookieContainer cookies)
     {
-        return Json(Send("/Portal/Account", "LoginId=" + HttpUtility.UrlEncode(loginId) + "&Password=" + HttpUtility.UrlEncode(password), cookies));
+        return Parse(Send("/Portal/Account", "LoginId=" + HttpUtility.UrlEncode(loginId) + "&Password=" + HttpUtility.UrlEncode(password), cookies));
     }
 
     /// <summary>A new portal customer of its own, signed in; the cookies carry the session.</summary>
     static CookieContainer Customer(out Customer customer)
     {
-        string name = CustomerTests.Unique("门户");
-        customer = CustomerTests.NewCustomer(name, CustomerTests.Unique("p"), "secret");
+        customer = CustomerTests.NewCustomer(Unique("门户"), Unique("p"), "secret");
         var cookies = new CookieContainer();
         Assert.Equal(0, SignIn(customer.LoginId, "secret", cookies)["Code"]);
         return cookies;
@@ -72,8 +69,8 @@ public class PortalTests
         Customer(out customer);
         var cookies = new CookieContainer();
         Assert.Equal(1, SignIn(customer.LoginId, "wrong", cookies)["Code"]);
-        Assert.Equal(1, SignIn(CustomerTests.Unique("none"), "secret", cookies)["Code"]);
-        using (var db = CustomerTests.Db())
+        Assert.Equal(1, SignIn(Unique("none"), "secret", cookies)["Code"]);
+        using (var db = Db())
         {
             db.Customer.Find(customer.CustomerNo).CanLogin = false;
             db.SaveChanges();
@@ -91,7 +88,7 @@ public class PortalTests
         string answer = Send("/Portal/SimpleAdd", "BasicInfo=" + Order("{\"Contact\":\"张三\",\"DeliveryType\":\"客户自提\",\"DeliveryAddress\":\"上海\",\"IsInvoiced\":false,\"Memo\":\"" + memo + "\",\"TemplateNo\":" + template + ",\"WidthUnit\":\"米\"}")
             + "&orderDetails=" + Order("[{\"Id\":0,\"OrderName\":\"海报\",\"DetailText\":\"A3\",\"Category\":\"印刷\",\"Number\":\"2\",\"PriceUnitId\":\"3\",\"Memo\":\"m\"},{\"Id\":0,\"OrderName\":\"名片\",\"Number\":\"100\"}]"), cookies);
         Assert.Equal("{\"Code\":0}", answer);
-        using (var db = CustomerTests.Db()) return db.Order.Single(m => m.Memo == memo).OrderNo;
+        using (var db = Db()) return db.Order.Single(m => m.Memo == memo).OrderNo;
     }
 
     [Fact]
@@ -99,21 +96,21 @@ public class PortalTests
     {
         Customer customer, other;
         var cookies = Customer(out customer);
-        string memo = CustomerTests.Unique("单"), first = SimpleAdd(cookies, memo + "a"), second = SimpleAdd(cookies, memo + "b");
+        string memo = Unique("单"), first = SimpleAdd(cookies, memo + "a"), second = SimpleAdd(cookies, memo + "b");
 
         string page = Site.Get("/Portal/Index?sk=" + memo, cookies);
         Assert.Contains(first, page);
         Assert.Contains(second, page);
 
-        var detail = (Dictionary<string, object>)Json(Send("/Portal/GetDetail", "OrderNo=" + first, cookies))["Data"];
+        var detail = (Dictionary<string, object>)Parse(Send("/Portal/GetDetail", "OrderNo=" + first, cookies))["Data"];
         Assert.Equal("海报-名片", detail["OrderName"]);
-        var lines = ((System.Collections.ArrayList)detail["OrderDetails"]).Cast<Dictionary<string, object>>();
+        var lines = ((object[])detail["OrderDetails"]).Cast<Dictionary<string, object>>();
         Assert.Equal(new[] { "海报 A3 件", "名片  " }, lines.OrderBy(m => m["Id"]).Select(m => m["OrderName"] + " " + m["DetailText"] + " " + m["UnitName"]));
         Assert.Contains("\"Content\":\"海报-名片\"", Site.Get("/Portal/GetOrderDetail?OrderNo=" + first, cookies));
 
         var otherCookies = Customer(out other);
         Assert.DoesNotContain(first, Site.Get("/Portal/Index", otherCookies));
-        Assert.Equal(1, Json(Send("/Portal/GetDetail", "OrderNo=" + first, otherCookies))["Code"]);
+        Assert.Equal(1, Parse(Send("/Portal/GetDetail", "OrderNo=" + first, otherCookies))["Code"]);
         Assert.StartsWith("302 /Portal/Index", Site.Get("/Portal/SimpleEdit?OrderNo=" + first, otherCookies));
     }
 
@@ -126,22 +123,22 @@ public class PortalTests
         Assert.Contains("<option value=\"3\">件</option>", form);
         Assert.Contains("\"ItemText\":\"件\"", Site.Get("/Portal/GetJsonPriceUnit", cookies));
 
-        string name = CustomerTests.Unique("标准");
+        string name = Unique("标准");
         Assert.Equal("{\"Code\":0}", Send("/Portal/CreateNewOrder", "BasicInfo=" + Order("{\"OrderName\":\"" + name + "\",\"Contact\":\"李四\",\"Memo\":\"m\"}"), cookies));
         string standard;
-        using (var db = CustomerTests.Db()) standard = db.Order.Single(m => m.OrderName == name && m.CustomerNo == customer.CustomerNo).OrderNo;
+        using (var db = Db()) standard = db.Order.Single(m => m.OrderName == name && m.CustomerNo == customer.CustomerNo).OrderNo;
         Assert.Contains("value=\"" + name + "\"", Site.Get("/Portal/EditOrder?OrderNo=" + standard, cookies));
         Assert.Equal("{\"Code\":0}", Send("/Portal/UpdateOrder", "BasicInfo=" + Order("{\"OrderNo\":\"" + standard + "\",\"OrderName\":\"" + name + "2\",\"Memo\":\"m2\"}"), cookies));
         Assert.Contains("value=\"" + name + "2\"", Site.Get("/Portal/EditOrder?OrderNo=" + standard, cookies));
 
-        string simple = SimpleAdd(cookies, CustomerTests.Unique("简易"));
-        Assert.Equal(1, Json(Send("/Portal/UpdateOrder", "BasicInfo=" + Order("{\"OrderNo\":\"" + simple + "\",\"OrderName\":\"x\"}"), cookies))["Code"]);
+        string simple = SimpleAdd(cookies, Unique("简易"));
+        Assert.Equal(1, Parse(Send("/Portal/UpdateOrder", "BasicInfo=" + Order("{\"OrderNo\":\"" + simple + "\",\"OrderName\":\"x\"}"), cookies))["Code"]);
         Assert.Contains("\"OrderName\":\"名片\"", Site.Get("/Portal/SimpleEdit?OrderNo=" + simple, cookies));
         int poster;
-        using (var db = CustomerTests.Db()) poster = db.OrderDetail.Single(m => m.OrderNo == simple && m.OrderName == "海报").Id;
+        using (var db = Db()) poster = db.OrderDetail.Single(m => m.OrderNo == simple && m.OrderName == "海报").Id;
         Assert.Equal("{\"Code\":0}", Send("/Portal/SimpleUpdate", "BasicInfo=" + Order("{\"OrderNo\":\"" + simple + "\",\"Memo\":\"m3\",\"DeliveryType\":\"送货上门\"}")
             + "&orderDetails=" + Order("[{\"Id\":" + poster + ",\"OrderName\":\"海报\",\"Number\":\"5\",\"PriceUnitId\":\"1\"},{\"Id\":0,\"OrderName\":\"贴纸\",\"Number\":\"9\"}]"), cookies));
-        using (var db = CustomerTests.Db())
+        using (var db = Db())
         {
             var order = db.Order.Include("OrderDetail").Single(m => m.OrderNo == simple);
             Assert.Equal("海报-贴纸 送货上门", order.OrderName + " " + order.DeliveryType);
@@ -154,13 +151,13 @@ public class PortalTests
     {
         Customer customer;
         var cookies = Customer(out customer);
-        string simple = SimpleAdd(cookies, CustomerTests.Unique("工单"));
-        using (var db = CustomerTests.Db())
+        string simple = SimpleAdd(cookies, Unique("工单"));
+        using (var db = Db())
         {
             db.Order.Find(simple).WorkFlowNo = db.WorkFlow.First().WorkFlowNo;
             db.SaveChanges();
         }
-        Assert.Equal("此單於工作流內不允許修改了", Json(Send("/Portal/SimpleUpdate", "BasicInfo=" + Order("{\"OrderNo\":\"" + simple + "\"}") + "&orderDetails=[]", cookies))["Data"]);
+        Assert.Equal("此單於工作流內不允許修改了", Parse(Send("/Portal/SimpleUpdate", "BasicInfo=" + Order("{\"OrderNo\":\"" + simple + "\"}") + "&orderDetails=[]", cookies))["Data"]);
     }
 
     static string Upload(string orderNo, string fileName, string content, CookieContainer cookies)
@@ -176,21 +173,21 @@ public class PortalTests
     {
         Customer customer;
         var cookies = Customer(out customer);
-        string name = CustomerTests.Unique("附件");
+        string name = Unique("附件");
         Send("/Portal/CreateNewOrder", "BasicInfo=" + Order("{\"OrderName\":\"" + name + "\"}"), cookies);
         string orderNo;
-        using (var db = CustomerTests.Db()) orderNo = db.Order.Single(m => m.OrderName == name).OrderNo;
+        using (var db = Db()) orderNo = db.Order.Single(m => m.OrderName == name).OrderNo;
 
         Assert.Contains("\"Data\":\"a.txt\"", Upload(orderNo, "a.txt", "first file", cookies));
         Assert.Contains("\"Data\":\"b.txt\"", Upload(orderNo, "b.txt", "second file", cookies));
         Assert.Contains("此類型的檔案不允許上傳。", Upload(orderNo, "c.exe", "MZ", cookies));
 
-        var files = ((System.Collections.ArrayList)Json(Site.Get("/Portal/GetOrderAttachments?OrderNo=" + orderNo, cookies).Split(new[] { '\n' }, 2)[1])["Data"]).Cast<Dictionary<string, object>>().ToList();
+        var files = ((object[])Parse(Site.Get("/Portal/GetOrderAttachments?OrderNo=" + orderNo, cookies).Split(new[] { '\n' }, 2)[1])["Data"]).Cast<Dictionary<string, object>>().ToList();
         Assert.Equal(new[] { "a.txt", "b.txt" }, files.Select(m => (string)m["ItemText"]).OrderBy(m => m));
         string a = (string)files.Single(m => (string)m["ItemText"] == "a.txt")["ItemValue"];
         Assert.EndsWith("\nfirst file", Site.Get("/Portal/DownLoadAttachment?FileNo=" + a, cookies));
 
-        Assert.Equal(0, Json(Send("/Portal/DeleteAttachment", "OrderNo=" + orderNo + "&FileNo=" + a, cookies))["Code"]);
+        Assert.Equal(0, Parse(Send("/Portal/DeleteAttachment", "OrderNo=" + orderNo + "&FileNo=" + a, cookies))["Code"]);
         Assert.DoesNotContain("a.txt", Site.Get("/Portal/GetOrderAttachments?OrderNo=" + orderNo, cookies));
     }
 
@@ -201,8 +198,8 @@ public class PortalTests
         var cookies = Customer(out customer);
         Assert.Contains("name=\"newPassword1\"", Site.Get("/Portal/ChangePassword", cookies));
         Assert.Contains(customer.CustomerShortName, Site.Get("/Portal/Contact", cookies));
-        Assert.Equal("請確認目前的使用密碼是否正確.", Json(Send("/Portal/UpdatePassword", "OldPassword=wrong&newPassword1=changed&newPassword2=changed", cookies))["Data"]);
-        Assert.Equal(0, Json(Send("/Portal/UpdatePassword", "OldPassword=secret&newPassword1=changed&newPassword2=changed", cookies))["Code"]);
+        Assert.Equal("請確認目前的使用密碼是否正確.", Parse(Send("/Portal/UpdatePassword", "OldPassword=wrong&newPassword1=changed&newPassword2=changed", cookies))["Data"]);
+        Assert.Equal(0, Parse(Send("/Portal/UpdatePassword", "OldPassword=secret&newPassword1=changed&newPassword2=changed", cookies))["Code"]);
         Assert.Equal(1, SignIn(customer.LoginId, "secret", new CookieContainer())["Code"]);
         Assert.Equal(0, SignIn(customer.LoginId, "changed", new CookieContainer())["Code"]);
     }

@@ -4,6 +4,7 @@ using System.Linq;
 using Com._welnoza.ClientWeb.Controllers;
 using Com._welnoza.ClientWeb.Database;
 using Xunit;
+using static TestKit;
 
 /// <summary>Quotations: list, standard and simple edit, conversion into an order, print and Excel (issue 10).</summary>
 [Collection("Warehouse")]
@@ -26,66 +27,66 @@ public class QuotationTests : IDisposable
     /// <summary>A quotation for a new customer, added as the standard edit page sends it.</summary>
     static Quotation Add(string customer, params object[] lines)
     {
-        var r = Kit.Post("/Order/QuotationAdd", "BasicInfo", Kit.Json(Basic(customer, 100)), "orderDetails", Kit.Json(lines));
+        var r = Post("/Order/QuotationAdd", "BasicInfo", ToJson(Basic(customer, 100)), "orderDetails", ToJson(lines));
         Assert.Equal(0, r["ReturnValue"]);
-        using (var db = Kit.Db()) return db.Quotation.Include("QuotationDetail").Single(q => q.CustomerName == customer);
+        using (var db = Db()) return db.Quotation.Include("QuotationDetail").Single(q => q.CustomerName == customer);
     }
 
     [Fact]
     public void Quotations_are_created_listed_edited_and_deleted()
     {
         Material material;
-        using (var db = Kit.Db()) material = Kit.NewMaterial(db, made);
-        string customer = Kit.Unique("客户");
-        Assert.Contains("报价单", Kit.Page("/Order/QuotationCreate"));
-        Assert.Equal(1, Kit.Post("/Order/QuotationAdd", "BasicInfo", Kit.Json(Basic(customer, 100)), "orderDetails", "[]")["ReturnValue"]);   // no lines
+        using (var db = Db()) material = Kit.NewMaterial(db, made);
+        string customer = Unique("客户");
+        Assert.Contains("报价单", Page("/Order/QuotationCreate"));
+        Assert.Equal(1, Post("/Order/QuotationAdd", "BasicInfo", ToJson(Basic(customer, 100)), "orderDetails", "[]")["ReturnValue"]);   // no lines
         var quotation = Add(customer, Line("名片", 2, 30, 0, material.Id), Line("海报", 4, 10));
         Assert.Equal("名片;海报", quotation.QuotationName);
         Assert.Equal(2m, quotation.QuotationDetail.Single(d => d.QuotationName == "名片").MaterialCostPrice);   // the material's cost price
-        var other = Add(Kit.Unique("客户"), Line("传单", 1, 5));
+        var other = Add(Unique("客户"), Line("传单", 1, 5));
 
-        string list = Kit.Page("/Order/QuotationList?sCustomerName=" + customer);
+        string list = Page("/Order/QuotationList?sCustomerName=" + customer);
         Assert.Contains("名片;海报", list);
         Assert.DoesNotContain("传单", list);
-        Assert.Contains("海报", Kit.Page("/Order/QuotationEdit?Id=" + quotation.Id));
-        Assert.Contains("value=\"孙八\"", Kit.Page("/Order/QuotationCreate?Id=" + quotation.Id));   // a new quotation for the same contact
+        Assert.Contains("海报", Page("/Order/QuotationEdit?Id=" + quotation.Id));
+        Assert.Contains("value=\"孙八\"", Page("/Order/QuotationCreate?Id=" + quotation.Id));   // a new quotation for the same contact
 
         var kept = quotation.QuotationDetail.Single(d => d.QuotationName == "名片");
-        var update = Kit.Post("/Order/QuotationUpdate", "BasicInfo", Kit.Json(Basic(customer, 120, quotation.Id)), "orderDetails", Kit.Json(new[] { Line("名片", 3, 30, kept.Id, material.Id), Line("画册", 1, 30) }));
+        var update = Post("/Order/QuotationUpdate", "BasicInfo", ToJson(Basic(customer, 120, quotation.Id)), "orderDetails", ToJson(new[] { Line("名片", 3, 30, kept.Id, material.Id), Line("画册", 1, 30) }));
         Assert.Equal(0, update["Code"]);
-        var detail = Kit.Post("/Order/GetQuotationDetail", "Id", quotation.Id);
+        var detail = Post("/Order/GetQuotationDetail", "Id", quotation.Id);
         var data = (Dictionary<string, object>)detail["data"];
         Assert.Equal(120m, Convert.ToDecimal(data["Amount"]));
-        Assert.Equal(new[] { "画册", "名片" }, ((System.Collections.ArrayList)data["QuotationDetails"]).Cast<Dictionary<string, object>>().Select(d => (string)d["QuotationName"]));
+        Assert.Equal(new[] { "画册", "名片" }, ((object[])data["QuotationDetails"]).Cast<Dictionary<string, object>>().Select(d => (string)d["QuotationName"]));
         Assert.Contains("100", (string)data["History"]);   // the amount change is logged
 
-        Assert.Equal(0, Kit.Post("/Order/QuotationDelete", "Id", quotation.Id)["Code"]);
-        Assert.Equal(1, Kit.Post("/Order/QuotationDelete", "Id", quotation.Id)["Code"]);
-        Assert.Equal(1, Kit.Post("/Order/GetQuotationDetail", "Id", quotation.Id)["code"]);
-        Kit.Post("/Order/QuotationDelete", "Id", other.Id);
+        Assert.Equal(0, Post("/Order/QuotationDelete", "Id", quotation.Id)["Code"]);
+        Assert.Equal(1, Post("/Order/QuotationDelete", "Id", quotation.Id)["Code"]);
+        Assert.Equal(1, Post("/Order/GetQuotationDetail", "Id", quotation.Id)["code"]);
+        Post("/Order/QuotationDelete", "Id", other.Id);
     }
 
     [Fact]
     public void A_typed_customer_name_must_not_be_a_known_customer()
     {
-        string known = Kit.Unique("客户");
-        using (var db = Kit.Db()) { db.Customer.Add(new Customer { CustomerFullName = known, CustomerShortName = known, IsActive = true, CreatedDate = DateTime.Now }); db.SaveChanges(); }
-        var lines = Kit.Json(new[] { Line("名片", 1, 1) });
-        Assert.Equal(2, Kit.Post("/Order/QuotationAdd", "BasicInfo", Kit.Json(Basic(known, 1)), "orderDetails", lines)["ReturnValue"]);
-        var other = Add(Kit.Unique("客户"), Line("名片", 1, 1));
-        Assert.Equal(2, Kit.Post("/Order/QuotationUpdate", "BasicInfo", Kit.Json(Basic(known, 1, other.Id)), "orderDetails", lines)["Code"]);
-        Assert.Equal(2, Kit.Post("/Order/QuotationSimpleUpdate", "BasicInfo", Kit.Json(Basic(known, 1, other.Id)), "orderDetails", lines)["errCode"]);
-        Kit.Post("/Order/QuotationDelete", "Id", other.Id);
+        string known = Unique("客户");
+        using (var db = Db()) NewCustomer(db, known);
+        var lines = ToJson(new[] { Line("名片", 1, 1) });
+        Assert.Equal(2, Post("/Order/QuotationAdd", "BasicInfo", ToJson(Basic(known, 1)), "orderDetails", lines)["ReturnValue"]);
+        var other = Add(Unique("客户"), Line("名片", 1, 1));
+        Assert.Equal(2, Post("/Order/QuotationUpdate", "BasicInfo", ToJson(Basic(known, 1, other.Id)), "orderDetails", lines)["Code"]);
+        Assert.Equal(2, Post("/Order/QuotationSimpleUpdate", "BasicInfo", ToJson(Basic(known, 1, other.Id)), "orderDetails", lines)["errCode"]);
+        Post("/Order/QuotationDelete", "Id", other.Id);
     }
 
     [Fact]
     public void Simple_quotations_are_created_and_edited()
     {
-        string customer = Kit.Unique("客户");
-        Assert.Contains("简易报价单", Kit.Page("/Order/QuotationSimpleCreate"));
+        string customer = Unique("客户");
+        Assert.Contains("简易报价单", Page("/Order/QuotationSimpleCreate"));
         int orders;
-        using (var db = Kit.Db()) orders = db.Order.Count();
-        var added = Kit.Post("/Order/QuotationSimpleAdd", "BasicInfo", Kit.Json(Basic(customer, 50)), "orderDetails", Kit.Json(new[] { Line("名片", 5, 10) }));
+        using (var db = Db()) orders = db.Order.Count();
+        var added = Post("/Order/QuotationSimpleAdd", "BasicInfo", ToJson(Basic(customer, 50)), "orderDetails", ToJson(new[] { Line("名片", 5, 10) }));
         if (orders >= 30)
         {
             Assert.Equal(BaseController.MSG_Software_UnAuthorized, added["msg"]);   // an unlicensed install stops at 30 orders
@@ -96,32 +97,32 @@ public class QuotationTests : IDisposable
             Assert.Equal(0, added["result"]);
         }
         Quotation quotation;
-        using (var db = Kit.Db()) quotation = db.Quotation.Include("QuotationDetail").Single(q => q.CustomerName == customer);
-        Assert.Contains("名片", Kit.Page("/Order/QuotationSimpleEdit?id=" + quotation.Id));
+        using (var db = Db()) quotation = db.Quotation.Include("QuotationDetail").Single(q => q.CustomerName == customer);
+        Assert.Contains("名片", Page("/Order/QuotationSimpleEdit?id=" + quotation.Id));
 
-        var update = Kit.Post("/Order/QuotationSimpleUpdate", "BasicInfo", Kit.Json(Basic(customer, 60, quotation.Id)),
-            "orderDetails", Kit.Json(new[] { Line("名片", 6, 10, quotation.QuotationDetail.Single().Id), Line("小计", 1, 0) }));
+        var update = Post("/Order/QuotationSimpleUpdate", "BasicInfo", ToJson(Basic(customer, 60, quotation.Id)),
+            "orderDetails", ToJson(new[] { Line("名片", 6, 10, quotation.QuotationDetail.Single().Id), Line("小计", 1, 0) }));
         Assert.Equal(0, update["errCode"]);
-        using (var db = Kit.Db())
+        using (var db = Db())
         {
             var stored = db.Quotation.Include("QuotationDetail").Single(q => q.Id == quotation.Id);
             Assert.Equal(60m, stored.Amount);
             Assert.Equal("名片", stored.QuotationName);   // subtotal lines are left out of the name
             Assert.Equal(2, stored.QuotationDetail.Count);
         }
-        Kit.Post("/Order/QuotationDelete", "Id", quotation.Id);
+        Post("/Order/QuotationDelete", "Id", quotation.Id);
     }
 
     [Fact]
     public void A_quotation_becomes_an_order_for_a_new_customer()
     {
-        string customer = Kit.Unique("客户");
+        string customer = Unique("客户");
         var quotation = Add(customer, Line("名片", 2, 30), Line("海报", 4, 10));
-        Assert.Equal(1, Kit.Post("/Order/QuotationConvert", "Id", 0)["Code"]);
-        var converted = Kit.Post("/Order/QuotationConvert", "Id", quotation.Id);
+        Assert.Equal(1, Post("/Order/QuotationConvert", "Id", 0)["Code"]);
+        var converted = Post("/Order/QuotationConvert", "Id", quotation.Id);
         Assert.Equal(0, converted["Code"]);
         string orderNo = (string)converted["OrderNo"];
-        using (var db = Kit.Db())
+        using (var db = Db())
         {
             var order = db.Order.Include("OrderDetail").Include("Customer").Single(o => o.OrderNo == orderNo);
             Assert.Equal(customer, order.Customer.CustomerFullName);
@@ -138,25 +139,24 @@ public class QuotationTests : IDisposable
     [Fact]
     public void Quotations_of_one_customer_print_as_page_and_excel()
     {
-        string customer = Kit.Unique("客户");
+        string customer = Unique("客户");
         var first = Add(customer, Line("名片", 2, 30));
-        var second = Kit.Post("/Order/QuotationAdd", "BasicInfo", Kit.Json(Basic(customer, 40)), "orderDetails", Kit.Json(new[] { Line("海报", 4, 10) }));
+        var second = Post("/Order/QuotationAdd", "BasicInfo", ToJson(Basic(customer, 40)), "orderDetails", ToJson(new[] { Line("海报", 4, 10) }));
         Quotation other;
-        using (var db = Kit.Db()) other = db.Quotation.Where(q => q.CustomerName == customer && q.Id != first.Id).Single();
+        using (var db = Db()) other = db.Quotation.Where(q => q.CustomerName == customer && q.Id != first.Id).Single();
         string ids = first.Id + "," + other.Id;
-        string page = Kit.Page("/Order/PrintQuotation?Ids=" + ids);
+        string page = Page("/Order/PrintQuotation?Ids=" + ids);
         Assert.Contains("名片", page);
         Assert.Contains("海报", page);
         Assert.Contains("合计 100.0000", page);   // the lines' amounts
 
-        var mixed = Add(Kit.Unique("客户"), Line("传单", 1, 5));
+        var mixed = Add(Unique("客户"), Line("传单", 1, 5));
         Assert.Equal(500, Site.Page("/Order/PrintQuotation?Ids=" + ids + "," + mixed.Id).Status);   // two customers do not print together
 
-        Site.SignIn();
-        var rows = Kit.Sheet(Site.Controller<OrderController>().PrintQuotationExcel(ids));
+        var rows = Rows(Controller<OrderController>().PrintQuotationExcel(ids));
         Assert.Contains(rows, r => r.Length > 0 && r[0] == "名片");
         Assert.Contains(rows, r => r.Length > 0 && r[0] == "海报");
         Assert.Contains(rows, r => r.Length > 0 && r[0].Contains("總金額：$100"));
-        foreach (var id in new[] { first.Id, other.Id, mixed.Id }) Kit.Post("/Order/QuotationDelete", "Id", id);
+        foreach (var id in new[] { first.Id, other.Id, mixed.Id }) Post("/Order/QuotationDelete", "Id", id);
     }
 }

@@ -7,23 +7,19 @@ using System.Web.Routing;
 using Com._welnoza.ClientWeb.Controllers;
 using Com._welnoza.ClientWeb.Models;
 using Xunit;
+using static TestKit;
 
 /// <summary>System settings: work flows, the lists, the order template, licence page and backup, through the site's pages.</summary>
 public class SystemTests
 {
-    static object At(PageResult page, params object[] path) { return MySpaceTests.At(page, path); }
-
-    static string Tag() { return Guid.NewGuid().ToString("N").Substring(0, 8); }
-
     [Fact]
     public void Payment_types_are_added_edited_and_deleted_and_the_reserved_one_has_no_actions()
     {
-        string tag = Tag();
+        string tag = Unique();
         Assert.Equal(0, At(Site.Page("/System/AddPaymentType", "TypeName=票据" + tag), "Code"));
         Assert.Equal(0, At(Site.Page("/System/AddPaymentType", "TypeName=挂账" + tag), "Code"));
         Assert.Equal("支付类型不合法", At(Site.Page("/System/AddPaymentType", "TypeName=百度众测"), "Data"));
-        Site.SignIn();
-        var ids = Site.Controller<SystemController>().Context.PaymentType.Where(p => p.TypeName.EndsWith(tag)).OrderBy(p => p.PaymentTypeNo).Select(p => p.PaymentTypeNo).ToList();
+        var ids = Db().PaymentType.Where(p => p.TypeName.EndsWith(tag)).OrderBy(p => p.PaymentTypeNo).Select(p => p.PaymentTypeNo).ToList();
 
         Assert.Equal(0, At(Site.Page("/System/UpdatePaymentType", "PaymentTypeNo=" + ids[1] + "&TypeName=月结" + tag), "Code"));
         Assert.Equal("月结" + tag, At(Site.Page("/System/GetPaymentType?PaymentTypeNo=" + ids[1]), "PaymentType", "TypeName"));
@@ -43,7 +39,7 @@ public class SystemTests
     [Fact]
     public void Order_statuses_are_added_edited_and_deleted_but_a_reserved_one_is_not_opened_for_editing()
     {
-        string tag = Tag();
+        string tag = Unique();
         var added = Site.Page("/System/AddOrderStatus", "StatusName=待安装" + tag + "&Icon=fa-truck");
         Assert.Equal(0, At(added, "Status"));
         int no = (int)At(added, "StatusNo");
@@ -58,8 +54,7 @@ public class SystemTests
 
         Assert.Equal(0, At(Site.Page("/System/DeleteOrderStatus", "StatusNo=" + no), "Status"));
         Assert.Equal(1, At(Site.Page("/System/DeleteOrderStatus", "StatusNo=" + no), "Status"));
-        Site.SignIn();
-        var db = Site.Controller<SystemController>().Context;
+        var db = Db();
         db.OrderStatus.Remove(db.OrderStatus.First(s => s.StatusName == "待验收" + tag));
         db.SaveChanges();
     }
@@ -67,12 +62,11 @@ public class SystemTests
     [Fact]
     public void Price_units_are_added_edited_and_deleted_and_a_name_is_used_once()
     {
-        string tag = Tag();
+        string tag = Unique();
         Assert.Equal(0, At(Site.Page("/System/AddPriceUnit", "Name=平方尺" + tag + "&PriceType=1"), "Status"));
         Assert.Equal(0, At(Site.Page("/System/AddPriceUnit", "Name=套" + tag + "&PriceType=3"), "Status"));
         Assert.Equal("套" + tag + "已存在。", At(Site.Page("/System/AddPriceUnit", "Name=套" + tag + "&PriceType=3"), "Message"));
-        Site.SignIn();
-        var ids = Site.Controller<SystemController>().Context.PriceUnit.Where(p => p.Name.EndsWith(tag)).OrderBy(p => p.Id).Select(p => p.Id).ToList();
+        var ids = Db().PriceUnit.Where(p => p.Name.EndsWith(tag)).OrderBy(p => p.Id).Select(p => p.Id).ToList();
 
         Assert.Equal(1, At(Site.Page("/System/UpdatePriceUnit", "Id=" + ids[0] + "&Name=套" + tag + "&PriceType=1"), "Status"));
         Assert.Equal(0, At(Site.Page("/System/UpdatePriceUnit", "Id=" + ids[0] + "&Name=尺" + tag + "&PriceType=2"), "Status"));
@@ -91,11 +85,10 @@ public class SystemTests
     [Fact]
     public void Work_flows_get_their_fixed_first_and_last_steps_and_their_own_steps_which_can_be_edited_and_deleted()
     {
-        string tag = Tag();
+        string tag = Unique();
         Assert.Equal(0, At(Site.Page("/System/AddWorkFlow", "WorkFlowName=安装流程" + tag + "&WorkFlowDescription=d"), "status"));
         Assert.Equal(0, At(Site.Page("/System/AddWorkFlow", "WorkFlowName=停用流程" + tag + "&IsActive=true"), "status"));
-        Site.SignIn();
-        var db = Site.Controller<SystemController>().Context;
+        var db = Db();
         int no = db.WorkFlow.First(w => w.WorkFlowName == "安装流程" + tag).WorkFlowNo;
         int stopped = db.WorkFlow.First(w => w.WorkFlowName == "停用流程" + tag).WorkFlowNo;
         int adminId = db.User.First(u => u.LoginId == Site.AdminLoginId).UserId;
@@ -136,8 +129,7 @@ public class SystemTests
     [Fact]
     public void Order_and_factory_templates_are_saved_with_their_history_and_the_original_stays()
     {
-        Site.SignIn();
-        var site = Site.Controller<SystemController>();
+        var site = Controller<SystemController>();
         foreach (int type in new[] { 1, 2 })
         {
             string current = type == 1 ? site.GetOrderTemplate().Template : site.GetFactoryOrderTemplate().Templdate;
@@ -148,10 +140,9 @@ public class SystemTests
                 Assert.Equal(0, At(Site.Page("/System/UpdateOrderTemplate", "type=" + type + "&data=" + HttpUtility.UrlEncode(data)), "OpResult"));
                 var original = Site.Page("/System/GetOriginalTemplate?type=" + type + "&historyType=" + type);
                 Assert.Equal(0, At(original, "result"));
-                Assert.Equal(type == 1, ((System.Collections.Generic.IDictionary<string, object>)new System.Web.Script.Serialization.JavaScriptSerializer().DeserializeObject(original.Body)).ContainsKey("unitList"));
+                Assert.Equal(type == 1, Parse(original.Body).ContainsKey("unitList"));
                 string newest = (string)At(original, "historyList", 0, "No");
-                Site.SignIn();
-                var db = Site.Controller<SystemController>().Context;
+                var db = Db();
                 Assert.Equal(data, type == 1 ? db.OrderTemplate.Find(int.Parse(newest)).Template : db.FactoryTemplate.Find(int.Parse(newest)).Template);
                 Assert.Equal(0, At(Site.Page("/System/GetHistoryTemplate?type=" + type + "&no=" + newest), "result"));
                 Assert.Equal(1, At(Site.Page("/System/GetHistoryTemplate?type=" + type + "&no=0"), "result"));
@@ -176,8 +167,7 @@ public class SystemTests
         var refused = Site.Page("/System/SetLicense", "machineSn=" + machine + "&licenseKey=ABCD-1234-WRONG");
         Assert.Equal(-1, At(refused, "State"));
         Assert.Equal("授權碼配對失敗！", At(refused, "Message"));
-        Site.SignIn();
-        Assert.Equal("", Site.Controller<SystemController>().Context.Configuration.First(c => c.SettingName == "License_SN").SettingValue);
+        Assert.Equal("", Db().Configuration.First(c => c.SettingName == "License_SN").SettingValue);
 
         var updated = Site.Page("/System/UpdateMachineSn", "");
         Assert.Equal(1, At(updated, "State"));
@@ -242,7 +232,7 @@ public class CompanySettingsTests
     {
         Site.SignIn();
         CompanySetting saved = Form().GetCompanySettings();
-        string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+        string tag = Unique();
         try
         {
             CompanySetting c = Form().GetCompanySettings();
