@@ -13,8 +13,7 @@ public class AccountTests
     [Fact]
     public void Signing_in_puts_the_user_with_his_permissions_and_company_settings_in_the_session()
     {
-        Site.SignIn();
-        var user = Site.Controller<HomeController>().GetLoginUser();
+        var user = TestKit.Controller<HomeController>().GetLoginUser();
         Assert.Equal("Home", user.PermissionList[0]);
         Assert.Contains("P0101", user.PermissionList);
         Assert.False(user.SoftwareIsAuthorized);

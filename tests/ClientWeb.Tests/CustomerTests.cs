@@ -113,7 +113,7 @@ public class CustomerTests
     static Dictionary<string, object> Import(params string[][] rows)
     {
         var answer = Data(Controller<CustomerController>().FileUpload(new Upload("customers.xls", Book("客户", rows))));
-        return (Dictionary<string, object>)answer["Data"];
+        return D(answer["Data"]);
     }
 
     static readonly string[] ImportHeader = "客户全称,客户简称,搜索码,电话,地址,备注,客户类型,第一联系人,手机/座机,第二联系人,手机/座机,第三联系人,手机/座机".Split(',');
@@ -224,9 +224,9 @@ public class CustomerTests
     {
         var customer = NewCustomer(Unique("联系"));
         string c = "&CustomerNo=" + customer.CustomerNo;
-        var first = (Dictionary<string, object>)Json("/Contact/Add", "ContactName=甲" + c + "&Mobile=13900000002")["data"];
+        var first = D(Json("/Contact/Add", "ContactName=甲" + c + "&Mobile=13900000002")["data"]);
         Assert.Equal(true, first["IsMain"]);
-        var second = (Dictionary<string, object>)Json("/Contact/Add", "ContactName=乙" + c + "&Phone=021-3&IsMain=true")["data"];
+        var second = D(Json("/Contact/Add", "ContactName=乙" + c + "&Phone=021-3&IsMain=true")["data"]);
 
         string page = Page("/Contact/Index?sCustomerNo=" + customer.CustomerNo);
         Assert.Contains("value=\"甲\"", page);

@@ -192,7 +192,7 @@ public class FinanceTests
             Assert.Contains(tag + "2", page);
 
             // by amount: 10% of 1000 is the pool; step 21 takes 100% of it, split evenly over its two users
-            var auto = (Dictionary<string, object>)Json("/Finance/GetAutoPerformance?orderNo=" + tag + "1")["order"];
+            var auto = D(Json("/Finance/GetAutoPerformance?orderNo=" + tag + "1")["order"]);
             Assert.Equal(100m, Convert.ToDecimal(auto["CtAmount"]));
             var users = ((object[])auto["Users"]).Cast<Dictionary<string, object>>().ToList();
             Assert.Equal(2, users.Count);
@@ -200,9 +200,9 @@ public class FinanceTests
             Assert.All(users, u => Assert.Equal(50m, Convert.ToDecimal(u["CtRatio"])));
 
             Assert.Equal(1, Json("/Finance/BatchProcessOrderPerformance", Form("OrderNos", tag + "1," + tag + "2,"))["status"]);
-            var stored = (Dictionary<string, object>)Json("/Finance/GetOrderPerformance?orderNo=" + tag + "2")["order"];
+            var stored = D(Json("/Finance/GetOrderPerformance?orderNo=" + tag + "2")["order"]);
             Assert.Equal(50m, Convert.ToDecimal(stored["CtAmount"]));
-            Assert.Equal(50m, Convert.ToDecimal(((Dictionary<string, object>)((object[])stored["Users"])[0])["CtAmount"]));
+            Assert.Equal(50m, Convert.ToDecimal(At(stored, "Users", 0, "CtAmount")));
             // settled orders are the ones the reconciled filter lists
             Assert.Contains(tag + "2", Page("/Finance/Performance?sKey=" + tag + "&sCtStatus=1"));
             Assert.DoesNotContain(tag + "2", Page("/Finance/Performance?sKey=" + tag + "&sCtStatus=0"));

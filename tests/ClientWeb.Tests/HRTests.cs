@@ -63,7 +63,7 @@ public class HRTests
         int id;
         using (var db = Db()) id = db.Department.First(d => d.DepartmentName == "车间" + tag).Id;
         Assert.Equal(0, Json("/HR/UpdateDepartment", Form("Id", id, "DepartmentName", "一车间" + tag, "Memo", "m2"))["ReturnCode"]);
-        var got = (Dictionary<string, object>)Json("/HR/GetDepartment?Id=" + id)["ReturnValue"];
+        var got = D(Json("/HR/GetDepartment?Id=" + id)["ReturnValue"]);
         Assert.Equal("一车间" + tag, got["DepartmentName"]);
         Assert.Equal("m2", got["Memo"]);
 

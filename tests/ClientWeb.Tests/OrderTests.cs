@@ -103,9 +103,9 @@ public class OrderTests
         Assert.Contains("/Order/Add", Page("/Order/Create"));
         Assert.Contains("Window" + rows.Tag, Page("/Order/Edit?OrderNo=" + rows.Standard));
         Assert.Contains(rows.Standard, Page("/Order/OrderDetailInfo?orderNo=" + rows.Standard));
-        var detail = (Dictionary<string, object>)Json("/Order/GetDetail", "OrderNo=" + rows.Standard)["Data"];
-        Assert.Equal(new[] { "Door" + rows.Tag, "Window" + rows.Tag }, ((object[])detail["OrderDetails"]).Select(d => (string)((Dictionary<string, object>)d)["OrderName"]).OrderBy(n => n));
-        var factory = (Dictionary<string, object>)((object[])detail["Factories"]).Single();
+        var detail = D(Json("/Order/GetDetail", "OrderNo=" + rows.Standard)["Data"]);
+        Assert.Equal(new[] { "Door" + rows.Tag, "Window" + rows.Tag }, ((object[])detail["OrderDetails"]).Select(d => (string)D(d)["OrderName"]).OrderBy(n => n));
+        var factory = D(((object[])detail["Factories"]).Single());
         Assert.Equal("Fac" + rows.Tag, factory["FactoryName"]);
         Assert.Equal(6m, Convert.ToDecimal(factory["ProductionAmount"]));
         Assert.Equal(0, Json("/Order/GetOrderDetail", "OrderNo=" + rows.Standard)["IntResult"]);
@@ -161,16 +161,16 @@ public class OrderTests
     [Fact]
     public void Order_moves_to_the_next_work_flow_step_with_a_cooperator()
     {
-        var next = (Dictionary<string, object>)Json("/Order/GetOrderNextStep", "OrderNo=" + rows.Simple)["Model"];
+        var next = D(Json("/Order/GetOrderNextStep", "OrderNo=" + rows.Simple)["Model"]);
         Assert.Equal(rows.Begin.WorkFlowStepName, next["StepName"]);
-        string step = (string)((Dictionary<string, object>)((object[])next["FollowUps"]).First())["ItemValue"];
+        string step = (string)At(next, "FollowUps", 0, "ItemValue");
         Assert.Equal(0, Json("/Order/GetWorkFlowNextSteps", "WorkFlowNo=" + rows.Begin.WorkFlowNo + "&WorkFlowStepNo=" + rows.Begin.WorkFlowStepNo)["Code"]);
         Assert.Equal(0, Json("/Order/GetWorkFlowStepUsers", "WorkFlowStepNo=" + step)["Code"]);
         Assert.Equal(0, Json("/Order/ChangeCurrentStepCooperators", "OrderNo=" + rows.Simple + "&cooperators=" + Uri.EscapeDataString("[{\"ItemValue\":\"1\",\"ItemText\":\"admin\"}]"))["result"]);
         using (var db = new db9pm2cEntities())
             Assert.True(db.OrderUser.Any(u => u.OrderNo == rows.Simple && u.UserId == 1 && u.IsCooperator));
         Assert.Equal(0, Json("/Order/OrderFlowToNext", "OrderNo=" + rows.Simple + "&UserId=1&NextType=&cooperators=[]")["result"]);
-        Assert.Equal(1, ((Dictionary<string, object>)Json("/Order/GetOrderCurrentStep", "OrderNo=" + rows.Simple)["Model"])["UserId"]);
+        Assert.Equal(1, D(Json("/Order/GetOrderCurrentStep", "OrderNo=" + rows.Simple)["Model"])["UserId"]);
         // Handing the step on to the step it is already at is refused.
         Assert.Equal(1, Json("/Order/OrderFlowToNext", "OrderNo=" + rows.Simple + "&WorkFlowStepNo=" + rows.Begin.WorkFlowStepNo + "&UserId=1&NextType=CompleteStatus&cooperators=[]")["result"]);
         Assert.Equal(0, Json("/Order/OrderFlowToNext", "OrderNo=" + rows.Simple + "&WorkFlowStepNo=" + step + "&UserId=1&NextType=CompleteStatus&cooperators=[]")["result"]);
@@ -193,7 +193,7 @@ public class OrderTests
         Assert.Equal("3", order.PaymentStatus);
         Assert.Equal(order.Amount, order.Paid);
         Assert.Equal(2, order.OrderPayment.Count);
-        var detail = (Dictionary<string, object>)Json("/Order/GetPaymentDetail", "OrderNo=" + rows.Simple)["Data"];
+        var detail = D(Json("/Order/GetPaymentDetail", "OrderNo=" + rows.Simple)["Data"]);
         Assert.Equal("已支付", detail["PaymentStatus"]);
         Assert.Contains("first" + rows.Tag, (string)detail["History"]);
         Assert.Equal(0, Json("/Order/BatchInvoiceAdd", "OrderNos=" + rows.Simple + "," + rows.Standard)["ErrorCode"]);
@@ -203,10 +203,10 @@ public class OrderTests
     [Fact]
     public void Memos_are_added_and_shown_with_the_delivery_details()
     {
-        var memo = (Dictionary<string, object>)Json("/Order/AddOrderMemo", "OrderNo=" + rows.Standard + "&Memo=" + Uri.EscapeDataString(" call first " + rows.Tag + " "))["ObjResult"];
+        var memo = D(Json("/Order/AddOrderMemo", "OrderNo=" + rows.Standard + "&Memo=" + Uri.EscapeDataString(" call first " + rows.Tag + " "))["ObjResult"]);
         Assert.Equal("call first " + rows.Tag, memo["Addition1"]);
         Assert.Equal(1, Json("/Order/AddOrderMemo", "OrderNo=none&Memo=x")["IntResult"]);
-        var detail = (Dictionary<string, object>)Json("/Order/GetDetail", "OrderNo=" + rows.Standard)["Data"];
+        var detail = D(Json("/Order/GetDetail", "OrderNo=" + rows.Standard)["Data"]);
         Assert.Contains("call first " + rows.Tag, ToJson(detail["OrderMemos"]));
         var install = Json("/Order/GetInstallationMemo?OrderNos=" + rows.Standard);
         Assert.Equal("Road " + rows.Tag, install["DeliveryAddress"]);
@@ -236,10 +236,10 @@ public class OrderTests
     public void Attachments_are_uploaded_listed_downloaded_and_deleted()
     {
         var refused = Data(Uploader().FileUpload(new Upload("page.aspx", System.Text.Encoding.UTF8.GetBytes("x")), rows.Standard));
-        Assert.Equal("文件类型不支持上传", ((Dictionary<string, object>)refused["Data"])["ErrorInfo"]);
-        var uploaded = (Dictionary<string, object>)Data(Uploader().FileUpload(new Upload("plan.txt", System.Text.Encoding.UTF8.GetBytes("plan " + rows.Tag)), rows.Standard))["Data"];
+        Assert.Equal("文件类型不支持上传", D(refused["Data"])["ErrorInfo"]);
+        var uploaded = D(Data(Uploader().FileUpload(new Upload("plan.txt", System.Text.Encoding.UTF8.GetBytes("plan " + rows.Tag)), rows.Standard))["Data"]);
         Assert.Equal(0, uploaded["Flag"]);
-        var listed = (Dictionary<string, object>)((object[])Json("/Order/GetOrderAttachments", "OrderNo=" + rows.Standard)["Attachments"]).Single();
+        var listed = D(((object[])Json("/Order/GetOrderAttachments", "OrderNo=" + rows.Standard)["Attachments"]).Single());
         Assert.Equal("plan.txt", listed["ItemText"]);
         var file = (FilePathResult)Site.Controller<OrderController>().DownLoadAttachment(int.Parse((string)listed["ItemValue"]));
         Assert.Equal("plan " + rows.Tag, System.IO.File.ReadAllText(file.FileName));

@@ -102,7 +102,7 @@ public class PortalTests
         Assert.Contains(first, page);
         Assert.Contains(second, page);
 
-        var detail = (Dictionary<string, object>)Parse(Send("/Portal/GetDetail", "OrderNo=" + first, cookies))["Data"];
+        var detail = D(Parse(Send("/Portal/GetDetail", "OrderNo=" + first, cookies))["Data"]);
         Assert.Equal("海报-名片", detail["OrderName"]);
         var lines = ((object[])detail["OrderDetails"]).Cast<Dictionary<string, object>>();
         Assert.Equal(new[] { "海报 A3 件", "名片  " }, lines.OrderBy(m => m["Id"]).Select(m => m["OrderName"] + " " + m["DetailText"] + " " + m["UnitName"]));

@@ -55,7 +55,7 @@ public class QuotationTests : IDisposable
         var update = Post("/Order/QuotationUpdate", "BasicInfo", ToJson(Basic(customer, 120, quotation.Id)), "orderDetails", ToJson(new[] { Line("名片", 3, 30, kept.Id, material.Id), Line("画册", 1, 30) }));
         Assert.Equal(0, update["Code"]);
         var detail = Post("/Order/GetQuotationDetail", "Id", quotation.Id);
-        var data = (Dictionary<string, object>)detail["data"];
+        var data = D(detail["data"]);
         Assert.Equal(120m, Convert.ToDecimal(data["Amount"]));
         Assert.Equal(new[] { "画册", "名片" }, ((object[])data["QuotationDetails"]).Cast<Dictionary<string, object>>().Select(d => (string)d["QuotationName"]));
         Assert.Contains("100", (string)data["History"]);   // the amount change is logged

@@ -44,7 +44,7 @@ public class StockTests : IDisposable
         var update = Post("/Warehouse/StockInUpdate", "BasicInfo", ToJson(new { note.Id, SupplierId = supplier.Id, Type = 1, StockInTime = "2026-01-05 10:00", Operator = "李四", RealAmount = 18, MarketAmount = 18 }),
             "stockInDetails", ToJson(new object[] { new { lineA.Id, MaterialId = a.Id, Number = 6, Price = 2, Amount = 12 }, new { Id = 0, MaterialId = b.Id, Number = 3, Price = 2, Amount = 6 } }));
         Assert.Equal(0, update["stockNameRepeatFlag"]);
-        var info = (Dictionary<string, object>)Post("/Warehouse/GetStockInDetail", "Id", note.Id)["Info"];
+        var info = D(Post("/Warehouse/GetStockInDetail", "Id", note.Id)["Info"]);
         Assert.Equal("李四", info["Operator"]);
         Assert.Equal(2, ((System.Collections.ICollection)info["Details"]).Count);
         Assert.Contains(a.Name, ToJson(Post("/Warehouse/GetGroupedMaterial", "stockInId", note.Id)));
@@ -71,13 +71,13 @@ public class StockTests : IDisposable
         using (var db = Db()) { supplier = Kit.NewSupplier(db); a = Kit.NewMaterial(db, made); }
         var first = AddStockIn(supplier, 100, a, 50);
         var second = AddStockIn(supplier, 30, a, 15);
-        var due = (Dictionary<string, object>)Post("/Warehouse/GetStockInPaymentDetail", "Id", first.Id)["Info"];
+        var due = D(Post("/Warehouse/GetStockInPaymentDetail", "Id", first.Id)["Info"]);
         Assert.Equal("未支付", due["PaymentStatus"]);
         Assert.Equal(100m, Convert.ToDecimal(due["ToBePaid"]));
 
         Assert.Equal("付款金额大于待付金额", Post("/Warehouse/StockInPaymentAdd", "Id", first.Id, "PaymentAmount", 150, "PaymentType", "现金")["ErrorMessage"]);
         Assert.Equal(0, Post("/Warehouse/StockInPaymentAdd", "Id", first.Id, "PaymentAmount", 40, "PaymentType", "现金", "PaymentMemo", "首付")["ErrorCode"]);
-        due = (Dictionary<string, object>)Post("/Warehouse/GetStockInPaymentDetail", "Id", first.Id)["Info"];
+        due = D(Post("/Warehouse/GetStockInPaymentDetail", "Id", first.Id)["Info"]);
         Assert.Equal("部分支付", due["PaymentStatus"]);
         Assert.Contains("首付", (string)due["PaymentDetail"]);
 
@@ -115,7 +115,7 @@ public class StockTests : IDisposable
         var update = Post("/Warehouse/StockOutUpdate", "BasicInfo", ToJson(new { note.Id, Type = 3, StockOutTime = "2026-01-06 09:00", Operator = "王五", Memo = memo }),
             "stockOutDetails", ToJson(new[] { new { note.StockOutDetail.Single().Id, MaterialId = a.Id, Number = 4 } }));
         Assert.Equal(0, update["ErrorID"]);
-        var info = (Dictionary<string, object>)Post("/Warehouse/GetStockOutDetail", "Id", note.Id)["List"];
+        var info = D(Post("/Warehouse/GetStockOutDetail", "Id", note.Id)["List"]);
         Assert.Equal("损耗出库", info["TypeDescription"]);
 
         Assert.Equal(0, Post("/Warehouse/ApproveStockOut", "Id", note.Id)["ErrorID"]);

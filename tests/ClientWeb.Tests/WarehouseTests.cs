@@ -42,7 +42,7 @@ public class WarehouseTests : IDisposable
         Assert.Equal("不能将引用关系设置为自身", Post("/Warehouse/SaveMaterial", "Id", id, "Name", name, "CategoryId", category.Id, "PriceUnitId", unit, "ForStock", false, "StockMaterialId", id)["msg"]);
         Assert.Equal(0, Post("/Warehouse/SaveMaterial", "Id", id, "Name", name, "CategoryId", category.Id, "PriceUnitId", unit, "SailPrice", 6, "ForStock", true, "SafetyStock", 8, "IsActive", true)["result"]);
 
-        var material = (Dictionary<string, object>)Json("/Warehouse/GetMaterial?Id=" + id)["Material"];
+        var material = D(Json("/Warehouse/GetMaterial?Id=" + id)["Material"]);
         Assert.Equal(8m, Convert.ToDecimal(material["SafetyStock"]));
         Assert.Contains(name, Page("/Warehouse/Material?sCategoryId=" + category.Id + "&sStatus=1"));
         var rows = Rows(Controller<WarehouseController>().GetMaterialExcel(1, category.Id, null));
@@ -148,7 +148,7 @@ public class WarehouseTests : IDisposable
         int id = (int)saved["message"];
         Assert.Equal(WarehouseController.MSG_NameAlreadyExist, Post("/Warehouse/SaveSupplier", "Id", 0, "Name", name)["message"]);
         Assert.Equal(0, Post("/Warehouse/SaveSupplier", "Id", id, "Name", name, "Contact", "钱七", "Bank", "工行", "BankAccount", "6222")["result"]);
-        Assert.Equal("钱七", ((Dictionary<string, object>)Json("/Warehouse/GetSupplier?Id=" + id)["entity"])["Contact"]);
+        Assert.Equal("钱七", D(Json("/Warehouse/GetSupplier?Id=" + id)["entity"])["Contact"]);
         Assert.Contains("钱七", Page("/Warehouse/Supplier?sKeywords=" + name));
         var rows = Rows(Controller<WarehouseController>().GetSupplierExcel(name));
         Assert.Equal(new[] { name, "钱七", "", "", "", "6222", "", "工行" }, rows.Last().Take(8));   // the edit posts no mobile; 银行账户, 账户名称, 开户行
