@@ -9,14 +9,11 @@ using static TestKit;
 [Collection("Jobs")]
 public class ChartTests
 {
-    /// <summary>A day of its own, far ahead, so only the test's own orders fall in it.</summary>
-    static DateTime Day() { return new DateTime(2100, 1, 1).AddDays(new Random().Next(20000)); }
-
     [Fact]
     public void OrderAndCustomerCharts_GroupTheRangesOrders()
     {
         string tag = Unique();
-        var day = Day();
+        var day = Day(2100, 20000);
         try
         {
             using (var db = Db())
@@ -86,7 +83,7 @@ public class ChartTests
     public void UserPerformance_ByWorkFlowStepAndUser()
     {
         string tag = Unique();
-        var day = Day();
+        var day = Day(2100, 20000);
         try
         {
             using (var db = Db())
@@ -120,7 +117,7 @@ public class ChartTests
     public void UserOrderPerformance_SettledCommissionPagesAndExcel()
     {
         string tag = Unique();
-        var day = Day();
+        var day = Day(2100, 20000);
         int admin;
         try
         {

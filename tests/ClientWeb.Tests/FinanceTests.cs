@@ -138,8 +138,7 @@ public class FinanceTests
     public void Report_SumsOrdersAndLedgerOfTheRange()
     {
         string tag = Unique();
-        // a day of its own, far ahead, so only this test's rows are in the range
-        var day = new DateTime(2050, 1, 1).AddDays(new Random().Next(3000));
+        var day = Day(2050, 3000);
         using (var db = Db())
         {
             var customer = NewCustomer(db, "报表" + tag);

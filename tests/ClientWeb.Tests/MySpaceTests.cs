@@ -58,7 +58,7 @@ public class MySpaceTests
     public void To_dos_are_added_edited_completed_and_deleted_and_the_calendar_counts_them()
     {
         string tag = Unique();
-        DateTime day = new DateTime(2100, 1, 1).AddDays(new Random().Next(30000));
+        DateTime day = Day(2100, 30000);
         string date = day.ToString("yyyy-MM-dd");
         foreach (string title in new[] { "甲" + tag, "乙" + tag })
         {

@@ -196,15 +196,9 @@ public class SystemTests
 /// <summary>The company settings form, saved in-process (its post carries three file inputs, sent empty here).</summary>
 public class CompanySettingsTests
 {
-    class NoFile : HttpPostedFileBase
-    {
-        public override string FileName { get { return ""; } }
-        public override int ContentLength { get { return 0; } }
-    }
-
     class NoFiles : HttpFileCollectionBase
     {
-        public override HttpPostedFileBase this[string name] { get { return new NoFile(); } }
+        public override HttpPostedFileBase this[string name] { get { return new Upload("", new byte[0]); } }
     }
 
     class FormRequest : HttpRequestWrapper

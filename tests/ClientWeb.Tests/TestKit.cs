@@ -20,6 +20,9 @@ public static class TestKit
     /// <summary>A new db context, after signing in a new request (which also restores the tests' own configuration).</summary>
     public static db9pm2cEntities Db() { Site.SignIn(); return new db9pm2cEntities(); }
 
+    /// <summary>A day of its own, far ahead (in the given year's next days), so only the test's own rows fall in it.</summary>
+    public static DateTime Day(int year, int days) { return new DateTime(year, 1, 1).AddDays(new Random().Next(days)); }
+
     public static T Controller<T>() where T : Controller, new() { Site.SignIn(); return Site.Controller<T>(); }
 
     /// <summary>The signed-in admin's controller on a licensed site (the unlicensed limits count rows the other tests make too).</summary>
