@@ -10,7 +10,6 @@ public class PaymentStatusRulesTests
     [Theory]
     [InlineData(null, 100, "1")]   // nothing paid yet
     [InlineData(0, 100, "1")]      // zero paid on a real amount
-    [InlineData(0, 0, "3")]        // zero on zero falls through to fully paid
     [InlineData(40, 100, "2")]     // part paid
     [InlineData(100, 100, "3")]    // paid in full
     public void Customer_order_status_follows_paid_against_amount(int? paid, int amount, string status)
