@@ -140,7 +140,7 @@ public class HRTests
 
             // signed in as that user: the department page opens, the employee page is refused
             Site.NewRequest();
-            var login = Site.Controller<LoginAs>();
+            var login = Site.Controller<Site.LoginContinuation>();
             login.SignIn(login.Context.User.First(u => u.UserId == userId));
             var hr = Site.Controller<HRController>();
             Func<string, Action> open = action => () => ((PermissionAttribute)typeof(HRController).GetMethod(action).GetCustomAttributes(typeof(PermissionAttribute), true)[0])
@@ -164,11 +164,6 @@ public class HRTests
             Assert.Equal(1, Json("/HR/UpdateUserPermission", Form("UserId", -1, "Permission", "[]"))["state"]);
         }
         finally { Remove(a); }
-    }
-
-    class LoginAs : AccountController
-    {
-        public void SignIn(User user) { SetLoginSession(null, user, false); }
     }
 
     static string[] CompanyRanges()

@@ -135,11 +135,6 @@ public class HostedSite : MarshalByRefObject
 /// <summary>Signs the first user in, as the login would behind CheckMd5, for requests that ask.</summary>
 public class SignInModule : IHttpModule
 {
-    class LoginContinuation : AccountController
-    {
-        public void SignIn(Com._welnoza.ClientWeb.Database.User user) { SetLoginSession(null, user, false); }
-    }
-
     public void Init(HttpApplication application)
     {
         application.PostAcquireRequestState += (sender, e) =>
@@ -149,7 +144,7 @@ public class SignInModule : IHttpModule
             {
                 return;
             }
-            var login = new LoginContinuation();
+            var login = new Site.LoginContinuation();
             login.ControllerContext = new System.Web.Mvc.ControllerContext(new HttpContextWrapper(context), new System.Web.Routing.RouteData(), login);
             login.SignIn(login.Context.User.Include("Employee").First(u => u.LoginId == Site.AdminLoginId));
         };

@@ -5,7 +5,6 @@ using System.Net;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
-using System.Web.Script.Serialization;
 using System.Web.SessionState;
 using Com._welnoza.ClientWeb.Controllers;
 using Com._welnoza.ClientWeb.Database;
@@ -47,7 +46,8 @@ public static class Site
         return controller;
     }
 
-    class LoginContinuation : AccountController
+    /// <summary>The login's own continuation behind CheckMd5: SetLoginSession for a user.</summary>
+    public class LoginContinuation : AccountController
     {
         public void SignIn(User user) { SetLoginSession(null, user, false); }
     }
@@ -76,13 +76,6 @@ public static class Site
             if (result.Cookie != null) cookie = result.Cookie;
             return result;
         }
-    }
-
-    /// <summary>A JSON action's data as the browser would read it.</summary>
-    public static dynamic Json(ActionResult result)
-    {
-        var serializer = new JavaScriptSerializer();
-        return serializer.Deserialize<dynamic>(serializer.Serialize(((JsonResult)result).Data));
     }
 
     public static string Get(string path, CookieContainer cookies = null)
