@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace Com._welnoza.ClientWeb.Controllers
@@ -13,12 +14,17 @@ namespace Com._welnoza.ClientWeb.Controllers
         public string GetNewOrderNo(DateTime transactionDate)
         {
             string prefix = transactionDate.ToString("yyyyMMdd");
-            var orderNos = Context.Order.Where(m => m.OrderNo.StartsWith(prefix)).Select(m => m.OrderNo).ToList();
+            return NextSerialNo(prefix, Context.Order.Where(m => m.OrderNo.StartsWith(prefix)).Select(m => m.OrderNo).ToList());
+        }
+
+        /// <summary>The prefix plus a three-digit serial: the highest serial among existingNos plus 1.</summary>
+        protected static string NextSerialNo(string prefix, List<string> existingNos)
+        {
             int max = 0;
-            foreach (var orderNo in orderNos)
+            foreach (var no in existingNos)
             {
                 int sn;
-                if (int.TryParse(orderNo.Substring(prefix.Length), out sn) && sn > max)
+                if (int.TryParse(no.Substring(prefix.Length), out sn) && sn > max)
                 {
                     max = sn;
                 }

@@ -188,17 +188,7 @@ namespace Com._welnoza.ClientWeb.Controllers
         private string GetNewFactoryOrderNo(DateTime transactionDate)
         {
             string prefix = FactoryOrderNoBiginPrefix + transactionDate.ToString("yyyyMMdd");
-            var factoryOrderNos = Context.FactoryOrder.Where(m => m.FactoryOrderNo.StartsWith(prefix)).Select(m => m.FactoryOrderNo).ToList();
-            int max = 0;
-            foreach (var factoryOrderNo in factoryOrderNos)
-            {
-                int sn;
-                if (int.TryParse(factoryOrderNo.Substring(prefix.Length), out sn) && sn > max)
-                {
-                    max = sn;
-                }
-            }
-            return prefix + (max + 1).ToString().PadLeft(3, '0');
+            return NextSerialNo(prefix, Context.FactoryOrder.Where(m => m.FactoryOrderNo.StartsWith(prefix)).Select(m => m.FactoryOrderNo).ToList());
         }
     }
 }

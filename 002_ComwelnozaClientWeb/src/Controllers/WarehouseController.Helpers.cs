@@ -53,19 +53,5 @@ namespace Com._welnoza.ClientWeb.Controllers
             string prefix = "CK" + stockOutTime.ToString("yyyyMMdd");
             return NextSerialNo(prefix, Context.StockOut.Where(m => m.SN.StartsWith(prefix)).Select(m => m.SN).ToList());
         }
-
-        private static string NextSerialNo(string prefix, List<string> existingNos)
-        {
-            int max = 0;
-            foreach (var no in existingNos)
-            {
-                int sn;
-                if (int.TryParse(no.Substring(prefix.Length), out sn) && sn > max)
-                {
-                    max = sn;
-                }
-            }
-            return prefix + (max + 1).ToString().PadLeft(3, '0');
-        }
     }
 }
