@@ -128,8 +128,9 @@ public class ChartTests
                 {
                     var o = Jobs.Order(db, customer, tag + x.Item1, day, 100, 0);
                     o.CtStatus = x.Item3;
-                    o.OrderUser.First().CtInvolved = true;
-                    o.OrderUser.First().CtAmount = x.Item2;
+                    var handler = db.OrderUser.First(u => u.OrderNo == o.OrderNo);
+                    handler.CtInvolved = true;
+                    handler.CtAmount = x.Item2;
                 }
                 db.SaveChanges();
                 admin = db.User.First(u => u.LoginId == Site.AdminLoginId).UserId;

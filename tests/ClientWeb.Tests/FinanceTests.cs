@@ -21,7 +21,6 @@ static class Jobs
         };
         o.OrderDetail.Add(new OrderDetail { OrderName = "d" + no, ReportCategory = category, Number = 1, Price = amount, Amount = amount, CreateTime = DateTime.Now });
         var admin = db.User.First(u => u.LoginId == Site.AdminLoginId);
-        o.OrderUser.Add(new OrderUser { WorkFlowStepNo = 21, UserId = admin.UserId, UserName = admin.UserName, IsMain = true });
         o.OrderFlow.Add(new OrderFlow { WorkFlowNo = 1, WorkFlowStepNo = 21, UserId = admin.UserId, UserName = admin.UserName });
         db.Order.Add(o);
         db.SaveChanges();

@@ -8,50 +8,65 @@ using static TestKit;
 /// <summary>My space: the workbench, my orders, to-dos and my password, through the site's pages.</summary>
 public class MySpaceTests
 {
-    /// <summary>
-    /// An order of a new customer in the default flow (1: step 21 "Bestellung erstellt" then 22), now
-    /// at the given step; the admin handled step 21 and is named at it.
-    /// </summary>
-    static string NewOrder(BaseController site, string name, int currentStep)
+    /// <summary>An order of a new customer saved by the entry form's action (Add or SimpleAdd) at the first step of the flow, handed to the user (0: nobody).</summary>
+    static string NewOrder(string action, string name, int flow, int step, int userId)
     {
-        var db = site.Context;
-        var admin = db.User.First(u => u.LoginId == Site.AdminLoginId);
-        var customer = NewCustomer(db, name);
-        string no = Unique("MS");
-        var order = new Order { OrderNo = no, OrderName = name, CustomerNo = customer.CustomerNo, Contact = "王", TransactionDate = DateTime.Today, ExpectDeliveryDate = DateTime.Today.AddDays(3), Amount = 12, MarketAmount = 12, PaymentStatus = "1", IsActive = true, Approved = true, OrderStatusNo = 1, WorkFlowNo = 1, WorkFlowStepNo = currentStep, Creator = admin.UserName, CreatorId = admin.UserId, CreatedTime = DateTime.Now, TemplateNo = site.GetOrderTemplate().TemplateNo };
-        order.OrderDetail.Add(new OrderDetail { OrderName = name + "-行", CategoryName = "招牌", Number = 2, Price = 6, Amount = 12, CreateTime = DateTime.Now });
-        db.Order.Add(order);
-        db.OrderFlow.Add(new OrderFlow { OrderNo = no, WorkFlowNo = 1, WorkFlowStepNo = 21, UserId = admin.UserId, UserName = admin.UserName, BeginDate = DateTime.Now, IsFinished = currentStep != 21 });
-        if (currentStep != 21) db.OrderFlow.Add(new OrderFlow { OrderNo = no, WorkFlowNo = 1, WorkFlowStepNo = currentStep, BeginDate = DateTime.Now });
-        db.OrderUser.Add(new OrderUser { OrderNo = no, WorkFlowStepNo = 21, UserId = admin.UserId, UserName = admin.UserName, IsMain = true });
-        db.SaveChanges();
-        return no;
+        var site = Licensed<OrderController>();
+        var customer = NewCustomer(site.Context, name);
+        string basic = ToJson(new { CustomerNo = customer.CustomerNo, Contact = "王", TransactionDate = DateTime.Today.ToString("yyyy-MM-dd"), ExpectDeliveryDate = DateTime.Today.AddDays(3).ToString("yyyy-MM-dd"), RealAmount = 12, MarketAmount = 12, TemplateNo = site.GetOrderTemplate().TemplateNo, WorkFlowNo = flow, WorkFlowStepNo = step, WorkFlowUserId = userId });
+        string lines = ToJson(new[] { new { OrderName = name + "-行", Category = "招牌", Number = 2, Price = 6, Amount = 12 } });
+        var answer = Data(action == "Add" ? site.Add(basic, lines, "[]") : site.SimpleAdd(basic, lines, "[]"));
+        Assert.True(0 == (int)(answer.ContainsKey("status") ? answer["status"] : answer["val"]), ToJson(answer));
+        using (var db = new db9pm2cEntities())
+            return db.Order.First(o => o.CustomerNo == customer.CustomerNo).OrderNo;
     }
 
     [Fact]
     public void My_orders_list_those_waiting_for_me_and_those_I_took_part_in_with_their_detail()
     {
-        var site = Controller<MySpaceController>();
         string tag = Unique();
-        string mine1 = NewOrder(site, "待处理A" + tag, 21), mine2 = NewOrder(site, "待处理B" + tag, 21), passed = NewOrder(site, "已处理" + tag, 22);
+        int admin, other, flow;
+        int[] steps;
+        using (var db = Db())
+        {
+            admin = db.User.First(u => u.LoginId == Site.AdminLoginId).UserId;
+            var user = new User { LoginId = "u" + tag, UserName = "工" + tag, IsActive = true };
+            var workFlow = new WorkFlow { WorkFlowName = "流程" + tag, IsActive = true };
+            db.User.Add(user); db.WorkFlow.Add(workFlow);
+            db.SaveChanges();
+            foreach (var i in new[] { 0, 1, 2 })
+                db.WorkFlowStep.Add(new WorkFlowStep { WorkFlowNo = workFlow.WorkFlowNo, WorkFlowStepName = new[] { "接单", "制作", "完成" }[i] + tag, SN = i.ToString(), StatusNo = 1, IsBeginPoint = i == 0, IsEndPoint = i == 2, CtInvolved = true });
+            db.SaveChanges();
+            other = user.UserId; flow = workFlow.WorkFlowNo;
+            steps = db.WorkFlowStep.Where(s => s.WorkFlowNo == flow).OrderBy(s => s.SN).Select(s => s.WorkFlowStepNo).ToArray();
+        }
+        int count = (int)Controller<MySpaceController>().Context.Order.Count(o => o.IsActive && o.CompletionDate == null && o.OrderUser.Any(u => u.UserId == admin && u.WorkFlowStepNo == o.WorkFlowStepNo));
+        string handedOn = NewOrder("SimpleAdd", "待处理A" + tag, flow, steps[0], 0), mine = NewOrder("Add", "待处理B" + tag, flow, steps[0], admin), moved = NewOrder("Add", "已处理" + tag, flow, steps[0], admin);
+        Assert.DoesNotContain(handedOn, Site.Page("/MySpace/UnProcessedOrder").Body);
+        Assert.Equal(0, Post("/Order/OrderFlowToNext", "OrderNo", handedOn, "UserId", admin, "NextType", "", "cooperators", "[]")["result"]);
+        Assert.Equal(0, Post("/Order/OrderFlowToNext", "OrderNo", moved, "WorkFlowStepNo", steps[1], "UserId", other, "NextType", "CompleteStatus", "cooperators", "[]")["result"]);
 
-        string waiting = Site.Page("/MySpace/UnProcessedOrder?sWorkFlow=1").Body;
-        Assert.Contains(mine1, waiting);
-        Assert.Contains(mine2, waiting);
-        Assert.DoesNotContain(passed, waiting);
+        string waiting = Site.Page("/MySpace/UnProcessedOrder?sWorkFlow=" + flow).Body;
+        Assert.Contains(handedOn, waiting);
+        Assert.Contains(mine, waiting);
+        Assert.DoesNotContain(moved, waiting);
         Assert.Contains("招牌 待处理A" + tag + "-行", waiting);
 
         string involved = Site.Page("/MySpace/ProcessedOrder").Body;
-        Assert.Contains(passed, involved);
-        Assert.DoesNotContain(mine1, involved);
+        Assert.Contains(moved, involved);
+        Assert.DoesNotContain(mine, involved);
+        Assert.Contains("<th>待处理订单</th><td>" + (count + 2) + "</td>", Site.Page("/MySpace/Index").Body);
 
-        var detail = Site.Page("/MySpace/GetDetail", "OrderNo=" + mine1);
+        var detail = Site.Page("/MySpace/GetDetail", "OrderNo=" + mine);
         Assert.Equal(0, At(detail, "status"));
-        Assert.Equal("待处理A" + tag, At(detail, "result", "CustomerShortName"));
-        Assert.Equal("Bestellung erstellt", At(detail, "result", "steps", 0, "StepName"));
+        Assert.Equal("待处理B" + tag, At(detail, "result", "CustomerShortName"));
+        Assert.Equal("接单" + tag, At(detail, "result", "steps", 1, "StepName"));
         Assert.Equal(1, At(Site.Page("/MySpace/GetDetail", "OrderNo=nothing" + tag), "status"));
 
-        Assert.Contains(">Bestellung erstellt</td><td>", Site.Page("/MySpace/Index").Body);
+        // the handler of each step counts in the staff performance of its flow
+        string performance = Text(Page("/Chart/UserPerformance?TBeginDate=" + DateTime.Today.ToString("yyyy-MM-dd") + "&TEndDate=" + DateTime.Today.ToString("yyyy-MM-dd")), "流程" + tag);
+        Assert.Contains("接单" + tag + " 员工 订单数 占比 金额 占比 利润 占比 管理员 3 ", performance);
+        Assert.Contains("制作" + tag + " 员工 订单数 占比 金额 占比 利润 占比 工" + tag + " 1 ", performance);
     }
 
     [Fact]

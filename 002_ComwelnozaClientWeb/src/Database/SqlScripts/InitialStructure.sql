@@ -365,3 +365,18 @@ BEGIN
     VALUES (login, $2, upper(md5(login)), true, true, (SELECT string_agg(p."PermissionNo", ',' ORDER BY p."PermissionNo") FROM dbo."Permission" p), false, emp,
       replace(gen_random_uuid()::text || gen_random_uuid()::text, '-', ''));
 END $$;
+-- OrderFlow keeps the order's current step (its open flow row, else its last one) and, for the step of a written flow row, one handler row in OrderUser (IsMain, CtInvolved as the step says), moved when the step is handed to another user
+CREATE FUNCTION dbo."OrderFlowWritten"() RETURNS trigger LANGUAGE plpgsql AS $$
+BEGIN
+  UPDATE dbo."Order" o SET "WorkFlowStepNo" = (SELECT f."WorkFlowStepNo" FROM dbo."OrderFlow" f WHERE f."OrderNo" = NEW."OrderNo" ORDER BY f."IsFinished", f."OrderFlowNo" DESC LIMIT 1)
+    WHERE o."OrderNo" = NEW."OrderNo";
+  IF NEW."UserId" IS NULL THEN RETURN NULL; END IF;
+  DELETE FROM dbo."OrderUser" u WHERE u."OrderNo" = NEW."OrderNo" AND u."WorkFlowStepNo" = NEW."WorkFlowStepNo" AND u."IsMain" AND NOT u."IsCooperator" AND u."UserId" <> NEW."UserId";
+  UPDATE dbo."OrderUser" u SET "IsMain" = (u."UserId" = NEW."UserId") WHERE u."OrderNo" = NEW."OrderNo" AND u."WorkFlowStepNo" = NEW."WorkFlowStepNo";
+  IF NOT EXISTS (SELECT 1 FROM dbo."OrderUser" u WHERE u."OrderNo" = NEW."OrderNo" AND u."WorkFlowStepNo" = NEW."WorkFlowStepNo" AND u."IsMain") THEN
+    INSERT INTO dbo."OrderUser" ("OrderNo", "WorkFlowStepNo", "UserId", "UserName", "IsMain", "CtInvolved")
+      SELECT NEW."OrderNo", NEW."WorkFlowStepNo", NEW."UserId", NEW."UserName", true, coalesce(s."CtInvolved", false) FROM dbo."WorkFlowStep" s WHERE s."WorkFlowStepNo" = NEW."WorkFlowStepNo";
+  END IF;
+  RETURN NULL;
+END $$;
+CREATE TRIGGER "OrderFlowWritten" AFTER INSERT OR UPDATE ON dbo."OrderFlow" FOR EACH ROW EXECUTE FUNCTION dbo."OrderFlowWritten"();
