@@ -181,20 +181,20 @@ public class HRTests
         }
     }
 
-    /// <summary>The company's insurance ranges: the pension's four values, the others 0.</summary>
-    static string Ranges(string yangLao)
+    /// <summary>The company's insurance ranges: the pension's and the house fund's four values, the others 0.</summary>
+    static string Ranges(string yangLao, string houseFund = "0,0,0,0")
     {
         var form = new List<object>();
         var names = "YangLao1 YangLao2 Insurance13 Insurance14 YiLiao1 YiLiao2 Insurance23 Insurance24 ShengYu1 ShengYu2 Insurance33 Insurance34 GongShang1 GongShang2 Insurance43 Insurance44 ShiYe1 ShiYe2 Insurance53 Insurance54 HouseFund1 HouseFund2 HouseFund13 HouseFund14".Split(' ');
-        for (int i = 0; i < names.Length; i++) { form.Add(names[i]); form.Add(i < 4 ? yangLao.Split(',')[i] : "0"); }
+        for (int i = 0; i < names.Length; i++) { form.Add(names[i]); form.Add(i < 4 ? yangLao.Split(',')[i] : i >= 20 ? houseFund.Split(',')[i - 20] : "0"); }
         return Form(form.ToArray());
     }
 
-    static void SalaryBasics(int employeeId, int baseSalary, int insuranceBase, int yangLaoPersonal, int yangLaoCompany)
+    static void SalaryBasics(int employeeId, int baseSalary, int insuranceBase, int yangLaoPersonal, int yangLaoCompany, int houseFundBase = 0, int houseFund = 0)
     {
-        var form = new List<object> { "EmployeeId", employeeId, "HasSalary", "true", "HasInsurance", "true", "HasHouseFund", "false", "HasTax", "true",
-            "BaseSalary", baseSalary, "InsuranceBase", insuranceBase, "HouseFundBase", 0, "YangLao1", yangLaoPersonal, "YangLao2", yangLaoCompany };
-        foreach (var name in "YiLiao1 YiLiao2 ShengYu1 ShengYu2 GongShang1 GongShang2 ShiYe1 ShiYe2 HouseFund1 HouseFund2".Split(' ')) { form.Add(name); form.Add(0); }
+        var form = new List<object> { "EmployeeId", employeeId, "HasSalary", "true", "HasInsurance", "true", "HasHouseFund", houseFundBase > 0 ? "true" : "false", "HasTax", "true",
+            "BaseSalary", baseSalary, "InsuranceBase", insuranceBase, "HouseFundBase", houseFundBase, "YangLao1", yangLaoPersonal, "YangLao2", yangLaoCompany, "HouseFund1", houseFund, "HouseFund2", houseFund };
+        foreach (var name in "YiLiao1 YiLiao2 ShengYu1 ShengYu2 GongShang1 GongShang2 ShiYe1 ShiYe2".Split(' ')) { form.Add(name); form.Add(0); }
         Assert.Equal(0, Json("/HR/SaveEmployeeSalaryBasicInfo", Form(form.ToArray()))["state"]);
     }
 
@@ -232,6 +232,30 @@ public class HRTests
         Controller<HRController>().FormatInsurance(inside, ranges, SalaryInsuranceType.养老保险);
         Assert.Equal(240.46m, inside.InsuranceAmountP);
         Assert.Equal(600m, inside.InsuranceAmountC);
+    }
+
+    [Fact]
+    public void Payroll_TakesTheHouseFundFromItsOwnBase()
+    {
+        string tag = Unique();
+        string month = (2060 + new Random().Next(40)).ToString() + "0" + (1 + new Random().Next(9));
+        var saved = CompanyRanges();
+        int a = 0;
+        try
+        {
+            Assert.Equal(0, Json("/HR/SaveSalaryBasicInfo", Ranges("0,0,0,0", "0,0,1000,1000"))["ReturnValue"]);
+            a = NewEmployee("房" + tag, "132" + tag.Substring(0, 8));
+            SalaryBasics(a, 8000, 6000, 0, 0, 5000, 7);
+            Assert.Equal(0, Json("/HR/GeneratePayroll", Form("month", month, "type", 1))["success"]);
+            using (var db = Db())
+            {
+                var fund = db.EmployeeSalaryInsurance.First(i => i.EmployeeSalary.EmployeeId == a && i.EmployeeSalary.MonthSn == month && i.InsuranceType == (int)SalaryInsuranceType.公积金);
+                Assert.Equal(350m, fund.InsuranceAmountP);
+                Assert.Equal(350m, fund.InsuranceAmountC);
+            }
+            Site.Page("/HR/DeleteExistedUnPaidSalary", Form("month", month));
+        }
+        finally { Remove(a); RestoreCompanyRanges(saved); }
     }
 
     [Fact]

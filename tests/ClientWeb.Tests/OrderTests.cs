@@ -91,6 +91,7 @@ public class OrderTests
         Assert.Contains(rows.Standard, list);
         Assert.Contains(rows.Simple, list);
         Assert.Contains("共 2 条", list);
+        Assert.StartsWith("合计 " + (Load(rows.Standard).Amount + Load(rows.Simple).Amount).ToString("0.0000") + " ", Text(list, "合计"));   // the amounts are shown
         string found = Page("/Order/Index?sKey=Sign" + rows.Tag);
         Assert.Contains(rows.Simple, found);
         Assert.DoesNotContain(rows.Standard, found);
@@ -122,6 +123,8 @@ public class OrderTests
         order = Load(rows.Standard);
         Assert.Equal(15m, order.Amount);
         Assert.Equal(3m, order.OrderDetail.Single().Number);
+        using (var db = new db9pm2cEntities())
+            Assert.EndsWith("30.00修改为¤15.00", db.OrderLog.Where(l => l.OrderNo == rows.Standard).OrderByDescending(l => l.OrderLogNo).First().Operation);
         Assert.Equal(BaseController.MSG_NoEntityFound, Data(Licensed<OrderController>().Update(basic.Replace(rows.Standard, "none"), lines))["StringResult"]);
     }
 

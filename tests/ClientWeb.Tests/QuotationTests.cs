@@ -58,7 +58,7 @@ public class QuotationTests : IDisposable
         var data = D(detail["data"]);
         Assert.Equal(120m, Convert.ToDecimal(data["Amount"]));
         Assert.Equal(new[] { "画册", "名片" }, ((object[])data["QuotationDetails"]).Cast<Dictionary<string, object>>().Select(d => (string)d["QuotationName"]));
-        Assert.Contains("100", (string)data["History"]);   // the amount change is logged
+        Assert.Contains("售价由¤100.00修改为¤120.00<br/>", (string)data["History"]);   // the amount change is logged
 
         Assert.Equal(0, Post("/Order/QuotationDelete", "Id", quotation.Id)["Code"]);
         Assert.Equal(1, Post("/Order/QuotationDelete", "Id", quotation.Id)["Code"]);

@@ -1,4 +1,5 @@
 using Com._welnoza.ClientWeb.Database;
+using Com._welnoza.ClientWeb.Common;
 using Com._welnoza.ClientWeb.Utilities;
 using System;
 using System.IO;
@@ -143,10 +144,10 @@ namespace Com._welnoza.ClientWeb.Controllers
 
         protected void FormatOrderList(OrderList orders)
         {
-            // Users without this permission code have every money field zeroed in place, on the
+            // Users without the order-amount permission have every money field zeroed in place, on the
             // orders, their details and the list totals. The caller's list is changed directly,
             // and no copy is made.
-            if (!GetLoginUser().PermissionList.Contains("88PC036"))
+            if (!GetLoginUser().PermissionList.Contains(PT_PermissionType.P1_客户订单_订单金额显示))
             {
                 foreach (var order in orders.Orders)
                 {

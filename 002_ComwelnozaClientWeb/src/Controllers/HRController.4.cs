@@ -260,8 +260,8 @@ namespace Com._welnoza.ClientWeb.Controllers
                             var pensionAmount = set.SettingValue.Split(',');
                             EmployeeSalaryInsurance si = new EmployeeSalaryInsurance();
                             si.InsuranceType = (int)SalaryInsuranceType.公积金;
-                            si.InsuranceAmountP = salaryCfg.InsuranceBase * decimal.Parse(pensionAmount[0]) / 100;
-                            si.InsuranceAmountC = salaryCfg.InsuranceBase * decimal.Parse(pensionAmount[1]) / 100;
+                            si.InsuranceAmountP = salaryCfg.HouseFundBase * decimal.Parse(pensionAmount[0]) / 100;
+                            si.InsuranceAmountC = salaryCfg.HouseFundBase * decimal.Parse(pensionAmount[1]) / 100;
                             FormatInsurance(si, insuranceCfg, SalaryInsuranceType.公积金);
                             sl.EmployeeSalaryInsurance.Add(si);
 

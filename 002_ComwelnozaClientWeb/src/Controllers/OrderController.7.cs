@@ -35,7 +35,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             if (orgSum != nowSum) { log.Operation += string.Format("售价由{0:c}修改为{1:c}，", orgSum, nowSum); }
             if (log.Operation.Length > 0)
             {
-                log.Operation = log.Operation.Substring(0, log.Operation.Length - 2);
+                log.Operation = log.Operation.Substring(0, log.Operation.Length - 1);
                 return log;
             }
             else
@@ -58,7 +58,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             if (orgSum != nowSum) { log.Operation += string.Format("售价由{0:c}修改为{1:c}，", orgSum, nowSum); }
             if (log.Operation.Length > 0)
             {
-                log.Operation = log.Operation.Substring(0, log.Operation.Length - 2);
+                log.Operation = log.Operation.Substring(0, log.Operation.Length - 1);
                 return log;
             }
             else
