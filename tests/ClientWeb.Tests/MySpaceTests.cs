@@ -8,14 +8,14 @@ using static TestKit;
 /// <summary>My space: the workbench, my orders, to-dos and my password, through the site's pages.</summary>
 public class MySpaceTests
 {
-    /// <summary>An order of a new customer saved by the entry form's action (Add or SimpleAdd) at the first step of the flow, handed to the user (0: nobody).</summary>
-    static string NewOrder(string action, string name, int flow, int step, int userId)
+    /// <summary>An order of a new customer saved by the entry form's action (Add or SimpleAdd) at the step of the flow, handed to the user (0: nobody).</summary>
+    internal static string NewOrder(string action, string name, int flow, int step, int userId, object lines = null)
     {
         var site = Licensed<OrderController>();
         var customer = NewCustomer(site.Context, name);
         string basic = ToJson(new { CustomerNo = customer.CustomerNo, Contact = "王", TransactionDate = DateTime.Today.ToString("yyyy-MM-dd"), ExpectDeliveryDate = DateTime.Today.AddDays(3).ToString("yyyy-MM-dd"), RealAmount = 12, MarketAmount = 12, TemplateNo = site.GetOrderTemplate().TemplateNo, WorkFlowNo = flow, WorkFlowStepNo = step, WorkFlowUserId = userId });
-        string lines = ToJson(new[] { new { OrderName = name + "-行", Category = "招牌", Number = 2, Price = 6, Amount = 12 } });
-        var answer = Data(action == "Add" ? site.Add(basic, lines, "[]") : site.SimpleAdd(basic, lines, "[]"));
+        string details = ToJson(lines ?? new[] { new { OrderName = name + "-行", Category = "招牌", Number = 2, Price = 6, Amount = 12 } });
+        var answer = Data(action == "Add" ? site.Add(basic, details, "[]") : site.SimpleAdd(basic, details, "[]"));
         Assert.True(0 == (int)(answer.ContainsKey("status") ? answer["status"] : answer["val"]), ToJson(answer));
         using (var db = new db9pm2cEntities())
             return db.Order.First(o => o.CustomerNo == customer.CustomerNo).OrderNo;
@@ -30,15 +30,9 @@ public class MySpaceTests
         using (var db = Db())
         {
             admin = db.User.First(u => u.LoginId == Site.AdminLoginId).UserId;
-            var user = new User { LoginId = "u" + tag, UserName = "工" + tag, IsActive = true };
-            var workFlow = new WorkFlow { WorkFlowName = "流程" + tag, IsActive = true };
-            db.User.Add(user); db.WorkFlow.Add(workFlow);
-            db.SaveChanges();
-            foreach (var i in new[] { 0, 1, 2 })
-                db.WorkFlowStep.Add(new WorkFlowStep { WorkFlowNo = workFlow.WorkFlowNo, WorkFlowStepName = new[] { "接单", "制作", "完成" }[i] + tag, SN = i.ToString(), StatusNo = 1, IsBeginPoint = i == 0, IsEndPoint = i == 2, CtInvolved = true });
-            db.SaveChanges();
-            other = user.UserId; flow = workFlow.WorkFlowNo;
-            steps = db.WorkFlowStep.Where(s => s.WorkFlowNo == flow).OrderBy(s => s.SN).Select(s => s.WorkFlowStepNo).ToArray();
+            other = NewUser(db, "工" + tag);
+            steps = NewFlow(db, tag, "");
+            flow = db.WorkFlowStep.Find(steps[0]).WorkFlowNo;
         }
         int count = (int)Controller<MySpaceController>().Context.Order.Count(o => o.IsActive && o.CompletionDate == null && o.OrderUser.Any(u => u.UserId == admin && u.WorkFlowStepNo == o.WorkFlowStepNo));
         string handedOn = NewOrder("SimpleAdd", "待处理A" + tag, flow, steps[0], 0), mine = NewOrder("Add", "待处理B" + tag, flow, steps[0], admin), moved = NewOrder("Add", "已处理" + tag, flow, steps[0], admin);

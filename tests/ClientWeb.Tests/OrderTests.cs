@@ -269,4 +269,85 @@ public class OrderTests
             Assert.False(db.Order.Any(o => o.OrderNo == no));
         Assert.NotEqual(0, Json("/Order/Delete", "OrderNumber=" + no)["Code"]);
     }
+
+    [Fact]
+    public void Installation_sheet_is_printed_with_the_orders_address_and_memo_or_the_ones_typed()
+    {
+        foreach (string page in new[] { Page("/Order/Index?sCustomerNo=" + rows.CustomerNo), Page("/Order/OrderDetailInfo?orderNo=" + rows.Standard) })
+        {
+            Assert.DoesNotContain("PrintInstallation?OrderNos=", page);
+            Assert.Contains("installation('" + rows.Standard + "')", page);
+            Assert.Contains("<input name=\"deliveryAddress\" /> 安装备注 <input name=\"installMemo\" />", page);
+        }
+        // the form opens with the order's own values (GetInstallationMemo) and sends them, changed or not
+        var own = Parse(Page("/Order/GetInstallationMemo?OrderNos=" + rows.Standard));
+        string address = (string)own["DeliveryAddress"], memo = (string)own["InstallMemo"];
+        Assert.Equal("Road " + rows.Tag, address);
+        Page("/Order/PrintInstallation?" + Form("OrderNos", rows.Standard, "deliveryAddress", address, "installMemo", memo));
+        Assert.Equal(address, Load(rows.Standard).DeliveryAddress);
+        Page("/Order/PrintInstallation?" + Form("OrderNos", rows.Standard, "deliveryAddress", "New road", "installMemo", "二楼"));
+        Assert.Equal("二楼", Load(rows.Standard).InstallMemo);
+        Assert.Equal("New road", Load(rows.Standard).DeliveryAddress);
+        Controller<PdfController>().PrintInstallationPdf(rows.Standard, memo, address);
+        Assert.Equal(address, Load(rows.Standard).DeliveryAddress);
+    }
+
+    [Fact]
+    public void Entry_pages_open_on_the_active_flow_and_offer_its_steps_by_name()
+    {
+        foreach (var entry in new[] { "Create", "SimpleCreate" })
+        {
+            string page = Page("/Order/" + entry);
+            string flow = System.Text.RegularExpressions.Regex.Match(page, "<select name=\"WorkFlowNo\".*?<option value=\"(\\d+)\" selected>", System.Text.RegularExpressions.RegexOptions.Singleline).Groups[1].Value;
+            Assert.True(Controller<OrderController>().Context.WorkFlow.Find(int.Parse(flow)).IsActive);
+            Assert.Contains("<select name=\"WorkFlowStepNo\" id=\"WorkFlowStepNo\"></select>", page);
+            Assert.Contains("post('/Chart/GetWorkFlowSteps'", page);
+            // the page offers the flow's steps by name and chooses the first: saving with these defaults works
+            var step = L(Json("/Chart/GetWorkFlowSteps", "WorkFlowNo=" + flow)["data"]).Select(D).First(i => (string)i["ItemValue"] != "");
+            MySpaceTests.NewOrder(entry == "Create" ? "Add" : "SimpleAdd", Unique("默认"), int.Parse(flow), int.Parse((string)step["ItemValue"]), 0);
+        }
+    }
+
+    [Fact]
+    public void Work_flow_buttons_send_the_cooperators_chosen_among_the_steps_users()
+    {
+        string page = Page("/Order/OrderDetailInfo?orderNo=" + rows.Simple);
+        Assert.Contains("&NextType=CompleteStatus&cooperators=' + cooperators()", page);
+        Assert.Contains("'OrderNo=" + rows.Simple + "&cooperators=' + cooperators()", page);
+        string tag = Unique();
+        int admin, first, second;
+        int[] steps;
+        using (var db = Db())
+        {
+            admin = db.User.First(u => u.LoginId == Site.AdminLoginId).UserId;
+            first = NewUser(db, "甲" + tag); second = NewUser(db, "乙" + tag);
+            steps = NewFlow(db, tag, first + "," + second);
+        }
+        string no = MySpaceTests.NewOrder("SimpleAdd", "协" + tag, Controller<OrderController>().Context.WorkFlowStep.Find(steps[0]).WorkFlowNo, steps[0], admin);
+        // the page offers the step's users (GetOrderNextStep) and sends the checked ones as SimpleItemList
+        var offered = L(At(Json("/Order/GetOrderNextStep", "OrderNo=" + no), "Model", "TeamUserIds"));
+        Assert.Equal(2, offered.Count);
+        Assert.Equal(0, Post("/Order/OrderFlowToNext", "OrderNo", no, "WorkFlowStepNo", steps[1], "UserId", admin, "NextType", "CompleteStatus", "cooperators", ToJson(offered))["result"]);
+        var current = D(Json("/Order/GetOrderCurrentStep", "OrderNo=" + no)["Model"]);
+        Assert.Equal(admin, current["UserId"]);
+        Assert.Equal(new[] { "乙" + tag, "甲" + tag }, L(current["Cooperators"]).Select(u => (string)D(u)["ItemText"]).OrderBy(n => n, StringComparer.Ordinal));
+        string today = DateTime.Today.ToString("yyyy-MM-dd");
+        string performance = Text(Page("/Chart/UserPerformance?CalCooperator=true&TBeginDate=" + today + "&TEndDate=" + today), "制作" + tag);
+        Assert.Contains("甲" + tag + " 1 ", performance);
+        Assert.Contains("乙" + tag + " 1 ", performance);
+    }
+
+    [Fact]
+    public void Order_and_quotation_lines_carry_a_report_category_to_the_order_chart()
+    {
+        foreach (var form in new[] { "Create", "SimpleCreate", "QuotationCreate", "QuotationSimpleCreate" })
+            Assert.Contains("name=\"ReportCategory\"", Page("/Order/" + form));
+        string tag = Unique();
+        MySpaceTests.NewOrder("SimpleAdd", "报表" + tag, rows.Begin.WorkFlowNo, rows.Begin.WorkFlowStepNo, 0,
+            new[] { new { OrderName = "a", ReportCategory = "甲" + tag, Number = 1, Price = 5, Amount = 5 }, new { OrderName = "b", ReportCategory = "乙" + tag, Number = 1, Price = 7, Amount = 7 } });
+        string today = DateTime.Today.ToString("yyyy-MM-dd");
+        var categories = L(At(Json("/Chart/GetOrderData?sb=" + today + "&se=" + today), "Data", "Categories"));
+        Assert.Contains("甲" + tag, categories);
+        Assert.Contains("乙" + tag, categories);
+    }
 }

@@ -155,6 +155,27 @@ public static class TestKit
         return c;
     }
 
+    /// <summary>A user of its own, without an employee.</summary>
+    public static int NewUser(db9pm2cEntities db, string name)
+    {
+        var user = new User { LoginId = Unique("u"), UserName = name, IsActive = true };
+        db.User.Add(user);
+        db.SaveChanges();
+        return user.UserId;
+    }
+
+    /// <summary>An active work flow of its own, 接单 (begin), 制作, 完成 (end), each step offering the users of the list: the step numbers in that order.</summary>
+    public static int[] NewFlow(db9pm2cEntities db, string tag, string userIds)
+    {
+        var flow = new WorkFlow { WorkFlowName = "流程" + tag, IsActive = true };
+        db.WorkFlow.Add(flow);
+        db.SaveChanges();
+        var steps = new[] { "接单", "制作", "完成" }.Select((name, i) => new WorkFlowStep { WorkFlowNo = flow.WorkFlowNo, WorkFlowStepName = name + tag, SN = i.ToString(), StatusNo = 1, IsBeginPoint = i == 0, IsEndPoint = i == 2, CtInvolved = true, UserIds = userIds }).ToList();
+        db.WorkFlowStep.AddRange(steps);
+        db.SaveChanges();
+        return steps.Select(step => step.WorkFlowStepNo).ToArray();
+    }
+
     /// <summary>The exception message and stack of an error page.</summary>
     static string Error(string body)
     {
