@@ -316,6 +316,10 @@ public class HRTests
             using (var db = Db()) other = db.EmployeeSalary.First(s => s.EmployeeId == b && s.MonthSn == month).Id;
             Assert.Equal(0, Json("/HR/DeleteEmployeeSalary", Form("id", other))["success"]);
             Assert.DoesNotContain("乙" + tag, Page("/HR/Payroll?sMonthSn=" + month));
+            // the month's delete button sends its form and shows the payroll again (_Send)
+            string payroll = Page("/HR/Payroll?sMonthSn=" + month);
+            Assert.Contains("<form data-json method=\"post\" action=\"/HR/DeleteExistedUnPaidSalary\">", payroll);
+            Assert.Contains("location.reload()", payroll);
             Site.Page("/HR/DeleteExistedUnPaidSalary", Form("month", month));
             using (var db = Db()) Assert.False(db.EmployeeSalary.Any(s => s.MonthSn == month));
         }

@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>The start page, the error page and the password help page.</summary>
@@ -14,6 +16,19 @@ public class HomeTests
         string workbench = Site.Page(start.Location).Body;
         Assert.Contains("<h2>我的工作台</h2>", workbench);
         Assert.Contains("<th>待处理订单</th>", workbench);
+    }
+
+    [Fact]
+    public void Every_finance_hr_and_chart_page_is_reached_by_clicking_from_the_menu()
+    {
+        string menu = Site.Page("/MySpace/Index").Body;
+        var reached = new[] { "/Finance/InAndOut", "/HR/Employee", "/Chart/Order" }.Where(area => menu.Contains("<a href=\"" + area + "\">"))
+            .SelectMany(area => Regex.Matches(TestKit.Page(area), "<a href=\"(/[^\"?]+)\">").Cast<Match>().Select(m => m.Groups[1].Value)).ToList();
+        foreach (var page in "/Finance/AccountTitle /Finance/Report /Finance/Performance /HR/Department /HR/Payroll /HR/SalarySetting /Chart/Customer /Chart/Performance /Chart/CustomerPerformance /Chart/UserPerformance /Chart/UserDetailPerformance /Chart/UserOrderPerformance /Chart/ChartOrderCost /Chart/ChartOrderAging".Split(' '))
+        {
+            Assert.Contains(page, reached);
+            TestKit.Page(page);
+        }
     }
 
     [Fact]

@@ -34,33 +34,37 @@ public class MySpaceTests
             steps = NewFlow(db, tag, "");
             flow = db.WorkFlowStep.Find(steps[0]).WorkFlowNo;
         }
-        int count = (int)Controller<MySpaceController>().Context.Order.Count(o => o.IsActive && o.CompletionDate == null && o.OrderUser.Any(u => u.UserId == admin && u.WorkFlowStepNo == o.WorkFlowStepNo));
-        string handedOn = NewOrder("SimpleAdd", "待处理A" + tag, flow, steps[0], 0), mine = NewOrder("Add", "待处理B" + tag, flow, steps[0], admin), moved = NewOrder("Add", "已处理" + tag, flow, steps[0], admin);
-        Assert.DoesNotContain(handedOn, Site.Page("/MySpace/UnProcessedOrder").Body);
-        Assert.Equal(0, Post("/Order/OrderFlowToNext", "OrderNo", handedOn, "UserId", admin, "NextType", "", "cooperators", "[]")["result"]);
-        Assert.Equal(0, Post("/Order/OrderFlowToNext", "OrderNo", moved, "WorkFlowStepNo", steps[1], "UserId", other, "NextType", "CompleteStatus", "cooperators", "[]")["result"]);
+        try
+        {
+            int count = (int)Controller<MySpaceController>().Context.Order.Count(o => o.IsActive && o.CompletionDate == null && o.OrderUser.Any(u => u.UserId == admin && u.WorkFlowStepNo == o.WorkFlowStepNo));
+            string handedOn = NewOrder("SimpleAdd", "待处理A" + tag, flow, steps[0], 0), mine = NewOrder("Add", "待处理B" + tag, flow, steps[0], admin), moved = NewOrder("Add", "已处理" + tag, flow, steps[0], admin);
+            Assert.DoesNotContain(handedOn, Site.Page("/MySpace/UnProcessedOrder").Body);
+            Assert.Equal(0, Post("/Order/OrderFlowToNext", "OrderNo", handedOn, "UserId", admin, "NextType", "", "cooperators", "[]")["result"]);
+            Assert.Equal(0, Post("/Order/OrderFlowToNext", "OrderNo", moved, "WorkFlowStepNo", steps[1], "UserId", other, "NextType", "CompleteStatus", "cooperators", "[]")["result"]);
 
-        string waiting = Site.Page("/MySpace/UnProcessedOrder?sWorkFlow=" + flow).Body;
-        Assert.Contains(handedOn, waiting);
-        Assert.Contains(mine, waiting);
-        Assert.DoesNotContain(moved, waiting);
-        Assert.Contains("招牌 待处理A" + tag + "-行", waiting);
+            string waiting = Site.Page("/MySpace/UnProcessedOrder?sWorkFlow=" + flow).Body;
+            Assert.Contains(handedOn, waiting);
+            Assert.Contains(mine, waiting);
+            Assert.DoesNotContain(moved, waiting);
+            Assert.Contains("招牌 待处理A" + tag + "-行", waiting);
 
-        string involved = Site.Page("/MySpace/ProcessedOrder").Body;
-        Assert.Contains(moved, involved);
-        Assert.DoesNotContain(mine, involved);
-        Assert.Contains("<th>待处理订单</th><td>" + (count + 2) + "</td>", Site.Page("/MySpace/Index").Body);
+            string involved = Site.Page("/MySpace/ProcessedOrder").Body;
+            Assert.Contains(moved, involved);
+            Assert.DoesNotContain(mine, involved);
+            Assert.Contains("<th>待处理订单</th><td>" + (count + 2) + "</td>", Site.Page("/MySpace/Index").Body);
 
-        var detail = Site.Page("/MySpace/GetDetail", "OrderNo=" + mine);
-        Assert.Equal(0, At(detail, "status"));
-        Assert.Equal("待处理B" + tag, At(detail, "result", "CustomerShortName"));
-        Assert.Equal("接单" + tag, At(detail, "result", "steps", 1, "StepName"));
-        Assert.Equal(1, At(Site.Page("/MySpace/GetDetail", "OrderNo=nothing" + tag), "status"));
+            var detail = Site.Page("/MySpace/GetDetail", "OrderNo=" + mine);
+            Assert.Equal(0, At(detail, "status"));
+            Assert.Equal("待处理B" + tag, At(detail, "result", "CustomerShortName"));
+            Assert.Equal("接单" + tag, At(detail, "result", "steps", 1, "StepName"));
+            Assert.Equal(1, At(Site.Page("/MySpace/GetDetail", "OrderNo=nothing" + tag), "status"));
 
-        // the handler of each step counts in the staff performance of its flow
-        string performance = Text(Page("/Chart/UserPerformance?TBeginDate=" + DateTime.Today.ToString("yyyy-MM-dd") + "&TEndDate=" + DateTime.Today.ToString("yyyy-MM-dd")), "流程" + tag);
-        Assert.Contains("接单" + tag + " 员工 订单数 占比 金额 占比 利润 占比 管理员 3 ", performance);
-        Assert.Contains("制作" + tag + " 员工 订单数 占比 金额 占比 利润 占比 工" + tag + " 1 ", performance);
+            // the handler of each step counts in the staff performance of its flow
+            string performance = Text(Page("/Chart/UserPerformance?TBeginDate=" + DateTime.Today.ToString("yyyy-MM-dd") + "&TEndDate=" + DateTime.Today.ToString("yyyy-MM-dd")), "流程" + tag);
+            Assert.Contains("接单" + tag + " 员工 订单数 占比 金额 占比 利润 占比 管理员 3 ", performance);
+            Assert.Contains("制作" + tag + " 员工 订单数 占比 金额 占比 利润 占比 工" + tag + " 1 ", performance);
+        }
+        finally { RemoveUsers(other); }
     }
 
     [Fact]

@@ -323,18 +323,22 @@ public class OrderTests
             first = NewUser(db, "甲" + tag); second = NewUser(db, "乙" + tag);
             steps = NewFlow(db, tag, first + "," + second);
         }
-        string no = MySpaceTests.NewOrder("SimpleAdd", "协" + tag, Controller<OrderController>().Context.WorkFlowStep.Find(steps[0]).WorkFlowNo, steps[0], admin);
-        // the page offers the step's users (GetOrderNextStep) and sends the checked ones as SimpleItemList
-        var offered = L(At(Json("/Order/GetOrderNextStep", "OrderNo=" + no), "Model", "TeamUserIds"));
-        Assert.Equal(2, offered.Count);
-        Assert.Equal(0, Post("/Order/OrderFlowToNext", "OrderNo", no, "WorkFlowStepNo", steps[1], "UserId", admin, "NextType", "CompleteStatus", "cooperators", ToJson(offered))["result"]);
-        var current = D(Json("/Order/GetOrderCurrentStep", "OrderNo=" + no)["Model"]);
-        Assert.Equal(admin, current["UserId"]);
-        Assert.Equal(new[] { "乙" + tag, "甲" + tag }, L(current["Cooperators"]).Select(u => (string)D(u)["ItemText"]).OrderBy(n => n, StringComparer.Ordinal));
-        string today = DateTime.Today.ToString("yyyy-MM-dd");
-        string performance = Text(Page("/Chart/UserPerformance?CalCooperator=true&TBeginDate=" + today + "&TEndDate=" + today), "制作" + tag);
-        Assert.Contains("甲" + tag + " 1 ", performance);
-        Assert.Contains("乙" + tag + " 1 ", performance);
+        try
+        {
+            string no = MySpaceTests.NewOrder("SimpleAdd", "协" + tag, Controller<OrderController>().Context.WorkFlowStep.Find(steps[0]).WorkFlowNo, steps[0], admin);
+            // the page offers the step's users (GetOrderNextStep) and sends the checked ones as SimpleItemList
+            var offered = L(At(Json("/Order/GetOrderNextStep", "OrderNo=" + no), "Model", "TeamUserIds"));
+            Assert.Equal(2, offered.Count);
+            Assert.Equal(0, Post("/Order/OrderFlowToNext", "OrderNo", no, "WorkFlowStepNo", steps[1], "UserId", admin, "NextType", "CompleteStatus", "cooperators", ToJson(offered))["result"]);
+            var current = D(Json("/Order/GetOrderCurrentStep", "OrderNo=" + no)["Model"]);
+            Assert.Equal(admin, current["UserId"]);
+            Assert.Equal(new[] { "乙" + tag, "甲" + tag }, L(current["Cooperators"]).Select(u => (string)D(u)["ItemText"]).OrderBy(n => n, StringComparer.Ordinal));
+            string today = DateTime.Today.ToString("yyyy-MM-dd");
+            string performance = Text(Page("/Chart/UserPerformance?CalCooperator=true&TBeginDate=" + today + "&TEndDate=" + today), "制作" + tag);
+            Assert.Contains("甲" + tag + " 1 ", performance);
+            Assert.Contains("乙" + tag + " 1 ", performance);
+        }
+        finally { RemoveUsers(first, second); }
     }
 
     [Fact]

@@ -54,6 +54,13 @@ public class StockTests : IDisposable
         Assert.Equal(3m, Kit.Stock(b.Id));
         Assert.Equal("该进货单已批准", Post("/Warehouse/ApproveStockIn", "Id", note.Id)["msg"]);
         Assert.Equal(1, Post("/Warehouse/DeleteStockIn", "Id", note.Id)["ErrorCode"]);   // approved notes stay
+        // an approved note's edit page leads to its read-only detail
+        var edit = Site.Page("/Warehouse/StockInEdit?Id=" + note.Id);
+        Assert.Equal("/Warehouse/StockInDetail?Id=" + note.Id, edit.Location);
+        string detail = Text(Page(edit.Location));
+        Assert.Contains("供应商 " + supplier.Name, detail);
+        Assert.Contains(a.Name + " 件 6", detail);
+        Assert.DoesNotContain("保存", detail);
 
         Assert.Equal(0, Post("/Warehouse/UnApproveStockIn", "Id", note.Id)["stockNameRepeatFlag"]);
         Assert.Equal(0m, Kit.Stock(a.Id));

@@ -164,6 +164,16 @@ public static class TestKit
         return user.UserId;
     }
 
+    /// <summary>Removes NewUser's users: the employee list needs each user's employee.</summary>
+    public static void RemoveUsers(params int[] ids)
+    {
+        using (var db = Db())
+        {
+            db.User.RemoveRange(db.User.Where(u => ids.Contains(u.UserId)));
+            db.SaveChanges();
+        }
+    }
+
     /// <summary>An active work flow of its own, 接单 (begin), 制作, 完成 (end), each step offering the users of the list: the step numbers in that order.</summary>
     public static int[] NewFlow(db9pm2cEntities db, string tag, string userIds)
     {

@@ -84,7 +84,10 @@ public class WarehouseTests : IDisposable
     public void Material_import_checks_the_file_then_adds_its_rows()
     {
         string number = Unique("N"), a = Unique("码"), b = Unique("码");
-        using (var db = Db()) { var c = Kit.NewCategory(db); c.CategoryNumber = number; db.SaveChanges(); }
+        // the category form gives a category the number an imported row names
+        Assert.Contains("分类号 <input name=\"CategoryNumber\" size=\"6\" /> 名称 <input name=\"Name\" />", Page("/Warehouse/Category"));
+        Assert.Equal(0, Post("/Warehouse/CategoryAdd", "CategoryNumber", number, "Name", Unique("类"))["ErrorCode"]);
+        Assert.Contains("<td>" + number + "</td>", Page("/Warehouse/Category"));
         Assert.Contains("物料代码", Page("/Warehouse/MaterialImport"));
         Assert.Equal("请上传格式为xls与xlsx的文件", Import(Book("物料", Header), "物料.txt")["msg"]);
         Assert.StartsWith("表头：", (string)Import(Book("物料", new object[] { "名称" }))["msg"]);
@@ -112,7 +115,8 @@ public class WarehouseTests : IDisposable
         Material material;
         using (var db = Db()) material = Kit.NewMaterial(db, made, null, db.MaterialCategory.Single(c => c.Name == name));
         Assert.Contains(name, Page("/Warehouse/Category"));
-        Assert.Equal(0, Post("/Warehouse/CategoryUpdate", "Id", material.CategoryId, "Name", name + "改")["ErrorCode"]);
+        Assert.Equal(0, Post("/Warehouse/CategoryUpdate", "Id", material.CategoryId, "Name", name + "改", "CategoryNumber", "N" + name)["ErrorCode"]);
+        Assert.Contains("<td>N" + name + "</td>", Page("/Warehouse/Category"));
         Assert.Equal(1, Post("/Warehouse/CategoryUpdate", "Id", 0, "Name", Unique("类别"))["ErrorCode"]);
         Assert.Equal("【" + name + "改】类别下存在物料，不可删除！", Post("/Warehouse/DeleteCategory", "Id", material.CategoryId)["ErrorMsg"]);
         Kit.Cleanup(made);

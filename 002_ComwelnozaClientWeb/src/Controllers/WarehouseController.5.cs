@@ -57,6 +57,23 @@ namespace Com._welnoza.ClientWeb.Controllers
             return View(result);
         }
 
+        /// <summary>
+        /// 已审核的进货单（只读）
+        /// </summary>
+        /// <param name="Id">进货单ID</param>
+        /// <returns></returns>
+        [Permission(PermissionNo = "P0802")]
+        [HttpGet]
+        public ActionResult StockInDetail(int Id)
+        {
+            var dbStockIn = Context.StockIn.FirstOrDefault(p => p.Id == Id);
+            if (dbStockIn == null)
+            {
+                throw new NoEntityFound();
+            }
+            return View(dbStockIn);
+        }
+
 
 
         /// <summary>

@@ -100,9 +100,10 @@ namespace Com._welnoza.ClientWeb.Controllers
             }
             try
             {
-                // Only Name is copied onto the stored entity. Creator, CreateTime, IsActive and
-                // any other posted fields stay unchanged.
+                // Only Name and CategoryNumber are copied onto the stored entity. Creator,
+                // CreateTime, IsActive and any other posted fields stay unchanged.
                 cat.Name = category.Name;
+                cat.CategoryNumber = category.CategoryNumber;
                 Context.SaveChanges();
                 jsonResult.Data = new { ErrorCode = 0 };
             }
