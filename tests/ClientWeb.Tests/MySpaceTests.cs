@@ -8,19 +8,6 @@ using static TestKit;
 /// <summary>My space: the workbench, my orders, to-dos and my password, through the site's pages.</summary>
 public class MySpaceTests
 {
-    /// <summary>An order of a new customer saved by the entry form's action (Add or SimpleAdd) at the step of the flow, handed to the user (0: nobody).</summary>
-    internal static string NewOrder(string action, string name, int flow, int step, int userId, object lines = null)
-    {
-        var site = Licensed<OrderController>();
-        var customer = NewCustomer(site.Context, name);
-        string basic = ToJson(new { CustomerNo = customer.CustomerNo, Contact = "王", TransactionDate = DateTime.Today.ToString("yyyy-MM-dd"), ExpectDeliveryDate = DateTime.Today.AddDays(3).ToString("yyyy-MM-dd"), RealAmount = 12, MarketAmount = 12, TemplateNo = site.GetOrderTemplate().TemplateNo, WorkFlowNo = flow, WorkFlowStepNo = step, WorkFlowUserId = userId });
-        string details = ToJson(lines ?? new[] { new { OrderName = name + "-行", Category = "招牌", Number = 2, Price = 6, Amount = 12 } });
-        var answer = Data(action == "Add" ? site.Add(basic, details, "[]") : site.SimpleAdd(basic, details, "[]"));
-        Assert.True(0 == (int)(answer.ContainsKey("status") ? answer["status"] : answer["val"]), ToJson(answer));
-        using (var db = new db9pm2cEntities())
-            return db.Order.First(o => o.CustomerNo == customer.CustomerNo).OrderNo;
-    }
-
     [Fact]
     public void My_orders_list_those_waiting_for_me_and_those_I_took_part_in_with_their_detail()
     {
@@ -31,8 +18,7 @@ public class MySpaceTests
         {
             admin = db.User.First(u => u.LoginId == Site.AdminLoginId).UserId;
             other = NewUser(db, "工" + tag);
-            steps = NewFlow(db, tag, "");
-            flow = db.WorkFlowStep.Find(steps[0]).WorkFlowNo;
+            steps = NewFlow(db, tag, "", out flow);
         }
         try
         {

@@ -53,9 +53,7 @@ public class OrderRows : IDisposable
 
     string Add(string action, int amount, string extra, string lines)
     {
-        var controller = Licensed<OrderController>();
-        var answer = Data(action == "Add" ? controller.Add(Basic(amount, extra), lines, "[]") : controller.SimpleAdd(Basic(amount, extra), lines, "[]"));
-        Assert.True(0 == (int)(answer.ContainsKey("status") ? answer["status"] : answer["val"]), ToJson(answer));
+        SaveOrder(action, Basic(amount, extra), lines);
         using (var db = new db9pm2cEntities())
             return db.Order.Where(o => o.CustomerNo == CustomerNo).OrderByDescending(o => o.CreatedTime).First().OrderNo;
     }
@@ -304,7 +302,7 @@ public class OrderTests
             Assert.Contains("post('/Chart/GetWorkFlowSteps'", page);
             // the page offers the flow's steps by name and chooses the first: saving with these defaults works
             var step = L(Json("/Chart/GetWorkFlowSteps", "WorkFlowNo=" + flow)["data"]).Select(D).First(i => (string)i["ItemValue"] != "");
-            MySpaceTests.NewOrder(entry == "Create" ? "Add" : "SimpleAdd", Unique("默认"), int.Parse(flow), int.Parse((string)step["ItemValue"]), 0);
+            NewOrder(entry == "Create" ? "Add" : "SimpleAdd", Unique("默认"), int.Parse(flow), int.Parse((string)step["ItemValue"]), 0);
         }
     }
 
@@ -315,17 +313,17 @@ public class OrderTests
         Assert.Contains("&NextType=CompleteStatus&cooperators=' + cooperators()", page);
         Assert.Contains("'OrderNo=" + rows.Simple + "&cooperators=' + cooperators()", page);
         string tag = Unique();
-        int admin, first, second;
+        int admin, first, second, flow;
         int[] steps;
         using (var db = Db())
         {
             admin = db.User.First(u => u.LoginId == Site.AdminLoginId).UserId;
             first = NewUser(db, "甲" + tag); second = NewUser(db, "乙" + tag);
-            steps = NewFlow(db, tag, first + "," + second);
+            steps = NewFlow(db, tag, first + "," + second, out flow);
         }
         try
         {
-            string no = MySpaceTests.NewOrder("SimpleAdd", "协" + tag, Controller<OrderController>().Context.WorkFlowStep.Find(steps[0]).WorkFlowNo, steps[0], admin);
+            string no = NewOrder("SimpleAdd", "协" + tag, flow, steps[0], admin);
             // the page offers the step's users (GetOrderNextStep) and sends the checked ones as SimpleItemList
             var offered = L(At(Json("/Order/GetOrderNextStep", "OrderNo=" + no), "Model", "TeamUserIds"));
             Assert.Equal(2, offered.Count);
@@ -347,7 +345,7 @@ public class OrderTests
         foreach (var form in new[] { "Create", "SimpleCreate", "QuotationCreate", "QuotationSimpleCreate" })
             Assert.Contains("name=\"ReportCategory\"", Page("/Order/" + form));
         string tag = Unique();
-        MySpaceTests.NewOrder("SimpleAdd", "报表" + tag, rows.Begin.WorkFlowNo, rows.Begin.WorkFlowStepNo, 0,
+        NewOrder("SimpleAdd", "报表" + tag, rows.Begin.WorkFlowNo, rows.Begin.WorkFlowStepNo, 0,
             new[] { new { OrderName = "a", ReportCategory = "甲" + tag, Number = 1, Price = 5, Amount = 5 }, new { OrderName = "b", ReportCategory = "乙" + tag, Number = 1, Price = 7, Amount = 7 } });
         string today = DateTime.Today.ToString("yyyy-MM-dd");
         var categories = L(At(Json("/Chart/GetOrderData?sb=" + today + "&se=" + today), "Data", "Categories"));

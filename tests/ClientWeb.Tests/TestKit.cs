@@ -155,6 +155,25 @@ public static class TestKit
         return c;
     }
 
+    /// <summary>Saves an order through the entry form's action (Add or SimpleAdd) of a licensed site; fails unless it is stored.</summary>
+    public static void SaveOrder(string action, string basic, string lines)
+    {
+        var site = Licensed<OrderController>();
+        var answer = Data(action == "Add" ? site.Add(basic, lines, "[]") : site.SimpleAdd(basic, lines, "[]"));
+        Assert.True(0 == (int)(answer.ContainsKey("status") ? answer["status"] : answer["val"]), ToJson(answer));
+    }
+
+    /// <summary>An order of a new customer saved by the entry form's action (Add or SimpleAdd) at the step of the flow, handed to the user (0: nobody).</summary>
+    public static string NewOrder(string action, string name, int flow, int step, int userId, object lines = null)
+    {
+        var site = Controller<OrderController>();
+        var customer = NewCustomer(site.Context, name);
+        SaveOrder(action, ToJson(new { CustomerNo = customer.CustomerNo, Contact = "王", TransactionDate = DateTime.Today.ToString("yyyy-MM-dd"), ExpectDeliveryDate = DateTime.Today.AddDays(3).ToString("yyyy-MM-dd"), RealAmount = 12, MarketAmount = 12, TemplateNo = site.GetOrderTemplate().TemplateNo, WorkFlowNo = flow, WorkFlowStepNo = step, WorkFlowUserId = userId }),
+            ToJson(lines ?? new[] { new { OrderName = name + "-行", Category = "招牌", Number = 2, Price = 6, Amount = 12 } }));
+        using (var db = new db9pm2cEntities())
+            return db.Order.First(o => o.CustomerNo == customer.CustomerNo).OrderNo;
+    }
+
     /// <summary>A user of its own, without an employee.</summary>
     public static int NewUser(db9pm2cEntities db, string name)
     {
@@ -174,8 +193,8 @@ public static class TestKit
         }
     }
 
-    /// <summary>An active work flow of its own, 接单 (begin), 制作, 完成 (end), each step offering the users of the list: the step numbers in that order.</summary>
-    public static int[] NewFlow(db9pm2cEntities db, string tag, string userIds)
+    /// <summary>An active work flow of its own (its number), 接单 (begin), 制作, 完成 (end), each step offering the users of the list: the step numbers in that order.</summary>
+    public static int[] NewFlow(db9pm2cEntities db, string tag, string userIds, out int flowNo)
     {
         var flow = new WorkFlow { WorkFlowName = "流程" + tag, IsActive = true };
         db.WorkFlow.Add(flow);
@@ -183,6 +202,7 @@ public static class TestKit
         var steps = new[] { "接单", "制作", "完成" }.Select((name, i) => new WorkFlowStep { WorkFlowNo = flow.WorkFlowNo, WorkFlowStepName = name + tag, SN = i.ToString(), StatusNo = 1, IsBeginPoint = i == 0, IsEndPoint = i == 2, CtInvolved = true, UserIds = userIds }).ToList();
         db.WorkFlowStep.AddRange(steps);
         db.SaveChanges();
+        flowNo = flow.WorkFlowNo;
         return steps.Select(step => step.WorkFlowStepNo).ToArray();
     }
 
