@@ -24,7 +24,12 @@ public class MySpaceTests
         {
             int count = (int)Controller<MySpaceController>().Context.Order.Count(o => o.IsActive && o.CompletionDate == null && o.OrderUser.Any(u => u.UserId == admin && u.WorkFlowStepNo == o.WorkFlowStepNo));
             string handedOn = NewOrder("SimpleAdd", "待处理A" + tag, flow, steps[0], 0), mine = NewOrder("Add", "待处理B" + tag, flow, steps[0], admin), moved = NewOrder("Add", "已处理" + tag, flow, steps[0], admin);
-            Assert.DoesNotContain(handedOn, Site.Page("/MySpace/UnProcessedOrder").Body);
+            // saved on the entry page's defaults (the default flow's 下单 step, no handler): nobody's to handle yet
+            string begun = NewOrder("SimpleAdd", "下单" + tag, 1, 20, 0);
+            var unprocessed = Site.Page("/MySpace/UnProcessedOrder");
+            Assert.Equal(200, unprocessed.Status);
+            Assert.DoesNotContain(handedOn, unprocessed.Body);
+            Assert.DoesNotContain(begun, unprocessed.Body);
             Assert.Equal(0, Post("/Order/OrderFlowToNext", "OrderNo", handedOn, "UserId", admin, "NextType", "", "cooperators", "[]")["result"]);
             Assert.Equal(0, Post("/Order/OrderFlowToNext", "OrderNo", moved, "WorkFlowStepNo", steps[1], "UserId", other, "NextType", "CompleteStatus", "cooperators", "[]")["result"]);
 

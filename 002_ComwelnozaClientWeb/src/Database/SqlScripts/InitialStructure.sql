@@ -370,9 +370,9 @@ CREATE FUNCTION dbo."OrderFlowWritten"() RETURNS trigger LANGUAGE plpgsql AS $$
 BEGIN
   UPDATE dbo."Order" o SET "WorkFlowStepNo" = (SELECT f."WorkFlowStepNo" FROM dbo."OrderFlow" f WHERE f."OrderNo" = NEW."OrderNo" ORDER BY f."IsFinished", f."OrderFlowNo" DESC LIMIT 1)
     WHERE o."OrderNo" = NEW."OrderNo";
+  DELETE FROM dbo."OrderUser" u WHERE u."OrderNo" = NEW."OrderNo" AND u."WorkFlowStepNo" = NEW."WorkFlowStepNo" AND u."IsMain" AND NOT u."IsCooperator" AND u."UserId" IS DISTINCT FROM NEW."UserId";
+  UPDATE dbo."OrderUser" u SET "IsMain" = (u."UserId" IS NOT DISTINCT FROM NEW."UserId") WHERE u."OrderNo" = NEW."OrderNo" AND u."WorkFlowStepNo" = NEW."WorkFlowStepNo";
   IF NEW."UserId" IS NULL THEN RETURN NULL; END IF;
-  DELETE FROM dbo."OrderUser" u WHERE u."OrderNo" = NEW."OrderNo" AND u."WorkFlowStepNo" = NEW."WorkFlowStepNo" AND u."IsMain" AND NOT u."IsCooperator" AND u."UserId" <> NEW."UserId";
-  UPDATE dbo."OrderUser" u SET "IsMain" = (u."UserId" = NEW."UserId") WHERE u."OrderNo" = NEW."OrderNo" AND u."WorkFlowStepNo" = NEW."WorkFlowStepNo";
   IF NOT EXISTS (SELECT 1 FROM dbo."OrderUser" u WHERE u."OrderNo" = NEW."OrderNo" AND u."WorkFlowStepNo" = NEW."WorkFlowStepNo" AND u."IsMain") THEN
     INSERT INTO dbo."OrderUser" ("OrderNo", "WorkFlowStepNo", "UserId", "UserName", "IsMain", "CtInvolved")
       SELECT NEW."OrderNo", NEW."WorkFlowStepNo", NEW."UserId", NEW."UserName", true, coalesce(s."CtInvolved", false) FROM dbo."WorkFlowStep" s WHERE s."WorkFlowStepNo" = NEW."WorkFlowStepNo";
