@@ -83,10 +83,11 @@ public class WarehouseTests : IDisposable
     [Fact]
     public void Material_import_checks_the_file_then_adds_its_rows()
     {
-        string number = Unique("N"), a = Unique("码"), b = Unique("码");
+        string number = Unique("N"), other = Unique("N"), a = Unique("码"), b = Unique("码");
         // the category form gives a category the number an imported row names
         Assert.Contains("分类号 <input name=\"CategoryNumber\" size=\"6\" /> 名称 <input name=\"Name\" />", Page("/Warehouse/Category"));
         Assert.Equal(0, Post("/Warehouse/CategoryAdd", "CategoryNumber", number, "Name", Unique("类"))["ErrorCode"]);
+        Assert.Equal(0, Post("/Warehouse/CategoryAdd", "CategoryNumber", other, "Name", Unique("类"))["ErrorCode"]);
         Assert.Contains("<td>" + number + "</td>", Page("/Warehouse/Category"));
         Assert.Contains("物料代码", Page("/Warehouse/MaterialImport"));
         Assert.Equal("请上传格式为xls与xlsx的文件", Import(Book("物料", Header), "物料.txt")["msg"]);
@@ -94,14 +95,17 @@ public class WarehouseTests : IDisposable
         Assert.StartsWith("计量单位不存在：吨", (string)Import(Book("物料", Header, new object[] { a, "甲", null, null, null, "吨", "原材料", number }))["msg"]);
         Assert.StartsWith("分类号不存在：", (string)Import(Book("物料", Header, new object[] { a, "甲", null, null, null, "件", "原材料", "X" + number }))["msg"]);
 
-        var done = Import(Book("物料", Header, new object[] { a, "甲", null, null, null, "件", "原材料", number, null, "一" }, new object[] { b, "乙", null, null, null, "米", "原材料", number }));
+        var done = Import(Book("物料", Header, new object[] { a, "甲" + a, "不锈钢板", "1mm", "X1", "件", "原材料", number, null, "一" }, new object[] { b, "乙" + b, "铝板", "2mm", "X2", "米", "原材料", other }));
         Assert.Equal(0, done["stat"]);
         Assert.Equal(2, done["succNum"]);
         using (var db = Db())
         {
-            var added = db.Material.Where(m => m.Name == a || m.Name == b).ToList();
+            var added = db.Material.Where(m => m.Code == a || m.Code == b).ToList().OrderBy(m => m.Code == b).ToList();
             made.AddRange(added.Select(m => m.Id));
-            Assert.Equal(new[] { "件", "米" }, added.OrderBy(m => m.Name == b).Select(m => m.PriceUnit.Name));
+            Assert.Equal(new[] { "甲" + a, "乙" + b }, added.Select(m => m.Name));
+            Assert.Equal(new[] { number, other }, added.Select(m => m.MaterialCategory.CategoryNumber));
+            Assert.Equal(new[] { "件", "米" }, added.Select(m => m.PriceUnit.Name));
+            Assert.Equal("不锈钢板 1mm X1 管理员", string.Join(" ", added[0].Description, added[0].Specification, added[0].ModelNumber, added[0].Creator));
         }
         Assert.StartsWith("物料代码重复：" + a, (string)Import(Book("物料", Header, new object[] { a, "甲", null, null, null, "件", "原材料", number }))["msg"]);
     }

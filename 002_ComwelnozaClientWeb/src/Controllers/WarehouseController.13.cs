@@ -86,16 +86,6 @@ namespace Com._welnoza.ClientWeb.Controllers
                     return Json(jr, JsonRequestBehavior.AllowGet);
                 }
 
-                //重建List
-                materials = new List<Material>();
-                //检查是否是有效的导入文件
-                checkResult = CheckMaterialCategoryData(dataList, materials);
-                if (!string.IsNullOrEmpty(checkResult))
-                {
-                    jr.Data = new { stat = 1, msg = checkResult };
-                    return Json(jr, JsonRequestBehavior.AllowGet);
-                }
-
                 var materialCategoryList = Context.MaterialCategory.ToList();
 
                 //添加Material
@@ -260,7 +250,7 @@ namespace Com._welnoza.ClientWeb.Controllers
         {
             string errStr = "";
 
-            var existsMaterials = Context.Material.Select(p => p.Name).ToList();
+            var existsMaterials = Context.Material.Select(p => p.Code).ToList();
             var materialCategorys
                 = Context.MaterialCategory.ToList();
             var priceUnit = Context.PriceUnit.ToList();
@@ -344,6 +334,9 @@ namespace Com._welnoza.ClientWeb.Controllers
                         material.Memo = Convert.ToString(item[9]);
                         //物料属性固定传"原材料",
                         material.Nature = "原材料";
+                        material.CategoryId = materialCategorys.Where(c => c.CategoryNumber == item[7].ToString()).Select(c => c.Id).FirstOrDefault();
+                        material.Creator = loginUser;
+                        material.CreateTime = DateTime.Now;
 
                         var mExists = materials.FirstOrDefault(x => x.Name == material.Name);
                         if (mExists != null)
