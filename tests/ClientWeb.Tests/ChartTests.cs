@@ -159,6 +159,7 @@ public class ChartTests
             cells = Cells(Sheet(Controller<ChartController>().GetUserDetailPerformanceExcel(d, d, null, null, null, null, 1))).ToList();
             Assert.Contains(tag + "3", cells);
             Assert.Contains("Bestellung erstellt", cells);
+            Assert.Equal(10, OwnColumnTotals(Controller<ChartController>().GetUserDetailPerformanceExcel(d, d, null, null, null, null, 1)));
         }
         finally { Jobs.Remove(tag); }
     }

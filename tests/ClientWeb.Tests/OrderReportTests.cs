@@ -82,7 +82,12 @@ public class OrderReportTests
         Assert.Contains("Door" + rows.Tag, order);
         Assert.Contains("Sign" + rows.Tag, order);
         Assert.Contains("Door" + rows.Tag, Excel(Controller<OrderController>().PrintDeliveryExcel(rows.Standard)));
-        Assert.Contains("Door" + rows.Tag, Excel(Controller<OrderController>().PrintInstallationExcel(rows.Standard, "memo", "Road " + rows.Tag)));
+        // the installation form (Order/Index's 安装单Excel opens it) exports the address and memo it holds
+        Assert.Contains("<button type=\"submit\" formaction=\"/Order/PrintInstallationExcel\">Excel</button>", Page("/Order/Index"));
+        string installation = Excel(Controller<OrderController>().PrintInstallationExcel(rows.Standard, "memo" + rows.Tag, "Road " + rows.Tag));
+        Assert.Contains("Door" + rows.Tag, installation);
+        Assert.Contains("地址：Road " + rows.Tag, installation);
+        Assert.Contains("备注：memo" + rows.Tag, installation);
     }
 
     [Fact]
@@ -94,6 +99,8 @@ public class OrderReportTests
         string cells = Excel(Controller<OrderController>().GetCustomerStatementExcel(null, null, null, rows.CustomerNo.ToString(), null, null, null, null, null));
         Assert.Contains(rows.Standard, cells);
         Assert.Contains(rows.Simple, cells);
+        Assert.Equal(10, OwnColumnTotals(Controller<OrderController>().GetCustomerStatementExcel(null, null, null, rows.CustomerNo.ToString(), null, null, null, null, null)));
+        Assert.Equal(10, OwnColumnTotals(Controller<OrderController>().GetCustomerStatementExcel(null, null, null, null, "Cust" + rows.Tag, null, null, null, null)));
         Assert.DoesNotContain(rows.Simple, Page("/Order/CustomerStatement?sCustomerNo=" + rows.CustomerNo + "&sBeginDate=2000-01-01&sEndDate=2000-12-31"));
     }
 

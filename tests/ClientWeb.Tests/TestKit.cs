@@ -107,6 +107,16 @@ public static class TestKit
         }
     }
 
+    /// <summary>Checks that each formula of an Excel answer's 合计 row sums the column it stands in; their count.</summary>
+    public static int OwnColumnTotals(ActionResult result)
+    {
+        var sheet = Sheet(result);
+        var row = Enumerable.Range(0, sheet.LastRowNum + 1).Select(sheet.GetRow).First(r => r != null && r.GetCell(0) != null && r.GetCell(0).ToString().StartsWith("合计"));
+        var formulas = row.Cells.Where(c => c.CellType == CellType.Formula).ToList();
+        Assert.All(formulas, c => Assert.Matches(@"^SUM\((" + NPOI.SS.Util.CellReference.ConvertNumToColString(c.ColumnIndex) + @")\d+:\1\d+\)$", c.CellFormula.ToUpper()));
+        return formulas.Count;
+    }
+
     /// <summary>The rows of an Excel answer's first sheet, as the texts of their cells.</summary>
     public static List<string[]> Rows(ActionResult result)
     {

@@ -325,17 +325,17 @@ namespace Com._welnoza.ClientWeb.Controllers
             {
                 // Column letters here are spreadsheet letters and rows are the 1-based first..last
                 // range. The formulas depend on the fixed column layout above.
+                newRow1.CreateCell(ic++).SetCellFormula("SUM(m" + first + ":m" + last + ")");
+                newRow1.CreateCell(ic++).SetCellFormula("SUM(n" + first + ":n" + last + ")");
+
+                newRow1.CreateCell(ic++).SetCellFormula("SUM(o" + first + ":o" + last + ")");
+                newRow1.CreateCell(ic++).SetCellFormula("SUM(p" + first + ":p" + last + ")");
+                newRow1.CreateCell(ic++).SetCellFormula("SUM(q" + first + ":q" + last + ")");
                 newRow1.CreateCell(ic++).SetCellFormula("SUM(r" + first + ":r" + last + ")");
                 newRow1.CreateCell(ic++).SetCellFormula("SUM(s" + first + ":s" + last + ")");
-
                 newRow1.CreateCell(ic++).SetCellFormula("SUM(t" + first + ":t" + last + ")");
                 newRow1.CreateCell(ic++).SetCellFormula("SUM(u" + first + ":u" + last + ")");
                 newRow1.CreateCell(ic++).SetCellFormula("SUM(v" + first + ":v" + last + ")");
-                newRow1.CreateCell(ic++).SetCellFormula("SUM(w" + first + ":w" + last + ")");
-                newRow1.CreateCell(ic++).SetCellFormula("SUM(x" + first + ":x" + last + ")");
-                newRow1.CreateCell(ic++).SetCellFormula("SUM(y" + first + ":y" + last + ")");
-                newRow1.CreateCell(ic++).SetCellFormula("SUM(z" + first + ":z" + last + ")");
-                newRow1.CreateCell(ic++).SetCellFormula("SUM(aa" + first + ":aa" + last + ")");
             }
             else
             {

@@ -313,11 +313,9 @@ namespace Com._welnoza.ClientWeb.Controllers
                     }
                     nCellIndex = columnIndex[0] + columnIndex[1] + (bIsCustomerNoNull ? 1 : 0);
 
-                    // The column letters are fixed. Each shifts one letter to the right when the
-                    // customer column leads the row, so any column change must update these
-                    // letters.
-                    row.CreateCell(nCellIndex++).SetCellFormula(string.Format("SUM({0}{1}:{0}{2})", (bIsCustomerNoNull ? "K" : "J"), nBodyBeginRowIndex, nBodyEndRowIndex));
-                    row.CreateCell(nCellIndex++).SetCellFormula(string.Format("SUM({0}{1}:{0}{2})", (bIsCustomerNoNull ? "L" : "K"), nBodyBeginRowIndex, nBodyEndRowIndex));
+                    // The column letters are fixed: the ten money columns from 安装费 to 未收金额 are
+                    // L..U, or M..V when the customer column leads the row, so any column change
+                    // must update these letters.
                     row.CreateCell(nCellIndex++).SetCellFormula(string.Format("SUM({0}{1}:{0}{2})", (bIsCustomerNoNull ? "M" : "L"), nBodyBeginRowIndex, nBodyEndRowIndex));
                     row.CreateCell(nCellIndex++).SetCellFormula(string.Format("SUM({0}{1}:{0}{2})", (bIsCustomerNoNull ? "N" : "M"), nBodyBeginRowIndex, nBodyEndRowIndex));
                     row.CreateCell(nCellIndex++).SetCellFormula(string.Format("SUM({0}{1}:{0}{2})", (bIsCustomerNoNull ? "O" : "N"), nBodyBeginRowIndex, nBodyEndRowIndex));
@@ -326,6 +324,8 @@ namespace Com._welnoza.ClientWeb.Controllers
                     row.CreateCell(nCellIndex++).SetCellFormula(string.Format("SUM({0}{1}:{0}{2})", (bIsCustomerNoNull ? "R" : "Q"), nBodyBeginRowIndex, nBodyEndRowIndex));
                     row.CreateCell(nCellIndex++).SetCellFormula(string.Format("SUM({0}{1}:{0}{2})", (bIsCustomerNoNull ? "S" : "R"), nBodyBeginRowIndex, nBodyEndRowIndex));
                     row.CreateCell(nCellIndex++).SetCellFormula(string.Format("SUM({0}{1}:{0}{2})", (bIsCustomerNoNull ? "T" : "S"), nBodyBeginRowIndex, nBodyEndRowIndex));
+                    row.CreateCell(nCellIndex++).SetCellFormula(string.Format("SUM({0}{1}:{0}{2})", (bIsCustomerNoNull ? "U" : "T"), nBodyBeginRowIndex, nBodyEndRowIndex));
+                    row.CreateCell(nCellIndex++).SetCellFormula(string.Format("SUM({0}{1}:{0}{2})", (bIsCustomerNoNull ? "V" : "U"), nBodyBeginRowIndex, nBodyEndRowIndex));
 
                     // This fills the 13 − 10 = 3 trailing text columns.
                     for (int i = 0; i < columnIndex[2] - columnIndex3; i++) { row.CreateCell(nCellIndex++).SetCellValue(""); }
