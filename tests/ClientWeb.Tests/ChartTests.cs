@@ -156,10 +156,11 @@ public class ChartTests
             page = Text(Page("/Chart/UserDetailPerformance?sTBeginDate=" + d + "&sTEndDate=" + d + "&sWorkFlowNo=1"), "<hr />");
             Assert.Contains("订单数 3 金额合计 300", page);
             Assert.Contains(tag + "3", page);
-            cells = Cells(Sheet(Controller<ChartController>().GetUserDetailPerformanceExcel(d, d, null, null, null, null, 1))).ToList();
+            var detail = Sheet(Controller<ChartController>().GetUserDetailPerformanceExcel(d, d, null, null, null, null, 1));
+            cells = Cells(detail).ToList();
             Assert.Contains(tag + "3", cells);
             Assert.Contains("Bestellung erstellt", cells);
-            Assert.Equal(10, OwnColumnTotals(Controller<ChartController>().GetUserDetailPerformanceExcel(d, d, null, null, null, null, 1)));
+            Assert.Equal(10, OwnColumnTotals(detail));
         }
         finally { Jobs.Remove(tag); }
     }

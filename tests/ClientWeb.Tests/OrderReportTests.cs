@@ -96,11 +96,12 @@ public class OrderReportTests
         string page = Page("/Order/CustomerStatement?sCustomerNo=" + rows.CustomerNo);
         Assert.Contains(rows.Standard, page);
         Assert.Contains(rows.Simple, page);
-        string cells = Excel(Controller<OrderController>().GetCustomerStatementExcel(null, null, null, rows.CustomerNo.ToString(), null, null, null, null, null));
+        var statement = Sheet(Controller<OrderController>().GetCustomerStatementExcel(null, null, null, rows.CustomerNo.ToString(), null, null, null, null, null));
+        string cells = string.Join("|", Cells(statement));
         Assert.Contains(rows.Standard, cells);
         Assert.Contains(rows.Simple, cells);
-        Assert.Equal(10, OwnColumnTotals(Controller<OrderController>().GetCustomerStatementExcel(null, null, null, rows.CustomerNo.ToString(), null, null, null, null, null)));
-        Assert.Equal(10, OwnColumnTotals(Controller<OrderController>().GetCustomerStatementExcel(null, null, null, null, "Cust" + rows.Tag, null, null, null, null)));
+        Assert.Equal(10, OwnColumnTotals(statement));
+        Assert.Equal(10, OwnColumnTotals(Sheet(Controller<OrderController>().GetCustomerStatementExcel(null, null, null, null, "Cust" + rows.Tag, null, null, null, null))));
         Assert.DoesNotContain(rows.Simple, Page("/Order/CustomerStatement?sCustomerNo=" + rows.CustomerNo + "&sBeginDate=2000-01-01&sEndDate=2000-12-31"));
     }
 

@@ -107,13 +107,16 @@ public static class TestKit
         }
     }
 
-    /// <summary>Checks that each formula of an Excel answer's 合计 row sums the column it stands in; their count.</summary>
-    public static int OwnColumnTotals(ActionResult result)
+    /// <summary>Checks that each formula of a sheet's 合计 row sums the column it stands in; their count.</summary>
+    public static int OwnColumnTotals(ISheet sheet)
     {
-        var sheet = Sheet(result);
         var row = Enumerable.Range(0, sheet.LastRowNum + 1).Select(sheet.GetRow).First(r => r != null && r.GetCell(0) != null && r.GetCell(0).ToString().StartsWith("合计"));
         var formulas = row.Cells.Where(c => c.CellType == CellType.Formula).ToList();
-        Assert.All(formulas, c => Assert.Matches(@"^SUM\((" + NPOI.SS.Util.CellReference.ConvertNumToColString(c.ColumnIndex) + @")\d+:\1\d+\)$", c.CellFormula.ToUpper()));
+        foreach (var c in formulas)
+        {
+            string column = NPOI.SS.Util.CellReference.ConvertNumToColString(c.ColumnIndex);
+            Assert.Matches(@"^SUM\(" + column + @"\d+:" + column + @"\d+\)$", c.CellFormula.ToUpper());
+        }
         return formulas.Count;
     }
 
