@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Security.AccessControl;
+using System.Security.Principal;
 using System.Text;
 using System.Xml;
 using System.Data;
@@ -123,7 +124,7 @@ namespace Com._welnoza.ClientSetup
                 //读取权限
                 homeRoot.Properties["AccessRead"][0] = true;
                 //写入权限
-                homeRoot.Properties["AccessWrite"][0] = true;
+                homeRoot.Properties["AccessWrite"][0] = false;
                 //运行脚本权限
                 homeRoot.Properties["AccessScript"][0] = true;
                 //执行权限
@@ -236,15 +237,19 @@ namespace Com._welnoza.ClientSetup
         public void SetFileRole(string targeDir)
         {
             string strPath = targeDir;
-            DirectorySecurity dSecurity = new DirectorySecurity();
-            dSecurity.AddAccessRule(new FileSystemAccessRule("Everyone",
-                FileSystemRights.FullControl,
+            FileSystemAccessRule rule = new FileSystemAccessRule(new SecurityIdentifier(WellKnownSidType.BuiltinUsersSid, null),
+                FileSystemRights.Modify,
                 InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit,
                 PropagationFlags.None,
-                AccessControlType.Allow));
+                AccessControlType.Allow);
             try
             {
-                Directory.SetAccessControl(strPath.Substring(0, strPath.LastIndexOf('\\')), dSecurity); //设置文件夹目录权限
+                string parentPath = strPath.Substring(0, strPath.LastIndexOf('\\'));
+                DirectorySecurity pSecurity = Directory.GetAccessControl(parentPath);
+                pSecurity.AddAccessRule(rule);
+                Directory.SetAccessControl(parentPath, pSecurity); //设置文件夹目录权限
+                DirectorySecurity dSecurity = Directory.GetAccessControl(strPath);
+                dSecurity.AddAccessRule(rule);
                 Directory.SetAccessControl(strPath, dSecurity);//设置文件目录权限
                 this.bgWorker.ReportProgress(1, "设置文件夹权限成功");
             }
@@ -283,6 +288,11 @@ namespace Com._welnoza.ClientSetup
             {
                 worker.ReportProgress(1, "开始创建数据库...");
                 p.WaitForExit();
+                if (p.ExitCode != 0)
+                {
+                    worker.ReportProgress(1, "错误：创建数据库失败（" + p.ExitCode + "）");
+                    return;
+                }
                 worker.ReportProgress(1, "创建数据库成功");
             }
             catch (Exception err)
