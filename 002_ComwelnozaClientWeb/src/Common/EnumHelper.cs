@@ -137,9 +137,9 @@ namespace Com._welnoza.ClientWeb.Common
             Enum enumValue = Enum.Parse(enumType, value) as Enum;
 
             // For a number with no named member, ToString gives the digits, GetField returns null
-            // and the next line throws.
+            // and the digits are returned as the text.
             FieldInfo fi = enumValue.GetType().GetField(enumValue.ToString());
-            DescriptionAttribute[] attributes = (DescriptionAttribute[])fi.GetCustomAttributes(typeof(DescriptionAttribute), false);
+            DescriptionAttribute[] attributes = fi == null ? new DescriptionAttribute[0] : (DescriptionAttribute[])fi.GetCustomAttributes(typeof(DescriptionAttribute), false);
             if (attributes.Length > 0)
             {
                 return attributes[0].Description;
