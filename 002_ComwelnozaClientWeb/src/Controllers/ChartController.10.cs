@@ -28,6 +28,8 @@ namespace Com._welnoza.ClientWeb.Controllers
             return View(model);
         }
 
+        [Authorization]
+        [Permission(PermissionNo = "P0605")]
         public ActionResult UserOrderPerformanceDetail(UserOrderPerformanceDetailReport model)
         {
             if (string.IsNullOrEmpty(model.CBeginDate) && string.IsNullOrEmpty(model.CEndDate) &&
