@@ -241,6 +241,9 @@ public class CustomerTests
         ISheet sheet = Sheet(Controller<ContactController>().GetContactExcel(customer.CustomerNo, null));
         Assert.Equal(2, sheet.LastRowNum);
         Assert.Equal(customer.CustomerFullName, sheet.GetRow(1).GetCell(0).StringCellValue);
+        // the customer sheet fills its contact columns, main contact first
+        IRow exported = Sheet(Controller<CustomerController>().GetCustomerExcel(customer.CustomerShortName, null)).GetRow(1);
+        Assert.Equal("丙   a@b.c 乙  021-3 ", string.Join(" ", Enumerable.Range(9, 8).Select(i => exported.GetCell(i).StringCellValue)));
 
         Assert.Equal(1, Json("/Contact/Delete", "ContactNo=" + second["ContactNo"])["status"]);
         Assert.DoesNotContain("value=\"乙\"", Page("/Contact/Index?sCustomerNo=" + customer.CustomerNo));

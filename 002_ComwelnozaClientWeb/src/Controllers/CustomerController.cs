@@ -204,6 +204,7 @@ namespace Com._welnoza.ClientWeb.Controllers
         /// <summary>
         /// 重置密码
         /// </summary>
+        [HttpPost]
         [Permission(PermissionNo = "P0309", IsJson = true)]
         public JsonResult ResetPassword(int CustomerNo, string Password)
         {
@@ -378,7 +379,11 @@ namespace Com._welnoza.ClientWeb.Controllers
                 {
                     Context.SaveChanges();
                 }
-                catch { }
+                catch
+                {
+                    json.Data = new { Code = 1, Message = "客户资料保存失败" };
+                    return Json(json, JsonRequestBehavior.AllowGet);
+                }
                 json.Data = new { Code = 0, CustomerCount = customers.Count };
                 return Json(json, JsonRequestBehavior.AllowGet);
             }
@@ -571,6 +576,14 @@ namespace Com._welnoza.ClientWeb.Controllers
                 row.CreateCell(cellIndex++).SetCellValue(customer.Description);
                 row.CreateCell(cellIndex++).SetCellValue(NFormat.FormatWithZero(customer.Balance));
                 row.CreateCell(cellIndex++).SetCellValue(customer.UseBalanceFirst ? "是" : "");
+                List<Contact> contacts = customer.Contact.Where(m => m.IsActive).OrderByDescending(m => m.IsMain).Take(3).ToList();
+                foreach (Contact contact in contacts)
+                {
+                    row.CreateCell(cellIndex++).SetCellValue(contact.ContactName);
+                    row.CreateCell(cellIndex++).SetCellValue(contact.Mobile);
+                    row.CreateCell(cellIndex++).SetCellValue(contact.Phone);
+                    row.CreateCell(cellIndex++).SetCellValue(contact.Email);
+                }
 
                 SetEntireRowCellStyle(row, cs);
             }
