@@ -196,6 +196,10 @@ public class FinanceTests
             Assert.Equal(2, users.Count);
             Assert.All(users, u => Assert.Equal(50m, Convert.ToDecimal(u["CtAmount"])));
             Assert.All(users, u => Assert.Equal(50m, Convert.ToDecimal(u["CtRatio"])));
+            // by profit with no cost record there is no pool, so the users get no amount
+            Jobs.SetCompanySetting("PerformanceCalculationType", "2");
+            Assert.All((object[])D(Json("/Finance/GetAutoPerformance?orderNo=" + tag + "1")["order"])["Users"], u => Assert.Null(D(u)["CtAmount"]));
+            Jobs.SetCompanySetting("PerformanceCalculationType", "1");
 
             Assert.Equal(1, Json("/Finance/BatchProcessOrderPerformance", Form("OrderNos", tag + "1," + tag + "2,"))["status"]);
             var stored = D(Json("/Finance/GetOrderPerformance?orderNo=" + tag + "2")["order"]);

@@ -277,13 +277,16 @@ namespace Com._welnoza.ClientWeb.Controllers
                 // The step's base is split evenly across its involved users and each share is
                 // rounded, so for a base of 100.00 and three users each gets 33.33 and 0.01 of the
                 // base is not assigned.
-                decimal amount = list.FirstOrDefault().CtBase.Value / list.Count;
+                decimal? amount = list.FirstOrDefault().CtBase / list.Count;
 
                 foreach (var user in list)
                 {
 
                     user.CtRatio = (decimal)ratio;
-                    user.CtAmount = Math.Round(amount, 2);
+                    if (amount != null)
+                    {
+                        user.CtAmount = Math.Round(amount.Value, 2);
+                    }
 
                 }
 
@@ -311,7 +314,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             // the separator the procedure splits on.
             OrderNos = string.Join(SystemSetting.Separator, OrderNos.Split(',').Where(x => x != "").ToList());
 
-            System.Data.Entity.Core.Objects.ObjectParameter result = new System.Data.Entity.Core.Objects.ObjectParameter("RESULT", System.Data.DbType.Int32);
+            System.Data.Entity.Core.Objects.ObjectParameter result = new System.Data.Entity.Core.Objects.ObjectParameter("RESULT", typeof(int));
 
             Context.BatchProcessOrderPerformance(OrderNos, SystemSetting.Separator, result);
 
