@@ -89,7 +89,8 @@ namespace Com._welnoza.ClientWeb.Controllers
                 // The login is looked up by EmployeeId, which ties one user account to this
                 // employee.
                 var user = Context.User.FirstOrDefault(x => x.EmployeeId == Id);
-                Context.User.Remove(user);
+                if (user != null)
+                    Context.User.Remove(user);
                 // ToList takes a copy first, because removing rows while enumerating the
                 // navigation collection itself would change it during the loop.
                 foreach (var setting in emp.EmployeeSalarySetting.ToList())
