@@ -287,13 +287,14 @@ public class HRTests
             Assert.Equal(4760m, salary.NetPay);
             Assert.Equal(0m, salary.IncomeTax);
 
-            // with 1000 performance the whole 5760 falls in the 3% bracket
+            // with 1000 performance and -100 adjustment, the 660 of 5660 over the tax base falls in the 3% bracket
             Assert.Equal(0, Json("/HR/SetPerformance", Form("id", salary.Id, "amount", 1000))["success"]);
             Assert.Equal(0, Json("/HR/SetAdjust", Form("id", salary.Id, "reason", "补贴", "amount", -100))["status"]);
             using (var db = Db()) salary = db.EmployeeSalary.First(s => s.Id == salary.Id);
-            Assert.Equal(169.8m, salary.IncomeTax);
-            Assert.Equal(5490.2m, salary.NetPay);
-            Assert.Equal(6260m, salary.TotalCost);
+            Assert.Equal(19.8m, salary.IncomeTax);
+            Assert.Equal(5640.2m, salary.NetPay);
+            // the employer pays the gross 5900 (the withheld personal share of 240 included) and the company share of 600
+            Assert.Equal(6500m, salary.TotalCost);
             Assert.Equal(1, Json("/HR/SetPerformance", Form("id", -1, "amount", 1))["success"]);
             Assert.Equal(1, Json("/HR/SetAdjust", Form("id", -1, "reason", "x", "amount", 1))["status"]);
 
@@ -309,7 +310,7 @@ public class HRTests
                 db.EmployeeSalary.First(s => s.Id == salary.Id).SalaryStatus = (int)EmployeeSalaryStatus.已发;
                 db.SaveChanges();
             }
-            Assert.Contains("5490.2", Page("/HR/PayrollHistory?sMonthSn=" + month + "&sEmployeeName=" + Uri.EscapeDataString("甲" + tag)));
+            Assert.Contains("5640.2", Page("/HR/PayrollHistory?sMonthSn=" + month + "&sEmployeeName=" + Uri.EscapeDataString("甲" + tag)));
             Assert.DoesNotContain("甲" + tag, Page("/HR/Payroll?sMonthSn=" + month));
 
             int other;

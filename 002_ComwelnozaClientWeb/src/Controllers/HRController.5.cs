@@ -99,32 +99,32 @@ namespace Com._welnoza.ClientWeb.Controllers
             // NetPay is rebuilt from the same parts, not taken from netpay, so that tax is
             // subtracted once and the result is rounded to cents.
             salary.NetPay = Math.Round(salary.BaseSalary + addition - minus - insurance + salary.AdustAmount + salary.PerformanceAmount - salary.IncomeTax, 2);
-            // The tax and the company insurance share are added back, so TotalCost is what the
+            // The tax and both insurance shares are added back, so TotalCost is what the
             // employer pays in all.
-            salary.TotalCost = Math.Round(salary.NetPay + salary.IncomeTax + companyCost, 2);
+            salary.TotalCost = Math.Round(salary.NetPay + salary.IncomeTax + insurance + companyCost, 2);
         }
 
         public decimal CalculateTax(SalaryTaxConfig config, decimal amount)
         {
             decimal tax = new decimal();
-            // Amounts at or below TaxBase are untaxed. Above it, the full amount, not the excess
-            // over TaxBase, is compared with each Limitation and multiplied by Percent.
+            // Amounts at or below TaxBase are untaxed. Above it, the excess over TaxBase is
+            // compared with each Limitation and multiplied by Percent.
             if (amount <= config.TaxBase)
             {
                 return 0;
             }
             // Brackets are scanned from last to first, and the first one whose Limitation is below
-            // the amount wins. The stored list must therefore be in ascending Limitation order, or
-            // a lower bracket would be picked. With brackets (0,3,0) and (3000,10,210), an amount
+            // the excess wins. The stored list must therefore be in ascending Limitation order, or
+            // a lower bracket would be picked. With brackets (0,3,0) and (3000,10,210), an excess
             // of 10000 takes the second: 10000*10/100 - 210 = 790.
             for (int index = config.Config.Count - 1; index >= 0; index--)
             {
-                if (amount > config.Config[index].Limitation)
+                if (amount - config.TaxBase > config.Config[index].Limitation)
                 {
                     // Percent is a whole-number percentage, hence the division by 100. Deduct is a
-                    // fixed amount subtracted from the whole-amount product rather than a per-band
+                    // fixed amount subtracted from the whole-excess product rather than a per-band
                     // calculation.
-                    tax = (amount * config.Config[index].Percent) / (decimal)100 - config.Config[index].Deduct;
+                    tax = ((amount - config.TaxBase) * config.Config[index].Percent) / (decimal)100 - config.Config[index].Deduct;
                     break;
                 }
             }

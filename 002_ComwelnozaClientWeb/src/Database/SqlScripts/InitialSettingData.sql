@@ -2,7 +2,7 @@
 INSERT INTO dbo."Configuration" ("SettingName", "SettingValue") VALUES
   ('DatabaseVersion', '5.0.6'), ('License_Times', ''), ('Machine_Code', ''), ('License_Code', ''), ('Machine_SN', ''), ('License_SN', ''), ('License_Decryption_Key', ''),
   ('MachineCode', ''), ('OrderTempLate', '[]'), ('FactoryTempLate', '[]'), ('order', '[]'), ('factory', '[]'), ('DeliveryType', '送货上门,客户自提,快递物流'),
-  ('计税比例', '5000+3000,3,0|12000,10,210|25000,20,1410|35000,25,2660|55000,30,4410|80000,35,7160|999999999,45,15160');
+  ('计税比例', '5000+0,3,0|3000,10,210|12000,20,1410|25000,25,2660|35000,30,4410|55000,35,7160|80000,45,15160');
 INSERT INTO dbo."CompanyConfiguration" ("SettingName", "SettingValue") VALUES
   ('CompanyNameOnReport', ''), ('CompanyPhoneNumberOnReport', ''), ('CompanyAddressOnReport', ''), ('CompanyPostCodeOnReport', ''), ('CompanyLogoOnReport', ''),
   ('PhoneFaxOnReport', ''), ('AddressOnReport', ''), ('PostCodeOnReport', ''), ('ReceiveNoticeByMail', '0'), ('PageSize', '20'),
