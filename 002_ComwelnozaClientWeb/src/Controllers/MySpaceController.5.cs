@@ -72,14 +72,13 @@ namespace Com._welnoza.ClientWeb.Controllers
 
             var userId = GetLoginUser().UserId;
             var startDate = DateTime.Parse(date);
-            // The window covers 42 days, six weeks counted from the given start date. Both bounds
-            // are inclusive, so the last day is start plus 41.
-            var endDate = startDate.AddDays(41);
+            // The window covers 42 days, six weeks counted from the given start date. It ends at
+            // the last moment of start plus 41, so that day's items with a time part are inside.
+            var endDate = startDate.AddDays(42).AddMilliseconds(-1);
 
-            // Items are grouped in memory by their exact ExecuteDate value. Items with a time part
-            // will not match the midnight days built in the loop below, so they drop out of the
-            // calendar.
-            var group = Context.ToDo.Where(a => a.ExecuteDate >= startDate && a.ExecuteDate <= endDate && a.UserId == userId).ToList().GroupBy(a => a.ExecuteDate).Select(a => new { day = a.Key, Items = a.ToList(), completed = a.Count(b => b.Status == 2), unCompleted = a.Count(b => b.Status == 1 || b.Status == 0) }).OrderBy(a => a.day).ToList();
+            // Items are grouped in memory by the date part of ExecuteDate, so items with a time part
+            // match the midnight days built in the loop below.
+            var group = Context.ToDo.Where(a => a.ExecuteDate >= startDate && a.ExecuteDate <= endDate && a.UserId == userId).ToList().GroupBy(a => a.ExecuteDate.Date).Select(a => new { day = a.Key, Items = a.ToList(), completed = a.Count(b => b.Status == 2), unCompleted = a.Count(b => b.Status == 1 || b.Status == 0) }).OrderBy(a => a.day).ToList();
 
             var list = new List<ToDoCalendar>();
             for (int i = 0; i < 42; i++)
