@@ -72,6 +72,10 @@ namespace Com._welnoza.ClientWeb.Controllers
             {
                 result.Data = new { Flag = 1, ErrorInfo = "无效的文件" };
             }
+            else if (!Context.Order.Any(o => o.OrderNo == OrderNo))
+            {
+                result.Data = new { Flag = 1, ErrorInfo = MSG_NoEntityFound };
+            }
             else
             {
                 var newGuid = Guid.NewGuid().ToString();
@@ -103,7 +107,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 {
                     result.Data = new { Flag = 1, ErrorInfo = "文件超过大小限制" };
                 }
-                else if (fileExtenstion == "php" || fileExtenstion == "aspx" || fileExtenstion == "shtml")
+                else if (new[] { "php", "aspx", "shtml", "asp", "asa", "cer", "ashx", "asmx", "ascx", "axd", "svc", "rem", "soap", "cshtml", "vbhtml", "config", "shtm", "stm", "jsp", "cgi", "pl", "py", "exe", "dll", "bat", "cmd", "htaccess" }.Contains(fileExtenstion))
                 {
                     result.Data = new { Flag = 1, ErrorInfo = "文件类型不支持上传" };
                 }
@@ -224,6 +228,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                     catch
                     {
                         result.Data = new { Flag = 1 };
+                        return result;
                     }
 
                     try
