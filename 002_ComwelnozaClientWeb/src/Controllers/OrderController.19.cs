@@ -231,17 +231,19 @@ namespace Com._welnoza.ClientWeb.Controllers
                 //订单必存在下单的操作
                 OrderFlow of = new OrderFlow();
                 // Every order gets a finished "place order" entry that starts and ends at creation
-                // time. This throws when step 20 is absent, even in the branch above that handled
-                // its absence.
+                // time when step 20 exists; without step 20 the entry is left out.
                 of.OrderNo = order.OrderNo;
                 of.WorkFlowNo = order.WorkFlowNo.Value;
-                of.WorkFlowStepNo = listStep.Where(c => c.WorkFlowStepNo == 20).First().WorkFlowStepNo; //下单的步骤编号为：20
+                of.WorkFlowStepNo = checkValue != null ? checkValue.WorkFlowStepNo : 0; //下单的步骤编号为：20
                 of.BeginDate = order.CreatedTime;
                 of.EndDate = of.BeginDate;
                 of.UserId = GetLoginUser().UserId;
                 of.UserName = GetLoginUser().UserName;
                 of.IsFinished = true;
-                order.OrderFlow.Add(of);
+                if (checkValue != null)
+                {
+                    order.OrderFlow.Add(of);
+                }
 
 
                 of = new OrderFlow();
