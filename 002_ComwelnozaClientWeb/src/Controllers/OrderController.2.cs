@@ -38,6 +38,10 @@ namespace Com._welnoza.ClientWeb.Controllers
             if (user == null)
             {
                 var theUser = Context.User.FirstOrDefault(x => x.GUID == guid);
+                if (theUser == null)
+                {
+                    throw new Exception("用户未登录！");
+                }
                 checkPermission = theUser.Permissions.Contains("P0804");
             }
             else
@@ -139,6 +143,10 @@ namespace Com._welnoza.ClientWeb.Controllers
                     if (user == null)
                     {
                         var theUser = Context.User.FirstOrDefault(x => x.GUID == guid);
+                        if (theUser == null)
+                        {
+                            throw new Exception("用户未登录！");
+                        }
                     }
                     model.Settings = GetCompanySettings();
 
@@ -233,7 +241,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                         details.Add(detail);
                     }
 
-                    model.MarketAmount = model.OrderDetail.Sum(x => x.Amount);
+                    model.MarketAmount = details.Sum(x => x.Amount);
                     model.Amount = model.MarketAmount;
                     model.OrderDetailString = serializer.Serialize(details);
                 }
