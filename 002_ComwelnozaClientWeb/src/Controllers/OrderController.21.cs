@@ -148,7 +148,11 @@ namespace Com._welnoza.ClientWeb.Controllers
 
             var dbOrder = Context.Quotation.Where(e => e.Id == Id).FirstOrDefault();
 
-            // FirstOrDefault returns null for an unknown Id, and then this line throws.
+            // FirstOrDefault returns null for an unknown Id, and then the page is not found.
+            if (dbOrder == null)
+            {
+                return HttpNotFound();
+            }
             if (dbOrder.OrderTemplate != null)
             {
                 viewModel.OrderTemplateString = dbOrder.OrderTemplate.Template;
