@@ -34,6 +34,11 @@ namespace Com._welnoza.ClientWeb.Controllers
 
             delivery.Orders = Context.OrderDetail.Where(p => orders.Contains(p.OrderNo)).ToList();
 
+            if (!delivery.Orders.Any())
+            {
+                return HttpNotFound();
+            }
+
             #endregion
 
             #region 导出Excel
