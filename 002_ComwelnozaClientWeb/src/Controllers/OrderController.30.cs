@@ -101,8 +101,8 @@ namespace Com._welnoza.ClientWeb.Controllers
             if (qData.Count > 0) {
                 IRow rowTemp = sheet.CreateRow(iRow++);
                 int iCellCount = 0;
-                int iStrCellCount = 2;                
-                int iEndEndRow = qData.Count + 1;
+                int iStrCellCount = iRow - qData.Count;                
+                int iEndEndRow = iRow - 1;
                 rowTemp.CreateCell(iCellCount++).SetCellValue("共(計)");
                 rowTemp.CreateCell(iCellCount++).SetCellValue("");
                 rowTemp.CreateCell(iCellCount++).SetCellValue("");
