@@ -198,7 +198,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                     // fresh entity rather than attaching the deserialized object.
                     if (detail.Id == 0)
                     {
-                        var newitem = new QuotationDetail { QuotationName = detail.QuotationName, Detail = detail.Detail, DetailText = detail.DetailText, Category = detail.Category, CategoryName = detail.Category, ReportCategory = detail.ReportCategory, Number = detail.Number, StockNumber = detail.StockNumber, Price = detail.Price, Amount = detail.Amount, Memo = detail.Memo, MaterialId = detail.MaterialId, PriceUnitId = detail.PriceUnitId, Technic = detail.Technic, TechnicText = detail.TechnicText };
+                        var newitem = new QuotationDetail { QuotationName = detail.QuotationName, Detail = detail.Detail, DetailText = detail.DetailText, Category = detail.Category, CategoryName = detail.Category, ReportCategory = detail.ReportCategory, Number = detail.Number, StockNumber = detail.StockNumber, Price = detail.Price, Amount = detail.Amount, Memo = detail.Memo, MaterialId = detail.MaterialId, PriceUnitId = detail.PriceUnitId, Technic = detail.Technic, TechnicText = detail.TechnicText, IsReportPrint = detail.IsReportPrint };
                         // The cost price is the material's CostPrice plus the price of the chosen
                         // technics. This throws if MaterialId names no material in the list loaded
                         // above. That list is read once before the loop so that each detail does
