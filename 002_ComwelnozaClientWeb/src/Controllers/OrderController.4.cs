@@ -116,7 +116,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 JsUrl jsUrl = new JavaScriptSerializer().Deserialize(GoBackURL, typeof(JsUrl)) as JsUrl;
                 GoBackURL = GetUrl(jsUrl);
             }
-            entity.BackURL = GoBackURL;
+            entity.BackURL = message == "true" ? entity.BackURL : GoBackURL;
 
 
 
@@ -232,7 +232,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             PaymentMemo = string.Format("【后台批量支付】支付金额{0}{1}", PaymentAmount.ToString("#0.00"), string.IsNullOrEmpty(PaymentMemo) ? "" : "<br/>" + PaymentMemo);
 
 
-            ObjectParameter outPut = new ObjectParameter("ErrorCode", DbType.Int32);
+            ObjectParameter outPut = new ObjectParameter("ErrorCode", typeof(Int32));
 
             Context.AddOrderBatchPayment(OrderNos, PaymentAmount, PaymentType, PaymentMemo, GetLoginUser().UserName, outPut);
 
