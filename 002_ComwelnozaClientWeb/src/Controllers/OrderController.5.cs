@@ -158,6 +158,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                     if (GetCompanySetting("ProduceProcessType") == "ProductType")
                     {
                         order.OrderStatusNo = orderStatus.First(c => c.StatusNo == 2).StatusNo;
+                        orderItem.WorkFlowStepNo = workflowSteps.First(c => c.WorkFlowNo == order.WorkFlowNo && c.IsBeginPoint).WorkFlowStepNo;
                     }
                     else
                     {
