@@ -20,15 +20,15 @@ namespace Com._welnoza.ClientWeb.Controllers
         /// <returns></returns>
         public FileResult PrintDeliveryPdf(string OrderNos)
         {
-            // The date stamp is the only varying part of the name, so every call on the same day,
-            // by any user and for any page type, maps to the same file path.
+            // The date stamp is the only varying part of the name. The file path below adds a
+            // per-call prefix so that calls on the same day do not share one file.
             string code = string.Format("{0}.pdf", DateTime.Now.ToString("yyyyMMdd"));
             // This is the name the browser is offered. It is a prefix plus the same yyyyMMdd.pdf
             // stamp, so it ends in a single .pdf.
             string fileName = string.Format("待发货生成单_{0}", code);
             
             // code now carries the directory and already ends in .pdf.
-            code = System.IO.Path.Combine(FILE_GENERATION_PATH, code);
+            code = System.IO.Path.Combine(FILE_GENERATION_PATH, Guid.NewGuid().ToString("N") + "_" + code);
 
             // The page is rendered from its own address rather than the current request, so
             // the user's guid is what ties the rendered page to the signed-in user. OrderNos is
@@ -81,7 +81,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             string code = string.Format("{0}.pdf", DateTime.Now.ToString("yyyyMMdd"));
             string fileName = string.Format("报价生成单_{0}", code);
 
-            code = System.IO.Path.Combine(FILE_GENERATION_PATH, code);
+            code = System.IO.Path.Combine(FILE_GENERATION_PATH, Guid.NewGuid().ToString("N") + "_" + code);
 
             // Ids is encoded for the same reason as the order numbers: so the list reaches the
             // print page as one query value.
@@ -124,7 +124,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             string code = string.Format("{0}.pdf", DateTime.Now.ToString("yyyyMMdd"));
             string fileName = string.Format("订单生成单_{0}", code);
 
-            code = System.IO.Path.Combine(FILE_GENERATION_PATH, code);
+            code = System.IO.Path.Combine(FILE_GENERATION_PATH, Guid.NewGuid().ToString("N") + "_" + code);
 
             // This builds the same kind of page address with the same user binding, pointing at
             // the placed-order print page.
@@ -165,7 +165,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             string code = string.Format("{0}.pdf", DateTime.Now.ToString("yyyyMMdd"));
             string fileName = string.Format("安装生成单_{0}", code);
 
-            code = System.IO.Path.Combine(FILE_GENERATION_PATH, code);
+            code = System.IO.Path.Combine(FILE_GENERATION_PATH, Guid.NewGuid().ToString("N") + "_" + code);
 
             // The free-text memo and address are URL-encoded because they can hold spaces,
             // ampersands or non-ASCII text that would otherwise split the query.
@@ -208,7 +208,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             string code = string.Format("{0}.pdf", DateTime.Now.ToString("yyyyMMdd"));
             string fileName = string.Format("工厂订单生成单_{0}", code);
 
-            code = System.IO.Path.Combine(FILE_GENERATION_PATH, code);
+            code = System.IO.Path.Combine(FILE_GENERATION_PATH, Guid.NewGuid().ToString("N") + "_" + code);
 
             // FactoryOrderNos is encoded like the other number lists, and the same guid
             // binding applies.
