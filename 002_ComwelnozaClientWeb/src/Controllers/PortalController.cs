@@ -455,6 +455,13 @@ namespace Com._welnoza.ClientWeb.Controllers
                 // 回傳資料到 View。
                 return Json(jsonData, "text/html");
             }
+            //檢查訂單存在，且屬於此客戶
+            int customerNo = GetPortLoginUser().CustomerNo;
+            if (!Context.Order.Any(m => m.OrderNo == OrderNo && m.CustomerNo == customerNo))
+            {
+                jsonData.Data = new ResultMsg<int, string>(1, MSG_NoEntityFound);
+                return Json(jsonData, "text/html");
+            }
             string rootPath = myAttachment.RootPath;
             rootPath = Path.Combine(rootPath, OrderNo);
             if (!Directory.Exists(rootPath))
@@ -962,12 +969,14 @@ namespace Com._welnoza.ClientWeb.Controllers
                             if (orderDetail.MaterialId != d.MaterialId) //針對當改變材料種類時，抓取新的材料種類價值
                             {
                                 orderDetail.MaterialCostPrice = materials.FirstOrDefault(m => m.Id == d.MaterialId).CostPrice;
+                                orderDetail.MaterialId = d.MaterialId;
                             }
                         }
                         else
                         {
                             //如果修改為沒有使用材料
                             orderDetail.MaterialCostPrice = 0;
+                            orderDetail.MaterialId = null;
                         }
                         orderDetail.OrderName = d.OrderName;
                         orderDetail.Detail = d.Detail;
