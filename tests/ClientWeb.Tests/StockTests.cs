@@ -174,6 +174,7 @@ public class StockTests : IDisposable
 
         var rows = Rows(Controller<WarehouseController>().GetSupplierStatementExcel("2026-01-05", "2026-01-05", supplier.Id, null, null, null));
         Assert.Contains(rows, r => r.Length > 0 && r[0] == "供应商：" + supplier.Name);
+        Assert.Contains(rows, r => r.Length > 10 && r[0] == "出入库日期" && r[10] == "总额(￥)");   // the header names the columns below it
         Assert.Equal(3, rows.Count(r => r.Length > 2 && (r[2] == a.Name || r[2] == b.Name)));   // one row per line, no supplier column
         var sum = rows.Last();
         Assert.Equal("小计：", sum[0]);

@@ -56,7 +56,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             // The row was created on the previous line, so rowIndex - 1 addresses it.
             sheet.GetRow(rowIndex - 1).GetCell(4).CellStyle = titleStyle;
 
-            var header = "出入库日期,出入库单号,产品,单位,数量,单价,小计(￥),备注,类型,市场总额(￥),优惠(￥),总额(￥),已付金额(￥),欠款(￥),备注";
+            var header = "出入库日期,出入库单号,产品,单位,数量,单价,小计(￥),备注,市场总额(￥),优惠(￥),总额(￥),已付金额(￥),欠款(￥),备注";
             var colWidths = new List<int> { 10, 18, 26, 12, 12, 12, 12, 18, 12, 12, 12, 12, 12, 50 };
             // The supplier column exists only when no supplier filter is given. It shifts every
             // later column by one, so the merge indexes, the blank cells in the subtotal row and
@@ -250,8 +250,9 @@ namespace Com._welnoza.ClientWeb.Controllers
             var fileName = string.Format("供应商对账单,日期区间{0}-{1}.xls", sBeginDate, sEndDate);
             Response.Clear();
             Response.ContentType = "application/vnd.ms-excel";
-            // The file name carries the raw date strings the caller passed in.
-            Response.AppendHeader("content-disposition", "attachment; filename=" + fileName);
+            // The file name carries the date strings the caller passed in, percent-encoded.
+            var encodedFileName = Uri.EscapeDataString(fileName);
+            Response.AppendHeader("content-disposition", "attachment; filename=\"" + encodedFileName + "\"; filename*=UTF-8''" + encodedFileName);
 
             workbook.Write(ms);
             // The stream must be rewound after writing, otherwise File would send from the end and
