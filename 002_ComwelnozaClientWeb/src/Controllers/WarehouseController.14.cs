@@ -84,7 +84,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 				}
 				else
 				{
-					materialCategory = existMaterialCategory.FirstOrDefault(a => a.Name == customerList[1].ToString());
+					materialCategory = existMaterialCategory.FirstOrDefault(a => a.Name == Convert.ToString(customerList[1]));
 					// The price unit in column 5 must match an existing unit by exact name; there
 					// is no fallback, unlike a missing category, which gives CategoryId 0.
 					materialPriceUnit =
