@@ -84,7 +84,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             return result;
         }
 
-        [MethodImpl(MethodImplOptions.NoInlining)]
+        [HttpPost, Permission(PermissionNo="P0801", IsJson=true), MethodImpl(MethodImplOptions.NoInlining)]
         public JsonResult SaveMaterialTechnic(int materialId, string Technics)
         {
             JsonResult result = new JsonResult();
