@@ -281,6 +281,7 @@ namespace Com._welnoza.ClientWeb.Controllers
         /// 进货单批准
         /// </summary>
         /// <returns></returns>
+        [Permission(PermissionNo = "P0804", IsJson = true)]
         public JsonResult ApproveStockIn(int Id)
         {
             JsonResult null_object = new JsonResult();
@@ -311,6 +312,7 @@ namespace Com._welnoza.ClientWeb.Controllers
         /// 进货单驳回批准
         /// </summary>
         /// <returns></returns>
+        [Permission(PermissionNo = "P0804", IsJson = true)]
         public JsonResult UnApproveStockIn(int Id)
         {
             JsonResult null_object = new JsonResult();
