@@ -68,7 +68,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                     , payment.CreateTime.ToString(Formatter.DateMinuteFormatter), payment.Creator, payment.Amount, payment.PaymentType);
                 if (!string.IsNullOrEmpty(payment.Memo))
                 {
-                    model.Payment += string.Format("<div>{0}</div>", payment.Memo);
+                    model.Payment += string.Format("<div>{0}</div>", HttpUtility.HtmlEncode(payment.Memo));
                 }
                 model.Payment += "<div class=\"line\"></div>";
             }
@@ -110,7 +110,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                     , payment.CreateTime.ToString(Formatter.DateMinuteFormatter), payment.Creator, payment.Amount, payment.PaymentType);
                 if (!string.IsNullOrEmpty(payment.Memo))
                 {
-                    paymentDetail += string.Format("<div>{0}</div>", payment.Memo);
+                    paymentDetail += string.Format("<div>{0}</div>", HttpUtility.HtmlEncode(payment.Memo));
                 }
                 paymentDetail += "<div class=\"line\"></div>";
             }
@@ -137,7 +137,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             if (!string.IsNullOrEmpty(Ids)) Ids = string.Join(",", Ids.Split(',').Select(x => x.Trim()).Where(x => !string.IsNullOrWhiteSpace(x)).ToList());
             //付款信息备注
             PaymentMemo = string.Format("付款金额{0}, {1}", PaymentAmount.ToString("P"), string.IsNullOrEmpty(PaymentMemo) ? "" : "备注" + PaymentMemo);
-            var result = new ObjectParameter("result", DbType.Int32);
+            var result = new ObjectParameter("result", typeof(int));
             Context.AddStockInBatchPayment(Ids, PaymentAmount, PaymentType, PaymentMemo, GetLoginUser().UserName, result);
 
             if ((int)result.Value == 1)
