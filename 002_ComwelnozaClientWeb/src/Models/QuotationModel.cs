@@ -70,7 +70,7 @@ namespace Com._welnoza.ClientWeb.Models
         /// <param name="order"></param>
         public void BindFromOrderEntity(Quotation order)
         {
-            Id = order.CreatorId;
+            Id = order.Id;
             QuotationDate = order.QuotationDate;
             CustomerNo = order.CustomerNo;
             CustomerName = order.CustomerName;
