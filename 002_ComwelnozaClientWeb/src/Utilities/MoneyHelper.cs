@@ -11,7 +11,7 @@ namespace Com._welnoza.ClientWeb.Utilities
         private static readonly string[] TenEnglishNumber = { "Twenty", "Thirty", "Forty", "Fifty", "Sixty", "Seventy", "Eighty", "Ninety" };
         private static readonly string[] NumberDivide = { "", "Thousand", "Million", "Billion", "Trillion" };
         private static readonly string bitCnNum = "零壹贰叁肆伍陆柒捌玖";
-        private static readonly string bitCnPower = "万仟佰拾亿仟佰拾万仟佰拾元角分";
+        private static readonly string bitCnPower = "分角元拾佰仟万拾佰仟亿拾佰仟万";
 
         /// <summary>
         /// 把金额转成中文大写
