@@ -91,6 +91,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             return result;
         }
 
+        [Permission(PermissionNo = "P0805", IsJson = true)]
         [MethodImpl(MethodImplOptions.NoInlining)]
         public JsonResult ApproveStockOut(int Id)
         {
@@ -131,6 +132,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             return result;
         }
 
+        [Permission(PermissionNo = "P0805", IsJson = true)]
         [MethodImpl(MethodImplOptions.NoInlining)]
         public JsonResult UnApproveStockOut(int Id)
         {
