@@ -31,6 +31,10 @@ namespace Com._welnoza.ClientWeb.Controllers
             List<int> NoS = Ids.Substring(0, Ids.Length).Split(',').Select(t => Convert.ToInt32(t)).ToList();
             PrintQuotationModel printQuotation = new PrintQuotationModel();
             printQuotation.Orders = Context.QuotationDetail.Where(t => NoS.Contains(t.QuotationId)).ToList();
+            if (!printQuotation.Orders.Any())
+            {
+                return HttpNotFound();
+            }
             var CompanySetting = GetCompanySettings();
             string FileName = "訂單表";
             var workbook = new HSSFWorkbook();

@@ -27,6 +27,10 @@ namespace Com._welnoza.ClientWeb.Controllers
             {
                 Orders = Context.OrderDetail.Where(m => orderNos.Contains(m.OrderNo)).ToList(),
             };
+            if (!Delivery.Orders.Any())
+            {
+                return HttpNotFound();
+            }
             var c = GetCompanySettings();
 
             var fileName = "出貨單";

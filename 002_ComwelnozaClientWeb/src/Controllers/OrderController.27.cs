@@ -26,6 +26,10 @@ namespace Com._welnoza.ClientWeb.Controllers
             string[] Nos = OrderNos.Substring(0, OrderNos.Length).Split(',');
             PrintDeliveryModel dm = new PrintDeliveryModel();
             dm.Orders = Context.OrderDetail.Where(s => Nos.Contains(s.OrderNo)).ToList();
+            if (!dm.Orders.Any())
+            {
+                return HttpNotFound();
+            }
             CompanySetting company = GetCompanySettings();
 
             string sheetname = "安装单";
