@@ -109,7 +109,10 @@ namespace Com._welnoza.ClientWeb.Controllers
             }
             model.BackURL = GoBackURL;
             var quotationEntity = Context.Quotation.Where(x => x.Id == id).FirstOrDefault();
-            // This throws if no quotation has this id.
+            if (quotationEntity == null)
+            {
+                return HttpNotFound();
+            }
             model.OrderTemplateString = quotationEntity.OrderTemplate.Template;
             model.BindFromOrderEntity(quotationEntity);
             model.QuotationId = quotationEntity.Id;
