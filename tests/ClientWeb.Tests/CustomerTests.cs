@@ -8,7 +8,7 @@ using NPOI.SS.UserModel;
 using Xunit;
 using static TestKit;
 
-/// <summary>Customers, contacts, factories and customer categories (issue 7), as the signed-in admin.</summary>
+/// <summary>Customers, contacts, factories and customer categories, as the signed-in admin.</summary>
 public class CustomerTests
 {
     /// <summary>A customer row of its own, straight into the table (Add stops at ten rows on an unlicensed site).</summary>

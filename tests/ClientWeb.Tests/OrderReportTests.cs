@@ -11,7 +11,7 @@ using Com._welnoza.ClientWeb.Database;
 using Xunit;
 using static TestKit;
 
-/// <summary>Order printing, statements and reports, PDF printing (issue 9), on the order tests' rows.</summary>
+/// <summary>Order printing, statements and reports, PDF printing, on the order tests' rows.</summary>
 [Collection("Orders")]
 public class OrderReportTests
 {

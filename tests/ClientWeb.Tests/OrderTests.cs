@@ -69,7 +69,7 @@ public class OrderRows : IDisposable
 [CollectionDefinition("Orders")]
 public class OrderCollection : ICollectionFixture<OrderRows> { }
 
-/// <summary>Orders (issue 8): list, entry, simple entry, prices, work flow, payments, memos, attachments, recycle bin.</summary>
+/// <summary>Orders: list, entry, simple entry, prices, work flow, payments, memos, attachments, recycle bin.</summary>
 [Collection("Orders")]
 public class OrderTests
 {

@@ -9,7 +9,7 @@ using Com._welnoza.ClientWeb.Database;
 using Xunit;
 using static TestKit;
 
-/// <summary>The customer portal (issue 17), over HTTP against the started site.</summary>
+/// <summary>The customer portal, over HTTP against the started site.</summary>
 public class PortalTests
 {
     /// <summary>A form POST to the started site with the customer's cookies; status, location and body.</summary>

@@ -6,7 +6,7 @@ using Com._welnoza.ClientWeb.Database;
 using Xunit;
 using static TestKit;
 
-/// <summary>Quotations: list, standard and simple edit, conversion into an order, print and Excel (issue 10).</summary>
+/// <summary>Quotations: list, standard and simple edit, conversion into an order, print and Excel.</summary>
 [Collection("Warehouse")]
 public class QuotationTests : IDisposable
 {

@@ -6,7 +6,7 @@ using Com._welnoza.ClientWeb.Database;
 using Xunit;
 using static TestKit;
 
-/// <summary>Goods received and issued, their payments, stock query and warning, supplier statement (issue 12).</summary>
+/// <summary>Goods received and issued, their payments, stock query and warning, supplier statement.</summary>
 [Collection("Warehouse")]
 public class StockTests : IDisposable
 {

@@ -6,7 +6,7 @@ using Com._welnoza.ClientWeb.Database;
 using Xunit;
 using static TestKit;
 
-/// <summary>Warehouse master data: materials and their import, categories, technics, suppliers, customer and factory prices (issue 11).</summary>
+/// <summary>Warehouse master data: materials and their import, categories, technics, suppliers, customer and factory prices.</summary>
 [Collection("Warehouse")]
 public class WarehouseTests : IDisposable
 {
