@@ -86,7 +86,7 @@ namespace Com._welnoza.ClientWeb.Controllers
         [HttpPost]
         public JsonResult StockInAdd(string BasicInfo, string stockInDetails)
         {
-            var null_object = new JsonResult();
+            var result = new JsonResult();
             var seri = new JavaScriptSerializer();
             var detaiArr = seri.Deserialize(stockInDetails, typeof(List<StockInDetail>)) as List<StockInDetail>;
             try
@@ -110,8 +110,8 @@ namespace Com._welnoza.ClientWeb.Controllers
                     basic.Paid = Math.Round(basicInfo.PrePaid.Value, 2);
                     if (basic.Amount < basic.Paid.Value)
                     {
-                        null_object.Data = new { stockNameRepeatFlag = 1, msg = MSG_Order_Amount_Error };
-                        return null_object;
+                        result.Data = new { stockNameRepeatFlag = 1, msg = MSG_Order_Amount_Error };
+                        return result;
                     }
                     var pay = new StockInPayment();
                     pay.Amount = Math.Round(basicInfo.PrePaid.Value, 2);
@@ -148,13 +148,13 @@ namespace Com._welnoza.ClientWeb.Controllers
 
                 Context.StockIn.Add(basic);
                 Context.SaveChanges();
-                null_object.Data = new { stockNameRepeatFlag = 0 };
+                result.Data = new { stockNameRepeatFlag = 0 };
             }
             catch (Exception ex)
             {
                 throw ex;
             }
-            return null_object;
+            return result;
         }
 
         /// <summary>
@@ -167,7 +167,7 @@ namespace Com._welnoza.ClientWeb.Controllers
         [HttpPost]
         public JsonResult StockInUpdate(string BasicInfo, string stockInDetails)
         {
-            JsonResult null_object = new JsonResult();
+            JsonResult result = new JsonResult();
 
             var seri = new JavaScriptSerializer();
             var basicInfo = seri.Deserialize(BasicInfo, typeof(StockInBasicInfo)) as StockInBasicInfo;
@@ -175,14 +175,14 @@ namespace Com._welnoza.ClientWeb.Controllers
             var orginalStockIn = Context.StockIn.FirstOrDefault(p => p.Id == basicInfo.Id);
             if (orginalStockIn == null)
             {
-                null_object.Data = new { stockNameRepeatFlag = 1, msg = MSG_NoEntityFound };//没有该实体
-                return null_object;
+                result.Data = new { stockNameRepeatFlag = 1, msg = MSG_NoEntityFound };//没有该实体
+                return result;
             }
 
             if (basicInfo.RealAmount < orginalStockIn.Paid)
             {
-                null_object.Data = new { stockNameRepeatFlag = 1, msg = MSG_Order_Amount_Error };
-                return null_object;
+                result.Data = new { stockNameRepeatFlag = 1, msg = MSG_Order_Amount_Error };
+                return result;
             }
 
             var log = LogGenerate(basicInfo.Id, orginalStockIn.Amount, basicInfo.RealAmount);
@@ -249,13 +249,13 @@ namespace Com._welnoza.ClientWeb.Controllers
             try
             {
                 Context.SaveChanges();
-                null_object.Data = new { stockNameRepeatFlag = 0 };
+                result.Data = new { stockNameRepeatFlag = 0 };
             }
             catch (Exception ex)
             {
                 throw ex;
             }
-            return null_object;
+            return result;
         }
 
         /// <summary>
@@ -264,15 +264,15 @@ namespace Com._welnoza.ClientWeb.Controllers
         /// <returns></returns>
         public JsonResult GetGroupedMaterial(int? stockInId, int? stockOutId)
         {
-            JsonResult null_object = new JsonResult();
-            null_object.JsonRequestBehavior = JsonRequestBehavior.AllowGet;
-            null_object.Data = new
+            JsonResult result = new JsonResult();
+            result.JsonRequestBehavior = JsonRequestBehavior.AllowGet;
+            result.Data = new
             {
                 error = 0,
                 materials = GroupedMaterial(stockInId, stockOutId, true, false)
             };
 
-            return null_object;
+            return result;
         }
 
 
@@ -284,18 +284,18 @@ namespace Com._welnoza.ClientWeb.Controllers
         [Permission(PermissionNo = "P0804", IsJson = true)]
         public JsonResult ApproveStockIn(int Id)
         {
-            JsonResult null_object = new JsonResult();
+            JsonResult result = new JsonResult();
 
             var p = Context.StockIn.FirstOrDefault(pp => pp.Id == Id);
             if (p == null)
             {
-                null_object.Data = new { stockNameRepeatFlag = 1, msg = MSG_NoEntityFound };//没有该实体
-                return null_object;
+                result.Data = new { stockNameRepeatFlag = 1, msg = MSG_NoEntityFound };//没有该实体
+                return result;
             }
             if (p.Status == 2)
             {
-                null_object.Data = new { stockNameRepeatFlag = 1, msg = "该进货单已批准" };
-                return null_object;
+                result.Data = new { stockNameRepeatFlag = 1, msg = "该进货单已批准" };
+                return result;
             }
             p.Status = (int)Common.StockInStatus.已审核;
             var log = new StockInLog() { StockInId = Id, LogTime = DateTime.Now, Operator = GetLoginUser().UserName, LogMessage = "批准进货单" };
@@ -303,9 +303,9 @@ namespace Com._welnoza.ClientWeb.Controllers
             UpdateStockAdd(p);
             Context.SaveChanges();
 
-            null_object.Data = new { stockNameRepeatFlag = 0, status = Common.StockInStatus.已审核.ToString() };
+            result.Data = new { stockNameRepeatFlag = 0, status = Common.StockInStatus.已审核.ToString() };
 
-            return null_object;
+            return result;
         }
 
         /// <summary>
@@ -315,26 +315,26 @@ namespace Com._welnoza.ClientWeb.Controllers
         [Permission(PermissionNo = "P0804", IsJson = true)]
         public JsonResult UnApproveStockIn(int Id)
         {
-            JsonResult null_object = new JsonResult();
+            JsonResult result = new JsonResult();
             var p = Context.StockIn.FirstOrDefault(pp => pp.Id == Id);
             if (p == null)
             {
-                null_object.Data = new { stockNameRepeatFlag = 1, msg = MSG_NoEntityFound };//没有该实体
-                return null_object;
+                result.Data = new { stockNameRepeatFlag = 1, msg = MSG_NoEntityFound };//没有该实体
+                return result;
             }
             if (p.Status == 1)
             {
-                null_object.Data = new { stockNameRepeatFlag = 1, msg = "该进货单未批准" };
-                return null_object;
+                result.Data = new { stockNameRepeatFlag = 1, msg = "该进货单未批准" };
+                return result;
             }
             p.Status = (int)Common.StockInStatus.未审核;
             UpdateStockDeduct(p);
             var log = new StockInLog() { StockInId = Id, LogTime = DateTime.Now, Operator = GetLoginUser().UserName, LogMessage = "驳回批准进货单" };
             p.StockInLog.Add(log);
             Context.SaveChanges();
-            null_object.Data = new { stockNameRepeatFlag = 0, status = Common.StockInStatus.未审核.ToString() };
+            result.Data = new { stockNameRepeatFlag = 0, status = Common.StockInStatus.未审核.ToString() };
 
-            return null_object;
+            return result;
         }
 
         /// <summary>

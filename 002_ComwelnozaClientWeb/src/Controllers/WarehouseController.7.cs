@@ -179,16 +179,14 @@ namespace Com._welnoza.ClientWeb.Controllers
 		[HttpPost]
 		public JsonResult StockOutAdd(string BasicInfo, string stockOutDetails)
 		{
-			string BasicInfo2 = BasicInfo;
-			string stockOutDetails2 = stockOutDetails;
 			JsonResult result = new JsonResult();
 			JavaScriptSerializer js = new JavaScriptSerializer();
 			// Details are deserialized outside the try, so bad JSON here throws before anything is
 			// built.
-			List<StockOutDetail> details = js.Deserialize(stockOutDetails2, typeof(List<StockOutDetail>)) as List<StockOutDetail>;
+			List<StockOutDetail> details = js.Deserialize(stockOutDetails, typeof(List<StockOutDetail>)) as List<StockOutDetail>;
 			try
 			{
-				StockOutBasicInfo basic = js.Deserialize(BasicInfo2, typeof(StockOutBasicInfo)) as StockOutBasicInfo;
+				StockOutBasicInfo basic = js.Deserialize(BasicInfo, typeof(StockOutBasicInfo)) as StockOutBasicInfo;
 				StockOut stock = new StockOut();
 				// The order number is built from the stock-out time the user entered, not from the
 				// current time.
