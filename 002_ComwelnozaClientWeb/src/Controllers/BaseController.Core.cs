@@ -15,9 +15,9 @@ namespace Com._welnoza.ClientWeb.Controllers
 {
     public partial class BaseController : Controller
     {
-        private db9pm2cEntities dHyevg30QN;
+        private db9pm2cEntities context;
 
-        private string cuhe7SygD4;
+        private string pageLeftTitle;
 
         public db9pm2cEntities Context
         {
@@ -25,12 +25,12 @@ namespace Com._welnoza.ClientWeb.Controllers
             {
                 // The entities context is created lazily and reused for the lifetime of this
                 // controller instance.
-                if (dHyevg30QN == null)
+                if (context == null)
                 {
-                    dHyevg30QN = new db9pm2cEntities();
+                    context = new db9pm2cEntities();
                 }
 
-                return dHyevg30QN;
+                return context;
             }
         }
 
@@ -74,11 +74,11 @@ namespace Com._welnoza.ClientWeb.Controllers
         {
             get
             {
-                return cuhe7SygD4;
+                return pageLeftTitle;
             }
             set
             {
-                cuhe7SygD4 = value;
+                pageLeftTitle = value;
             }
         }
 
