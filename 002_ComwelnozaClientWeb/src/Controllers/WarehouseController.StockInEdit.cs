@@ -340,9 +340,9 @@ namespace Com._welnoza.ClientWeb.Controllers
         /// <summary>
         /// 出库单审核：出库物料从库存中扣除
         /// </summary>
-        public void UpdateStockAdd(StockOut stockIn)
+        public void UpdateStockAdd(StockOut stockOut)
         {
-            foreach (var detail in stockIn.StockOutDetail)
+            foreach (var detail in stockOut.StockOutDetail)
             {
                 ChangeStock(detail.MaterialId, -detail.Number);
             }
@@ -352,9 +352,9 @@ namespace Com._welnoza.ClientWeb.Controllers
         /// <summary>
         /// 出库单撤销审核：出库物料退回库存
         /// </summary>
-        public void UpdateStockDeduct(StockOut stockIn)
+        public void UpdateStockDeduct(StockOut stockOut)
         {
-            foreach (var detail in stockIn.StockOutDetail)
+            foreach (var detail in stockOut.StockOutDetail)
             {
                 ChangeStock(detail.MaterialId, detail.Number);
             }
