@@ -96,7 +96,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 // Each detail line adds its whole order's Amount times 0.17, so an order with
                 // several lines in one category counts once per line; e.g. two lines on a 100
                 // order give 34.00.
-                data.Series[0].data.Add(Math.Round(g.Sum(t => t.Order.Amount * (decimal)0.17), 2));
+                data.Series[0].data.Add(Math.Round(g.Sum(t => t.Order.Amount * 0.17m), 2));
             }
             // The wrapper's first value is always 0.
             result.Data = new ResultMsg<int, ColumnChartData>(0, data);

@@ -124,7 +124,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                     // Percent is a whole-number percentage, hence the division by 100. Deduct is a
                     // fixed amount subtracted from the whole-excess product rather than a per-band
                     // calculation.
-                    tax = ((amount - config.TaxBase) * config.Config[index].Percent) / (decimal)100 - config.Config[index].Deduct;
+                    tax = ((amount - config.TaxBase) * config.Config[index].Percent) / 100m - config.Config[index].Deduct;
                     break;
                 }
             }

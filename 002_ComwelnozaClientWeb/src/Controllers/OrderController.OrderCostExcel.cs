@@ -81,7 +81,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 				currentDataRow.CreateCell(k++).SetCellValue(this.DecimalToDouble(item.Amount));
 				// Margin is order amount minus total cost, with a missing total treated as zero.
 				// When Amount is null the difference is null and the cell shows 0.
-				currentDataRow.CreateCell(k++).SetCellValue(this.DecimalToDouble(item.Amount - (item.TotalFee.HasValue ? item.TotalFee.Value : (decimal)0)));
+				currentDataRow.CreateCell(k++).SetCellValue(this.DecimalToDouble(item.Amount - (item.TotalFee.HasValue ? item.TotalFee.Value : 0m)));
 				currentDataRow.CreateCell(k++).SetCellValue(item.Memo);
 
 				this.SetEntireRowCellStyle(currentDataRow, entireCellLeftStyle);
@@ -144,7 +144,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 		{
 			if (!value.HasValue)
 			{
-				return (double)0;
+				return 0;
 			}
 
 			return (double)value.Value;

@@ -213,7 +213,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             json.Data = new
             {
                 Number = 0,
-                Cost = Math.Round(((decimal)ResultCost.Value / (decimal)100), 2)
+                Cost = Math.Round(((decimal)ResultCost.Value / 100m), 2)
             };
             return json;
         }
@@ -239,8 +239,8 @@ namespace Com._welnoza.ClientWeb.Controllers
             json.Data = new
             {
                 Number = 0,
-                Cost = Math.Round(((decimal)ResultCost.Value / (decimal)100), 2),
-                Fee = Math.Round(((decimal)ResultFee.Value / (decimal)100), 2),
+                Cost = Math.Round(((decimal)ResultCost.Value / 100m), 2),
+                Fee = Math.Round(((decimal)ResultFee.Value / 100m), 2),
                 UserName = ResultUserName.Value == null ? "" : ResultUserName.Value.ToString()
             };
             return json;
