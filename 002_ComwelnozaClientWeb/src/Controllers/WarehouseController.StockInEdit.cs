@@ -37,7 +37,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             {
                 var dbStockIn = Context.StockIn.Where(p => p.Id == Id).FirstOrDefault();
                 result.BindFromDbEntity(dbStockIn);
-                if (dbStockIn.Status == 2)
+                if (dbStockIn.Status == (int)Common.StockInStatus.已审核)
                 {
                     Response.Redirect("/Warehouse/StockInDetail?Id=" + Id.Value);
                     return null;
@@ -292,7 +292,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 result.Data = new { stockNameRepeatFlag = 1, msg = MSG_NoEntityFound };//没有该实体
                 return result;
             }
-            if (p.Status == 2)
+            if (p.Status == (int)Common.StockInStatus.已审核)
             {
                 result.Data = new { stockNameRepeatFlag = 1, msg = "该进货单已批准" };
                 return result;
@@ -322,7 +322,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 result.Data = new { stockNameRepeatFlag = 1, msg = MSG_NoEntityFound };//没有该实体
                 return result;
             }
-            if (p.Status == 1)
+            if (p.Status == (int)Common.StockInStatus.未审核)
             {
                 result.Data = new { stockNameRepeatFlag = 1, msg = "该进货单未批准" };
                 return result;

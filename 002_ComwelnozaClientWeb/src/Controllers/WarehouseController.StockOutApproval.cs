@@ -104,14 +104,14 @@ namespace Com._welnoza.ClientWeb.Controllers
                 return result;
             }
 
-            if (order.Status == 2)
+            if (order.Status == (int)Common.StockOutStatus.已审核)
             {
                 result.Data = new { ErrorID = 1, ErrorMsg = "出库单已经是已审核状态，不需要再执行【审核】操作。" };
                 return result;
             }
 
             //状态改成已审核
-            order.Status = 2;
+            order.Status = (int)Common.StockOutStatus.已审核;
 
             StockOutLog log = new StockOutLog
             {
@@ -145,14 +145,14 @@ namespace Com._welnoza.ClientWeb.Controllers
                 return result;
             }
 
-            if (order.Status == 1)
+            if (order.Status == (int)Common.StockOutStatus.未审核)
             {
                 result.Data = new { ErrorID = 1, ErrorMsg = "出库单已经是未审核状态，不需要再执行【撤销审核】操作。" };
                 return result;
             }
 
             //状态改成未审核
-            order.Status = 1;
+            order.Status = (int)Common.StockOutStatus.未审核;
 
             UpdateStockDeduct(order);
 
@@ -184,7 +184,7 @@ namespace Com._welnoza.ClientWeb.Controllers
                 return result;
             }
 
-            if (order.Status == 2)
+            if (order.Status == (int)Common.StockOutStatus.已审核)
             {
                 result.Data = new { ErrorID = 1, ErrorMsg = "已审核状态的出库单不能删除。" };
                 return result;

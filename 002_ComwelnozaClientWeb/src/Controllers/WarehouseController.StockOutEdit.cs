@@ -136,7 +136,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 				model.BindFromDbEntity(data);
 				// Orders with status 2 cannot be edited and send the user back to the list.
 				// Response.Redirect does not stop this method, so the rest of it still runs.
-				if (data.Status == 2)
+				if (data.Status == (int)Common.StockOutStatus.已审核)
 				{
 					Response.Redirect("/Warehouse/StockOut");
 				}
@@ -194,7 +194,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 				stock.Type = basic.Type;
 				// Every new order starts in status 1, which the edit page treats as still
 				// editable, unlike status 2.
-				stock.Status = 1;
+				stock.Status = (int)Common.StockOutStatus.未审核;
 				stock.Memo = basic.Memo;
 				stock.Operator = basic.Operator;
 				stock.StockOutTime = basic.StockOutTime;
