@@ -11,22 +11,22 @@ using System.Linq;
 
 namespace Com._welnoza.ClientWeb.Controllers
 {
-	[Com._welnoza.ClientWeb.Utilities.Authorization]
-	public partial class FinanceController : Com._welnoza.ClientWeb.Controllers.BaseController
+	[Authorization]
+	public partial class FinanceController : BaseController
 	{
-		public System.Web.Mvc.JsonResult SaveOrderPerformance(Com._welnoza.ClientWeb.Models.OrderPerformanceModel data)
+		public JsonResult SaveOrderPerformance(OrderPerformanceModel data)
 		{
-			System.Web.Mvc.JsonResult jsonResult = new System.Web.Mvc.JsonResult();
-			Com._welnoza.ClientWeb.Database.Order order = base.Context.Order.FirstOrDefault(m => m.OrderNo == data.OrderNo);
+			JsonResult jsonResult = new JsonResult();
+			Order order = base.Context.Order.FirstOrDefault(m => m.OrderNo == data.OrderNo);
 			order.CtRatio = data.CtRatio;
 			order.CtAmount = data.CtAmount;
-			order.CtType = new System.Nullable<int>(data.CtType);
-			System.Collections.Generic.List<Com._welnoza.ClientWeb.Database.OrderUser> list = System.Linq.Enumerable.ToList<Com._welnoza.ClientWeb.Database.OrderUser>(order.OrderUser);
-			foreach (Com._welnoza.ClientWeb.Models.OrderPerformanceUserItem current in data.Users)
+			order.CtType = data.CtType;
+			List<OrderUser> list = order.OrderUser.ToList();
+			foreach (OrderPerformanceUserItem current in data.Users)
 			{
 				if (current.OrderUserId > 0 && !current.IsDeleted)
 				{
-					Com._welnoza.ClientWeb.Database.OrderUser orderUser = System.Linq.Enumerable.FirstOrDefault<Com._welnoza.ClientWeb.Database.OrderUser>(list, (Com._welnoza.ClientWeb.Database.OrderUser x) => x.Id == current.OrderUserId);
+					OrderUser orderUser = list.FirstOrDefault(x => x.Id == current.OrderUserId);
 					if (orderUser != null)
 					{
 						orderUser.CtAmount = current.CtAmount;
@@ -40,7 +40,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 				{
 					if (current.OrderUserId == 0 && !current.IsDeleted)
 					{
-						Com._welnoza.ClientWeb.Database.OrderUser entity = new Com._welnoza.ClientWeb.Database.OrderUser
+						OrderUser entity = new OrderUser
 						{
 							OrderNo = data.OrderNo,
 							WorkFlowStepNo = current.StepNo,
@@ -60,18 +60,18 @@ namespace Com._welnoza.ClientWeb.Controllers
 					{
 						if (current.IsDeleted)
 						{
-							Com._welnoza.ClientWeb.Database.OrderUser orderUser2 = System.Linq.Enumerable.FirstOrDefault<Com._welnoza.ClientWeb.Database.OrderUser>(list, (Com._welnoza.ClientWeb.Database.OrderUser x) => x.Id == current.OrderUserId);
-							if (orderUser2 != null)
+							OrderUser orderUser = list.FirstOrDefault(x => x.Id == current.OrderUserId);
+							if (orderUser != null)
 							{
-								base.Context.OrderUser.Remove(orderUser2);
+								base.Context.OrderUser.Remove(orderUser);
 							}
 						}
 					}
 				}
 			}
-			order.CtStatus = new System.Nullable<bool>(true);
+			order.CtStatus = true;
 			base.Context.SaveChanges();
-			jsonResult.Data = new Com._welnoza.ClientWeb.Models.ResultMsg<int>(0);
+			jsonResult.Data = new ResultMsg<int>(0);
 			return jsonResult;
 		}
 	}
