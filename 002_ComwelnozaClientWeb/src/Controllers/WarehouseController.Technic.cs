@@ -21,16 +21,16 @@ namespace Com._welnoza.ClientWeb.Controllers
                 result.Data = new { error = 1, msg = "技术类型名称重复，请重新输入！" };
                 return result;
             }
-            Technic technic1 = base.Context.Technic.FirstOrDefault<Technic>(p => p.Id == technic.Id);
-            if (technic1 == null)
+            Technic dbTechnic = base.Context.Technic.FirstOrDefault<Technic>(p => p.Id == technic.Id);
+            if (dbTechnic == null)
             {
                 result.Data = new { error = 1, msg = "您要编辑的技术类型不存在或已被删除！" };
                 return result;
             }
             try
             {
-                technic1.Name = technic.Name;
-                technic1.Memo = technic.Memo;
+                dbTechnic.Name = technic.Name;
+                dbTechnic.Memo = technic.Memo;
                 base.Context.SaveChanges();
                 result.Data = new { error = 0 };
             }
@@ -72,10 +72,10 @@ namespace Com._welnoza.ClientWeb.Controllers
                 select p;
             List<MaterialTechnicInfo> materialTechnic = (from p in queryable
                 select new MaterialTechnicInfo { Id=p.Id, FactoryPrice=p.FactoryPrice, MaterialId=p.MaterialId, CostPrice=p.CostPrice, SailPrice=p.SailPrice, TechnicId=p.TechnicId, TechnicName=p.Technic.Name }).ToList<MaterialTechnicInfo>();
-            List<int> list3 = materialTechnic.Select<MaterialTechnicInfo, int>(p => p.TechnicId).ToList<int>();
+            List<int> technicIds = materialTechnic.Select<MaterialTechnicInfo, int>(p => p.TechnicId).ToList<int>();
             foreach (Technic technic in list)
             {
-                if (!list3.Contains(technic.Id))
+                if (!technicIds.Contains(technic.Id))
                 {
                     materialTechnic.Add(new MaterialTechnicInfo { Id = 0, FactoryPrice = 0M, MaterialId = materialId, CostPrice = 0M, SailPrice = 0M, TechnicId = technic.Id, TechnicName = technic.Name });
                 }
@@ -102,11 +102,11 @@ namespace Com._welnoza.ClientWeb.Controllers
                 dbList[i].FactoryPrice = technic.FactoryPrice;
                 dbList[i].CostPrice = technic.CostPrice;
             }
-            foreach (MaterialTechnic technic2 in list)
+            foreach (MaterialTechnic technic in list)
             {
-                if (technic2.Id == 0)
+                if (technic.Id == 0)
                 {
-                    base.Context.MaterialTechnic.Add(new MaterialTechnic { MaterialId = technic2.MaterialId, TechnicId = technic2.TechnicId, SailPrice = technic2.SailPrice, FactoryPrice = technic2.FactoryPrice, CostPrice = technic2.CostPrice });
+                    base.Context.MaterialTechnic.Add(new MaterialTechnic { MaterialId = technic.MaterialId, TechnicId = technic.TechnicId, SailPrice = technic.SailPrice, FactoryPrice = technic.FactoryPrice, CostPrice = technic.CostPrice });
                 }
             }
             base.Context.SaveChanges();
