@@ -170,6 +170,7 @@ public class FinanceTests
     {
         string tag = Unique();
         string type = null, ratio = null;
+        int admin;
         using (var db = Db())
         {
             type = db.CompanyConfiguration.First(c => c.SettingName == "PerformanceCalculationType").SettingValue;
@@ -177,6 +178,7 @@ public class FinanceTests
             var customer = NewCustomer(db, "绩效" + tag);
             var o = Jobs.Order(db, customer, tag + "1", DateTime.Today, 1000, 0);
             var second = db.User.First(u => u.LoginId == Site.AdminLoginId);
+            admin = second.UserId;
             o.OrderUser.Add(new OrderUser { WorkFlowStepNo = 21, UserId = second.UserId, UserName = second.UserName, IsCooperator = true });
             Jobs.Order(db, customer, tag + "2", DateTime.Today, 500, 0);
             db.SaveChanges();
@@ -211,6 +213,13 @@ public class FinanceTests
 
             // an unknown order number: nothing is settled and the answer says so
             Assert.Equal(0, Json("/Finance/BatchProcessOrderPerformance", Form("OrderNos", tag + "1,nosuch" + tag))["status"]);
+
+            // a split saved by hand: one user's amount changed, one removed, one added
+            Json("/Finance/SaveOrderPerformance", Form("OrderNo", tag + "1", "CtType", 1, "CtAmount", 80, "Users[0].OrderUserId", users[0]["OrderUserId"], "Users[0].CtAmount", 30,
+                "Users[1].OrderUserId", users[1]["OrderUserId"], "Users[1].IsDeleted", true, "Users[2].OrderUserId", 0, "Users[2].StepNo", 21, "Users[2].UserId", admin, "Users[2].CtAmount", 50));
+            stored = D(Json("/Finance/GetOrderPerformance?orderNo=" + tag + "1")["order"]);
+            Assert.Equal(80m, Convert.ToDecimal(stored["CtAmount"]));
+            Assert.Equal(new[] { 30m, 50m }, ((object[])stored["Users"]).Select(u => Convert.ToDecimal(D(u)["CtAmount"])).OrderBy(a => a));
         }
         finally
         {
