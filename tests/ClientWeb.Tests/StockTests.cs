@@ -68,6 +68,7 @@ public class StockTests : IDisposable
         Assert.Equal("该进货单未批准", Post("/Warehouse/UnApproveStockIn", "Id", note.Id)["msg"]);
 
         Assert.Equal(0, Post("/Warehouse/DeleteStockIn", "Id", note.Id)["ErrorCode"]);
+        Assert.Equal("P0802", Kit.Permission("DeleteStockIn"));   // as the list it is deleted from
         using (var db = Db()) Assert.False(db.StockIn.Any(s => s.Id == note.Id));
     }
 
@@ -133,6 +134,7 @@ public class StockTests : IDisposable
         Assert.Equal(10m, Kit.Stock(a.Id));
         Assert.Equal(1, Post("/Warehouse/UnApproveStockOut", "Id", note.Id)["ErrorID"]);
         Assert.Equal(0, Post("/Warehouse/DeleteStockOut", "Id", note.Id)["ErrorID"]);
+        Assert.Equal("P0803", Kit.Permission("DeleteStockOut"));
     }
 
     [Fact]

@@ -12,6 +12,13 @@ public class WarehouseCollection { }
 /// <summary>Rows the warehouse and quotation tests make.</summary>
 static class Kit
 {
+    /// <summary>The permission a warehouse action asks for.</summary>
+    public static string Permission(string action)
+    {
+        return typeof(Com._welnoza.ClientWeb.Controllers.WarehouseController).GetMethod(action)
+            .GetCustomAttributes(typeof(Com._welnoza.ClientWeb.Utilities.PermissionAttribute), true).Cast<Com._welnoza.ClientWeb.Utilities.PermissionAttribute>().Single().PermissionNo;
+    }
+
     public static MaterialCategory NewCategory(db9pm2cEntities db)
     {
         var category = new MaterialCategory { Name = Unique("类"), IsActive = true, CreateTime = DateTime.Now, Creator = "test" };

@@ -95,7 +95,11 @@ namespace Com._welnoza.ClientWeb.Controllers
                 }
 
                 try { Context.SaveChanges(); }
-                catch { }
+                catch
+                {
+                    jr.Data = new { stat = 1, msg = MSG_OperationFailed };
+                    return Json(jr, JsonRequestBehavior.AllowGet);
+                }
 
                 jr.Data = new { stat = 0, succNum = materials.Count };
                 return Json(jr, JsonRequestBehavior.AllowGet);
@@ -152,6 +156,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             return View(model);
         }
 
+        [Permission(PermissionNo = "P0314", IsJson = true)]
         public JsonResult CopyFactoryPrice(string sourceFactoryNo, string destinationFactoryNo)
         {
             JsonResult result = new JsonResult();
@@ -161,6 +166,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             return result;
         }
 
+        [Permission(PermissionNo = "P0314", IsJson = true)]
         public JsonResult UpdateFactoryPrice(string factoryNo, int materialId, decimal? sailPrice)
         {
             JsonResult result = new JsonResult();

@@ -215,6 +215,7 @@ namespace Com._welnoza.ClientWeb.Controllers
         /// </summary>
         /// <param name="Id"></param>
         /// <returns></returns>
+        [Permission(PermissionNo = "P0802", IsJson = true)]
         public JsonResult DeleteStockIn(int Id)
         {
             var json = new JsonResult();

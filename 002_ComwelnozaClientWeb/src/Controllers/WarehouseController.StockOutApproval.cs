@@ -173,6 +173,7 @@ namespace Com._welnoza.ClientWeb.Controllers
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
+        [Permission(PermissionNo = "P0803", IsJson = true)]
         public JsonResult DeleteStockOut(int Id)
         {
             JsonResult result = new JsonResult();
