@@ -108,6 +108,10 @@ public class WarehouseTests : IDisposable
             Assert.Equal("不锈钢板 1mm X1 管理员", string.Join(" ", added[0].Description, added[0].Specification, added[0].ModelNumber, added[0].Creator));
         }
         Assert.StartsWith("物料代码重复：" + a, (string)Import(Book("物料", Header, new object[] { a, "甲", null, null, null, "件", "原材料", number }))["msg"]);
+        // the category sheet's check passes over a row whose unit is not there
+        var listed = new List<Material>();
+        Controller<WarehouseController>().CheckMaterialCategoryData(new List<List<object>> { new List<object> { "丙" + a, null, 1, 2, 3, "吨", "是", "否", null, null } }, listed);
+        Assert.Empty(listed);
     }
 
     [Fact]
@@ -199,5 +203,8 @@ public class WarehouseTests : IDisposable
         Assert.Equal(0, Post("/Warehouse/CopyFactoryPrice", "sourceFactoryNo", from.FactoryNo, "destinationFactoryNo", to.FactoryNo)["stat"]);
         var rows = Rows(Controller<WarehouseController>().GetFactoryPriceExcel(material.Id, null));
         Assert.Contains(rows, r => r[0] == to.FactoryName && r[1] == material.Name && r[3] == "4.25");
+        // changing and copying prices asks for the price page's permission
+        Assert.Equal("P0314", Kit.Permission("UpdateFactoryPrice"));
+        Assert.Equal("P0314", Kit.Permission("CopyFactoryPrice"));
     }
 }

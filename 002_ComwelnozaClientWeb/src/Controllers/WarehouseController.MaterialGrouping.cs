@@ -85,10 +85,15 @@ namespace Com._welnoza.ClientWeb.Controllers
 				else
 				{
 					materialCategory = existMaterialCategory.FirstOrDefault(a => a.Name == Convert.ToString(customerList[1]));
-					// The price unit in column 5 must match an existing unit by exact name; there
-					// is no fallback, unlike a missing category, which gives CategoryId 0.
+					// The price unit in column 5 must match an existing unit by exact name; a row
+					// whose unit matches none is skipped, unlike a missing category, which gives
+					// CategoryId 0.
 					materialPriceUnit =
 						existMaterialPriceUnit.FirstOrDefault(a => a.Name == customerList[5].ToString());
+					if (materialPriceUnit == null)
+					{
+						continue;
+					}
 					//添加 新的材料
 					var material = new Material
 					               	{
