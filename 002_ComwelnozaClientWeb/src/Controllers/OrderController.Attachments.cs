@@ -191,6 +191,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         [Permission(PermissionNo = "P0112")]
+        [HttpPost]
         public JsonResult DeleteAttachment(string OrderNo, int FileNo)
         {
             var result = new JsonResult();

@@ -584,6 +584,7 @@ namespace Com._welnoza.ClientWeb.Controllers
         /// <param name="FileNo">附件編號</param>
         /// <returns>刪除附件</returns>
         [PortalAuthorization]
+        [HttpPost]
         public JsonResult DeleteAttachment(string OrderNo, int FileNo)
         {
             JsonResult jsonData = new JsonResult();
