@@ -112,6 +112,12 @@ public class OrderTests
         // A prepayment above the amount is refused and nothing is stored.
         var refused = Data(Licensed<OrderController>().Add(rows.Basic(5, ",\"PrePaid\":9,\"PrePaidPaymentType\":\"现金\""), "[]", "[]"));
         Assert.Equal(1, refused["status"]);
+        // with product-type processing, an order sent without a workflow starts on the default one
+        Jobs.SetCompanySetting("ProduceProcessType", "ProductType");
+        try { Assert.Equal(0, Data(Licensed<OrderController>().Add(rows.Basic(5), "[{\"OrderName\":\"Type" + rows.Tag + "\",\"Number\":1,\"Price\":5,\"Amount\":5}]", "[]"))["status"]); }
+        finally { Jobs.SetCompanySetting("ProduceProcessType", "WorkFlow"); }
+        using (var db = new db9pm2cEntities())
+            Assert.Equal(0, Json("/Order/RealDelete", "OrderNumber=" + db.OrderDetail.First(d => d.OrderName == "Type" + rows.Tag).OrderNo)["Code"]);
 
         var order = Load(rows.Standard);
         var door = order.OrderDetail.First(d => d.OrderName.StartsWith("Door"));
@@ -154,6 +160,9 @@ public class OrderTests
         Assert.NotEmpty((object[])Json("/Order/GetOrderHistoryByCategoryAndCustomer", "CustomerNo=" + rows.CustomerNo + "&CategoryNo=c" + rows.Tag)["data"]);
         Assert.Contains("Cust" + rows.Tag, ToJson(Json("/Order/GetAutoCompleteCustomer", "orderNo=" + rows.Simple)));
         Assert.Contains("Fac" + rows.Tag, ToJson(Json("/Order/GetJsonCustomerFactoryPriceUnit", "orderNo=" + rows.Simple)["FactoryList"]));
+        // an order number or quotation that is not there leaves only the active choices
+        Assert.Contains("Fac" + rows.Tag, ToJson(Json("/Order/GetJsonCustomerFactoryPriceUnit", "orderNo=none" + rows.Tag)["FactoryList"]));
+        Assert.Contains("Fac" + rows.Tag, ToJson(Json("/Order/GetJsonCustomerFactoryPriceUnit", "quotationId=" + int.MaxValue)["FactoryList"]));
         Assert.Contains("Li" + rows.Tag, ToJson(Json("/Order/GetContactAndPaymentType", "CustomerNo=" + rows.CustomerNo)["ContactList"]));
         Assert.Equal(0m, Licensed<OrderController>().GetTechnicPriceFromTechnicObject(rows.MaterialId, "[]"));
         Assert.Contains(rows.Standard, Page("/Order/QueryPrice?sCustomerNo=" + rows.CustomerNo));
@@ -244,6 +253,9 @@ public class OrderTests
         Assert.Equal("plan.txt", listed["ItemText"]);
         var file = (FilePathResult)Site.Controller<OrderController>().DownLoadAttachment(int.Parse((string)listed["ItemValue"]));
         Assert.Equal("plan " + rows.Tag, System.IO.File.ReadAllText(file.FileName));
+        // a link (a GET) deletes nothing; the page's button posts
+        Assert.Equal(404, Site.Page("/Order/DeleteAttachment?OrderNo=" + rows.Standard + "&FileNo=" + listed["ItemValue"]).Status);
+        Assert.NotEmpty((object[])Json("/Order/GetOrderAttachments", "OrderNo=" + rows.Standard)["Attachments"]);
         Assert.Equal(0, Json("/Order/DeleteAttachment", "OrderNo=" + rows.Standard + "&FileNo=" + listed["ItemValue"])["Flag"]);
         Assert.Empty((object[])Json("/Order/GetOrderAttachments", "OrderNo=" + rows.Standard)["Attachments"]);
         Assert.False(System.IO.File.Exists(file.FileName));

@@ -149,13 +149,13 @@ namespace Com._welnoza.ClientWeb.Controllers
                 var workflowSteps = Context.WorkFlowStep.ToList();
                 var workFlowStep = workflowSteps.FirstOrDefault(c => c.WorkFlowNo == orderItem.WorkFlowNo && c.WorkFlowStepNo == orderItem.WorkFlowStepNo);
                 // If the request names no valid workflow/step pair, a default is chosen by company
-                // setting. "ProductType" keeps the request's workflow number and uses status 2.
-                // Otherwise the active workflow (or the first workflow) is used, and the order
-                // starts at that workflow's begin point with status 1.
+                // setting. "ProductType" keeps the request's workflow number, when it has one, and
+                // uses status 2. Otherwise the active workflow (or the first workflow) is used, and
+                // the order starts at that workflow's begin point with status 1.
                 if (workFlowStep == null)
                 {
                     var orderStatus = Context.OrderStatus.ToList();
-                    if (GetCompanySetting("ProduceProcessType") == "ProductType")
+                    if (GetCompanySetting("ProduceProcessType") == "ProductType" && order.WorkFlowNo.HasValue)
                     {
                         order.OrderStatusNo = orderStatus.First(c => c.StatusNo == 2).StatusNo;
                         orderItem.WorkFlowStepNo = workflowSteps.First(c => c.WorkFlowNo == order.WorkFlowNo && c.IsBeginPoint).WorkFlowStepNo;

@@ -68,14 +68,14 @@ namespace Com._welnoza.ClientWeb.Controllers
             var materialSelectQuery = Context.Material.Where(x => x.ForOrder == true);
             if (!string.IsNullOrEmpty(orderNo))
             {
-                var idList = Context.Order.FirstOrDefault(x => x.OrderNo == orderNo).OrderDetail.Select(x => x.MaterialId).ToList();
+                var idList = Context.OrderDetail.Where(x => x.OrderNo == orderNo).Select(x => x.MaterialId).ToList();
                 // Inactive materials are kept when a line of this order already uses them, so
                 // existing lines still match an option.
                 materialSelectQuery = materialSelectQuery.Where(x => x.IsActive == true || idList.Contains(x.Id));
             }
             else if (quotationId.HasValue && quotationId.Value > 0)
             {
-                var idList = Context.Quotation.FirstOrDefault(x => x.Id == quotationId.Value).QuotationDetail.Select(x => x.MaterialId).ToList();
+                var idList = Context.QuotationDetail.Where(x => x.QuotationId == quotationId.Value).Select(x => x.MaterialId).ToList();
                 materialSelectQuery = materialSelectQuery.Where(x => x.IsActive == true || idList.Contains(x.Id));
             }
             else
