@@ -82,6 +82,10 @@ public class OrderReportTests
         Assert.Contains("Door" + rows.Tag, order);
         Assert.Contains("Sign" + rows.Tag, order);
         Assert.Contains("Door" + rows.Tag, Excel(Controller<OrderController>().PrintDeliveryExcel(rows.Standard)));
+        // with the personal phone chosen, the note gives the order creator's mobile
+        Jobs.SetCompanySetting("PrintDeliveryShowPersonalPhone", "True");
+        try { Assert.Contains("Tel：" + Site.AdminLoginId, Excel(Controller<OrderController>().PrintDeliveryExcel(rows.Standard))); }
+        finally { Jobs.SetCompanySetting("PrintDeliveryShowPersonalPhone", "False"); }
         // the installation form (Order/Index's 安装单Excel opens it) exports the address and memo it holds
         Assert.Contains("<button type=\"submit\" formaction=\"/Order/PrintInstallationExcel\">Excel</button>", Page("/Order/Index"));
         string installation = Excel(Controller<OrderController>().PrintInstallationExcel(rows.Standard, "memo" + rows.Tag, "Road " + rows.Tag));

@@ -126,7 +126,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             }
             if (String.IsNullOrEmpty(Delivery.Phone)) { Delivery.Phone = c.PhoneFaxOnReport; }
 
-            sheet.CreateRow(rowIndex++).CreateCell(0).SetCellValue($"{c.AddressOnReport}　Tel：{c.PhoneFaxOnReport}");
+            sheet.CreateRow(rowIndex++).CreateCell(0).SetCellValue($"{c.AddressOnReport}　Tel：{Delivery.Phone}");
             SetExcelRowStyle(sheet.GetRow(rowIndex - 1), fieldCount, normal_style);
             sheet.AddMergedRegion(new NPOI.SS.Util.CellRangeAddress(rowIndex - 1, rowIndex - 1, 0, fieldCount - 1));
 
