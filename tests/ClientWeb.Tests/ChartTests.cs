@@ -161,6 +161,12 @@ public class ChartTests
             Assert.Contains(tag + "3", cells);
             Assert.Contains("Bestellung erstellt", cells);
             Assert.Equal(10, OwnColumnTotals(detail));
+            // a title over every column, the steps' after the order's 23
+            Assert.Equal(detail.GetRow(1).LastCellNum, detail.GetRow(0).LastCellNum);
+            Assert.Equal("下单", detail.GetRow(0).GetCell(23).StringCellValue);
+            // with no workflow chosen, the export takes the page's (3, not set up here: no orders)
+            Assert.Contains("订单数 0 ", Page("/Chart/UserDetailPerformance?sTBeginDate=" + d + "&sTEndDate=" + d));
+            Assert.DoesNotContain(tag + "3", Cells(Sheet(Controller<ChartController>().GetUserDetailPerformanceExcel(d, d, null, null, null, null, null))).ToList());
         }
         finally { Jobs.Remove(tag); }
     }

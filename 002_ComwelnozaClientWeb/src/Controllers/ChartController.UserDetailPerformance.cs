@@ -102,12 +102,11 @@ namespace Com._welnoza.ClientWeb.Controllers
 
             }
             WorkFlow workFlow = null;
-            // Unlike the page, the export falls back to the first active workflow rather than the
-            // dropdown value "3". Both actions must resolve the same number to export what the
-            // page shows.
+            // Like the page, the export falls back to the active workflow numbered 3, so both
+            // resolve the same number and the export holds what the page shows.
             if (!sWorkFlowNo.HasValue)
             {
-                 workFlow = Context.WorkFlow.FirstOrDefault(m => m.IsActive);
+                 workFlow = Context.WorkFlow.FirstOrDefault(m => m.IsActive && m.WorkFlowNo == 3);
                 if (workFlow != null)
                 {
                     sWorkFlowNo = workFlow.WorkFlowNo;
@@ -141,10 +140,9 @@ namespace Com._welnoza.ClientWeb.Controllers
             //excel heading
             var index = 0;
 
-            // The header has 4 order columns, then one column per workflow step. Widths has 23
-            // fixed entries plus 10 per step, so it stays aligned with the data columns 0 to 22
-            // and 23 onward.
-            string str = "报价,下单,完成,客户";
+            // The header has 23 titles, one over each data column 0 to 22, then one per workflow
+            // step. Widths has 23 fixed entries plus 10 per step, so it stays aligned with them.
+            string str = "报价,下单,完成,客户,产品名称,材料,单位,详细要求,备注,数量,单价,金额,安装费,运输费,设计费,其他费用,税额,合计金额,折扣,应收金额,已收金额,未收金额,订单状态";
             var widths = new List<int> { 18, 10, 10, 30, 40, 20, 10, 40, 26, 12, 12, 12, 12, 12, 12, 12, 12, 12,12,12,12,12,16 };
             foreach (var dic in t.Steps)
             {
