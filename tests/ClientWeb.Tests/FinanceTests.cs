@@ -118,6 +118,10 @@ public class FinanceTests
         Assert.Contains("b" + tag, cells);
         Assert.DoesNotContain("c" + tag, cells);
         Assert.Equal("ROUND(SUM(D5:D6),2)", sheet.GetRow(6).GetCell(3).CellFormula);
+        // the income stands under its own title
+        var income = new[] { sheet.GetRow(4), sheet.GetRow(5) }.Single(r => r.GetCell(5).StringCellValue == "a" + tag);
+        Assert.Equal(100.1, income.GetCell(3).NumericCellValue);
+        Assert.Equal("入账", sheet.GetRow(3).GetCell(3).StringCellValue);
 
         int no;
         using (var db = Db()) no = db.CompanyAccount.First(a => a.Memo == "b" + tag).CompanyAccountNo;

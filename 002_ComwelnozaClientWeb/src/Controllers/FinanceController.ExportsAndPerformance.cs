@@ -175,7 +175,7 @@ namespace Com._welnoza.ClientWeb.Controllers
             titlestyle.SetFont(font);
             sheet.CreateRow(rowCount++).CreateCell(3).SetCellValue("账本查询");
             sheet.GetRow(rowCount - 1).GetCell(3).CellStyle = titlestyle;
-            string fieldName = "账目,出账201301051450,入账201301051450,出账,入账,备注,操作人";
+            string fieldName = "账目,出账201301051450,入账201301051450,入账,出账,备注,操作人";
             List<int> tableWidth = new List<int>() { 32, 12, 12, 12, 12, 32, 12 };
 
             sheet.CreateRow(rowCount++).CreateCell(0).SetCellValue(string.Format("查询时间：{0}至{1}不含此日期", sb, se));
