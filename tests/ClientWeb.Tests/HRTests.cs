@@ -321,8 +321,10 @@ public class HRTests
             string payroll = Page("/HR/Payroll?sMonthSn=" + month);
             Assert.Contains("<form data-json method=\"post\" action=\"/HR/DeleteExistedUnPaidSalary\">", payroll);
             Assert.Contains("location.reload()", payroll);
+            // making the month again, or deleting it, leaves the paid salary as it is
+            Assert.Equal(1, Json("/HR/GeneratePayroll", Form("month", month, "type", 1))["count"]);
             Site.Page("/HR/DeleteExistedUnPaidSalary", Form("month", month));
-            using (var db = Db()) Assert.False(db.EmployeeSalary.Any(s => s.MonthSn == month));
+            using (var db = Db()) Assert.Equal(salary.Id, db.EmployeeSalary.Single(s => s.MonthSn == month).Id);
         }
         finally { Remove(a, b); RestoreCompanyRanges(saved); }
     }

@@ -57,20 +57,20 @@ namespace Com._welnoza.ClientWeb.Controllers
         public void DeleteExistedUnPaidSalary(string month)
         {
             //删除所罗列出的月份薪资数据
-            string delAllowance = "DELETE FROM EmployeeSalaryAllowance WHERE EmployeeSalaryId IN (SELECT id FROM EmployeeSalary WHERE MonthSn=@MonthSn)";
-            SqlParameter[] parameters1 = { new System.Data.SqlClient.SqlParameter { ParameterName = "@MonthSn", Value = month } };
+            string delAllowance = "DELETE FROM EmployeeSalaryAllowance WHERE EmployeeSalaryId IN (SELECT id FROM EmployeeSalary WHERE MonthSn=@MonthSn AND SalaryStatus=@SalaryStatus)";
+            SqlParameter[] parameters1 = { new System.Data.SqlClient.SqlParameter { ParameterName = "@MonthSn", Value = month }, new System.Data.SqlClient.SqlParameter { ParameterName = "@SalaryStatus", Value = (int)EmployeeSalaryStatus.未发 } };
             Context.Database.ExecuteSqlCommand(delAllowance, parameters1);
 
-            string delInsurance = "DELETE FROM EmployeeSalaryInsurance WHERE EmployeeSalaryId IN (SELECT id FROM EmployeeSalary WHERE MonthSn=@MonthSn)";
-            SqlParameter[] parameters2 = { new System.Data.SqlClient.SqlParameter { ParameterName = "@MonthSn", Value = month } };
+            string delInsurance = "DELETE FROM EmployeeSalaryInsurance WHERE EmployeeSalaryId IN (SELECT id FROM EmployeeSalary WHERE MonthSn=@MonthSn AND SalaryStatus=@SalaryStatus)";
+            SqlParameter[] parameters2 = { new System.Data.SqlClient.SqlParameter { ParameterName = "@MonthSn", Value = month }, new System.Data.SqlClient.SqlParameter { ParameterName = "@SalaryStatus", Value = (int)EmployeeSalaryStatus.未发 } };
             Context.Database.ExecuteSqlCommand(delInsurance, parameters2);
 
-            string delDeduct = "DELETE FROM EmployeeSalaryDeduct WHERE EmployeeSalaryId IN (SELECT id FROM EmployeeSalary WHERE MonthSn=@MonthSn)";
-            SqlParameter[] parameters3 = { new System.Data.SqlClient.SqlParameter { ParameterName = "@MonthSn", Value = month } };
+            string delDeduct = "DELETE FROM EmployeeSalaryDeduct WHERE EmployeeSalaryId IN (SELECT id FROM EmployeeSalary WHERE MonthSn=@MonthSn AND SalaryStatus=@SalaryStatus)";
+            SqlParameter[] parameters3 = { new System.Data.SqlClient.SqlParameter { ParameterName = "@MonthSn", Value = month }, new System.Data.SqlClient.SqlParameter { ParameterName = "@SalaryStatus", Value = (int)EmployeeSalaryStatus.未发 } };
             Context.Database.ExecuteSqlCommand(delDeduct, parameters3);
 
-            string delSalary = "DELETE FROM EmployeeSalary WHERE MonthSn=@MonthSn";
-            SqlParameter[] parameters4 = { new System.Data.SqlClient.SqlParameter { ParameterName = "@MonthSn", Value = month } };
+            string delSalary = "DELETE FROM EmployeeSalary WHERE MonthSn=@MonthSn AND SalaryStatus=@SalaryStatus";
+            SqlParameter[] parameters4 = { new System.Data.SqlClient.SqlParameter { ParameterName = "@MonthSn", Value = month }, new System.Data.SqlClient.SqlParameter { ParameterName = "@SalaryStatus", Value = (int)EmployeeSalaryStatus.未发 } };
             Context.Database.ExecuteSqlCommand(delSalary, parameters4);
 
             Context.SaveChanges();
