@@ -195,7 +195,6 @@ namespace Com._welnoza.ClientWeb.Controllers
         public JsonResult DeleteAttachment(string OrderNo, int FileNo)
         {
             var result = new JsonResult();
-            result.JsonRequestBehavior = JsonRequestBehavior.AllowGet;
 
             var order = Context.Order.FirstOrDefault(o => o.OrderNo == OrderNo);
             if (order == null)

@@ -588,7 +588,6 @@ namespace Com._welnoza.ClientWeb.Controllers
         public JsonResult DeleteAttachment(string OrderNo, int FileNo)
         {
             JsonResult jsonData = new JsonResult();
-            jsonData.JsonRequestBehavior = JsonRequestBehavior.AllowGet;
             //檢查訂單存在，且屬於此客戶，未定稿
             int customerNo = GetPortLoginUser().CustomerNo;
             var order = Context.Order.FirstOrDefault(m => m.OrderNo == OrderNo && m.CustomerNo == customerNo && !m.Approved);
