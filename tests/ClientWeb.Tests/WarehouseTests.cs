@@ -110,8 +110,25 @@ public class WarehouseTests : IDisposable
         Assert.StartsWith("物料代码重复：" + a, (string)Import(Book("物料", Header, new object[] { a, "甲", null, null, null, "件", "原材料", number }))["msg"]);
         // the category sheet's check passes over a row whose unit is not there
         var listed = new List<Material>();
-        Controller<WarehouseController>().CheckMaterialCategoryData(new List<List<object>> { new List<object> { "丙" + a, null, 1, 2, 3, "吨", "是", "否", null, null } }, listed);
+        Controller<WarehouseController>().CheckMaterialCategoryData(new List<List<object>> { new List<object> { "丙" + a, null, 1, 2, 3, "吨", "是", "否", null, null }, new List<object> { "丁" + a, null, 1, 2, 3, null, "是", "否", null, null } }, listed);
         Assert.Empty(listed);
+
+        // an empty unit cell is refused; a row with an empty or unknown category number goes under the 0000 category
+        string c = Unique("码"), d = Unique("码");
+        Assert.StartsWith("计量单位不存在：", (string)Import(Book("物料", Header, new object[] { c, "丙" + c, null, null, null, null, "原材料", number }))["msg"]);
+        Assert.Equal(0, Post("/Warehouse/CategoryAdd", "CategoryNumber", "0000", "Name", Unique("其他"))["ErrorCode"]);
+        var filed = Import(Book("物料", Header, new object[] { c, "丙" + c, null, null, null, "件", "原材料", null }, new object[] { d, "丁" + d, null, null, null, "件", "原材料", "X" + number }));
+        int otherId;
+        using (var db = Db())
+        {
+            var added = db.Material.Where(m => m.Code == c || m.Code == d).ToList();
+            made.AddRange(added.Select(m => m.Id));
+            otherId = db.MaterialCategory.Single(x => x.CategoryNumber == "0000").Id;
+            Assert.Equal(2, filed["succNum"]);
+            Assert.Equal(new[] { otherId, otherId }, added.Select(m => m.CategoryId));
+        }
+        Kit.Cleanup(made);
+        Assert.Equal(0, Post("/Warehouse/DeleteCategory", "Id", otherId)["ErrorCode"]);
     }
 
     [Fact]

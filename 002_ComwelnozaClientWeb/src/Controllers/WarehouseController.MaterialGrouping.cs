@@ -89,7 +89,7 @@ namespace Com._welnoza.ClientWeb.Controllers
 					// whose unit matches none is skipped, unlike a missing category, which gives
 					// CategoryId 0.
 					materialPriceUnit =
-						existMaterialPriceUnit.FirstOrDefault(a => a.Name == customerList[5].ToString());
+						existMaterialPriceUnit.FirstOrDefault(a => a.Name == Convert.ToString(customerList[5]));
 					if (materialPriceUnit == null)
 					{
 						continue;

@@ -305,14 +305,14 @@ namespace Com._welnoza.ClientWeb.Controllers
                         repeatMaterials.Add(item[0].ToString());
                     }
                     //检测计量单位
-                    punit = priceUnit.FirstOrDefault(p => p.Name == item[5].ToString());
+                    punit = priceUnit.FirstOrDefault(p => p.Name == Convert.ToString(item[5]));
                     if (punit == null)
                     {
-                        noPriceUnit.Add(item[5].ToString());
+                        noPriceUnit.Add(Convert.ToString(item[5]));
                     }
                     else
                     {
-                        if (String.IsNullOrEmpty(item[7].ToString()))
+                        if (String.IsNullOrEmpty(Convert.ToString(item[7])))
                         {
                             noExists.Add("物料：" + item[0].ToString() + " 缺少分类号，默认为【其他】");
                             item[7] = "0000";
@@ -363,7 +363,8 @@ namespace Com._welnoza.ClientWeb.Controllers
             {
                 errStr = "物料名称为空：" + string.Join("、", countExists.Take(10));
             }
-            else if (noExists.Count > 0)
+            // Rows without a known category number go under 0000 (其他); they stop the import only when there is no such category.
+            else if (noExists.Count > 0 && materialCategorys.All(c => c.CategoryNumber != "0000"))
             {
                 errStr = "分类号不存在：" + string.Join("、", noExists.Take(10));
             }
